@@ -1,0 +1,11 @@
+namespace Pelbevio.InTouch.Contracts.Business
+{
+	/// <summary>
+	/// Company logs out of the whole company; Vehicle logs out of the vehicle only.
+	/// </summary>
+	public enum LogOutType
+	{
+		Company,
+		Vehicle
+	}
+}

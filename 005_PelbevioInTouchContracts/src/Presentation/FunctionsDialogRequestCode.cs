@@ -1,0 +1,40 @@
+using System.ComponentModel;
+
+namespace Pelbevio.InTouch.Contracts.Presentation
+{
+    /// <summary>
+    /// Identifiers for request codes - used for results of sub-dialogs
+    /// </summary>
+    public enum FunctionsDialogRequestCode
+    {
+        /// <summary>
+        /// Zero is the enum default and is hidden from IntelliSense, so an unset code never matches
+        /// a real dialog.
+        /// </summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        None = 0,
+
+        /// <summary>
+        /// Values are passed as plain int request codes, so keep them stable and distinct.
+        /// </summary>
+        Gallery = 1001,
+
+        Camera = 1002,
+
+        Signature = 1003,
+
+        Weight = 1004,
+
+        Problem = 1005,
+
+        Reset = 1006,
+
+        SwapNumber = 1007,
+
+        Report = 1008,
+
+        Checklist = 1009,
+
+        LoadingUnits = 1010,
+    }
+}

@@ -1,0 +1,83 @@
+namespace Pelbevio.InTouch.Contracts.Presentation
+{
+    /// <summary>
+    /// Represents the state of the log on process
+    /// </summary>
+    public enum LoginState
+    {
+        /// <summary>
+        /// No login information existing.
+        /// </summary>
+        NoLoginData,
+
+        /// <summary>
+        /// There is pre-loaded company data existing.
+        /// </summary>
+        CompanyDataAvailable,
+
+        /// <summary>
+        /// Company verification in progress
+        /// </summary>
+        CompanyVerificationInProgress,
+
+        /// <summary>
+        /// Company verified
+        /// </summary>
+        CompanyVerified,
+
+        /// <summary>
+        /// Company not verified
+        /// </summary>
+        CompanyNotVerified,
+
+        /// <summary>
+        /// There is pre-loaded driver data existing.
+        /// </summary>
+        DriverDataAvailable,
+
+        /// <summary>
+        /// A login is in progress.
+        /// </summary>
+        LoginInProgress,
+
+        /// <summary>
+        /// There was a connection problem while doing the company verification.
+        /// </summary>
+        CompanyVerificationConnectionError,
+
+        /// <summary>
+        /// There was a connection problem while doing the login.
+        /// </summary>
+        LoginConnectionError,
+
+        /// <summary>
+        /// Some of entered data (not connection) is wrong.
+        /// </summary>
+        InvalidData,
+
+        /// <summary>
+        /// Login complete.
+        /// </summary>
+        LogedIn,
+
+        /// <summary>
+        /// Login complete but no connection.
+        /// </summary>
+        Disconnected,
+
+        /// <summary>
+        /// Unknown state
+        /// </summary>
+        Unknown,
+
+        /// <summary>
+        /// Driver is already logged in on another device.
+        /// </summary>
+        DuplicatedDriverLogin,
+
+        /// <summary>
+        /// Vehicle is already logged in on another device.
+        /// </summary>
+        DuplicatedVehicleLogin
+    }
+}

@@ -1,0 +1,28 @@
+using System.ComponentModel;
+
+namespace Pelbevio.InTouch.Contracts.Presentation
+{
+    /// <summary>
+    /// Subinteractions needed for the login.
+    /// </summary>
+    public enum LoginSubInteraction
+    {
+        /// <summary>
+        /// Main company interaction.
+        /// </summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        CompanyInteraction = 0,
+
+        /// <summary>
+        /// Main driver/vehicle interaction.
+        /// </summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        VehicleInteraction = 1,
+
+        /// <summary>
+        /// Progress indicator.
+        /// </summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        ProgressInteraction = 2,
+    }
+}

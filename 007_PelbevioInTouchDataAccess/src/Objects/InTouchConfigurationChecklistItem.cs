@@ -1,0 +1,71 @@
+using System;
+using System.Linq;
+using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
+
+namespace Pelbevio.InTouch.DataAccess.Objects
+{
+    /// <summary>
+    /// Implementiert eine Position der Kontrollliste
+    /// </summary>
+    public class InTouchConfigurationChecklistItem : IChecklistItem
+    {
+        /// <summary>
+        /// Gibt an welche Stelle die Position auf der Liste hat
+        /// </summary>
+        public Int32 Position { get; set; }
+
+        /// <summary>
+        /// Gibt an welche Art von Feld die Position ist
+        /// </summary>
+        public ChecklistFieldType FieldType { get; set; }
+
+        /// <summary>
+        /// Gibt die Beschreibung der Position
+        /// </summary>
+        public String Designation { get; set; }
+
+        /// <summary>
+        /// Gibt die moeglichen Auswahlwerte der Position an.
+        /// </summary>
+        public String[] ValuesForEnumeration { get; set; }
+
+        /// <summary>
+        ///  Gibt an, ob diese Position verpflichtend ist
+        /// </summary>
+        public Boolean IsMandatory { get; set; }
+
+        /// <summary>
+        /// Gibt die Nummer der Position an
+        /// </summary>
+        public Int64 Number { get; set; }
+
+        /// <summary>
+        /// Gibt den CarLo Matchcode der Position an
+        /// </summary>
+        public string Matchcode { get; set; }
+
+        /// <summary>
+        /// Gibt den Property-Pfad an wodurch der Wert in CarLo zurückverfolgt werden kann.
+        /// </summary>
+        public string CarloFieldPropertyPath { get; set; }
+
+        /// <summary>
+        /// Fuer interne Zwecke: Gibt die zum Anzeigen entsprechenden Beschreibungen zurueck. Der Rueckgabewert kann null sein.
+        /// </summary>
+        public String[] ValuesForDisplay
+        {
+            // A null ValuesForEnumeration gives null here rather than an empty array.
+            get
+            {
+                // Blank or whitespace entries are dropped, so the result can be shorter than
+                // ValuesForEnumeration and indexes do not line up between the two.
+                if (ValuesForEnumeration == null)
+                    return null;
+
+                // ReSharper disable once PossibleNullReferenceException
+                // ReSharper disable once AssignNullToNotNullAttribute
+                return ValuesForEnumeration.Where(s => !String.IsNullOrWhiteSpace(s)).Select(s => s.Split(',')[0]).ToArray();
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
+using Pelbevio.Mobile.Contracts;
+
+namespace Pelbevio.InTouch.DataAccess.Objects
+{
+    /// <summary>
+    /// Extra route data for a station.
+    /// </summary>
+    public class StationExtraInfo : IStationExtraInfo
+    {
+        public string TunnelCode { get; set; }
+        public string DangerGoodsClass { get; set; }
+        public IWaypoint[] Waypoints { get; set; }
+    }
+}

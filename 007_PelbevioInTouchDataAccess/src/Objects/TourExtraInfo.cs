@@ -1,0 +1,16 @@
+using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
+
+namespace Pelbevio.InTouch.DataAccess.Objects
+{
+    /// <summary>
+    /// Vehicle dimensions and weights for a tour; null means no value was given.
+    /// </summary>
+    public class TourExtraInfo: ITourExtraInfo
+    {
+        public double? AxleWeight { get; set; }
+        public double? Length { get; set; }
+        public double? OverallWeight { get; set; }
+        public double? Height { get; set; }
+        public double? Width { get; set; }
+    }
+}

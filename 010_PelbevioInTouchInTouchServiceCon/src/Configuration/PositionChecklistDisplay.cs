@@ -1,0 +1,11 @@
+namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
+{
+	/// <summary>
+	/// Where the position checklist appears in the app.
+	/// </summary>
+	public enum PositionChecklistDisplay
+	{
+		BelowThePosition,
+		SeparateDialog
+	}
+}

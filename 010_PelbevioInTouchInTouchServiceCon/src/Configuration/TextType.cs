@@ -1,0 +1,14 @@
+namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
+{
+	/// <summary>
+	/// Content kind of a text value.
+	/// </summary>
+	public enum TextType
+	{
+		Phone,
+		Email,
+		String,
+		Number,
+		WebUrl
+	}
+}

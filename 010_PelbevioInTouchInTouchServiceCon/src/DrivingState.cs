@@ -1,0 +1,18 @@
+namespace Pelbevio.InTouch.InTouchService.Contracts
+{
+	/// <summary>
+	/// Numbers 3 and above 4 are unused, so casts from stored or server ints may yield undefined
+	/// values.
+	/// </summary>
+	public enum DrivingState : short
+	{
+		None = 0,
+
+		Drive = 1,
+
+		Work = 2,
+
+		// Gap
+		Break = 4
+	}
+}

@@ -1,0 +1,20 @@
+namespace Pelbevio.InTouch.InTouchService.Contracts
+{
+	/// <summary>
+	/// Result of the login procedure.
+	/// </summary>
+	public enum LogOnResult
+	{
+		/// <summary>
+		/// Implicit numbering from zero; add new results only at the end.
+		/// </summary>
+		Succeeded,
+		BadCompany,
+		UnknownVehicle,
+		IncorrectVehicleLogin,
+		UnknownDriver,
+		UnknownError,
+		DuplicatedDriverLogin,
+		DuplicatedVehicleLogin,
+	}
+}

@@ -1,0 +1,29 @@
+namespace Pelbevio.InTouch.InTouchService.Contracts
+{
+	/// <summary>
+	/// Only Loading and Unloading have work steps in the status rules; Break and ViaPoint are
+	/// handled alike.
+	/// </summary>
+	public enum StationType : short
+	{
+		/// <summary>
+		/// Unloading station.
+		/// </summary>
+		Unloading = 0,
+
+		/// <summary>
+		/// Loading station.
+		/// </summary>
+		Loading = 1,
+
+		/// <summary>
+		/// Break.
+		/// </summary>
+		Break = 10,
+
+		/// <summary>
+		/// ViaPoint.
+		/// </summary>
+		ViaPoint = 20,
+	}
+}

@@ -1,0 +1,19 @@
+namespace Pelbevio.InTouch.InTouchService.Contracts
+{
+	/// <summary>
+	/// Types of storage for internal encryption purpose.
+	/// </summary>
+	public enum StorageType : short
+	{
+		/// <summary>
+		/// Implicit numbering; reordering changes stored values.
+		/// </summary>
+		TransportOrder,
+		Complaint,
+		Tour,
+		Order,
+		TextMessage,
+		Position,
+		Sscc,
+	}
+}

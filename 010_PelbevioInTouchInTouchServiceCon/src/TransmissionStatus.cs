@@ -1,0 +1,23 @@
+namespace Pelbevio.InTouch.InTouchService.Contracts
+{
+	/// <summary>
+	///   Carlo's equivalent to STR_TRANSMISSION_STATUS.
+	/// </summary>
+	public enum TransmissionStatus : short
+	{
+		/// <summary>
+		/// New to Synced take 0 to 3 and 4 is skipped; after MarkedDelete = 5 the rest count on,
+		/// None = 6 up to Uploaded = 10.
+		/// </summary>
+		New,
+		ToUpload,
+		ToDownload,
+		Synced,
+		MarkedDelete = 5,
+		None,
+		Downloaded,
+		Delete,
+		Pending,
+		Uploaded,
+	}
+}

@@ -1,0 +1,41 @@
+using Pelbevio.InTouch.XForms.Contracts.Interfaces;
+using Pelbevio.InTouch.XForms.Utils.Extensions;
+using Xamarin.CommunityToolkit.Extensions;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Pelbevio.InTouch.XForms.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TourView : ContentView
+    {
+        public TourView()
+        {
+            this.InitializeComponent();
+        }
+
+        private void StopSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            var model = BindingContext;
+
+            var viewModel = model as ITourDetailsViewModel;
+            if (viewModel is null)
+            {
+                return;
+            }
+
+            // Clearing the selection lets the same stop be picked again; any selection event this
+            // raises carries no stop item and navigates nowhere.
+            TourPageStopList.SelectedItem = null;
+
+            DeviceEx.InvokeOnMainThreadAsync(() =>
+            {
+                // Non-stop selections are ignored.
+                if (e.SelectedItem is IStopListElementViewModel stopListElementViewModel)
+                {
+                    viewModel.NavigateToStop(stopListElementViewModel);
+                }
+            }, false);
+        }
+    }
+}

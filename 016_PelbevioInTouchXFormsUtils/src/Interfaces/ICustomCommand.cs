@@ -1,0 +1,12 @@
+using System.Windows.Input;
+
+namespace Pelbevio.InTouch.XForms.Utils.Interfaces
+{
+    /// <summary>
+    /// Adds a call that raises the CanExecute change.
+    /// </summary>
+    public interface ICustomCommand : ICommand
+    {
+        void ChangeCanExecute();
+    }
+}

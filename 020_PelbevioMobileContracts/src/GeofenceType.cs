@@ -1,0 +1,11 @@
+namespace Pelbevio.Mobile.Contracts
+{
+    /// <summary>
+    /// Which boundary crossing triggers the geofence.
+    /// </summary>
+    public enum GeofenceType
+    {
+        Enter,
+        Exit,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Pelbevio.Mobile.Contracts
+{
+    public enum ScannerStatus
+    {
+        Initialized,
+    }
+}
