@@ -30,5 +30,6 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		XmlChecklistFile = 15, // xml checklist result in xml format (stored in DOCUMENT with GUID = DOCUMENT_GUID) to be displayed for the user in PDF format
 		CustomSignatureBackground = 16,
 		LoadingUnitSignature = 17,
+		General = 18,
 	}
 }

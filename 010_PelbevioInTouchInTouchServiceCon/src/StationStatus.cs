@@ -50,5 +50,13 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		/// Loading unit exchange report.
 		/// </summary>
 		LoadingUnitsExchange = 8,
+
+		Accepted = 9,
+
+		InProgress = 10,
+
+		Closed = 11,
+
+		Canceled = 12,
 	}
 }

@@ -44,6 +44,11 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Objects
 
 		public string Url { get; set; }
 
+		public string GetExternalUrl(string sufix)
+		{
+			return Url + sufix;
+		}
+
 		/// <summary>
 		/// Both casts throw InvalidCastException unless Vehicle and Driver are the concrete Vehicle
 		/// and Driver types, and throw NullReferenceException when either is null.

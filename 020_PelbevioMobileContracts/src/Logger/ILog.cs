@@ -1,0 +1,83 @@
+using System;
+
+namespace Pelbevio.Mobile.Contracts.Logger
+{
+    /// <summary>
+    /// Writes log entries of one declaring type through its <see cref="ILogger"/>; each call is dropped
+    /// when the logger is not enabled for its level.
+    /// </summary>
+    public interface ILog
+    {
+        ILogger Logger { get; }
+
+        void Trace(object message);
+
+        void Trace(object message, Exception exception);
+
+        void TraceFormat(string format, params object[] args);
+
+        void TraceFormat(string format, object arg0);
+
+        void TraceFormat(string format, object arg0, object arg1);
+
+        void TraceFormat(string format, object arg0, object arg1, object arg2);
+
+        void TraceFormat(IFormatProvider provider, string format, params object[] args);
+
+        void Debug(object message);
+
+        void Debug(object message, Exception exception);
+
+        void DebugFormat(string format, params object[] args);
+
+        void DebugFormat(string format, object arg0);
+
+        void DebugFormat(string format, object arg0, object arg1);
+
+        void DebugFormat(string format, object arg0, object arg1, object arg2);
+
+        void DebugFormat(IFormatProvider provider, string format, params object[] args);
+
+        void Info(object message);
+
+        void Info(object message, Exception exception);
+
+        void InfoFormat(string format, params object[] args);
+
+        void InfoFormat(string format, object arg0);
+
+        void InfoFormat(string format, object arg0, object arg1);
+
+        void InfoFormat(string format, object arg0, object arg1, object arg2);
+
+        void InfoFormat(IFormatProvider provider, string format, params object[] args);
+
+        void Warn(object message);
+
+        void Warn(object message, Exception exception);
+
+        void WarnFormat(string format, params object[] args);
+
+        void WarnFormat(string format, object arg0);
+
+        void WarnFormat(string format, object arg0, object arg1);
+
+        void WarnFormat(string format, object arg0, object arg1, object arg2);
+
+        void WarnFormat(IFormatProvider provider, string format, params object[] args);
+
+        void Error(object message);
+
+        void Error(object message, Exception exception);
+
+        void ErrorFormat(string format, params object[] args);
+
+        void ErrorFormat(string format, object arg0);
+
+        void ErrorFormat(string format, object arg0, object arg1);
+
+        void ErrorFormat(string format, object arg0, object arg1, object arg2);
+
+        void ErrorFormat(IFormatProvider provider, string format, params object[] args);
+    }
+}
