@@ -1,0 +1,52 @@
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
+using Pelbevio.Mobile.Common.Logger;
+using Pelbevio.Mobile.Contracts.Logger;
+
+namespace Pelbevio.Mobile.Common
+{
+    public static class Extensions
+    {
+        private static readonly ILog log = LogManager.GetLogger(typeof(Extensions));
+
+        /// <summary>
+        /// Deletes the file in the background; a failure is logged, never thrown.
+        /// </summary>
+        public static Task DeleteSafelyAsync(this FileInfo file)
+        {
+            return Task.Run(() =>
+            {
+                try
+                {
+                    file.Delete();
+                }
+                catch (System.Exception e)
+                {
+                    log.Error("Deleting " + file.FullName + " failed", e);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Appends the extension as given (".jpg", "_0.png"); a bare "jpg" gets its dot.
+        /// </summary>
+        public static string AppendExtension(this string name, string extension)
+        {
+            if (string.IsNullOrEmpty(extension))
+            {
+                return name;
+            }
+
+            return extension.Contains('.') ? name + extension : name + "." + extension;
+        }
+
+        /// <summary>
+        /// The SHA-1 hash of the text's UTF-8 bytes.
+        /// </summary>
+        public static byte[] SHA1(string text)
+        {
+            return System.Security.Cryptography.SHA1.HashData(Encoding.UTF8.GetBytes(text));
+        }
+    }
+}
