@@ -140,7 +140,7 @@ namespace Pelbevio.InTouch.XForms.Utils.Extensions
         /// <summary>
         /// A null sequence counts as empty.
         /// </summary>
-        public static void DisposeSafely(IEnumerable<IDisposable>? disposables)
+        public static void DisposeSafely(this IEnumerable<IDisposable>? disposables)
         {
             foreach (var disposable in disposables ?? new List<IDisposable>())
             {
@@ -152,7 +152,7 @@ namespace Pelbevio.InTouch.XForms.Utils.Extensions
         /// Exceptions from Dispose are swallowed so one failing item does not stop the rest of a
         /// batch.
         /// </summary>
-        public static void DisposeSafely(IDisposable? disposable)
+        public static void DisposeSafely(this IDisposable? disposable)
         {
             try
             {

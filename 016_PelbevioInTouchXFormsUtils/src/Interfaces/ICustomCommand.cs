@@ -9,4 +9,11 @@ namespace Pelbevio.InTouch.XForms.Utils.Interfaces
     {
         void ChangeCanExecute();
     }
+
+    /// <summary>
+    /// A command whose parameter is of type T.
+    /// </summary>
+    public interface ICustomCommand<T> : ICustomCommand
+    {
+    }
 }
