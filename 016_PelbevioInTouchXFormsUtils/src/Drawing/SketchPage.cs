@@ -141,7 +141,7 @@ namespace Pelbevio.InTouch.XForms.Utils.Drawing
             // Looping over a snapshot lets strokes be removed during the loop.
             foreach (var context in DrawingContexts.ToList())
             {
-                var p1 = ScaleRelative(context.Brush.StrokeWidth * 0.75f, width);
+                var p1 = ScaleRelative((context.Brush ?? context.Stamp).StrokeWidth * 0.75f, width);
                 var last = default(SKPoint);
 
                 foreach (var next in context.Path.Points)
