@@ -283,7 +283,11 @@ namespace Pelbevio.InTouch.XForms.Utils.Views
 
                 case TouchActionType.Released when args.Id == activeTouch:
                 case TouchActionType.Cancelled when args.Id == activeTouch:
-                    if (!erasing && Stamp == null)
+                    if (erasing)
+                    {
+                        sketch.Erase(Brush ?? new Brush(), point, width);
+                    }
+                    else if (Stamp == null)
                     {
                         sketch.AddPoint(point, width, true);
                     }
