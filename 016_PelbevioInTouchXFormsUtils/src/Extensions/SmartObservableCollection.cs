@@ -11,7 +11,7 @@ namespace Pelbevio.InTouch.XForms.Utils.Extensions
     /// An observable collection that takes a new content with a single Reset, names its group
     /// and keeps the moves made by the user, so they can be told, kept or undone.
     /// </summary>
-    public class SmartObservableCollection<T> : ObservableCollection<T>, IGroupable
+    public class SmartObservableCollection<T> : ObservableCollection<T>, IGroupable, IOrderable
     {
         private readonly Func<string> nameProvider;
         private readonly Stack<(int OldIndex, int NewIndex)> moves = new Stack<(int OldIndex, int NewIndex)>();
@@ -26,9 +26,9 @@ namespace Pelbevio.InTouch.XForms.Utils.Extensions
         }
 
         /// <summary>
-        /// Raised after each move and after the moves are undone.
+        /// Raised after each move, also after one that undoes a move.
         /// </summary>
-        public event EventHandler OrderChanged;
+        public event EventHandler<OrderChangedEventArgs> OrderChanged;
 
         public string Name => nameProvider?.Invoke();
 
@@ -40,17 +40,27 @@ namespace Pelbevio.InTouch.XForms.Utils.Extensions
         }
 
         /// <summary>
+        /// Moves the item of the last recorded move back.
+        /// </summary>
+        public void Undo()
+        {
+            if (moves.Count > 0)
+            {
+                var (oldIndex, newIndex) = moves.Pop();
+                base.MoveItem(newIndex, oldIndex);
+                OrderChanged?.Invoke(this, new OrderChangedEventArgs(newIndex, oldIndex));
+            }
+        }
+
+        /// <summary>
         /// Moves the items back to where they were before the recorded moves.
         /// </summary>
         public void UndoAll()
         {
             while (moves.Count > 0)
             {
-                var (oldIndex, newIndex) = moves.Pop();
-                base.MoveItem(newIndex, oldIndex);
+                Undo();
             }
-
-            OrderChanged?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -97,7 +107,7 @@ namespace Pelbevio.InTouch.XForms.Utils.Extensions
         {
             base.MoveItem(oldIndex, newIndex);
             moves.Push((oldIndex, newIndex));
-            OrderChanged?.Invoke(this, EventArgs.Empty);
+            OrderChanged?.Invoke(this, new OrderChangedEventArgs(oldIndex, newIndex));
         }
     }
 }

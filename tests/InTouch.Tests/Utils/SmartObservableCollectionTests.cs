@@ -20,17 +20,18 @@ namespace InTouch.Tests.Utils
         public void MovesAreToldAndCanBeUndone()
         {
             var stops = new SmartObservableCollection<string> { "A", "B", "C" };
-            var orderChanges = 0;
-            stops.OrderChanged += (s, e) => orderChanges++;
+            var orderChanges = new List<(int, int)>();
+            stops.OrderChanged += (s, e) => orderChanges.Add((e.OldIndex, e.NewIndex));
 
             stops.Move(0, 2);
             stops.Move(0, 1);
             Assert.Equal(new[] { "C", "B", "A" }, stops);
-            Assert.Equal(2, orderChanges);
+            Assert.Equal(new[] { (0, 2), (0, 1) }, orderChanges);
             Assert.True(stops.HasOrderChanges);
 
             stops.UndoAll();
             Assert.Equal(new[] { "A", "B", "C" }, stops);
+            Assert.Equal((2, 0), orderChanges[3]);
             Assert.False(stops.HasOrderChanges);
         }
 
