@@ -1,14 +1,13 @@
 using System.IO;
-using System.Text;
 using System.Threading.Tasks;
 using Pelbevio.Mobile.Common.Logger;
 using Pelbevio.Mobile.Contracts.Logger;
 
 namespace Pelbevio.Mobile.Common
 {
-    public static class Extensions
+    public static class CommonExtensions
     {
-        private static readonly ILog log = LogManager.GetLogger(typeof(Extensions));
+        private static readonly ILog log = LogManager.GetLogger(typeof(CommonExtensions));
 
         /// <summary>
         /// Deletes the file in the background; a failure is logged, never thrown.
@@ -39,14 +38,6 @@ namespace Pelbevio.Mobile.Common
             }
 
             return extension.Contains('.') ? name + extension : name + "." + extension;
-        }
-
-        /// <summary>
-        /// The SHA-1 hash of the text's UTF-8 bytes.
-        /// </summary>
-        public static byte[] SHA1(string text)
-        {
-            return System.Security.Cryptography.SHA1.HashData(Encoding.UTF8.GetBytes(text));
         }
     }
 }
