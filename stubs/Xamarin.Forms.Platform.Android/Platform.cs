@@ -1,0 +1,290 @@
+// Stand-in for Xamarin.Forms' Android activity (FormsAppCompatActivity), the platform extensions and the
+// renderer base classes. Pages are not rendered: the loaded application's elements are marked platform-enabled
+// so that they lay out and show their alerts, and the activity's lifecycle starts, sleeps and resumes the app.
+using System;
+using System.ComponentModel;
+using System.Linq;
+using global::Android.Content;
+using global::Android.OS;
+using global::Android.Text;
+using global::Android.Text.Method;
+using AndroidX.AppCompat.App;
+using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using AView = global::Android.Views.View;
+using FormsApplication = Xamarin.Forms.Application;
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public static class ColorExtensions
+    {
+        public static global::Android.Graphics.Color ToAndroid(this Color color)
+        {
+            if (color.IsDefault)
+                return global::Android.Graphics.Color.Transparent;
+            int Byte(double v) => (int)Math.Round(Math.Clamp(v, 0, 1) * 255);
+            return new global::Android.Graphics.Color((Byte(color.A) << 24) | (Byte(color.R) << 16) | (Byte(color.G) << 8) | Byte(color.B));
+        }
+    }
+
+    public class FormsAppCompatActivity : AppCompatActivity
+    {
+        private FormsApplication application;
+        private bool started;
+        private bool sleeping;
+
+        public static int TabLayoutResource { get; set; }
+
+        public static int ToolbarResource { get; set; }
+
+        protected void LoadApplication(FormsApplication application)
+        {
+            this.application = application ?? throw new ArgumentNullException(nameof(application));
+            FormsApplication.Current = application;
+            application.DescendantAdded += (s, e) => Enable(e.Element);
+            application.ModalPushing += (s, e) => Enable(e.Modal);
+            application.PropertyChanged += OnApplicationPropertyChanged;
+            Enable(application);
+            UpdateSoftInputMode();
+        }
+
+        public override void OnBackPressed()
+        {
+            var page = application?.MainPage;
+            var modal = page?.Navigation.ModalStack.LastOrDefault();
+            if (modal != null)
+            {
+                if (!modal.SendBackButtonPressed())
+                    page.Navigation.PopModalAsync();
+                return;
+            }
+
+            if (page?.SendBackButtonPressed() != true)
+                base.OnBackPressed();
+        }
+
+        protected override void OnStart()
+        {
+            base.OnStart();
+            if (application == null)
+                return;
+            if (!started)
+            {
+                started = true;
+                application.SendStart();
+            }
+            else if (sleeping)
+            {
+                sleeping = false;
+                application.SendResume();
+            }
+        }
+
+        protected override void OnStop()
+        {
+            base.OnStop();
+            if (started && !sleeping)
+            {
+                sleeping = true;
+                application.SendSleep();
+            }
+        }
+
+        /// <summary>Marks the element and its logical descendants as shown on the platform.</summary>
+        private static void Enable(Element element)
+        {
+            if (element is VisualElement visual)
+                visual.IsPlatformEnabled = true;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                Enable(child);
+        }
+
+        private void OnApplicationPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(FormsApplication.MainPage) && application.MainPage != null)
+                Enable(application.MainPage);
+            else if (e.PropertyName == PlatformConfiguration.AndroidSpecific.Application.WindowSoftInputModeAdjustProperty.PropertyName)
+                UpdateSoftInputMode();
+        }
+
+        private void UpdateSoftInputMode() =>
+            Window.SetSoftInputMode(application.On<PlatformConfiguration.Android>().GetWindowSoftInputModeAdjust() == WindowSoftInputModeAdjust.Pan
+                ? global::Android.Views.SoftInput.AdjustPan
+                : global::Android.Views.SoftInput.AdjustResize);
+    }
+
+    public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
+    {
+        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        {
+            OldElement = oldElement;
+            NewElement = newElement;
+        }
+
+        public TElement OldElement { get; }
+        public TElement NewElement { get; }
+    }
+
+    public class FormsViewGroup : global::Android.Views.ViewGroup
+    {
+        public FormsViewGroup(Context context) : base(context) { }
+    }
+
+    public class FormsEditText : global::Android.Widget.EditText
+    {
+        public FormsEditText(Context context) : base(context) { }
+    }
+
+    public class FormsTextView : global::Android.Widget.TextView
+    {
+        public FormsTextView(Context context) : base(context) { }
+    }
+
+    /// <summary>Follows one element: SetElement raises OnElementChanged, the element's changes OnElementPropertyChanged.</summary>
+    public abstract class VisualElementRenderer<TElement> : FormsViewGroup where TElement : VisualElement
+    {
+        protected VisualElementRenderer(Context context) : base(context) { }
+
+        public TElement Element { get; private set; }
+
+        public void SetElement(TElement element)
+        {
+            var old = Element;
+            if (old != null)
+                old.PropertyChanged -= OnElementPropertyChanged;
+            Element = element;
+            if (element != null)
+                element.PropertyChanged += OnElementPropertyChanged;
+            OnElementChanged(new ElementChangedEventArgs<TElement>(old, element));
+        }
+
+        protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) { }
+
+        protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e) { }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && Element != null)
+                Element.PropertyChanged -= OnElementPropertyChanged;
+            base.Dispose(disposing);
+        }
+    }
+
+    public abstract class ViewRenderer<TView, TNativeView> : VisualElementRenderer<TView> where TView : View where TNativeView : AView
+    {
+        protected ViewRenderer(Context context) : base(context) { }
+
+        public TNativeView Control { get; private set; }
+
+        protected virtual TNativeView CreateNativeControl() => default;
+
+        protected void SetNativeControl(TNativeView control)
+        {
+            Control = control;
+            AddView(control);
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<TView> e)
+        {
+            if (Control == null && e.NewElement != null)
+                SetNativeControl(CreateNativeControl());
+        }
+    }
+
+    public class EntryRenderer : ViewRenderer<Entry, FormsEditText>
+    {
+        public EntryRenderer(Context context) : base(context) { }
+
+        protected override FormsEditText CreateNativeControl() => new FormsEditText(Context);
+
+        protected virtual NumberKeyListener GetDigitsKeyListener(InputTypes inputTypes) =>
+            DigitsKeyListener.GetInstance(inputTypes.HasFlag(InputTypes.NumberFlagSigned), inputTypes.HasFlag(InputTypes.NumberFlagDecimal));
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement?.Keyboard == Keyboard.Numeric)
+                Control.KeyListener = GetDigitsKeyListener(InputTypes.ClassNumber | InputTypes.NumberFlagSigned | InputTypes.NumberFlagDecimal);
+        }
+    }
+
+    public class EditorRenderer : ViewRenderer<Editor, FormsEditText>
+    {
+        public EditorRenderer(Context context) : base(context) { }
+
+        protected override FormsEditText CreateNativeControl() => new FormsEditText(Context);
+    }
+
+    public class SliderRenderer : ViewRenderer<Slider, global::Android.Widget.SeekBar>
+    {
+        public SliderRenderer(Context context) : base(context) { }
+
+        protected override global::Android.Widget.SeekBar CreateNativeControl() => new global::Android.Widget.SeekBar(Context);
+    }
+
+    public class WebViewRenderer : ViewRenderer<WebView, global::Android.Webkit.WebView>
+    {
+        public WebViewRenderer(Context context) : base(context) { }
+
+        protected override global::Android.Webkit.WebView CreateNativeControl() => new global::Android.Webkit.WebView(Context);
+
+        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement?.Source is UrlWebViewSource source)
+                Control.LoadUrl(source.Url);
+        }
+    }
+
+    public class FormsWebViewClient : global::Android.Webkit.WebViewClient
+    {
+        public FormsWebViewClient(WebViewRenderer renderer) => Renderer = renderer;
+
+        protected WebViewRenderer Renderer { get; }
+    }
+}
+
+namespace Xamarin.Forms.Platform.Android.FastRenderers
+{
+    public class ButtonRenderer : global::Android.Widget.Button
+    {
+        public ButtonRenderer(Context context) : base(context) { }
+
+        protected Button Element { get; private set; }
+
+        protected global::Android.Widget.Button Control => this;
+
+        public void SetElement(Button element)
+        {
+            var old = Element;
+            Element = element;
+            if (old != null)
+                old.PropertyChanged -= OnElementPropertyChanged;
+            if (element != null)
+                element.PropertyChanged += OnElementPropertyChanged;
+            OnElementChanged(new ElementChangedEventArgs<Button>(old, element));
+        }
+
+        protected virtual void OnElementChanged(ElementChangedEventArgs<Button> e) { }
+
+        protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e) { }
+    }
+
+    public class LabelRenderer : FormsTextView
+    {
+        public LabelRenderer(Context context) : base(context) { }
+
+        protected Label Element { get; private set; }
+
+        protected global::Android.Widget.TextView Control => this;
+
+        public void SetElement(Label element)
+        {
+            var old = Element;
+            Element = element;
+            Text = element?.Text;
+            OnElementChanged(new ElementChangedEventArgs<Label>(old, element));
+        }
+
+        protected virtual void OnElementChanged(ElementChangedEventArgs<Label> e) { }
+    }
+}
