@@ -66,19 +66,19 @@ namespace Android.App
         public int Priority { get; set; }
     }
 
-    public interface IActivityLifecycleCallbacks
-    {
-        void OnActivityCreated(Activity activity, Bundle savedInstanceState);
-        void OnActivityStarted(Activity activity);
-        void OnActivityResumed(Activity activity);
-        void OnActivityPaused(Activity activity);
-        void OnActivityStopped(Activity activity);
-        void OnActivitySaveInstanceState(Activity activity, Bundle outState);
-        void OnActivityDestroyed(Activity activity);
-    }
-
     public class Application : ContextWrapper
     {
+        public interface IActivityLifecycleCallbacks
+        {
+            void OnActivityCreated(Activity activity, Bundle savedInstanceState);
+            void OnActivityStarted(Activity activity);
+            void OnActivityResumed(Activity activity);
+            void OnActivityPaused(Activity activity);
+            void OnActivityStopped(Activity activity);
+            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
+            void OnActivityDestroyed(Activity activity);
+        }
+
         internal readonly List<IActivityLifecycleCallbacks> Callbacks = new List<IActivityLifecycleCallbacks>();
 
         /// <summary>The running application (the host sets it before any component starts).</summary>
