@@ -410,12 +410,12 @@ namespace Com.Pelbevio.Sygic
 
 		// Metadata.xml XPath method reference: path="/api/package[@name='com.pelbevio.sygic']/class[@name='SygicWrapper']/method[@name='startSygic' and count(parameter)=1 and parameter[1][@type='boolean']]"
 		[Register ("startSygic", "(Z)V", "GetStartSygic_ZHandler")]
-		public virtual unsafe void StartSygic (bool backgroud)
+		public virtual unsafe void StartSygic (bool background)
 		{
 			const string __id = "startSygic.(Z)V";
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (backgroud);
+				__args [0] = new JniArgumentValue (background);
 				_members.InstanceMethods.InvokeVirtualVoidMethod (__id, this, __args);
 			} finally {
 			}
