@@ -303,8 +303,8 @@ namespace Android.Content
             if (intent.Type == null ? types.Count > 0 : !types.Any(t => MimeMatches(t, intent.Type)))
                 return false;
             var data = intent.Data;
-            if (data == null)
-                return schemes.Count == 0 || types.Count > 0;
+            if (data == null || schemes.Count == 0)
+                return data == null ? schemes.Count == 0 : types.Count > 0 && (data.Scheme == "content" || data.Scheme == "file");
             return schemes.Contains(data.Scheme)
                 && (Host == null || string.Equals(Host, data.Host, StringComparison.OrdinalIgnoreCase))
                 && (PathPrefix == null || (data.Path ?? string.Empty).StartsWith(PathPrefix, StringComparison.Ordinal));

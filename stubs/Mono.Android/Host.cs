@@ -4,11 +4,14 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
@@ -95,6 +98,27 @@ namespace Android.App
                 ExceptionDispatchInfo.Throw(error);
         }
 
+        /// <summary>
+        /// Compiles the app's resource values as aapt would: each string and color of the values XML files in the
+        /// directory gets the id that the app's Resource class (its nested String and Color classes) declares.
+        /// </summary>
+        public static void LoadResources(Type resourceClass, string valuesDirectory)
+        {
+            foreach (var file in Directory.GetFiles(valuesDirectory, "*.xml"))
+            {
+                foreach (var element in XDocument.Load(file).Root.Elements())
+                {
+                    bool color = element.Name.LocalName == "color";
+                    var kind = color ? "Color" : element.Name.LocalName == "string" ? "String" : null;
+                    var field = kind == null ? null : resourceClass.GetNestedType(kind)?.GetField((string)element.Attribute("name"));
+                    if (field == null)
+                        continue;
+                    var hex = element.Value.Trim().TrimStart('#');
+                    ResourceValues[(int)field.GetValue(null)] = color ? (object)int.Parse(hex.Length == 6 ? "FF" + hex : hex, NumberStyles.HexNumber) : element.Value;
+                }
+            }
+        }
+
         /// <summary>Launches the activity declared MainLauncher, as a tap on the app's icon does.</summary>
         public static void Launch() => Invoke(() => Application.Context.StartActivity(ActivityManager.LauncherIntent()));
 
@@ -120,6 +144,7 @@ namespace Android.App
             ShownDialogs.Clear();
             NotificationManager.Store.Clear();
             AlarmManager.Instance.Clear();
+            AndroidEnvironment.Reset();
             Application.Context = null;
         }
 

@@ -389,6 +389,9 @@ namespace Android.Runtime
     {
         public static event EventHandler<RaiseThrowableEventArgs> UnhandledExceptionRaiser;
 
+        /// <summary>A new process has no raisers.</summary>
+        internal static void Reset() => UnhandledExceptionRaiser = null;
+
         /// <summary>Offers an exception that escaped to the main loop to the raisers; true if one handled it.</summary>
         internal static bool Raise(System.Exception exception)
         {

@@ -112,6 +112,21 @@ namespace Xamarin.Forms.Platform.Android
                 : global::Android.Views.SoftInput.AdjustResize);
     }
 
+    internal static class Elements
+    {
+        /// <summary>Puts the new element in the field and moves the change handler over to it.</summary>
+        internal static ElementChangedEventArgs<T> Swap<T>(ref T field, T element, PropertyChangedEventHandler changed) where T : Element
+        {
+            var old = field;
+            if (old != null)
+                old.PropertyChanged -= changed;
+            field = element;
+            if (element != null)
+                element.PropertyChanged += changed;
+            return new ElementChangedEventArgs<T>(old, element);
+        }
+    }
+
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
         public ElementChangedEventArgs(TElement oldElement, TElement newElement)
@@ -144,18 +159,11 @@ namespace Xamarin.Forms.Platform.Android
     {
         protected VisualElementRenderer(Context context) : base(context) { }
 
-        public TElement Element { get; private set; }
+        private TElement element;
 
-        public void SetElement(TElement element)
-        {
-            var old = Element;
-            if (old != null)
-                old.PropertyChanged -= OnElementPropertyChanged;
-            Element = element;
-            if (element != null)
-                element.PropertyChanged += OnElementPropertyChanged;
-            OnElementChanged(new ElementChangedEventArgs<TElement>(old, element));
-        }
+        public TElement Element => element;
+
+        public void SetElement(TElement element) => OnElementChanged(Elements.Swap(ref this.element, element, OnElementPropertyChanged));
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) { }
 
@@ -163,8 +171,8 @@ namespace Xamarin.Forms.Platform.Android
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && Element != null)
-                Element.PropertyChanged -= OnElementPropertyChanged;
+            if (disposing && element != null)
+                element.PropertyChanged -= OnElementPropertyChanged;
             base.Dispose(disposing);
         }
     }
@@ -249,20 +257,13 @@ namespace Xamarin.Forms.Platform.Android.FastRenderers
     {
         public ButtonRenderer(Context context) : base(context) { }
 
-        protected Button Element { get; private set; }
+        private Button element;
+
+        protected Button Element => element;
 
         protected global::Android.Widget.Button Control => this;
 
-        public void SetElement(Button element)
-        {
-            var old = Element;
-            Element = element;
-            if (old != null)
-                old.PropertyChanged -= OnElementPropertyChanged;
-            if (element != null)
-                element.PropertyChanged += OnElementPropertyChanged;
-            OnElementChanged(new ElementChangedEventArgs<Button>(old, element));
-        }
+        public void SetElement(Button element) => OnElementChanged(Elements.Swap(ref this.element, element, OnElementPropertyChanged));
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<Button> e) { }
 
@@ -273,16 +274,16 @@ namespace Xamarin.Forms.Platform.Android.FastRenderers
     {
         public LabelRenderer(Context context) : base(context) { }
 
-        protected Label Element { get; private set; }
+        private Label element;
+
+        protected Label Element => element;
 
         protected global::Android.Widget.TextView Control => this;
 
         public void SetElement(Label element)
         {
-            var old = Element;
-            Element = element;
             Text = element?.Text;
-            OnElementChanged(new ElementChangedEventArgs<Label>(old, element));
+            OnElementChanged(Elements.Swap(ref this.element, element, null));
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<Label> e) { }
