@@ -1,5 +1,4 @@
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
-using Pelbevio.InTouch.InTouchService.Contracts.OpInstruction;
 
 namespace Pelbevio.InTouch.Contracts.ObjectModel
 {
