@@ -13,6 +13,15 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		Work = 2,
 
 		// Gap
-		Break = 4
+		Break = 4,
+		// DrivingStateInteraction shows None as availability.
+		Availability = None,
+		Standby = None,
+		WaitingForDriving = None,
+		OutOfService = None,
+		Disconnected = None,
+		Driving = Drive,
+		WorkingWhileDriving = Work,
+		Stopping = Break,
 	}
 }

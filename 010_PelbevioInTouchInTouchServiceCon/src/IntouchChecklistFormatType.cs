@@ -12,5 +12,8 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		XmlFile = 1,
 		Dataset = 2,
 		UpdateBusinessObject = 3,
+		Form = Dataset,
+		Xml = XmlFile,
+		JsonAndXmlBase64Encoded = UpdateBusinessObject,
 	}
 }

@@ -15,5 +15,8 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		Sent = 3,
 		Pending = 4,
 		Added = 999,
+		InProgress = 5,
+		Unread = Sent,
+		NotYetReceived = Pending,
 	}
 }

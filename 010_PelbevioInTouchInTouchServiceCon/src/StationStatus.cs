@@ -50,13 +50,32 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		/// Loading unit exchange report.
 		/// </summary>
 		LoadingUnitsExchange = 8,
-
-		Accepted = 9,
-
-		InProgress = 10,
-
-		Closed = 11,
-
-		Canceled = 12,
+		ChecklistDone = 9,
+		Reported = 10,
+		Aborted = 11,
+		NotConfirmed = 12,
+		ToBeSent = 13,
+		Untouched = Unknown,
+		Incomplete = Unknown,
+		Empty = Unknown,
+		NotarrivedYet = Unknown,
+		Open = Unknown,
+		New = Unknown,
+		// IsVisible names the four progress steps Accepted, InProgress, Closed, Canceled.
+		Accepted = Arrived,
+		Arriving = Arrived,
+		Approached = Arrived,
+		InProgress = WorkStarted,
+		Working = WorkStarted,
+		Closed = WorkEnded,
+		WorkFinished = WorkEnded,
+		Canceled = Departed,
+		Departing = Departed,
+		Finished = Departed,
+		Completed = Departed,
+		Problem = Error,
+		ProblemReported = Error,
+		PositionInfo = PositionChecklist,
+		Confirmed = LoadingUnitsExchange,
 	}
 }

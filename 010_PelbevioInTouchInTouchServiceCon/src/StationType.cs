@@ -25,5 +25,15 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		/// ViaPoint.
 		/// </summary>
 		ViaPoint = 20,
+		unloading = Unloading,
+		Delivery = Unloading,
+		MainStation = Unloading,
+		Source = Loading,
+		AssociatedStation = Loading,
+		// StationStatusHelper counts every type but None and Yard as individual, i.e. Break and ViaPoint.
+		None = Unloading,
+		Yard = Loading,
+		Pause = Break,
+		Waypoint = ViaPoint,
 	}
 }

@@ -15,5 +15,7 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		TextMessage,
 		Position,
 		Sscc,
+		Message = TextMessage,
+		Item = Order,
 	}
 }

@@ -7,5 +7,7 @@ namespace Pelbevio.Mobile.Contracts
     {
         Enter,
         Exit,
+        In = Enter,
+        Out = Exit,
     }
 }

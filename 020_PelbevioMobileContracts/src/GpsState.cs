@@ -26,5 +26,10 @@ namespace Pelbevio.Mobile.Contracts
         PositionUnavailable,
         Unauthorized,
         MonitoringStopped,
+        Disabled = Off,
+        PermissionNotGranted = Unauthorized,
+        GpsInTime = On,
+        // Stopped in standby when the configuration turns GPS off there.
+        GpsPower = MonitoringStopped,
     }
 }

@@ -7,5 +7,6 @@ namespace Pelbevio.Mobile.Contracts
     {
         None,
         RefreshSession,
+        Update = RefreshSession,
     }
 }

@@ -3,5 +3,8 @@ namespace Pelbevio.Mobile.Contracts
     public enum ScannerStatus
     {
         Initialized,
+        NoScanner,
+        Ready = Initialized,
+        Success = Initialized,
     }
 }

@@ -13,5 +13,10 @@ namespace Pelbevio.Mobile.Contracts
         HardwareScanner = 0b_0000_0010,
         CameraScanner = 0b_0000_0100,
         All = 0b_0000_0110,
+        Camera = CameraScanner,
+        OnDevice = HardwareScanner,
+        // BarcodeCollector listens to Blue | Ocr, i.e. to every scanner.
+        Blue = HardwareScanner,
+        Ocr = CameraScanner,
     }
 }

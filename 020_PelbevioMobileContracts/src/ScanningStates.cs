@@ -13,5 +13,15 @@ namespace Pelbevio.Mobile.Contracts
         Input = 0b_0000_0100,
         Master = 0b_0000_1000,
         All = 0b_0000_1111,
+        Connection = 0b_0001_0000,
+        ScanToAdd = Add,
+        Overs = Add,
+        AddSsccPage = Add,
+        SSCC = Add,
+        // The raw code goes to the listener (e.g. a checklist field).
+        MissMatch = Input,
+        Specific = Input,
+        ScanningMaster = Master,
+        MasterLabel = Master,
     }
 }

@@ -6,6 +6,9 @@ namespace Pelbevio.InTouch.Contracts.Business
 	public enum LogOutType
 	{
 		Company,
-		Vehicle
+		Vehicle,
+		Logout = Company,
+		Logoff = Vehicle,
+		Driver = Vehicle,
 	}
 }

@@ -43,6 +43,11 @@ namespace Pelbevio.InTouch.Contracts.DataAccess
         /// <summary>
         /// Navigates to Navigation page.
         /// </summary>
-        Navigation = 7
+        Navigation = 7,
+        Documents = 8,
+        Startup = 9,
+        Tour = TourStops,
+        Stop = TourStopDetails,
+        ExternalNavigation = Navigation,
     }
 }

@@ -23,6 +23,7 @@ namespace Pelbevio.InTouch.Contracts.DataAccess
         /// <summary>
         /// The file upload has been ignored.
         /// </summary>
-        Ignored
+        Ignored,
+        Success = Uploaded,
     }
 }

@@ -63,6 +63,28 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         /// <summary>
         /// The master label was missed on scan while unloading
         /// </summary>
-        MasterLabelUnLoading
+        MasterLabelUnLoading,
+        MasterLabelConfigured,
+        MasterLabelAlreadyConfiugred,
+        StartFromUnloading,
+        NotFound = Unknown,
+        NoMasterScanned = Unknown,
+        NoActiveTour = NoActive,
+        NoTourFound = NoActive,
+        Confirm = Found,
+        NotConfigured = NoConfiguration,
+        NoScanCode = NoConfiguration,
+        DuplicateScanned = AlreadyScanned,
+        AlreadyDone = AlreadyScanned,
+        Embedded = Added,
+        Done = Added,
+        EmbeddedDuplicate = AlreadyAdded,
+        CodeAlreadKnown = AlreadyAdded,
+        ScanningNotAllowed = StationNotStarted,
+        NotLinked = NoStation,
+        NoValidStation = NoStation,
+        MasterLabelNotConfigured = NoMasterLabel,
+        MasterNotFound = NoMasterLabel,
+        MasterAssigned = MasterLabelAlreadyConfiugred,
     }
 }

@@ -13,6 +13,10 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         /// <summary>
         /// The geofence depart action.
         /// </summary>
-        GeofenceDepartured
+        GeofenceDepartured,
+        Entering = GeofenceArrived,
+        Arrival = GeofenceArrived,
+        Leaving = GeofenceDepartured,
+        Departure = GeofenceDepartured,
     }
 }

@@ -18,6 +18,9 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         /// <summary>
         /// Driver verified state.
         /// </summary>
-        DriverVerified
+        DriverVerified,
+        Initial = CompanyNotVerified,
+        CompanyDataProvided = CompanyVerified,
+        VehicleDataProvided = DriverVerified,
     }
 }

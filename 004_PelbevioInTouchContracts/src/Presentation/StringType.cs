@@ -23,6 +23,14 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         /// <summary>
         /// A logical false is reprensented.
         /// </summary>
-        LogicalFalseString
+        LogicalFalseString,
+        Loading,
+        Unloading,
+        Source,
+        Target,
+        LoadPoint = LoadingStation,
+        UnloadPoint = UnloadingStation,
+        Yes = LogicalTrueString,
+        No = LogicalFalseString,
     }
 }

@@ -13,5 +13,9 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		WorkStart,
 		WorkEnd,
 		Departure,
+		OnArrived = Arrival,
+		OnWorkStarted = WorkStart,
+		OnWorkFinished = WorkEnd,
+		OnDeparted = Departure,
 	}
 }

@@ -15,5 +15,9 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		PictureFromGallery = 2,
 		AttachDocument = 4,
 		ScanDocument = 8,
+		Camera = TakePicture,
+		Gallery = PictureFromGallery,
+		PickPicture = PictureFromGallery,
+		PickDocument = AttachDocument,
 	}
 }

@@ -9,5 +9,6 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		None = 0,
 		Touch = 1,
 		Stylus = 2,
+		Finger = Touch,
 	}
 }

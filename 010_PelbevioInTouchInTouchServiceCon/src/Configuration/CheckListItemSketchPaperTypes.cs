@@ -11,5 +11,8 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		FeintRuled = 2,
 		CollegeRuled = 4,
 		WideRuled = 8,
+		Dense = CollegeRuled,
+		Compact = FeintRuled,
+		Sparse = WideRuled,
 	}
 }

@@ -13,5 +13,9 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		Color = 8,
 		Stylus = 16,
 		Paper = 32,
+		Lock = 64,
+		Pencil = Pen,
+		ColorChoice = Color,
+		PaperLines = Paper,
 	}
 }

@@ -119,5 +119,26 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		/// Stamp.
 		/// </summary>
 		Stamp = 22,
+		Percentage = 23,
+		Number = Integer,
+		AMOUNT = Integer,
+		Decimal = Float,
+		NUMBER = Float,
+		TextArea = String,
+		SingleSelection = RadioButtonEnumeration,
+		// Enumeration items are shown as a drop-down list (ChecklistView) by the selection view model.
+		MultiSelection = Enumeration,
+		List = Enumeration,
+		Other = Image,
+		Photo = Image,
+		SegmentStart = SegmentLeftColumn,
+		SegmentEnd = SegmentRightColumn,
+		Segment = SegmentWholeWidth,
+		Hint = HintText,
+		EntityForm = Contact,
+		Group = ItemGroup,
+		EntityTable = SubChecklist,
+		Tabgroup = TabGroup,
+		Tab = TabPage,
 	}
 }

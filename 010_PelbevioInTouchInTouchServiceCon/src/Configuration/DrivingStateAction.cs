@@ -16,5 +16,10 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		Pause,
 		Dialog,
 		Readiness,
+		Driving = Drive,
+		WorkingWhileDriving = Work,
+		Stopping = Pause,
+		WaitingForUserInput = Dialog,
+		OutOfService = Readiness,
 	}
 }

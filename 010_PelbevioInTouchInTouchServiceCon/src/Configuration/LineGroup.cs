@@ -20,6 +20,7 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		/// <summary>
 		/// Position group
 		/// </summary>
-		Position
+		Position,
+		StationDetail = Details,
 	}
 }

@@ -7,6 +7,8 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 	{
 		Ask,
 		Routing,
-		Address
+		Address,
+		NotSet = Ask,
+		Routable = Routing,
 	}
 }

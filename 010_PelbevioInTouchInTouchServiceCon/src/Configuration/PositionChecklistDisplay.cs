@@ -6,6 +6,7 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 	public enum PositionChecklistDisplay
 	{
 		BelowThePosition,
-		SeparateDialog
+		SeparateDialog,
+		OpenedInDialog = SeparateDialog,
 	}
 }

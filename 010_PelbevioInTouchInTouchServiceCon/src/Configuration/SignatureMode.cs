@@ -7,6 +7,8 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 	{
 		None,
 		Optional,
-		Mandatory
+		Mandatory,
+		Disabled = None,
+		RequiredAndIgnorable = Mandatory,
 	}
 }

@@ -8,6 +8,11 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		Standard,
 		Scan,
 		Error,
-		Overs
+		Overs,
+		Create,
+		Checklist,
+		LoadingManualUnloadingCheck,
+		ScanBarcode = Scan,
+		Ssccs = Error,
 	}
 }

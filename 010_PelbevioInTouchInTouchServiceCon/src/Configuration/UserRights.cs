@@ -7,6 +7,7 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 	{
 		Editable,
 		Readonly,
-		Hidden
+		Hidden,
+		None = Editable,
 	}
 }

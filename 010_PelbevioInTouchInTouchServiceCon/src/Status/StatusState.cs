@@ -60,6 +60,17 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Status
         /// Follows Error implicitly, so its value depends on member order; insert new members only
         /// after it.
         /// </summary>
-        AcknowlageByDevice
+        AcknowlageByDevice,
+        // The device's names for its side of the transfer.
+        Created = New,
+        Waiting = New,
+        CreateToSend = Sent,
+        Active = Sent,
+        Modified = Sent,
+        SentTransfer = Accepted,
+        ReceivedServer = ToAcknowledge,
+        SentToAcknowledge = Acknowledge,
+        Delete = AcknowlageByDevice,
+        TransferError = Error,
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
@@ -36,7 +37,8 @@ namespace Pelbevio.InTouch.XForms.Dependencies
 
          List<Tuple<DrivingState, string>> drivingStateList = new List<Tuple<DrivingState, string>>();
          // Only the current state carries a timestamp, so only its entry shows an elapsed time.
-         foreach (DrivingState state in Enum.GetValues(typeof(DrivingState)))
+         // Alias names repeat values, so each state is listed once.
+         foreach (DrivingState state in Enum.GetValues(typeof(DrivingState)).Cast<DrivingState>().Distinct())
          {
             drivingStateList.Add(CreateDrivingStateTuple(state, state == currentDrivingState ? timestamp : DateTimeOffset.MinValue));
          }
