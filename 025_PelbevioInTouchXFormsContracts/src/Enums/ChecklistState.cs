@@ -1,0 +1,9 @@
+namespace Pelbevio.InTouch.XForms.Contracts.Enums
+{
+    public enum ChecklistState
+    {
+        Initial,
+        User,
+        Confirmed,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Pelbevio.InTouch.XForms.Contracts.Enums
+{
+    public enum DocumentPageSource
+    {
+        Undefined,
+        Camera,
+        PhotoLibrary,
+        StorageProvider,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Pelbevio.InTouch.XForms.Contracts.Enums
+{
+    public enum DocumentsViewType
+    {
+        Default,
+        PendingsAndTransferreds,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Pelbevio.InTouch.XForms.Contracts.Enums
+{
+    public enum ReturnKeyType
+    {
+        Default,
+        Done,
+        Go,
+        Next,
+        Search,
+        Send,
+    }
+}

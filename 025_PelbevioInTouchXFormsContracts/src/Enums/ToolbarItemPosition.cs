@@ -1,0 +1,10 @@
+namespace Pelbevio.InTouch.XForms.Contracts.Enums
+{
+    public enum ToolbarItemPosition
+    {
+        Default,
+        Left,
+        Middle,
+        Right,
+    }
+}

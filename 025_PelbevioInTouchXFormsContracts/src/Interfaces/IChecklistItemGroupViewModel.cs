@@ -1,0 +1,6 @@
+namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
+{
+    public interface IChecklistItemGroupViewModel : IChecklistItemViewModel
+    {
+    }
+}

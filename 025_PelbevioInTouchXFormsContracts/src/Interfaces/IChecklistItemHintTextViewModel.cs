@@ -1,0 +1,7 @@
+namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
+{
+    public interface IChecklistItemHintTextViewModel : IChecklistItemViewModel
+    {
+        string Value { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
+{
+    public interface INavigationApplication
+    {
+        string DisplayName { get; }
+        bool IsAvailable { get; }
+        bool CanRoute { get; }
+    }
+}

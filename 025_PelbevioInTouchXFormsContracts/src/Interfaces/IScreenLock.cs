@@ -1,0 +1,8 @@
+namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
+{
+    public interface IScreenLock
+    {
+        void KeepScreenOn();
+        void AllowToFallAsleep();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
+{
+    public enum Theme
+    {
+        Light,
+        Dark,
+    }
+}
