@@ -25,5 +25,10 @@ namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
         Task SaveAsync(bool force = false);
         Task<IChecklistStorage> ResultTask { get; }
         bool CanOpen(object data);
+        bool IsValid { get; }
+        bool CameraScannerAvailable { get; }
+        ICustomCommand DoneCommand { get; }
+        ICustomCommand ResetCommand { get; }
+        ICustomCommand ShowScanningCommand { get; }
     }
 }

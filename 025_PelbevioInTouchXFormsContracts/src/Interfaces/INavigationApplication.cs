@@ -1,3 +1,8 @@
+using System.Collections.Generic;
+using Pelbevio.InTouch.Contracts.DataAccess;
+using Pelbevio.InTouch.XForms.Contracts.Enums;
+using Pelbevio.Mobile.Contracts;
+
 namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
 {
     public interface INavigationApplication
@@ -5,5 +10,6 @@ namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
         string DisplayName { get; }
         bool IsAvailable { get; }
         bool CanRoute { get; }
+        void OpenNavigationApplication(INavigationTarget navigationTarget, IEnumerable<IWaypoint> waypoints = null, NavigationMode navigationMode = NavigationMode.Driving);
     }
 }

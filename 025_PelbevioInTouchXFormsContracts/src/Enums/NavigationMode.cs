@@ -1,0 +1,7 @@
+namespace Pelbevio.InTouch.XForms.Contracts.Enums
+{
+    public enum NavigationMode
+    {
+        Driving,
+    }
+}
