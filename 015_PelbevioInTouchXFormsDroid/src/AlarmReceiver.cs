@@ -8,10 +8,10 @@ namespace Pelbevio.InTouch.XForms.Droid
 {
 	/// <summary>
 	/// Receives only wake-up intents with a matching MIME type; these are sent from inside the app
-	/// because the receiver is not exported.
+	/// because the receiver is not exported. The type is the one the alarm provider (M4AAlarmProvider) sets.
 	/// </summary>
 	[BroadcastReceiver(Exported = false)]
-	[IntentFilter(new[] { "pelbevio.mobile.forms.WakeUpAction" }, DataMimeType = "vnd.de.pelbevio.mobile.timers.forms/*")]
+	[IntentFilter(new[] { "pelbevio.mobile.forms.WakeUpAction" }, DataMimeType = "vnd.de.pelbevio.mobile.timers/*")]
 	internal sealed class AlarmReceiver : BroadcastReceiver
 	{
 		private static readonly object locker = new object();

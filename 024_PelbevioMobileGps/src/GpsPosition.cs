@@ -42,7 +42,9 @@ namespace Pelbevio.Mobile.Gps
         public bool SpeedValid => Location.HasSpeed;
         public float Speed => Location.HasSpeed? Location.Speed : 0f;
         public double Heading => Location.HasBearing ? Location.Bearing : -1;
-        public int Altitude => Location.HasAltitude? Convert.ToInt32(Location.Altitude) : 0;
+        public double Bearing => Heading;
+        public bool AltitudeValid => Location.HasAltitude;
+        public double Altitude => Location.HasAltitude? Location.Altitude : 0;
 
         public bool TimeValid => true;
         /// <summary>

@@ -15,6 +15,7 @@ namespace Android.Content
     {
         public const string AlarmService = "alarm";
         public const string InputMethodService = "input_method";
+        public const string LocationService = "location";
         public const string NotificationService = "notification";
         public const string PowerService = "power";
         public const string WindowService = "window";
@@ -24,6 +25,10 @@ namespace Android.Content
         public virtual PackageManager PackageManager => PackageManager.Instance;
         public virtual Resources Resources => Resources.System;
         public virtual Resources.Theme Theme => Resources.System.AppTheme;
+
+        /// <summary>The app's private files and cache, under AndroidHost.DataDirectory.</summary>
+        public virtual Java.IO.File FilesDir => AndroidHost.AppDirectory("files");
+        public virtual Java.IO.File CacheDir => AndroidHost.AppDirectory("cache");
 
         public virtual Java.Lang.Object GetSystemService(string name) => AndroidHost.GetSystemService(name);
 
@@ -158,6 +163,7 @@ namespace Android.Content
 
     public class Intent : Java.Lang.Object, IParcelable
     {
+        public const string ActionBatteryChanged = "android.intent.action.BATTERY_CHANGED";
         public const string ActionBootCompleted = "android.intent.action.BOOT_COMPLETED";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ActionMain = "android.intent.action.MAIN";
@@ -389,6 +395,12 @@ namespace Android.Content.PM
         public ApplicationInfo ApplicationInfo { get; set; }
     }
 
+    public sealed class PackageInfo : Java.Lang.Object
+    {
+        public string PackageName { get; set; }
+        public string VersionName { get; set; }
+    }
+
     public sealed class ResolveInfo : Java.Lang.Object
     {
         public ActivityInfo ActivityInfo { get; set; }
@@ -411,6 +423,10 @@ namespace Android.Content.PM
             }).ToList();
 
         public ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) => QueryIntentActivities(intent, flags).FirstOrDefault();
+
+        /// <summary>This app's package: its version name is the app assembly's informational version.</summary>
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) =>
+            packageName == AndroidHost.PackageName ? new PackageInfo { PackageName = packageName, VersionName = AndroidHost.VersionName } : throw new NameNotFoundException(packageName);
 
         public ApplicationInfo GetApplicationInfo(string packageName, PackageInfoFlags flags) =>
             ActivityManager.FindPackage(packageName) is string label

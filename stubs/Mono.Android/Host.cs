@@ -47,6 +47,18 @@ namespace Android.App
         /// <summary>The app's package name (default: the first app assembly's name, lower case).</summary>
         public static string PackageName { get; set; }
 
+        /// <summary>Where the app's private files live (FilesDir, CacheDir); default: local application data/package name.</summary>
+        public static string DataDirectory { get; set; }
+
+        internal static string VersionName { get; private set; }
+
+        internal static Java.IO.File AppDirectory(string name)
+        {
+            var path = Path.Combine(DataDirectory ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), PackageName), name);
+            Directory.CreateDirectory(path);
+            return new Java.IO.File(path);
+        }
+
         /// <summary>The app's resource values (strings, colours as ARGB ints) by id, as its resource table would hold them.</summary>
         public static IDictionary<int, object> ResourceValues { get; } = new ConcurrentDictionary<int, object>();
 
@@ -74,6 +86,7 @@ namespace Android.App
                 throw new InvalidOperationException("The host is running.");
             Crash = null;
             PackageName ??= appAssemblies.First().GetName().Name.ToLowerInvariant();
+            VersionName = appAssemblies.First().GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion ?? appAssemblies.First().GetName().Version?.ToString();
             Exception error = null;
             using var ready = new ManualResetEventSlim();
             mainThread = new Thread(() =>
@@ -144,6 +157,7 @@ namespace Android.App
             ShownDialogs.Clear();
             NotificationManager.Store.Clear();
             AlarmManager.Instance.Clear();
+            Android.Locations.LocationManager.Reset();
             AndroidEnvironment.Reset();
             Application.Context = null;
         }
@@ -222,6 +236,7 @@ namespace Android.App
             Context.PowerService => PowerManager.Instance,
             Context.InputMethodService => Android.Views.InputMethods.InputMethodManager.Instance,
             Context.WindowService => Android.Views.WindowManager.Instance,
+            Context.LocationService => Android.Locations.LocationManager.Instance,
             _ => null,
         };
     }
@@ -589,11 +604,22 @@ namespace Android.App
 
         // ---- broadcasts
 
+        /// <summary>The system's sticky broadcasts: the battery is full and on battery power.</summary>
+        private static readonly Intent[] Sticky =
+        {
+            new Intent(Intent.ActionBatteryChanged).PutExtra(Android.OS.BatteryManager.ExtraLevel, 100).PutExtra(Android.OS.BatteryManager.ExtraScale, 100).PutExtra(Android.OS.BatteryManager.ExtraPlugged, 0),
+        };
+
+        /// <summary>Registers the receiver (none: only asks) and returns the sticky broadcast the filter matches.</summary>
         internal static Intent RegisterReceiver(Context context, BroadcastReceiver receiver, IntentFilter filter)
         {
-            lock (Receivers)
-                Receivers.Add((context, receiver, filter));
-            return null;
+            if (receiver != null)
+            {
+                lock (Receivers)
+                    Receivers.Add((context, receiver, filter));
+            }
+
+            return Sticky.FirstOrDefault(i => filter.Matches(i, false)) is Intent sticky ? new Intent(sticky) : null;
         }
 
         internal static void UnregisterReceiver(BroadcastReceiver receiver)

@@ -87,6 +87,13 @@ namespace Android.OS
         public override string ToString() => "Bundle[{" + string.Join(", ", values.Select(p => p.Key + "=" + p.Value)) + "}]";
     }
 
+    public static class BatteryManager
+    {
+        public const string ExtraLevel = "level";
+        public const string ExtraPlugged = "plugged";
+        public const string ExtraScale = "scale";
+    }
+
     [Flags]
     public enum WakeLockFlags
     {

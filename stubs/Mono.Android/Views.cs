@@ -408,6 +408,7 @@ namespace Android.Widget
         public TextView(Context context) : base(context) { }
 
         public string Text { get; set; }
+        public Java.Lang.ICharSequence TextFormatted { get; set; }
         public Android.Views.InputMethods.ImeAction ImeOptions { get; set; }
         public int MaxLines { get; private set; } = int.MaxValue;
         public int MaxWidth { get; private set; }

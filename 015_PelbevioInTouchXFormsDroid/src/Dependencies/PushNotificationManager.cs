@@ -12,6 +12,7 @@ using Firebase.Messaging;
 using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.Mobile.Common;
 using Pelbevio.Mobile.Common.Logger;
+using Pelbevio.Mobile.Common.Utils;
 using Pelbevio.Mobile.Contracts;
 using Pelbevio.Mobile.Contracts.Logger;
 

@@ -11,7 +11,8 @@ namespace Pelbevio.InTouch.XForms.Droid.Permission
     {
         public static PostNotificationsPermission Instance { get; } = new ();
 
-        public override (string androidPermission, bool isRuntime)[] RequiredPermissions
+        // An override in Essentials' Android build; the reference build used here has no such member to override.
+        public (string androidPermission, bool isRuntime)[] RequiredPermissions
         {
             get
             {

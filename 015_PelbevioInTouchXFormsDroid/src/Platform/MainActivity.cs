@@ -60,7 +60,7 @@ namespace Pelbevio.InTouch.XForms.Droid.Platform
     private static readonly ILog log = LogManager.GetLogger(typeof(MainActivity));
 
     // Xamarin.Essentials permission requests only complete once the results are forwarded here.
-    public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
+    public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
     {
       Xamarin.Essentials.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
       base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
@@ -70,7 +70,7 @@ namespace Pelbevio.InTouch.XForms.Droid.Platform
     {
       base.OnConfigurationChanged(newConfig);
 
-      if (currentScope.Resolve<IDeviceOrientation>() is DeviceOrientation s)
+      if (currentScope.Resolve<IDeviceOrientation>() is Dependencies.DeviceOrientation s)
         s.OrientationHasChanged();
     }
 

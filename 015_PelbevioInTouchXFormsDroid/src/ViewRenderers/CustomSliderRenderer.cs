@@ -46,11 +46,11 @@ namespace Pelbevio.InTouch.XForms.Droid.ViewRenderers
 				// overload.
 				if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
 				{
-					drawable.SetColorFilter(new BlendModeColorFilter(Color.Accent.ToAndroid(), BlendMode.SrcAtop));
+					drawable.SetColorFilter(new BlendModeColorFilter(Xamarin.Forms.Color.Accent.ToAndroid(), BlendMode.SrcAtop));
 				}
 				else
 				{
-					drawable.SetColorFilter(Color.Accent.ToAndroid(), PorterDuff.Mode.SrcOver);
+					drawable.SetColorFilter(Xamarin.Forms.Color.Accent.ToAndroid(), PorterDuff.Mode.SrcOver);
 				}
 #pragma warning restore CA1416
 

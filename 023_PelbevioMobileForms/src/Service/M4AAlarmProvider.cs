@@ -222,6 +222,24 @@ namespace Pelbevio.Mobile.Forms.Service
             return this.wakeLock.IsHeld;
         }
 
+        public int Order => 0;
+
+        public System.Threading.Tasks.Task StartAsync() => System.Threading.Tasks.Task.CompletedTask;
+
+        /// <summary>
+        /// Cancels the alarms of all timers; the timers stay registered, so StartTimer can start them again.
+        /// </summary>
+        public void Halt()
+        {
+            lock (this.timerMap)
+            {
+                foreach (var timer in this.timerMap.Values)
+                {
+                    this.alarmService.Cancel(timer.PendingIntent);
+                }
+            }
+        }
+
         /// <summary>
         /// Only logs the remaining timers; alarms and the wake lock are not released here.
         /// </summary>

@@ -1,6 +1,7 @@
 using System;
 using Pelbevio.Mobile.Common;
 using Pelbevio.Mobile.Common.Logger;
+using Pelbevio.Mobile.Common.Utils;
 using Pelbevio.Mobile.Contracts;
 using Pelbevio.Mobile.Contracts.Logger;
 
