@@ -4,6 +4,7 @@ using Android.OS;
 using Android.Util;
 using AndroidX.Core.App;
 using Pelbevio.InTouch.XForms.Droid.Permission;
+using Pelbevio.InTouch.XForms.Droid.Platform;
 using Pelbevio.InTouch.XForms.Utils.Permission;
 using System;
 

@@ -8,6 +8,7 @@ using Autofac;
 using Pelbevio.InTouch.Contracts.Business;
 using Pelbevio.InTouch.Contracts.Presentation;
 using Pelbevio.InTouch.XForms.Droid.Permission;
+using Pelbevio.InTouch.XForms.Droid.Platform;
 using Pelbevio.InTouch.XForms.Utils.Permission;
 using Pelbevio.Mobile.Common;
 using Pelbevio.Mobile.Common.Android.Service;

@@ -19,7 +19,6 @@ using Plugin.CurrentActivity;
 using Pelbevio.Mobile.Common.Logger;
 using Pelbevio.Mobile.Contracts.Logger;
 using Pelbevio.InTouch.XForms.Utils.Permission;
-using Pelbevio.InTouch.XForms.Utils.ViewModels.Events;
 using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 using Application = Android.App.Application;
