@@ -1,0 +1,80 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using InTouchServer;
+using InTouchStart;
+using Pelbevio.InTouch.XForms.AppResources.Properties;
+using Pelbevio.InTouch.XForms.Contracts.Interfaces;
+using Pelbevio.InTouch.XForms.Views;
+using Pelbevio.Mobile.Common;
+using Xamarin.Forms;
+using Xunit;
+
+namespace InTouch.Tests.Start
+{
+    public class LoginTests
+    {
+        // The start as the README runs it, against the server replacement: the user types the company id and PIN, then
+        // driver, vehicle and PIN, and lands on the main menu, whose tour list shows the vehicle's tours from the server.
+        [Fact]
+        public void UserLogsInToMainMenuWithServersTours()
+        {
+            Environment.SetEnvironmentVariable("INTOUCH_DATA_DIR", Directory.CreateTempSubdirectory("intouch-start").FullName);
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            try
+            {
+                AppStart.Launch(server.Url);
+
+                var company = WaitFor<CompanyLoginPage>(page => true);
+                Type(company, Strings.CompanyLogOn_CompanyIDLabel, "4711");
+                Type(company, Strings.CompanyLogOn_CompanyPinLabel, "1234");
+                Tap(company, Strings.CompanyLogOn_LogonLabel);
+
+                var vehicle = WaitFor<VehicleLoginPage>(page => true);
+                Type(vehicle, Strings.LogOn_DriverNumberLabel, "D100");
+                Type(vehicle, Strings.LogOn_VehicleIDLabel, "T1");
+                Type(vehicle, Strings.LogOn_DriverPinLabel, "1111");
+                Tap(vehicle, Strings.LogOn_LogonLabel);
+
+                var expected = server.State.Companies.Single(c => c.CompanyId == 4711).Vehicles.Single(v => v.Login == "T1").Tours.Select(t => t.Id).OrderBy(id => id).ToList();
+                var tours = WaitFor<ToursListPage>(page => ShownTours(page).Count == expected.Count);
+                Assert.IsType<MainMenuPage>(AndroidHost.Invoke(() => tours.Parent));
+                Assert.Equal(expected, ShownTours(tours).Select(t => t.Tour.Id).OrderBy(id => id));
+            }
+            finally
+            {
+                AndroidHost.Stop();
+                SoloDependencyProvider.Reset();
+            }
+        }
+
+        private static T WaitFor<T>(Func<T, bool> ready) where T : Page
+        {
+            var end = DateTime.UtcNow.AddSeconds(60);
+            while (DateTime.UtcNow < end && AndroidHost.IsRunning)
+            {
+                if (AppStart.CurrentPage() is T page && AndroidHost.Invoke(() => ready(page)))
+                    return page;
+                Thread.Sleep(50);
+            }
+
+            throw new TimeoutException($"{typeof(T).Name} not shown; shown: {(AndroidHost.IsRunning ? AppStart.CurrentPage()?.GetType().Name : "nothing")}", AndroidHost.Crash);
+        }
+
+        private static IEnumerable<Element> Descendants(Element element) =>
+            ((IElementController)element).LogicalChildren.SelectMany(child => Descendants(child).Prepend(child));
+
+        private static void Type(Page page, string placeholder, string text) =>
+            AndroidHost.Invoke(() => Descendants(page).OfType<Entry>().Single(e => e.Placeholder == placeholder).Text = text);
+
+        private static void Tap(Page page, string label) =>
+            AndroidHost.Invoke(() => ((IButtonController)Descendants(page).OfType<Button>().Single(b => b.Text == label && b.IsVisible)).SendClicked());
+
+        private static List<IToursListElementViewModel> ShownTours(Page page) =>
+            ((IEnumerable)Descendants(page).OfType<CollectionView>().Single().ItemsSource)?.Cast<IToursListElementViewModel>().ToList() ?? new List<IToursListElementViewModel>();
+    }
+}
