@@ -1,7 +1,11 @@
 // Stand-in for Xamarin.Forms' Android activity (FormsAppCompatActivity), the platform extensions and the
 // renderer base classes. Pages are not rendered: the loaded application's elements are marked platform-enabled
 // so that they lay out and show their alerts, and the activity's lifecycle starts, sleeps and resumes the app.
+// While the activity is resumed, the pages that come into view get Appearing and those that leave it Disappearing,
+// as the page renderers send them: the main page, the top modal page, a navigation page's and a tabbed page's
+// current page.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using global::Android.Content;
@@ -28,9 +32,11 @@ namespace Xamarin.Forms.Platform.Android
 
     public class FormsAppCompatActivity : AppCompatActivity
     {
+        private readonly List<Page> shown = new List<Page>();
         private FormsApplication application;
         private bool started;
         private bool sleeping;
+        private bool resumed;
 
         public static int TabLayoutResource { get; set; }
 
@@ -42,6 +48,8 @@ namespace Xamarin.Forms.Platform.Android
             FormsApplication.Current = application;
             application.DescendantAdded += (s, e) => Enable(e.Element);
             application.ModalPushing += (s, e) => Enable(e.Modal);
+            application.ModalPushed += (s, e) => UpdateShownPages();
+            application.ModalPopped += (s, e) => UpdateShownPages();
             application.PropertyChanged += OnApplicationPropertyChanged;
             Enable(application);
             UpdateSoftInputMode();
@@ -60,6 +68,19 @@ namespace Xamarin.Forms.Platform.Android
 
             if (page?.SendBackButtonPressed() != true)
                 base.OnBackPressed();
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            resumed = true;
+            UpdateShownPages();
+        }
+
+        protected override void OnPause()
+        {
+            base.OnPause();
+            resumed = false;
         }
 
         protected override void OnStart()
@@ -90,18 +111,56 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>Marks the element and its logical descendants as shown on the platform.</summary>
-        private static void Enable(Element element)
+        private void Enable(Element element)
         {
             if (element is VisualElement visual)
                 visual.IsPlatformEnabled = true;
+            if (element is NavigationPage || element is MultiPage<Page> || element is FlyoutPage)
+            {
+                element.PropertyChanged -= OnContainerPropertyChanged;
+                element.PropertyChanged += OnContainerPropertyChanged;
+            }
+
             foreach (var child in ((IElementController)element).LogicalChildren)
                 Enable(child);
+        }
+
+        private void OnContainerPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(NavigationPage.CurrentPage) || e.PropertyName == nameof(FlyoutPage.Detail))
+                UpdateShownPages();
+        }
+
+        /// <summary>
+        /// The pages in view: the top modal page (else the main page) and, inside it, each container's current page.
+        /// Those no longer in view disappear (innermost first), those new in view appear (outermost first).
+        /// </summary>
+        private void UpdateShownPages()
+        {
+            if (!resumed || application == null)
+                return;
+            var now = new List<Page>();
+            for (var page = application.MainPage?.Navigation.ModalStack.LastOrDefault() ?? application.MainPage; page != null;)
+            {
+                now.Add(page);
+                page = page is NavigationPage navigation ? navigation.CurrentPage : page is MultiPage<Page> tabs ? tabs.CurrentPage : (page as FlyoutPage)?.Detail;
+            }
+
+            foreach (var page in Enumerable.Reverse(shown).Except(now).ToList())
+                page.SendDisappearing();
+            foreach (var page in now.Except(shown))
+                page.SendAppearing();
+            shown.Clear();
+            shown.AddRange(now);
         }
 
         private void OnApplicationPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(FormsApplication.MainPage) && application.MainPage != null)
+            {
                 Enable(application.MainPage);
+                UpdateShownPages();
+            }
             else if (e.PropertyName == PlatformConfiguration.AndroidSpecific.Application.WindowSoftInputModeAdjustProperty.PropertyName)
                 UpdateSoftInputMode();
         }
