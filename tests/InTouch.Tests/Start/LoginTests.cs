@@ -43,12 +43,13 @@ namespace InTouch.Tests.Start
                 var expected = server.State.Companies.Single(c => c.CompanyId == 4711).Vehicles.Single(v => v.Login == "T1").Tours.Select(t => t.Id).OrderBy(id => id).ToList();
                 var tours = WaitFor<ToursListPage>(page => ShownTours(page).Count == expected.Count);
                 Assert.IsType<MainMenuPage>(AndroidHost.Invoke(() => tours.Parent));
-                Assert.Equal(expected, ShownTours(tours).Select(t => t.Tour.Id).OrderBy(id => id));
+                Assert.Equal(expected, AndroidHost.Invoke(() => ShownTours(tours).Select(t => t.Tour.Id).OrderBy(id => id).ToList()));
             }
             finally
             {
+                // The app's container goes while its process still runs, so what it holds can let go of Android.
+                AndroidHost.Invoke(SoloDependencyProvider.Reset);
                 AndroidHost.Stop();
-                SoloDependencyProvider.Reset();
             }
         }
 
