@@ -42,7 +42,7 @@ namespace InTouch.Tests.Start
 
                 var expected = server.State.Companies.Single(c => c.CompanyId == 4711).Vehicles.Single(v => v.Login == "T1").Tours.Select(t => t.Id).OrderBy(id => id).ToList();
                 var tours = WaitFor<ToursListPage>(page => ShownTours(page).Count == expected.Count);
-                Assert.IsType<MainMenuPage>(AndroidHost.Invoke(() => tours.Parent));
+                Assert.True(AndroidHost.Invoke(() => tours.Parent?.Parent is MainMenuPage), "The tour list is a tab of the main menu.");
                 Assert.Equal(expected, AndroidHost.Invoke(() => ShownTours(tours).Select(t => t.Tour.Id).OrderBy(id => id).ToList()));
             }
             finally
