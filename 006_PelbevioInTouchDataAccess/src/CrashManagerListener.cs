@@ -55,7 +55,7 @@ namespace Pelbevio.InTouch.DataAccess
         /// <param name="to">To.</param>
         /// <param name="maxSize">Maximum size.</param>
         /// <returns></returns>
-        public IEnumerable<(string Name, byte[] Content, string ContentType)> GetCrashLogFiles(DateTimeOffset from, DateTimeOffset to, int maxSize)
+        public IEnumerable<(string Name, byte[] Data, string MimeType)> GetCrashLogFiles(DateTimeOffset from, DateTimeOffset to, int maxSize)
         {
             int sizeSum = 0;
 

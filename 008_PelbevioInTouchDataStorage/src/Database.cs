@@ -22,6 +22,9 @@ namespace Pelbevio.InTouch.DataStorage
   using Pelbevio.Mobile.Common.Utils;
   using Pelbevio.Mobile.Contracts;
   using Pelbevio.Mobile.Contracts.Logger;
+  using File = System.IO.File;
+  using StationStatusEx = Pelbevio.InTouch.DataStorage.Objects.StationStatusEx;
+  using TourStatusEx = Pelbevio.InTouch.DataStorage.Objects.TourStatusEx;
 
   /// <summary>
   /// Class for access to a database.

@@ -184,7 +184,7 @@ namespace Pelbevio.InTouch.DataStorage
 			return defValue;
 		}
 
-		public IEnumerable<IFileEx> GetFilesCollection(string key, bool ignoreParents = false)
+		public IEnumerable<IFileEx> GetFilesCollection(string key = null, bool ignoreParents = false)
 		{
 			string fileMarkerKey = FileMarker + key;
 			// This is a prefix match, so key "A" also returns files stored under "AB"; ToList

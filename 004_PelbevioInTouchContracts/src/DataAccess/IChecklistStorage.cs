@@ -62,8 +62,8 @@ namespace Pelbevio.InTouch.Contracts.DataAccess
         /// </summary>
         IChecklistStorage Clone(object id);
 
-		(bool, object) GetValueOrDefault(IChecklistItem item, ICheckListDataItem checkListDataItem);
-		(bool, T) GetValueOrDefault<T>(IChecklistItem item, ICheckListDataItem checkListDataItem);
+		(bool HasValue, object Value) GetValueOrDefault(IChecklistItem item, ICheckListDataItem checkListDataItem);
+		(bool HasValue, T Value) GetValueOrDefault<T>(IChecklistItem item, ICheckListDataItem checkListDataItem);
 
 		Task DeleteAsync();
 

@@ -41,7 +41,7 @@ namespace Pelbevio.InTouch.Contracts.DataAccess
 		/// <summary>
 		/// ignoreParents leaves out files that are parents of other files.
 		/// </summary>
-		IEnumerable<IFileEx> GetFilesCollection(string key, bool ignoreParents = false);
+		IEnumerable<IFileEx> GetFilesCollection(string key = null, bool ignoreParents = false);
 
 		void AddFileToCollection(string key, IFile file);
 

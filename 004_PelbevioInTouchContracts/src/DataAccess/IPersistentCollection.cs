@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
 
@@ -7,7 +8,7 @@ namespace Pelbevio.InTouch.Contracts.DataAccess
 	/// A producer-consumer collection whose elements can be created with an optional GPS position
 	/// and saved.
 	/// </summary>
-	public interface IPersistentCollection<TElement> : IProducerConsumerCollection<TElement>
+	public interface IPersistentCollection<TElement> : IProducerConsumerCollection<TElement>, IDisposable
 		where TElement : class
 	{
 		TElement Create((decimal Latitude, decimal Longitude)? gps);

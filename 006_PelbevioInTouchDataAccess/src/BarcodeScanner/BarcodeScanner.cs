@@ -1,5 +1,6 @@
 using Pelbevio.Mobile.Common;
 using Pelbevio.Mobile.Common.Logger;
+using Pelbevio.Mobile.Common.Utils;
 using Pelbevio.Mobile.Contracts;
 using Pelbevio.Mobile.Contracts.Logger;
 using System;

@@ -121,7 +121,7 @@ namespace Pelbevio.InTouch.DataAccess.Processes
                         continue;
                     }
 
-                    var geofence = new Geofence(station.Longitude.Value, station.Latitude.Value, currentConfiguration.RadiusAroundTheStation, GeofenceType.In, station);
+                    var geofence = new Geofence((double)station.Longitude.Value, (double)station.Latitude.Value, currentConfiguration.RadiusAroundTheStation, GeofenceType.In, station);
                     log.Debug(string.Format("GetActiveStations {0} {1}", station, geofence));
                     geofences.Add(geofence);
                 }
@@ -136,7 +136,7 @@ namespace Pelbevio.InTouch.DataAccess.Processes
                         continue;
                     }
 
-                    var geofence = new Geofence(station.Longitude.Value, station.Latitude.Value, currentConfiguration.RadiusAroundTheStation, GeofenceType.Out, station);
+                    var geofence = new Geofence((double)station.Longitude.Value, (double)station.Latitude.Value, currentConfiguration.RadiusAroundTheStation, GeofenceType.Out, station);
                     log.Debug(string.Format("GetActiveStations {0} {1}", station, geofence));
                     geofences.Add(geofence);
                 }

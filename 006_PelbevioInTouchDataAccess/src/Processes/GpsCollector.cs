@@ -110,7 +110,7 @@ namespace Pelbevio.InTouch.DataAccess.Processes
                         async () =>
                         {
                             log.Debug($"New gps position {position}");
-                            var newGpsData = this.database.GpsDataSet.Create();
+                            var newGpsData = this.database.GpsDataSet.Create(null);
                             newGpsData.Latitude = (decimal)position.Latitude;
                             newGpsData.Longitude = (decimal)position.Longitude;
                             newGpsData.Timestamp = position.Time;

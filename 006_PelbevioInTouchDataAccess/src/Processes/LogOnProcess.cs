@@ -273,7 +273,7 @@ namespace Pelbevio.InTouch.DataAccess.Processes
             communicationService.VerifyCompanyFinished += CommunicationServiceVerifyCompanyFinished;
             LoginStateChanged += InternalLoginStateChanged;
 
-            alarmProvider.CreateTimer(TimerCallback, LogOnPorcessTag);
+            alarmProvider.CreateTimer(TimerCallback, LogOnPorcessTag, null);
 
             dataSynchronization.SynchronizationOccured += DataSynchronizationOnSynchronizationOccured;
             dataSynchronization.SynchronizationFailed += DataSynchronizationOnSynchronizationFailed;
