@@ -84,7 +84,7 @@ namespace Pelbevio.InTouch.DataStorage
         /// <summary>
         /// True while no answer (nor file) is stored; the state flags do not count.
         /// </summary>
-        public bool IsEmpty => this.Keys.All(k => tags.Contains(k));
+        public new bool IsEmpty => this.Keys.All(k => tags.Contains(k));
 
         bool IChecklistStorage.TryGetValue<TKey, TValue>(TKey key, out TValue value)
         {

@@ -70,6 +70,11 @@ namespace Pelbevio.InTouch.DataStorage
       this.contextJson = new ContextJson(this);
     }
 
+    /// <summary>
+    /// Starts before the tasks that read the collections or the stored session when they start.
+    /// </summary>
+    public override int Order => -1;
+
     /// <inheritdoc/>
     public IVehicleSession VehicleSession => this.contextJson.VehicleSession;
 

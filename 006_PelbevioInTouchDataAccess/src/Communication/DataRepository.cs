@@ -13,7 +13,7 @@ using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 
 namespace Pelbevio.InTouch.DataAccess.Communication;
 
-internal class DataRepository : StartableTaskBase, IDataRepository
+internal class DataRepository : StartableTaskBase, IDataRepository, IDataRepositoryChangeTrigger
 {
     private static readonly ILog log = LogManager.GetLogger(typeof(DataRepository));
     private readonly IDataSynchronization dataSynchronization;

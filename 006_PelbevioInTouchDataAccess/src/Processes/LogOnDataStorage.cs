@@ -29,6 +29,11 @@ namespace Pelbevio.InTouch.DataAccess.Processes
             ReassociateCompany = true;
         }
 
+        /// <summary>
+        /// Starts before LogOnProcess, which reads the stored log-on state when it starts.
+        /// </summary>
+        public override int Order => -1;
+
         public string WebserviceUrl { get; set; }
 
         public int CompanyIdentification { get; set; }

@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.Data's ExpressionEvaluator (DevExpress.Data.Filtering.Helpers): evaluates a
 // criteria against an object whose properties the given descriptors read; [Name] is the descriptor of
-// that name. Evaluation is NCalc's; the criteria functions IsNullOrEmpty, Contains, StartsWith,
+// that name (an unknown name fails the evaluation). Evaluation is NCalc's; the criteria functions IsNullOrEmpty, Contains, StartsWith,
 // EndsWith and Iif are added.
 using System;
 using System.ComponentModel;
@@ -24,11 +24,11 @@ namespace DevExpress.Data.Filtering.Helpers
         public object Evaluate(object component)
         {
             var expression = new Expression(this.criteria.Expression, ExpressionOptions.AllowNullParameter | ExpressionOptions.IgnoreCaseAtBuiltInFunctions);
-            expression.EvaluateParameter += (name, args) =>
+            foreach (PropertyDescriptor property in this.properties)
             {
-                var property = this.properties.Find(name, true) ?? throw new InvalidOperationException($"Property '{name}' not found");
-                args.Result = property.GetValue(component);
-            };
+                expression.Parameters[property.Name] = property.GetValue(component);
+            }
+
             expression.Functions["IsNullOrEmpty"] = f => string.IsNullOrEmpty(Text(f, 0));
             expression.Functions["Contains"] = f => Text(f, 0)?.Contains(Text(f, 1) ?? string.Empty) == true;
             expression.Functions["StartsWith"] = f => Text(f, 0)?.StartsWith(Text(f, 1) ?? string.Empty, StringComparison.Ordinal) == true;
