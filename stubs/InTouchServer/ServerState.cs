@@ -155,17 +155,17 @@ namespace InTouchServer
 
             if (vehicle == null)
             {
-                return Name<LogOnResult>("WrongVehicle", nameof(LogOnResult.UnknownVehicle));
+                return nameof(LogOnResult.WrongVehicle);
             }
 
             if (vehicle.Pin != login.VehiclePin)
             {
-                return Name<LogOnResult>("WrongVehiclePin", nameof(LogOnResult.IncorrectVehicleLogin));
+                return nameof(LogOnResult.WrongVehiclePin);
             }
 
             if (driver == null)
             {
-                return Name<LogOnResult>("WrongDriver", nameof(LogOnResult.UnknownDriver));
+                return nameof(LogOnResult.WrongDriver);
             }
 
             var duplicate = CheckDuplicatedLogin(login.CompanyId, login.VehicleLogin, login.DriverLogin, login.SimId);
@@ -320,7 +320,7 @@ namespace InTouchServer
                 toAcknowledge.Add(new JObject
                 {
                     [nameof(IGenericStatus.StatusId)] = statusId,
-                    [nameof(IGenericStatus.TransferStatus)] = (int)Named<StatusState>("ReceivedServer", nameof(StatusState.Accepted)),
+                    [nameof(IGenericStatus.TransferStatus)] = (int)StatusState.ReceivedServer,
                     [nameof(IGenericStatus.Timestamp)] = DateTimeOffset.Now,
                 }.ToObject<IGenericStatus>(Serializer));
             }
@@ -367,7 +367,7 @@ namespace InTouchServer
             }
 
             file.ExternalUrl = url;
-            file.Transmitted = Named<TransmissionStatus>("Transmitted", nameof(TransmissionStatus.Synced));
+            file.Transmitted = TransmissionStatus.Transmitted;
             file.LastChangeTimestamp = DateTime.UtcNow;
             Change(session, Routes.UploadFileFinished, new UploadFileFinishedDto { Guid = guid, Url = url });
             return true;
@@ -384,20 +384,6 @@ namespace InTouchServer
             session.Vehicle.Company.RemoveFile(file);
             Change(session, Routes.DeleteFile, new { Guid = guid });
             return true;
-        }
-
-        /// <summary>
-        /// The first of the names the enum declares. The app's enums gain members over time; the
-        /// first name is the one the app checks, the last the one declared from the start.
-        /// </summary>
-        internal static string Name<T>(params string[] names) where T : struct, Enum
-        {
-            return names.First(n => Enum.IsDefined(typeof(T), n));
-        }
-
-        internal static T Named<T>(params string[] names) where T : struct, Enum
-        {
-            return Enum.Parse<T>(Name<T>(names));
         }
 
         private static VehicleSession ToVehicleSession(Session session)
