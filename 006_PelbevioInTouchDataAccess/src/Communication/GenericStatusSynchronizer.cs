@@ -155,7 +155,7 @@ namespace Pelbevio.InTouch.DataAccess.Communication
                 if (ret)
                 {
                     // Once Sent is true the status leaves CanSync, GetNextTimestamp and
-                    // SynchronizeNextAsync, whatever its TransferStatus.
+                    // SynchronizeNextAsync until the server lists it for acknowledgement.
                     status.Sent = true;
                 }
 
@@ -206,6 +206,8 @@ namespace Pelbevio.InTouch.DataAccess.Communication
 
                         log.Debug($"Status at device ToAcknowledge {tmp.StatusId} {tmp.TransferStatus}");
                         tmp.TransferStatus = StatusState.SentToAcknowledge;
+                        // Pending again, so the acknowledgement goes out on the next pass.
+                        tmp.Sent = false;
                         save = true;
                     }
                     else
