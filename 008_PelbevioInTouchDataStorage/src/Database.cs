@@ -22,6 +22,9 @@ namespace Pelbevio.InTouch.DataStorage
   using Pelbevio.Mobile.Common.Utils;
   using Pelbevio.Mobile.Contracts;
   using Pelbevio.Mobile.Contracts.Logger;
+  using File = System.IO.File;
+  using StationStatusEx = Pelbevio.InTouch.DataStorage.Objects.StationStatusEx;
+  using TourStatusEx = Pelbevio.InTouch.DataStorage.Objects.TourStatusEx;
 
   /// <summary>
   /// Class for access to a database.
@@ -66,6 +69,11 @@ namespace Pelbevio.InTouch.DataStorage
       this.localStringProvider = localStringProvider;
       this.contextJson = new ContextJson(this);
     }
+
+    /// <summary>
+    /// Starts before the tasks that read the collections or the stored session when they start.
+    /// </summary>
+    public override int Order => -1;
 
     /// <inheritdoc/>
     public IVehicleSession VehicleSession => this.contextJson.VehicleSession;
