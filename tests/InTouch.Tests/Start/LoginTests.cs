@@ -1,16 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using Android.App;
 using InTouchServer;
 using InTouchStart;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Views;
-using Pelbevio.Mobile.Common;
 using Xamarin.Forms;
 using Xunit;
 
@@ -23,47 +20,31 @@ namespace InTouch.Tests.Start
         [Fact]
         public void UserLogsInToMainMenuWithServersTours()
         {
-            Environment.SetEnvironmentVariable("INTOUCH_DATA_DIR", Directory.CreateTempSubdirectory("intouch-start").FullName);
             using var server = InTouchServerHost.Start("http://127.0.0.1:0");
-            try
-            {
-                AppStart.Launch(server.Url);
+            using var app = new RunningApp(server.Url);
 
-                var company = WaitFor<CompanyLoginPage>(page => true);
-                Type(company, Strings.CompanyLogOn_CompanyIDLabel, "4711");
-                Type(company, Strings.CompanyLogOn_CompanyPinLabel, "1234");
-                Tap(company, Strings.CompanyLogOn_LogonLabel);
+            var company = WaitFor<CompanyLoginPage>(page => true);
+            Type(company, Strings.CompanyLogOn_CompanyIDLabel, "4711");
+            Type(company, Strings.CompanyLogOn_CompanyPinLabel, "1234");
+            Tap(company, Strings.CompanyLogOn_LogonLabel);
 
-                var vehicle = WaitFor<VehicleLoginPage>(page => true);
-                Type(vehicle, Strings.LogOn_DriverNumberLabel, "D100");
-                Type(vehicle, Strings.LogOn_VehicleIDLabel, "T1");
-                Type(vehicle, Strings.LogOn_DriverPinLabel, "1111");
-                Tap(vehicle, Strings.LogOn_LogonLabel);
+            var vehicle = WaitFor<VehicleLoginPage>(page => true);
+            Type(vehicle, Strings.LogOn_DriverNumberLabel, "D100");
+            Type(vehicle, Strings.LogOn_VehicleIDLabel, "T1");
+            Type(vehicle, Strings.LogOn_DriverPinLabel, "1111");
+            Tap(vehicle, Strings.LogOn_LogonLabel);
 
-                var expected = server.State.Companies.Single(c => c.CompanyId == 4711).Vehicles.Single(v => v.Login == "T1").Tours.Select(t => t.Id).OrderBy(id => id).ToList();
-                var tours = WaitFor<ToursListPage>(page => ShownTours(page).Count == expected.Count);
-                Assert.True(AndroidHost.Invoke(() => tours.Parent?.Parent is MainMenuPage), "The tour list is a tab of the main menu.");
-                Assert.Equal(expected, AndroidHost.Invoke(() => ShownTours(tours).Select(t => t.Tour.Id).OrderBy(id => id).ToList()));
-            }
-            finally
-            {
-                // The app's container goes while its process still runs, so what it holds can let go of Android.
-                AndroidHost.Invoke(SoloDependencyProvider.Reset);
-                AndroidHost.Stop();
-            }
+            var expected = server.State.Companies.Single(c => c.CompanyId == 4711).Vehicles.Single(v => v.Login == "T1").Tours.Select(t => t.Id).OrderBy(id => id).ToList();
+            var tours = WaitFor<ToursListPage>(page => ShownTours(page).Count == expected.Count);
+            Assert.True(AndroidHost.Invoke(() => tours.Parent?.Parent is MainMenuPage), "The tour list is a tab (in its navigation page) of the main menu.");
+            Assert.Equal(expected, AndroidHost.Invoke(() => ShownTours(tours).Select(t => t.Tour.Id).OrderBy(id => id).ToList()));
         }
 
         private static T WaitFor<T>(Func<T, bool> ready) where T : Page
         {
-            var end = DateTime.UtcNow.AddSeconds(60);
-            while (DateTime.UtcNow < end && AndroidHost.IsRunning)
-            {
-                if (AppStart.CurrentPage() is T page && AndroidHost.Invoke(() => ready(page)))
-                    return page;
-                Thread.Sleep(50);
-            }
-
-            throw new TimeoutException($"{typeof(T).Name} not shown; shown: {(AndroidHost.IsRunning ? AppStart.CurrentPage()?.GetType().Name : "nothing")}", AndroidHost.Crash);
+            T shown = null;
+            RunningApp.WaitUntil(() => (shown = AppStart.CurrentPage() as T) != null && ready(shown), typeof(T).Name + " not shown");
+            return shown;
         }
 
         private static IEnumerable<Element> Descendants(Element element) =>
