@@ -16,6 +16,7 @@ namespace InTouch.Tests.Start
         {
             Environment.SetEnvironmentVariable("INTOUCH_DATA_DIR", Directory.CreateTempSubdirectory("intouch-start").FullName);
             AppStart.Launch(serverUrl);
+            WaitUntil(() => SoloDependencyProvider.MainScope != null, "the app's service made no container");
         }
 
         public static void WaitUntil(Func<bool> done, string what)
