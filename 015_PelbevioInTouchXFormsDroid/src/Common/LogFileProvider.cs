@@ -56,13 +56,20 @@ namespace Pelbevio.Mobile.Common.Android
             var line = $"{e.TimeStamp:yyyy-MM-dd HH:mm:ss.fff} {e.Level} {e.LoggerName} {e.Message}{(e.Exception == null ? string.Empty : " " + e.Exception)}{Environment.NewLine}";
             lock (this.sync)
             {
-                if (this.currentFile == null || new FileInfo(this.currentFile).Length > this.MaxFileSize)
+                try
                 {
-                    Directory.CreateDirectory(this.logDir);
-                    this.currentFile = Path.Combine(this.logDir, $"intouch_{DateTime.Now:yyyyMMdd_HHmmss_fff}.log");
-                }
+                    if (this.currentFile == null || !File.Exists(this.currentFile) || new FileInfo(this.currentFile).Length > this.MaxFileSize)
+                    {
+                        Directory.CreateDirectory(this.logDir);
+                        this.currentFile = Path.Combine(this.logDir, $"intouch_{DateTime.Now:yyyyMMdd_HHmmss_fff}.log");
+                    }
 
-                File.AppendAllText(this.currentFile, line);
+                    File.AppendAllText(this.currentFile, line);
+                }
+                catch (IOException)
+                {
+                    // A line that can't be written is lost; logging never stops the app.
+                }
             }
         }
 
