@@ -192,7 +192,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         {
             // Offers the action sheet items visible now; Save appears only while
             // CanPositionCreated holds. Cancelling the dialog yields null and does nothing.
-            var dialogResponse = await this.ViewModelContext.NavigationService.DisplaySingleChoiceDialogAsync(Strings.Item, this.ActionSheetItems.Where(a => a.IsVisible(this)), buttonTextMethod: a => a.Caption);
+            var dialogResponse = await this.ViewModelContext.NavigationService.DisplaySingleChoiceDialogAsync(Strings.Item, this.ActionSheetItems.Where(a => a.IsVisible(this)), converterFunction: a => a.Caption);
 
             dialogResponse?.Action(this);
         }
@@ -202,7 +202,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
             // Unchanged items close at once; changed ones ask first.
             if (this.HasChanges)
             {
-                var dialogResponse = await this.ViewModelContext.NavigationService.DisplaySingleChoiceDialogAsync(Strings.Item, this.ActionSheetItems.Where(a => a.IsVisible(this)), buttonTextMethod: a => a.Caption);
+                var dialogResponse = await this.ViewModelContext.NavigationService.DisplaySingleChoiceDialogAsync(Strings.Item, this.ActionSheetItems.Where(a => a.IsVisible(this)), converterFunction: a => a.Caption);
 
                 dialogResponse?.Action(this);
                 return;

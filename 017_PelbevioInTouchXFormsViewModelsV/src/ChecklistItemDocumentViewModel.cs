@@ -105,7 +105,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 		public override async Task LoadAsync()
 		{
 			ItemKey = ChecklistViewModel?.ChecklistStorage?.GetItemKey(ChecklistItem);
-			IEnumerable<object> dataContainer = ChecklistViewModel?.ChecklistStorage?.GetFilesCollection(ItemKey, ignoreForm: true)
+			IEnumerable<object> dataContainer = ChecklistViewModel?.ChecklistStorage?.GetFilesCollection(ItemKey, ignoreParents: true)
 				.Select(f => (f, ChecklistViewModel?.ChecklistStorage, ChecklistItem)).Cast<object>();
 
 			var viewModels = await ViewModelContext.ViewModelFactory.CreateOrUpdateViewModelsAsync(Attachments.Cast<IChecklistItemDocumentAttachmentViewModel>(), dataContainer, true);

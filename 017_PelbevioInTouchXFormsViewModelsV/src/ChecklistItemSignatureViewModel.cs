@@ -13,7 +13,7 @@ using Pelbevio.InTouch.XForms.Utils.Extensions;
 using Pelbevio.InTouch.XForms.Utils.Input;
 using Pelbevio.InTouch.XForms.Utils.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Views;
-using Pelbevio.InTouch.XForms.ViewModels.Base;
+using Pelbevio.InTouch.XForms.ViewModels.ViewModels;
 using Pelbevio.InTouch.XForms.ViewModels.Utils;
 using Pelbevio.Mobile.Common;
 
@@ -234,7 +234,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
             {
                 // Only company files of the signature-background type with a matching id are used;
                 // no match leaves the name null.
-                backgroundImageFilename = ViewModelContext.DataRepository?.VehicleSession?.Vehicle?.Company?.Files?.FirstOrDefault(x => x.Type == InTouchService.Contracts.FileType.SignatureBackground && x.Guid == Guid.Parse(ChecklistItem.BackgroundImageFileGuid))?.FileName;
+                backgroundImageFilename = ViewModelContext.DataRepository?.VehicleSession?.Vehicle?.Company?.Files?.FirstOrDefault(x => x.Type == InTouchService.Contracts.FileType.SignatureBackground && x.Guid == System.Guid.Parse(ChecklistItem.BackgroundImageFileGuid))?.FileName;
             }
 
             // With no item-specific background, the shared default is used unless a subclass turns

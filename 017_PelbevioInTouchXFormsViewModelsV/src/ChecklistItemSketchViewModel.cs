@@ -14,7 +14,6 @@ using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Drawing;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
 using Pelbevio.InTouch.XForms.Utils.Interfaces;
-using Pelbevio.InTouch.XForms.Utils.Utilities.DataTransferObject;
 using Pelbevio.InTouch.XForms.Utils.Utilities.Dictionary;
 using Pelbevio.Mobile.Common;
 using Xamarin.Forms;

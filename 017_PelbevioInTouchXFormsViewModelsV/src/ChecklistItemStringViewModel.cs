@@ -3,7 +3,6 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels;
 using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
-using Pelbevio.InTouch.XForms.Utils.Debug;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
 using System.Collections.Generic;
 using System.Globalization;

@@ -2,7 +2,6 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels;
 
 using System.Threading.Tasks;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
-using Pelbevio.InTouch.XForms.Utils.Debug;
 
 /// <summary>
 /// ViewModel for a <see cref="IChecklistItemTabGroupViewModel"/>.

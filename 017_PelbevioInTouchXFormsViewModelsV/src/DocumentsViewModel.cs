@@ -11,10 +11,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using ViewModelContextExtensions = Pelbevio.InTouch.XForms.ViewModels.Extensions.ViewModelContextExtensions;
+using static Pelbevio.InTouch.Contracts.InTouchMessages;
 
 namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 {
+    using Utils = Pelbevio.InTouch.XForms.Utils;
     /// <summary>
     /// Document view model
     /// </summary>
@@ -181,9 +182,9 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         /// </summary>
         private async Task FillDocumentsAsync()
         {
-            var configuration = ViewModelContext.InTouchProxyContext.Configuration;
+            var configuration = ViewModelContext.ConfigurationProvider.Configuration;
 
-            IEnumerable<long>? numbers = configuration.Checklists;
+            IEnumerable<long>? numbers = configuration.GeneralChecklistsNumbers;
 
             // A missing checklist list is treated as empty, and numbers with no matching checklist
             // are dropped, so every later step sees only existing checklists.
@@ -278,7 +279,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                 })
                 .ToArray());
 
-            LinksGroup.ReplaceSource(configuration.GetLinks()
+            LinksGroup.ReplaceSource((configuration.LinksCommon ?? Array.Empty<IInTouchLink>())
                 .Select(link => new Document
                 {
                     Designation = string.IsNullOrWhiteSpace(link.Designation) == false ? link.Designation : link.Uri,

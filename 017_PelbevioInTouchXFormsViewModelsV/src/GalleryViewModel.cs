@@ -6,7 +6,6 @@ using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
 using Pelbevio.InTouch.XForms.Utils.Input;
-using Pelbevio.InTouch.XForms.Utils.Models;
 using Pelbevio.InTouch.XForms.Utils.Views;
 using System;
 using System.Collections.Generic;
@@ -18,7 +17,6 @@ using System.Threading.Tasks;
 using Pelbevio.InTouch.XForms.Utils;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Utils.Interfaces;
-using Pelbevio.InTouch.XForms.ViewModels.Design;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
 
 namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels

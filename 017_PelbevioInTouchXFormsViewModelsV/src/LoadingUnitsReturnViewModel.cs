@@ -1,4 +1,3 @@
-using Pelbevio.InTouch.Contracts.Configuration;
 using Pelbevio.InTouch.Contracts.ObjectModel;
 using Pelbevio.InTouch.Contracts.Presentation;
 using Pelbevio.InTouch.InTouchService.Contracts;
@@ -11,9 +10,7 @@ using Pelbevio.InTouch.XForms.Utils.Drawing;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
 using Pelbevio.InTouch.XForms.Utils.Input;
 using Pelbevio.InTouch.XForms.Utils.Interfaces;
-using Pelbevio.InTouch.XForms.Utils.Models;
 using Pelbevio.InTouch.XForms.Utils.Views;
-using Pelbevio.InTouch.XForms.ViewModels.Design;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -291,7 +288,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                     var attachmentsFactory = this.ViewModelContext.AttachmentsFactory;
                     using (var file = attachmentsFactory.CreateTempFile(await this.SketchPad.GetImageAsync(), ".jpg"))
                     {
-                        await this.ViewModelContext.AttachmentsFactory.CreateStationFileAsync(this.Station, FileType.LoadingUnitReportSignature, file);
+                        await this.ViewModelContext.AttachmentsFactory.CreateStationFileAsync(this.Station, FileType.LoadingUnitReportSignature, file, null);
                     }
                 }
 
@@ -304,7 +301,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                 // confirm.
                 if (this.LoadingUnits.Count > 0)
                 {
-                    await this.ViewModelContext.TourDataRepository.SetStationStatusAsync(this.Station, StationStatus.Confirmed, string.Empty);
+                    await this.ViewModelContext.TourDataRepository.SetStationStatusAsync(this.Station, StationStatus.Confirmed, string.Empty, false, false);
                 }
             }
             finally

@@ -1,6 +1,5 @@
 using Pelbevio.InTouch.Contracts.Presentation;
 using Pelbevio.InTouch.InTouchService.Contracts;
-using Pelbevio.InTouch.InTouchService.Contracts.Presentation;
 using Pelbevio.InTouch.XForms.AppResources;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;

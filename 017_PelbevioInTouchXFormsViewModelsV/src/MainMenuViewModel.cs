@@ -9,18 +9,14 @@ using Pelbevio.InTouch.XForms.Utils.Input;
 using Pelbevio.InTouch.XForms.Utils.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Permission;
 using Pelbevio.Mobile.Contracts;
-using Pelbevio.Mobile.Contracts.Mvvm;
-using Pelbevio.Mobile.Contracts.Navigation;
 using Pelbevio.Mobile.Common;
 using System;
 using System.Linq;
-using Pelbevio.InTouch.XForms.AppResources.Assets.Images;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Xamarin.Forms;
 using XUtils = Pelbevio.InTouch.XForms.Utils.Extensions;
 using System.Threading;
 using System.Threading.Tasks;
-using Pelbevio.Mobile.Contracts.DataAccess;
 using Pelbevio.InTouch.Contracts.DataAccess;
 
 namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
@@ -52,8 +48,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         public MainMenuViewModel(IViewModelContext viewModelContext)
                 : base(viewModelContext)
         {
-            // Init is not in this file; it is expected to create ShowDrivingStatusCommand, which
-            // RefreshViewModelAsync uses without a null check.
+            // Creates ShowDrivingStatusCommand, which RefreshViewModelAsync uses without a null check.
             Init();
         }
 
@@ -246,7 +241,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                     }
 
                     if (await Permissions.IsLocationPermissionGrantedAsync(
-                                alreadySetPermission: true,
+                                request: true,
                                 () => ViewModelContext.NavigationService.DisplayMessageAlertAsync(
                                         Strings.Notification_Permission_Title,
                                         Strings.Notification_Permission_Location,
@@ -306,6 +301,14 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         {
             return ViewModelContext.DataRepository.Configuration != null
                     && !AppPreferences.ContainsKey(LoginChecklistCheckAtAppStartStorageKey);
+        }
+
+        /// <summary>
+        /// The dialog itself is shown by whoever listens to the driving status' dialog request.
+        /// </summary>
+        private void Init()
+        {
+            ShowDrivingStatusCommand = new CustomCommand(() => ViewModelContext.DrivingStatus.RequestDrivingStateDialog(), CanShowDrivingStatus);
         }
 
         private bool CanShowDrivingStatus()

@@ -14,7 +14,7 @@ using Pelbevio.InTouch.XForms.Utils.Extensions;
 using Pelbevio.InTouch.XForms.Utils.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Permission;
 using Pelbevio.InTouch.XForms.ViewModels.Customs;
-using Pelbevio.InTouch.XForms.ViewModels.ViewModels.Base;
+using Pelbevio.InTouch.XForms.ViewModels.ViewModels;
 using Xamarin.Forms;
 
 namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels;
@@ -311,6 +311,18 @@ public partial class MessageListViewModel : ConnectionAwareViewModel, IMessageLi
 		IsRefreshing = base.ViewModelContext.ConfigurationProvider.Configuration == null;
 	}
 
+	/// <summary>
+	/// Received messages that arrived on the device count as read once the list shows them.
+	/// </summary>
+	public async Task MarkMessagesAsReadAsync()
+	{
+		List<IMessage> unread = Messages.Select(m => m?.Message).Where(m => m != null && !m.FromVehicle && m.Status == InTouchService.Contracts.MessageStatus.Arrived).ToList();
+		if (unread.Count > 0)
+		{
+			await base.ViewModelContext.MessageDataRepository.MessagesReadAsync(unread);
+		}
+	}
+
 	private void BuildAddAttachmentSheetItems()
 	{
 		addAttachmentSheetItems.Add(new ActionSheetItem<IMessageListViewModel>(Strings.MessageList_ActionSheetItemCamera, (IMessageListViewModel s) => true, TakePhotoCommand.Execute));
@@ -354,7 +366,7 @@ public partial class MessageListViewModel : ConnectionAwareViewModel, IMessageLi
 	{
 		// Recording starts only with microphone permission; when it is refused the user is offered
 		// the settings dialog.
-		if (await Permissions.IsMicrophonePermissionGrantedAsync(canRequestAgain: true, () => base.ViewModelContext.NavigationService.DisplayMessageAlertAsync(Strings.Notification_Permission_Title, Strings.Notification_Permission_Microphone, Strings.Alert_Settings, Strings.Dialog_Ok)))
+		if (await Permissions.IsMicrophonePermissionGrantedAsync(request: true, () => base.ViewModelContext.NavigationService.DisplayMessageAlertAsync(Strings.Notification_Permission_Title, Strings.Notification_Permission_Microphone, Strings.Alert_Settings, Strings.Dialog_Ok)))
 		{
 			base.ViewModelContext.AudioRecorder.StartRecording();
 			IsRecordingAudio = true;
@@ -415,7 +427,7 @@ public partial class MessageListViewModel : ConnectionAwareViewModel, IMessageLi
 
 	private async Task ExecuteSelectAttachmentCommandAsync()
 	{
-		(await base.ViewModelContext.NavigationService.DisplaySingleChoiceDialogAsync(Strings.MessageList_ActionSheetTitleAttachment, addAttachmentSheetItems, canBeNull: true, (ActionSheetItem<IMessageListViewModel> q) => q.Caption))?.Action.Invoke(this);
+		(await base.ViewModelContext.NavigationService.DisplaySingleChoiceDialogAsync(Strings.MessageList_ActionSheetTitleAttachment, addAttachmentSheetItems, showCancelButton: true, (ActionSheetItem<IMessageListViewModel> q) => q.Caption))?.Action.Invoke(this);
 	}
 
 	private async Task ExecuteSelectPhotoFromLibraryCommandAsync()

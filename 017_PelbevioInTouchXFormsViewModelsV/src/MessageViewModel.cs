@@ -9,7 +9,7 @@ using Pelbevio.InTouch.XForms.Utils.Extensions;
 
 namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 {
-    public class MessageViewModel : ViewModelBase, IMessageViewModel
+    public class MessageViewModel : ViewModelBase, IMessageViewModel, IAttachmentAwareViewModel
     {
         private IMessage message;
         private string text;

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
 using Pelbevio.Mobile.Common.Logger;
 using Pelbevio.Mobile.Contracts.Logger;
-using Xamarin.CommunityToolkit.Helpers;
+using Xamarin.Forms;
 namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 {
     /// <summary>
@@ -21,7 +21,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         /// Subscribers are held weakly, so a subscribed page is not kept alive by this object. The
         /// same event name must be used for add, remove and raise.
         /// </summary>
-        private readonly DelegateWeakEventManager delegateWeakEventManager = new DelegateWeakEventManager();
+        private readonly WeakEventManager delegateWeakEventManager = new WeakEventManager();
 
         private bool isEnabled = true;
 
@@ -45,10 +45,17 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         public event PropertyChangedEventHandler PropertyChanged
         {
             #pragma warning disable CA1416
-            add => this.delegateWeakEventManager.AddEventHandler(value, PropertyChangedEventName);
-            remove => this.delegateWeakEventManager.RemoveEventHandler(value, PropertyChangedEventName);
+            add => this.delegateWeakEventManager.AddEventHandler(AsEventHandler(value), PropertyChangedEventName);
+            remove => this.delegateWeakEventManager.RemoveEventHandler(AsEventHandler(value), PropertyChangedEventName);
             #pragma warning restore CA1416
         }
+
+        /// <summary>
+        /// Forms' manager takes EventHandler delegates; the same target and method keep the
+        /// subscriber held weakly and let remove find it.
+        /// </summary>
+        private static EventHandler<PropertyChangedEventArgs> AsEventHandler(PropertyChangedEventHandler handler) =>
+            (EventHandler<PropertyChangedEventArgs>)Delegate.CreateDelegate(typeof(EventHandler<PropertyChangedEventArgs>), handler.Target, handler.Method);
 
         /// <summary>
         /// Maps a property name to actions run on the main thread after that property's change

@@ -410,8 +410,8 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
             // prompted for nothing.
             if (opened)
             {
-                opened = await Permissions.IsStoragePermissionGrantedAsync(requestIfNotGranted: true,
-                                                                           getSettingsDialogTask: () => this.ViewModelContext
+                opened = await Permissions.IsStoragePermissionGrantedAsync(request: true,
+                                                                           rationale: () => this.ViewModelContext
                                                                                                      .NavigationService
                                                                                                      .DisplayMessageAlertAsync(Strings.Notification_Permission_Title,
                                                                                                                                 Strings.Notification_Permission_Storage,

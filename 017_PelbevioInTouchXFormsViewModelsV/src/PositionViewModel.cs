@@ -11,6 +11,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
     using Pelbevio.InTouch.XForms.AppResources.Properties;
     using Pelbevio.InTouch.XForms.Contracts.Interfaces;
     using Pelbevio.InTouch.XForms.Utils.Extensions;
+    using Pelbevio.InTouch.XForms.Utils.Input;
     using Pelbevio.InTouch.XForms.Utils.Interfaces;
     using Pelbevio.InTouch.XForms.Utils.Utilities.Dictionary;
     using Pelbevio.InTouch.XForms.ViewModels.Customs;
@@ -47,7 +48,8 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         /// <summary>
         /// Initializes a new instance of the <see cref="PositionViewModel" /> class.
         /// </summary>
-        public PositionViewModel()
+        public PositionViewModel(IViewModelContext viewModelContext)
+            : base(viewModelContext)
         {
             // The collections are created once and are never replaced. Later refreshes update them
             // in place so that bindings stay attached.
@@ -73,11 +75,13 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                 async () => await ExecuteOpenChecklistCommandAsync(),
                 () => OpenChecklistInSeparateDialog);
 
+            this.ViewModelContext.ScanningStateChanged += OnScanningStateChanged;
+
             // This keeps OptionalSsccViewActive in line with the preference when it changes while
             // the item is shown.
             this.ViewModelContext.MessageBus.Subscribe(
                 this.ViewModelContext.MessageBus,
-                MessageIds.OptionalSsccViewUnloadingChanged,
+                InTouch.Contracts.InTouchMessages.OptionalSsccViewUnloadingChanged,
                 this.OnOptionalSsccViewUnloadingChanged);
         }
 
@@ -706,7 +710,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 
                 currentChecklistViewModel = await this.ViewModelContext.ViewModelFactory.CreateViewModelAsync<IChecklistViewModel>(
                     data: default,
-                    setChildBinding: true);
+                    autoUpdate: true);
                 // The tuple passes (position, show inline, open in dialog). It reads
                 // OpenChecklistInSeparateDialog, so the Position setter must have run first.
                 await currentChecklistViewModel.UpdateAsync((
@@ -769,8 +773,8 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
             var action = await this.ViewModelContext.NavigationService.DisplaySingleChoiceDialogAsync(
                 Strings.Edit_Position_Functions,
                 actions,
-                closeAction: true,
-                selector: a => a.Caption);
+                showCancelButton: true,
+                converterFunction: a => a.Caption);
 
             // The result is null when the dialog is closed without a choice, and then nothing
             // happens.

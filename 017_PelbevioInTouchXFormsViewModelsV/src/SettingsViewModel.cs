@@ -285,7 +285,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                     Strings.Menu_DriverLogout,
                     Strings.Menu_DriverLogoutConfimation))
             {
-                await ViewModelContext.LogOnProcess.LogOutAsync(LogOutType.Driver);
+                await ViewModelContext.LogOnProcess.LogOutAsync(LogOutType.Driver, System.Threading.CancellationToken.None);
                 await ViewModelContext.NavigationService.VehicleLoginAsync();
             }
         }

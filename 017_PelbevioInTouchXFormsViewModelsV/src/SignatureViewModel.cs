@@ -24,7 +24,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
     /// </summary>
     /// <seealso cref="Pelbevio.InTouch.XForms.ViewModels.ViewModels.ViewModelBase" />
     /// <seealso cref="Pelbevio.InTouch.XForms.Contracts.Interfaces.ISignatureViewModel" />
-    public class SignatureViewModel : ViewModelBase, ISignatureViewModel
+    public class SignatureViewModel : ViewModelBase, ISignatureViewModel, ISketchPadAwareViewModel
     {
         /// <summary>
         /// The task source
@@ -235,7 +235,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                 // sketch.
                 await Delete();
                 // The temp file is disposed only after the attachment has been created from it.
-                using (var file = ViewModelContext.AttachmentsFactory.CreateTempFile(await SketchPad.GetImageAsync(null, SKEncodedImageFormat.Jpeg, true),
+                using (var file = ViewModelContext.AttachmentsFactory.CreateTempFile(await SketchPad.GetImageAsync(),
                            ".jpg"))
                     await ViewModelContext.AttachmentsFactory.CreateStationAttachmentAsync(station, FileType.Sketch, file);
                 await Back(true);

@@ -216,7 +216,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
             // old status on screen.
             await this.ViewModelContext.TourDataRepository.SetScanningCodeAsync(this.Sscc, config, this.Sscc.Master);
 
-            this.StatusType = config.ScanType;
+            this.StatusType = (StatusType)config.ScanType;
             this.Status = statusCode;
         }
 

@@ -29,7 +29,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 	/// </summary>
 	/// <seealso cref="Pelbevio.InTouch.XForms.ViewModels.ViewModels.ConnectionAwareViewModel" />
 	/// <seealso cref="Pelbevio.InTouch.XForms.Contracts.Interfaces.IStopDetailsViewModel" />
-	public class StopDetailsViewModel : ConnectionAwareViewModel, IStopDetailsViewModel
+	public class StopDetailsViewModel : ConnectionAwareViewModel, IStopDetailsViewModel, IAttachmentAwareViewModel
 	{
 		private IStation station;
 		private string address;
@@ -1073,7 +1073,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 			}
 			else
 			{
-				await this.ViewModelContext.TourDataRepository.SetStationStatusAsync(Station, StationStatus.ProblemReported, message);
+				await this.ViewModelContext.TourDataRepository.SetStationStatusAsync(Station, StationStatus.ProblemReported, message, false, false);
 			}
 
 			if (problemMessage?.SetTourStopIncomplete == true)
@@ -1188,7 +1188,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 			// ReSharper disable once InvertIf
 			if (selectedApp != null)
 			{
-				selectedApp.OpenNavigationApplication(navigationTarget, null, NavigationMode.Driving);
+				selectedApp.OpenNavigationApplication(navigationTarget, null, Contracts.Enums.NavigationMode.Driving);
 			}
 		}
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
-using Pelbevio.InTouch.XForms.Contracts.Extensions;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
 using Xamarin.Forms;
@@ -195,7 +194,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 
             return source.GetResource(
                 tintColor: GetGroupTintColor(currentStop),
-                type: ImageResourceType.Svg);
+                imageResourceType: ImageResourceType.Svg);
         }
 
         private ImageSource GetStatusImageSource(IStation currentStop)
@@ -235,7 +234,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 
             return source.GetResource(
                 tintColor: GetStatusTintColor(currentStop),
-                type: ImageResourceType.Svg);
+                imageResourceType: ImageResourceType.Svg);
         }
     }
 }

@@ -7,14 +7,12 @@ using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
-using Pelbevio.InTouch.XForms.Utils.Commands;
+using Pelbevio.InTouch.XForms.Utils.Input;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
 using Pelbevio.Mobile.Common;
 using Pelbevio.Mobile.Contracts;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Utils.Interfaces;
-using Pelbevio.InTouch.XForms.Utils.Logging;
-using Pelbevio.InTouch.XForms.Utils.Validators;
 using Pelbevio.InTouch.XForms.ViewModels.Customs;
 using Xamarin.Essentials;
 
@@ -41,6 +39,23 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         private string editModeToolbarItemText;
         private bool showFinishedStation;
         private IStopDetailsViewModel activeStopViewModel;
+
+        public TourDetailsViewModel(IViewModelContext viewModelContext)
+            : base(viewModelContext)
+        {
+            Stops = new SmartObservableCollection<IStopListElementViewModel>();
+            Stops.OrderChanged += OnOrderChanged;
+
+            TourRejectAcceptCommand = new CustomCommand(ExecuteTourRejectAcceptCommandAsync);
+            TourResetCommand = new CustomCommand(ExecuteTourResetCommandAsync);
+            TourStartEndCommand = new CustomCommand(ExecuteTourStartEndCommandAsync);
+            EditingCommand = new CustomCommand(ExecuteEditingCommand, CanExecuteEditingCommand);
+            ToggleFinishedStationsCommand = new CustomCommand(ExecuteToggleFinishedStationsCommandAsync, CanExecuteToggleFinishedStationsCommand);
+            ConfirmEditCommand = new CustomCommand(ExecuteConfirmEditCommandAsync, CanExecuteConfirmEditCommand);
+            CancelEditCommand = new CustomCommand(ExecuteCancelEditCommand, CanExecuteCancelEditCommand);
+
+            ViewModelContext.ScanningStateChanged += OnScanningStateChanged;
+        }
 
         #region Public Properties
 
@@ -692,6 +707,15 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 
         private bool CanExecuteConfirmEditCommand() => EditMode;
 
+        /// <summary>
+        /// Puts the stops back in the order they had before editing.
+        /// </summary>
+        private void ExecuteCancelEditCommand()
+        {
+            Stops?.UndoAll();
+            EditMode = false;
+        }
+
         private bool CanExecuteCancelEditCommand() => EditMode;
 
         private async Task StartTour()
@@ -733,6 +757,11 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         }
 
         private Task SetTourStatusAsync(TourStatus status) => ViewModelContext.TourDataRepository.SetTourStatusAsync(Tour, status);
+
+        /// <summary>
+        /// A stop was dragged; the move stays in the list's history until the edit is confirmed or cancelled.
+        /// </summary>
+        private void OnOrderChanged(object sender, OrderChangedEventArgs e) => Log.Debug($"Stop moved from {e.OldIndex} to {e.NewIndex}");
 
         private void OnScanningStateChanged(object sender, ValueEventArgs<ScanningStates> args) => Title = ViewModelContext.BarcodeCollector.CheckScanningState(ScanningStates.SSCC) ? Strings.StationDetail_AddSscc_Title : Strings.StationList_Label;
 

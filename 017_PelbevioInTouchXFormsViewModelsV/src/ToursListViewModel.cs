@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Pelbevio.InTouch.Contracts.DataAccess;
-using Pelbevio.InTouch.Contracts.Device.Logging;
-using Pelbevio.InTouch.Contracts.Services;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.InTouch.XForms.Contracts;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
@@ -13,6 +11,7 @@ using Pelbevio.InTouch.XForms.Utils.Input;
 
 namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 {
+    using Utils = Pelbevio.InTouch.XForms.Utils;
     /// <summary>
     /// The data context-holding model for the page containing the tour list.
     /// </summary>

@@ -1,17 +1,13 @@
 using System;
-using Pelbevio.InTouch.Contracts.Device.Logging;
 using Pelbevio.InTouch.Contracts.Presentation;
-using Pelbevio.InTouch.Contracts.Validation;
-using Pelbevio.InTouch.DataAccess.Authentication;
 using Pelbevio.InTouch.InTouchService.Contracts;
-using Pelbevio.InTouch.Mobile.Infrastructure.Extensions;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
 using Pelbevio.Mobile.Common;
-using Pelbevio.Mobile.Common.Presentation;
 
 namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 {
+    using Utils = Pelbevio.InTouch.XForms.Utils;
     /// <summary>
     /// The data context-holding model for the vehicle login, also inheriting login funcionality.
     /// </summary>
@@ -168,7 +164,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
             ViewModelContext.LogOnDataStorage.DriverIdentification = DriverLogin;
             ViewModelContext.LogOnDataStorage.VehiclePin = VehiclePin;
 
-            await ViewModelContext.LogOnProcess.LoginAsync(false, (bool)forceLogin);
+            await ViewModelContext.LogOnProcess.LoginAsync(false, (bool)forceLogin, System.Threading.CancellationToken.None);
 
             MarkDriverVehicleLoginCombination();
         }

@@ -1,4 +1,3 @@
-using Pelbevio.InTouch.Contracts.Device.Logging;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Input;
 

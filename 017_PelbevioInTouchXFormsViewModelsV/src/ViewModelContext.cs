@@ -5,6 +5,7 @@ using Pelbevio.Mobile.Contracts;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
+using PositionChangedEventArgs = Pelbevio.Mobile.Contracts.PositionChangedEventArgs;
 
 namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 {

@@ -83,15 +83,16 @@ namespace Pelbevio.InTouch.XForms.Utils.Extensions
 
         /// <summary>
         /// Takes the items on the main thread, unless they equal the content; items that are no
-        /// longer held are disposed when disposeRemoved is set.
+        /// longer held are disposed when disposeRemoved is set. True when the content changed.
         /// </summary>
-        public Task UpdateAsync(IEnumerable<T> items, bool disposeRemoved = true)
+        public Task<bool> UpdateAsync(IEnumerable<T> items, bool disposeRemoved = true)
         {
             var list = items?.ToList() ?? new List<T>();
             return DeviceEx.InvokeOnMainThreadAsync(() =>
             {
                 var removed = this.Except(list).ToList();
-                if (!this.SequenceEqual(list))
+                var changed = !this.SequenceEqual(list);
+                if (changed)
                 {
                     ReplaceSource(list);
                 }
@@ -100,8 +101,15 @@ namespace Pelbevio.InTouch.XForms.Utils.Extensions
                 {
                     removed.OfType<IDisposable>().DisposeSafely();
                 }
+
+                return changed;
             }, true);
         }
+
+        /// <summary>
+        /// Lets bound views read every item again.
+        /// </summary>
+        public void Refresh() => OnCollectionChanged(EventArgsCache.ResetCollectionChanged);
 
         protected override void MoveItem(int oldIndex, int newIndex)
         {

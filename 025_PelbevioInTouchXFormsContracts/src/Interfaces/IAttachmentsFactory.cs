@@ -25,6 +25,7 @@ namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
         Task<IStopDetailsAttachmentViewModel> CreateStationAttachmentAsync(IStation station, FileType type, ICrossMediaFile mediaFile, bool appendCurrentFileName = true);
         Task<IFileEx> CreateStationFileAsync(IStation station, FileType type, ICrossMediaFile mediaFile, IFileEx parent, bool appendCurrentFileName = true);
         Task<IChecklistItemDocumentAttachmentViewModel> CreateChecklistItemAttachmentAsync(IChecklistStorage checklistStorage, IChecklistItem checklistItem, ICrossMediaFile mediaFile);
+        Task<IFileEx> CreateChecklistItemFileAsync(IChecklistStorage checklistStorage, IChecklistItem checklistItem, ICrossMediaFile mediaFile, IFileEx parent);
         Task<IFileEx> CreateEmptyChecklistItemAttachmentAsync(IChecklistStorage checklistStorage, IChecklistItem checklistItem, string extension, bool overwrite);
         Task RemoveAttachmentAsync(IFile file, bool removeParent = false);
     }

@@ -8,5 +8,6 @@ namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
         SmartObservableCollection<IMessageViewModel> Messages { get; }
         bool ScrollToLastMessageRequested { get; set; }
         Task MarkMessagesAsReadAsync();
+        Task AttachFileAsync(ICrossMediaFile mediaFile);
     }
 }

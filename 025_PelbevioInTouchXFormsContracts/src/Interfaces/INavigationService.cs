@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
+using Pelbevio.InTouch.XForms.Utils.Extensions;
 
 namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
 {
@@ -39,5 +40,7 @@ namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
         Task ShowOrderItemDialogAsync(IPosition position);
         Task<bool?> SignatureAsync(IStation station);
         Task<bool> DisplayConfirmationAlertAsync(string title, string message);
+        Task OpenAttachmentAsync(IAttachmentViewModel attachment, SmartObservableCollection<IAttachmentViewModel> attachments);
+        Task ShowPdfDocumentAsync(IAttachmentViewModel model);
     }
 }

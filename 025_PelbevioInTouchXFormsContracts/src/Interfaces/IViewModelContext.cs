@@ -32,6 +32,7 @@ namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
         IThemeUtils ThemeUtils { get; }
         IDevice Device { get; }
         IList<INavigationApplication> AvailableNavigationApps { get; }
+        IThumbnailService ThumbnailService { get; }
         event EventHandler<SynchronizationEventArgs> DataRefreshed;
         event EventHandler<ConnectivityStateChangedEventArgs> ConnectivityStateChanged;
         event EventHandler<GpsStateChangedEventArgs> GpsStateChanged;

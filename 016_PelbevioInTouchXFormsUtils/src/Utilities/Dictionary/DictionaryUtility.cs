@@ -18,7 +18,7 @@ namespace Pelbevio.InTouch.XForms.Utils.Utilities.Dictionary
         /// <param name="defaultValue">The value to return as a default.</param>
         /// <param name="platform">The platform to search for. Using platform dependent value.</param>
         /// <returns>Returns the found value or a default value.</returns>
-        public static T ResolveValueFromDictionary<T>(IDictionary<string, object> dictionary, string key, T defaultValue, string? platform = null)
+        public static T ResolveValueFromDictionary<T>(this IDictionary<string, object> dictionary, string key, T defaultValue, string? platform = null)
         {
             try
             {
