@@ -13,6 +13,7 @@ using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Drawing;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
+using Pelbevio.InTouch.XForms.Utils.Input;
 using Pelbevio.InTouch.XForms.Utils.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Utilities.Dictionary;
 using Pelbevio.Mobile.Common;
@@ -49,6 +50,30 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         private object selectedTool = null;
 
         #endregion
+
+        public ChecklistItemSketchViewModel(IViewModelContext viewModelContext)
+            : base(viewModelContext)
+        {
+            SetBrushCommand = new CustomCommand<Brush>(ExecuteSetBrushCommand, CanExecuteSetBrushCommand);
+            SetLinePatternCommand = new CustomCommand<LinePattern>(ExecuteSetLinePatternCommand, CanExecuteSetLinePatternCommand);
+            ToggleColorPickerCommand = new CustomCommand(ExecuteToggleColorPickerCommand, CanExecuteToggleColorPickerCommand);
+            ShowSizePickerCommand = new CustomCommand<Brush>(ExecuteShowSizePickerCommand, CanExecuteShowSizePickerCommand);
+            StrokeCommand = new CustomCommand(ExecuteStrokeCommand, CanExecuteStrokeCommand);
+            ToggleSettingsChooserCommand = new CustomCommand(ExecuteToggleSettingsChooserCommand, CanExecuteToggleSettingsChooserCommand);
+            SetColorCommand = new CustomCommand<Color>(ExecuteSetColorCommand, CanExecuteSetColorCommand);
+            UndoCommand = new CustomCommand(ExecuteUndoCommand);
+            RedoCommand = new CustomCommand(ExecuteRedoCommand);
+            PrevCommand = new CustomCommand(ExecutePrevCommand);
+            NextCommand = new CustomCommand(ExecuteNextCommand);
+            RemovePageCommand = new CustomCommand(ExecuteRemovePageCommand);
+            AddPageCommand = new CustomCommand(ExecuteAddPageCommand);
+            ToggleStampPickerCommand = new CustomCommand(ExecuteToggleStampPickerCommand, CanExecuteToggleStampPickerCommand);
+            SetStampCommand = new CustomCommand<IChecklistItemStampViewModel>(ExecuteSetStampCommand, CanExecuteSetStampCommand);
+
+            // The tools can be used only while drawing is enabled.
+            PropertyChangedFunctions.Add(nameof(SignatureEnabled), new[] { SetBrushCommand, SetLinePatternCommand, ToggleColorPickerCommand, ShowSizePickerCommand, StrokeCommand, ToggleSettingsChooserCommand, SetColorCommand, ToggleStampPickerCommand, SetStampCommand }
+                .Select(command => (Action)command.ChangeCanExecute).ToList());
+        }
 
         #region Public Properties
 

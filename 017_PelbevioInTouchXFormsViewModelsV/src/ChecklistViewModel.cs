@@ -13,6 +13,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
     using Pelbevio.InTouch.XForms.Contracts.Enums;
     using Pelbevio.InTouch.XForms.Contracts.Interfaces;
     using Pelbevio.InTouch.XForms.Utils.Extensions;
+    using Pelbevio.InTouch.XForms.Utils.Input;
     using Pelbevio.InTouch.XForms.Utils.Interfaces;
     using Pelbevio.InTouch.XForms.Utils.Utilities.Dictionary;
     using Pelbevio.InTouch.XForms.Utils.VcfParser;
@@ -38,6 +39,25 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         private ChecklistState currentState;
         private bool readyForScan;
         private bool preventSave;
+
+        public ChecklistViewModel(IViewModelContext viewModelContext)
+            : base(viewModelContext)
+        {
+            this.saveLocker = new SemaphoreSlim(1);
+            this.parser = new VcfParser();
+            this.checklistItemIdMapping = new Dictionary<string, IChecklistItemViewModel>();
+            this.ChecklistItemViewModels = new SmartObservableCollection<IChecklistItemViewModel>();
+            this.ActionSheetItems = new List<ActionSheetItem<IChecklist>>();
+            this.readyForScan = true;
+
+            this.DoneCommand = new CustomCommand(this.ExecuteDoneCommandAsync);
+            this.AbortCommand = new CustomCommand(this.ExecuteAbortCommandAsync);
+            this.DeleteChangesCommand = new CustomCommand(this.ExecuteDeleteChangesCommandAsync);
+            this.DeleteCommand = new CustomCommand(this.ExecuteDeleteCommandAsync);
+            this.ResetCommand = new CustomCommand(() => this.ExecuteResetCommandAsync());
+            this.ShowScanningCommand = new CustomCommand(this.ExecuteShowScanningCommandAsync);
+            this.SaveCommand = new CustomCommand(this.ExecuteSaveCommandAsync);
+        }
 
         /// <summary>
         /// Gets the viewmodels for the single checklist items.

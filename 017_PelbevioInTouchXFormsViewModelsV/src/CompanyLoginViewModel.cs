@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Pelbevio.InTouch.XForms.Utils.Input;
 using System.Threading.Tasks;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.XForms.Contracts.Enums;
@@ -25,6 +27,18 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         /// Field for <see cref="CompanyPin"/>
         /// </summary>
         private int companyPin;
+
+        public CompanyLoginViewModel(IViewModelContext viewModelContext)
+            : base(viewModelContext)
+        {
+            this.CompanyLoginCommand = new CustomCommand(this.ExecuteCompanyLoginCommandAsync, this.CanExecuteCompanyLoginCommand);
+
+            // The login button follows the entered values and the running verification.
+            foreach (var property in new[] { nameof(this.CompanyLogin), nameof(this.CompanyPin), nameof(this.IsVerificationRunning) })
+            {
+                this.PropertyChangedFunctions.Add(property, new List<Action> { this.CompanyLoginCommand.ChangeCanExecute });
+            }
+        }
 
         /// <summary>
         /// Gets or sets CompanyLogin - the company login

@@ -11,6 +11,7 @@ using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
+using Pelbevio.InTouch.XForms.Utils.Input;
 using Pelbevio.InTouch.XForms.Utils.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Permission;
 using Pelbevio.InTouch.XForms.ViewModels.Customs;
@@ -38,6 +39,41 @@ public partial class MessageListViewModel : ConnectionAwareViewModel, IMessageLi
 	private bool isReadyToTypeMessage;
 
 	private IList<string> messageTemplates;
+
+	public MessageListViewModel(IViewModelContext viewModelContext)
+		: base(viewModelContext)
+	{
+		Title = Strings.Menu_Messages;
+		// The message field grows up to five lines before it scrolls.
+		MaxLines = 5;
+		addAttachmentSheetItems = new List<ActionSheetItem<IMessageListViewModel>>();
+		Messages = new SmartObservableCollection<IMessageViewModel>();
+		AttachmentsToSend = new SmartObservableCollection<IAttachmentViewModel>();
+		AttachmentsToSend.CollectionChanged += OnAttachmentsToSendCollectionChanged;
+
+		RefreshCommand = new CustomCommand(ExecuteRefreshCommandAsync);
+		SendMessageCommand = new CustomCommand(ExecuteSendMessageCommandAsync);
+		SelectAttachmentCommand = new CustomCommand(ExecuteSelectAttachmentCommandAsync);
+		SelectTemplateCommand = new CustomCommand(ExecuteSelectTemplateCommandAsync, CanExecuteSelectTemplateCommand);
+		StartRecordingAudioCommand = new CustomCommand(ExecuteStartRecordingAudioCommandAsync, CanExecuteStartRecordingAudioCommand);
+		CancelRecordingAudioCommand = new CustomCommand(ExecuteCancelRecordingAudioCommand, CanExecuteCancelRecordingAudioCommand);
+		LockRecordingAudioCommand = new CustomCommand(ExecuteLockRecordingAudioCommand, CanExecuteLockRecordingAudioCommand);
+		FocusCommand = new CustomCommand<bool>(ExecuteFocusCommand);
+		TakePhotoCommand = new CustomCommand(ExecuteTakePhotoCommandAsync);
+		SelectPhotoFromLibraryCommand = new CustomCommand(ExecuteSelectPhotoFromLibraryCommandAsync);
+		ScanDocumentCommand = new CustomCommand(ExecuteScanDocumentCommandAsync);
+		SelectDocumentFromDeviceCommand = new CustomCommand(ExecuteSelectDocumentFromDeviceCommandAsync);
+
+		// The send modes and the can-execute checks follow the text, the recording and the templates.
+		PropertyChangedUpstreamDownStream.Add(nameof(MessageText), new List<string> { nameof(SendTextMessageEnabled), nameof(SendAudioMessageEnabled) });
+		PropertyChangedUpstreamDownStream.Add(nameof(AudioRecordingOnLock), new List<string> { nameof(SendTextMessageEnabled), nameof(SendAudioMessageEnabled) });
+		PropertyChangedFunctions.Add(nameof(MessageText), new List<Action> { StartRecordingAudioCommand.ChangeCanExecute });
+		PropertyChangedFunctions.Add(nameof(IsRecordingAudio), new List<Action> { CancelRecordingAudioCommand.ChangeCanExecute, LockRecordingAudioCommand.ChangeCanExecute });
+		PropertyChangedFunctions.Add(nameof(MessageTemplates), new List<Action> { SelectTemplateCommand.ChangeCanExecute });
+
+		Init();
+		BuildAddAttachmentSheetItems();
+	}
 
 	public bool IsRefreshing
 	{

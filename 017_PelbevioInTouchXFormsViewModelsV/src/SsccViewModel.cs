@@ -12,6 +12,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
     using Pelbevio.InTouch.XForms.Contracts.Interfaces;
     using Pelbevio.InTouch.XForms.Utils;
     using Pelbevio.InTouch.XForms.Utils.Extensions;
+    using Pelbevio.InTouch.XForms.Utils.Input;
     using Pelbevio.InTouch.XForms.Utils.Interfaces;
     using Pelbevio.InTouch.XForms.ViewModels.Customs;
 
@@ -48,6 +49,14 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         private bool hasContextMenu;
 
         private IEnumerable<string> ssccLines;
+
+        public SsccViewModel(IViewModelContext viewModelContext)
+            : base(viewModelContext)
+        {
+            this.OpenSsccOptionsCommand = new CustomCommand(this.ExecuteOpenSsccOptionsCommandAsync);
+            this.SetSsccStatusCommand = new CustomCommand<string>(this.ExecuteSetSsccStatusCommandAsync);
+            this.RemoveSsccCodeCommand = new CustomCommand(this.ExecuteRemoveSsccCodeCommandAsync);
+        }
 
         public ICustomCommand OpenSsccOptionsCommand { get; }
 

@@ -16,6 +16,7 @@ using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Enums;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
+using Pelbevio.InTouch.XForms.Utils.Input;
 using Pelbevio.InTouch.XForms.Utils.Interfaces;
 using Pelbevio.Mobile.Common;
 using Pelbevio.Mobile.Contracts;
@@ -60,6 +61,45 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 		private bool isRefreshing;
 		private string[] tourStopLines;
 		private bool isClassicContactVisible;
+
+		public StopDetailsViewModel(IViewModelContext viewModelContext)
+			: base(viewModelContext)
+		{
+			AssociatedStations = new SmartObservableCollection<IStationAddressViewModel>();
+			Attachments = new SmartObservableCollection<IAttachmentViewModel>();
+			PositionsViewModels = new SmartObservableCollection<IPositionViewModel>();
+
+			StopChangeStatusCommand = new CustomCommand(ExecuteStopChangeStatusCommandAsync);
+			StopSelectStatusCommand = new CustomCommand(ExecuteStopSelectStatusCommandAsync, CanChangeState);
+			ShowOptionalSsccCommand = new CustomCommand(ShowOptionalSSCCPage, CanShowShowOptionalSsccCommand);
+			HideOptionalSsccCommand = new CustomCommand(HideOptionalSSCCPage, CanHideOptionalSsccCommand);
+			StopResetCommand = new CustomCommand(ExecuteStopResetCommandAsync, CanStopReset);
+			StopProblemCommand = new CustomCommand(ExecuteStopProblemCommandAsync, CanStopProblem);
+			AttachDocumentCommand = new CustomCommand(ExecuteAttachDocumentCommandAsync, CanAttachDocument);
+			ScanDocumentCommand = new CustomCommand(ExecuteScanDocumentCommandAsync, CanScanDocument);
+			OpenExternalNavigationCommand = new CustomCommand<INavigationTarget>(ExecuteOpenExternalNavigationCommandAsync, CanOpenNavigation);
+			CallContactCommand = new CustomCommand(ExecuteCallContactCommandAsync, CanCall);
+			AddOversDoneCommand = new CustomCommand(ExecuteAddSsccDoneCommand, () => CanAddOversDone() && CheckScanning());
+			SetManuallyLoadingUnitReturn = new CustomCommand(ExecuteSetManuallyLoadingUnitReturnAsync, CanManually);
+			TakePictureCommand = new CustomCommand(ExecuteTakePictureCommandAsync, CanTakePicture);
+			PickPictureCommand = new CustomCommand(ExecutePickPictureCommandAsync, CanPickPicture);
+			OpenChecklistCommand = new CustomCommand(ExecuteOpenChecklistCommandAsync, CanOpenChecklist);
+			OpenSignatureCommand = new CustomCommand(ExecuteOpenSignatureCommandAsync, CanOpenSignature);
+			AddPositionCommand = new CustomCommand(ExecuteAddPostionCommandAsync, CanPostionItems);
+			RefreshCommand = new CustomCommand(ExecuteRefreshCommandAsync);
+
+			// Whether each command can run follows the stop shown and its state.
+			var commands = new[] { StopChangeStatusCommand, StopSelectStatusCommand, ShowOptionalSsccCommand, HideOptionalSsccCommand, StopResetCommand, StopProblemCommand, AttachDocumentCommand, ScanDocumentCommand, OpenExternalNavigationCommand, CallContactCommand, AddOversDoneCommand, SetManuallyLoadingUnitReturn, TakePictureCommand, PickPictureCommand, OpenChecklistCommand, OpenSignatureCommand, AddPositionCommand };
+			foreach (var property in new[] { nameof(Station), nameof(StopCanChangeStatus), nameof(HasStrictStatusOrder), nameof(OptionalSsccViewActive), nameof(IsFinished) })
+			{
+				PropertyChangedFunctions.Add(property, commands.Select(command => (Action)command.ChangeCanExecute).ToList());
+			}
+
+			AssociatedStations.CollectionChanged += OnAssociatedStationsCollectionChanged;
+			this.SubscribeAttachmentsEvents();
+			this.ViewModelContext.ScanningStateChanged += OnScanningStateChanged;
+			this.ViewModelContext.MessageBus.Subscribe(this.ViewModelContext.MessageBus, "RefreshAttachments", OnRefreshAttachments);
+		}
 
 		public ICustomCommand StopChangeStatusCommand { get; }
 

@@ -23,6 +23,18 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 
         #endregion
 
+        public VehicleLoginViewModel(IViewModelContext viewModelContext)
+            : base(viewModelContext)
+        {
+            VehicleLoginCommand = new Utils.Input.CustomCommand(ExecuteLoginVehicleCommandAsync, CanExecuteLoginVehicleCommand);
+
+            // The login button follows the entered values and the running verification.
+            foreach (var property in new[] { nameof(VehicleLogin), nameof(DriverLogin), nameof(VehiclePin), nameof(IsVerificationRunning) })
+            {
+                PropertyChangedFunctions.Add(property, new System.Collections.Generic.List<Action> { VehicleLoginCommand.ChangeCanExecute });
+            }
+        }
+
         #region Properties
         /// <summary>
         /// The currently set vehicle login ID.
