@@ -120,10 +120,10 @@ namespace InTouch.Tests.Data
 
         public T Resolve<T>() => SoloDependencyProvider.MainScope.Resolve<T>();
 
-        /// <summary>The session of T1/D100 as the server replacement hands it out, read as the app reads it.</summary>
-        public static IVehicleSession SeedSession()
+        /// <summary>The session of T1/D100 as the server replacement hands it out (from seed.json or the given seed), read as the app reads it.</summary>
+        public static IVehicleSession SeedSession(string seedPath = null)
         {
-            var state = new ServerState(Path.Combine(AppContext.BaseDirectory, "seed.json"), string.Empty);
+            var state = new ServerState(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json"), string.Empty);
             var id = state.Login(new InTouchLoginDto { CompanyId = 4711, CompanyPin = 1234, VehicleLogin = "T1", VehiclePin = 1111, DriverLogin = "D100", SimId = "test-device" });
             var zipped = new GZipStream(new MemoryStream(state.GetSession(state.Sessions[id], "http://127.0.0.1/api/v1")), CompressionMode.Decompress);
             using var reader = new JsonTextReader(new StreamReader(zipped));
