@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using Pelbevio.InTouch.XForms.Contracts.Enums;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
-using Pelbevio.InTouch.XForms.ViewModels.ViewModels;
 
 namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 {

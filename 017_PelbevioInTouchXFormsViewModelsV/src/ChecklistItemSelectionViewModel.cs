@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
-using Pelbevio.InTouch.XForms.ViewModels.ViewModels;
 
 namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 {

@@ -13,7 +13,6 @@ using Pelbevio.InTouch.XForms.Utils.Extensions;
 using Pelbevio.InTouch.XForms.Utils.Input;
 using Pelbevio.InTouch.XForms.Utils.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Views;
-using Pelbevio.InTouch.XForms.ViewModels.ViewModels;
 using Pelbevio.InTouch.XForms.ViewModels.Utils;
 using Pelbevio.Mobile.Common;
 

@@ -15,7 +15,6 @@ using Pelbevio.InTouch.XForms.Utils.Input;
 using Pelbevio.InTouch.XForms.Utils.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Permission;
 using Pelbevio.InTouch.XForms.ViewModels.Customs;
-using Pelbevio.InTouch.XForms.ViewModels.ViewModels;
 using Xamarin.Forms;
 
 namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels;
