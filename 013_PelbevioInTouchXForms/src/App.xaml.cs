@@ -14,28 +14,25 @@ using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 
 using Pelbevio.InTouch.Contracts.Business;
-using Pelbevio.InTouch.Contracts.Business.Data;
 using Pelbevio.InTouch.DataAccess.Communication;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.ViewModels;
-using Pelbevio.InTouch.XForms.ViewModels.Rows;
 using Pelbevio.InTouch.XForms.Views;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
 using Pelbevio.InTouch.XForms.Utils.Utilities.Platform;
 using Pelbevio.Mobile.Common;
+using Pelbevio.Mobile.Common.Logger;
 using Pelbevio.Mobile.Common.Utils;
 using Pelbevio.Mobile.Contracts;
 using Pelbevio.Mobile.Contracts.Logger;
 using Pelbevio.InTouch.Contracts.Presentation;
 
 using Xamarin.Forms;
-using Pelbevio.InTouch.InTouchService.Contracts.To;
 using Xamarin.Forms.Xaml;
 using Pelbevio.InTouch.XForms.IoC;
 using Sharpnado.Tabs;
 using Sharpnado.Shades;
-using Pelbevio.InTouch.Contracts.Scanner;
 using Pelbevio.InTouch.XForms.Utils;
 using Pelbevio.InTouch.InTouchService.Contracts;
 
@@ -56,7 +53,7 @@ namespace Pelbevio.InTouch.XForms
         private readonly IGps gps;
         private readonly IThumbnailService thumbnailService;
 
-		private static readonly ILog log = LoggerFactory.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+		private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 		/// <summary>
 		/// Cast to -1 so the first call to Navigate compares against a value that no named state is
 		/// expected to hold, letting NeedsNavigation see a change on the first navigation.

@@ -11,7 +11,6 @@ using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
-using Pelbevio.InTouch.XForms.Contracts.Dependencies;
 using Pelbevio.InTouch.XForms.Contracts.Enums;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Dependencies;
@@ -24,7 +23,6 @@ using Pelbevio.Mobile.Common.Utils;
 using Pelbevio.Mobile.Contracts;
 using Pelbevio.Mobile.Contracts.Logger;
 using Xamarin.Essentials;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 
 using Path = System.IO.Path;

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 
 namespace Pelbevio.InTouch.XForms.Themes
 {
-    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Themes\\LightTheme.xaml")]
     [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class LightTheme : ResourceDictionary
     {

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pelbevio.InTouch.XForms.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DocumentScanningPage : ContentPage
     {
         /// <summary>

@@ -68,11 +68,12 @@ namespace Pelbevio.InTouch.XForms.Views
 
             PageService.Inject(
                 this,
-                onAppearing: this.UpdateOnAppearing,
-                onDisappearing: this.UpdateOnDisappearing,
-                onBindingContextPropertyChanged: this.UpdateOnBindingContextPropertyChanged);
+                updateOnAppearing: this.UpdateOnAppearing,
+                updateOnDisappearing: this.UpdateOnDisappearing,
+                updateOnBindingContextPropertyChanged: this.UpdateOnBindingContextPropertyChanged);
 
             this.CreateCommands();
+            this.FilterItems.ItemTemplate = this.LoadDataTemplate();
         }
 
         #region Properties

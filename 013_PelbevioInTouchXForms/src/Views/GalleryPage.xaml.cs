@@ -14,7 +14,7 @@ namespace Pelbevio.InTouch.XForms.Views
         {
             InitializeComponent();
 
-            this.Inject(appearingAction: UpdateOnAppearing, disappearingAction: UpdateOnDisappearing);
+            PageService.Inject(this, updateOnAppearing: UpdateOnAppearing, updateOnDisappearing: UpdateOnDisappearing);
         }
 
         private void UpdateOnAppearing()

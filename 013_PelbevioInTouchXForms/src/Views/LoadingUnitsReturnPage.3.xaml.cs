@@ -12,7 +12,6 @@ namespace Pelbevio.InTouch.XForms.Views
     using Xamarin.Forms.Xaml;
     
     [XamlFilePath("Views\\LoadingUnitsReturnPage.xaml")]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LoadingUnitsReturnPage : Xamarin.Forms.ContentPage
     {
         [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pelbevio.InTouch.XForms.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LoadingUnitsReturnPage : ContentPage
     {
         private DataTemplate CreateLoadingUnitTemplate()

@@ -23,7 +23,7 @@ namespace Pelbevio.InTouch.XForms.Views
         {
             InitializeComponent();
 
-            PageService.Inject(this, bindingContextChanged: UpdateOnBindingContextChanged, propertyChanged: UpdateOnBindingContextPropertyChanged);
+            PageService.Inject(this, updateOnBindingContextChanged: UpdateOnBindingContextChanged, updateOnBindingContextPropertyChanged: UpdateOnBindingContextPropertyChanged);
 
             BindingContext = viewModel;
 

@@ -5,19 +5,19 @@ using Pelbevio.InTouch.XForms.AppResources;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Effects.Touch;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
-using Pelbevio.InTouch.XForms.ViewModels.Messaging;
 using Pelbevio.InTouch.XForms.Views.Customs;
 using Pelbevio.InTouch.XForms.Views.Effects.Touch;
 using Pelbevio.InTouch.XForms.Views.Service;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using UserInputFeedbackSender = Pelbevio.InTouch.XForms.Views.Service.UserInputFeedbackSender;
 
 namespace Pelbevio.InTouch.XForms.Views
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public sealed partial class MessagesPage : ContentPage, IDisposable
 	{
+		private static Pelbevio.Mobile.Contracts.Logger.ILog Log { get; } = Pelbevio.Mobile.Common.Logger.LogManager.GetLogger(typeof(MessagesPage));
+
 		private readonly RecordingAudioTouchRecognizer recordingAudioTouchRecognizer;
 		private bool InternalScrollToLastMessageRequested { get; set; }
 
@@ -25,19 +25,7 @@ namespace Pelbevio.InTouch.XForms.Views
 		{
 			InitializeComponent();
 
-			PageService.Inject(
-					this,
-					navigationService:null,
-					userCommunicationService:null,
-					loggingService:null,
-					userSettings:null,
-					asyncOperationAdapter: null,
-					 UpdateOnBindingContextPropertyChanged,
-					 userInputFeedbackSender: null,
-					 taskBuilder: null,
-					userInteractionService: null,
-					 webViewService: null,
-					 settingsService: null);
+			PageService.Inject(this, updateOnBindingContextPropertyChanged: UpdateOnBindingContextPropertyChanged);
 
 			// The recognizer raises RecordingStarted; recording begins only through that handler,
 			// which runs the start command and then Start.
@@ -76,7 +64,7 @@ namespace Pelbevio.InTouch.XForms.Views
 						{
 							if (lastMessage != null)
 							{
-                                Chat.ScrollTo(lastMessage, position: ScrollToPosition.End, animate: true);
+                                Chat.ScrollTo(lastMessage, position: ScrollToPosition.End, animated: true);
 							}
 						}
 						finally

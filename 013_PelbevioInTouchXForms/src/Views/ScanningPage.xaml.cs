@@ -58,10 +58,11 @@ namespace Pelbevio.InTouch.XForms.Views
         public ScanningPage()
         {
             this.Initialize();
-            this.Inject(
-                onAppearing: this.UpdateOnAppearing,
-                onDisappearing: this.UpdateOnDisappearing,
-                onDeviceOrientationChanged: this.UpdateOnDeviceOrientationChanged);
+            PageService.Inject(
+                this,
+                updateOnAppearing: this.UpdateOnAppearing,
+                updateOnDisappearing: this.UpdateOnDisappearing,
+                updateOnDeviceOrientationChanged: this.UpdateOnDeviceOrientationChanged);
         }
 
         protected override bool OnBackButtonPressed()

@@ -7,14 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Pelbevio.InTouch.XForms.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SettingsPage : ContentPage
 	{
-		public SettingsPage()
-		{
-			InitializeComponent();
-		}
-
 		/// <summary>
 		/// Overridden only to call the base; parent-change handling comes entirely from
 		/// ContentPage.

@@ -19,7 +19,7 @@ namespace Pelbevio.InTouch.XForms.Views
         {
             InitializeComponent();
             // Runs after InitializeComponent so SketchPad is already set.
-            PageService.Inject(this, onBindingContextChanged: UpdateOnBindingContextChanged);
+            PageService.Inject(this, updateOnBindingContextChanged: UpdateOnBindingContextChanged);
 		}
         /// <summary>
 		/// Implements the <see cref="Page.OnBackButtonPressed()"/> override.

@@ -17,8 +17,8 @@ namespace Pelbevio.InTouch.XForms.Views
         public StopsPage()
         {
             InitializeComponent();
-            this.Inject(updatePageOnAppearingAction: UpdateOnAppearing,
-                        updatePageOnDeviceOrientationChangedAction: UpdateOnDeviceOrientationChanged);
+            PageService.Inject(this, updateOnAppearing: UpdateOnAppearing,
+                        updateOnDeviceOrientationChanged: UpdateOnDeviceOrientationChanged);
         }
 
         private async void UpdateOnAppearing()

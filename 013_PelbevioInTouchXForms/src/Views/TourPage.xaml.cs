@@ -16,9 +16,9 @@ namespace Pelbevio.InTouch.XForms.Views
 
             // All three page events funnel into the same layout update.
             Service.PageService.Inject(this,
-                onAppearingCallback: UpdateOnAppearing,
-                onBindingContextChangedCallback: UpdateOnBindingContextChanged,
-                onDeviceOrientationChanged: UpdateOnDeviceOrientationChanged);
+                updateOnAppearing: UpdateOnAppearing,
+                updateOnBindingContextChanged: UpdateOnBindingContextChanged,
+                updateOnDeviceOrientationChanged: UpdateOnDeviceOrientationChanged);
         }
 
         private void UpdateOnAppearing()

@@ -1,15 +1,9 @@
 using System.Collections.Generic;
 using FFImageLoading.Forms;
 using FFImageLoading.Svg.Forms;
-using Pelbevio.Mobile.Common.Logging;
-using Pelbevio.Mobile.Common.Logging.Data.Log;
-using Pelbevio.Mobile.Contracts.Localization;
-using Pelbevio.InTouch.DataAccess.Container;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Models;
-using Pelbevio.InTouch.XForms.Services;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
-using Pelbevio.InTouch.XForms.ViewModels;
 using Pelbevio.InTouch.XForms.Views.Customs;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -20,7 +14,6 @@ namespace Pelbevio.InTouch.XForms.Views
     /// EN: The TourView class.
     /// DE: Die Klasse TourView.
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TourView : ContentView
     {
         /// <summary>

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pelbevio.InTouch.XForms.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TourView : ContentView
     {
         private sealed class StopCellTemplate

@@ -1,6 +1,6 @@
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
-using Xamarin.CommunityToolkit.Extensions;
+using Pelbevio.InTouch.XForms.Views.Selectors;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -12,6 +12,13 @@ namespace Pelbevio.InTouch.XForms.Views
         public TourView()
         {
             this.InitializeComponent();
+            // Stops can be dragged (edit mode on Android) or only tapped; the footer ends the tour.
+            this.TourPageStopList.ItemTemplate = new DraggableDataTemplateSelector
+            {
+                DraggableTemplate = this.CreateStopListElementTemplate(),
+                NonDraggableTemplate = new DataTemplate(new StopCellTemplate(this).LoadDataTemplate),
+            };
+            this.TourPageStopList.FooterTemplate = this.tourEndFooterTemplate;
         }
 
         private void StopSelected(object sender, SelectedItemChangedEventArgs e)

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pelbevio.InTouch.XForms.Views.Checklist
 {
-	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views\\Checklist\\ChecklistItemBooleanView.xaml")]
 	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	public partial class ChecklistItemBooleanView : StackLayout
 	{

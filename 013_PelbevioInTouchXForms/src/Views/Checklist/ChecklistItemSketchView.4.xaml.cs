@@ -2,17 +2,13 @@ using Autofac;
 
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Drawing;
-using Pelbevio.InTouch.XForms.ViewModels.Common;
-using Pelbevio.InTouch.XForms.ViewModels.Interfaces;
 using Pelbevio.InTouch.XForms.Views.Customs;
 
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Pelbevio.InTouch.XForms.Views.Checklist
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ChecklistItemSketchView : StackLayout
 	{
 		#region Attributes
@@ -20,10 +16,6 @@ namespace Pelbevio.InTouch.XForms.Views.Checklist
 
 		#region Constructors
 
-		public ChecklistItemSketchView()
-		{
-			InitializeComponent();
-		}
 
 		#endregion
 

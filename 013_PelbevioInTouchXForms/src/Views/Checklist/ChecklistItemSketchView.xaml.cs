@@ -10,6 +10,7 @@ namespace Pelbevio.InTouch.XForms.Views.Checklist
         public ChecklistItemSketchView()
         {
             this.InitializeComponent();
+            BindableLayout.SetItemTemplate(this.Stamps, this.CreateStampTemplate());
         }
 
         protected override void OnBindingContextChanged()

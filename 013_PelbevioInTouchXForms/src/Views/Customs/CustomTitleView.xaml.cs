@@ -457,7 +457,7 @@ namespace Pelbevio.InTouch.XForms.Views.Customs
         /// CanExecuteChanged handler is removed; OnToolbarItemPropertyChanged then subscribes to
         /// the new command.
         /// </summary>
-        private void OnToolbarItemPropertyChanging(object? sender, PropertyChangingEventArgs changingEventArgs)
+        private void OnToolbarItemPropertyChanging(object? sender, Xamarin.Forms.PropertyChangingEventArgs changingEventArgs)
         {
             switch (changingEventArgs.PropertyName)
             {

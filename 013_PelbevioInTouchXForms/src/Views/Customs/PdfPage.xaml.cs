@@ -23,9 +23,10 @@ namespace Pelbevio.InTouch.XForms.Views.Customs
         {
             this.InitializeComponent();
 
-            this.Inject(
-                bindingContextChanged: this.UpdateOnBindingContextChanged,
-                deviceOrientationChanged: this.UpdateOnDeviceOrientationChanged);
+            PageService.Inject(
+                this,
+                updateOnBindingContextChanged: this.UpdateOnBindingContextChanged,
+                updateOnDeviceOrientationChanged: this.UpdateOnDeviceOrientationChanged);
         }
 
         public Task SetEditingEnabledAsync(bool enabled)

@@ -7,7 +7,6 @@ namespace Pelbevio.InTouch.XForms.Views.Stop
     /// <summary>
     /// View for displaying list of positions for stop
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StopItemPositionsView : StackLayout
     {
         /// <summary>

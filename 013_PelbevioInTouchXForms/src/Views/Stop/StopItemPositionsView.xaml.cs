@@ -13,6 +13,11 @@ namespace Pelbevio.InTouch.XForms.Views.Stop
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class StopItemPositionsView : StackLayout
 	{
+		public StopItemPositionsView()
+		{
+			this.InitializeComponent();
+		}
+
 		/// <summary>
 		/// Builds the panel in code; the SSCC template loaders receive parentValues, so SsccCodes
 		/// and SsccOverCodes must be assigned before their templates.
