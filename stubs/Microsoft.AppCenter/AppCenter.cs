@@ -56,7 +56,13 @@ namespace Microsoft.AppCenter.Crashes
         {
             Exception = exception;
             Id = Guid.NewGuid().ToString();
+            AppStartTime = System.Diagnostics.Process.GetCurrentProcess().StartTime;
+            AppErrorTime = DateTimeOffset.Now;
         }
+
+        public DateTimeOffset AppStartTime { get; }
+
+        public DateTimeOffset AppErrorTime { get; }
 
         public string Id { get; }
 

@@ -394,7 +394,7 @@ namespace Pelbevio.InTouch.XForms.Models
 			}
 			else if (documentCategories?.Any() == true)
 			{
-				return (await navigationService.DisplaySingleChoiceDialogAsync(Document_Category_Title, documentCategories, true, a => a.Designation))?.DocumentCategoryId
+				return (await navigationService.DisplaySingleChoiceDialogAsync(Strings.Document_Category_Title, documentCategories, true, a => a.Designation))?.DocumentCategoryId
 					?? throw new InvalidOperationException();
 			}
 			// No configuration or no matching assignment yields null, meaning the file is created

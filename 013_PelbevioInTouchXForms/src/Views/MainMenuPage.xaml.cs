@@ -149,7 +149,7 @@ namespace Pelbevio.InTouch.XForms.Views
             // compute LastPage and current page
             if (CurrentPage == ScanningPage)
             {
-                _ = (BindingContext as IMainMenuViewModel)?.ShowScanningTab();
+                (BindingContext as IMainMenuViewModel)?.ShowScanningTab();
 
                 if (LastPage != null)
                 {
@@ -166,7 +166,7 @@ namespace Pelbevio.InTouch.XForms.Views
                     // not awaited.
                     _ = DeviceEx.InvokeOnMainThreadAsync(() =>
                     {
-                        _ = (MessagesPage?.CurrentPage as MessagesPage)?.ScrollToEnd();
+                        (MessagesPage?.CurrentPage as MessagesPage)?.ScrollToEnd();
                         _ = (MessagesPage?.CurrentPage?.BindingContext as IMessageListViewModel)?.MarkMessagesAsReadAsync();
                     });
                 }

@@ -10,5 +10,8 @@ namespace Pelbevio.InTouch.XForms.Utils.Enums
         LandscapeRight,
         Portrait,
         PortraitUpsideDown,
+        Landscape = LandscapeLeft,
+        FlippedLandscape = LandscapeRight,
+        LandscapeFlipped = LandscapeRight,
     }
 }

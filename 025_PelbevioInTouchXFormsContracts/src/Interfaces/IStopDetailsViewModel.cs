@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
+using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
@@ -48,5 +50,6 @@ namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
         ICustomCommand ScanDocumentCommand { get; }
         ICustomCommand StopProblemCommand { get; }
         ICustomCommand StopResetCommand { get; }
+        Task TrySetStatusAsync(StationStatus status);
     }
 }

@@ -84,8 +84,8 @@ namespace Pelbevio.InTouch.XForms.Views.Checklist
 
             // This runs on every size allocation, so a rotation or resize re-applies the layout;
             // any non-phone idiom always gets the split width.
-            if (this.DeviceOrientationService.CurrentOrientation == Orientation.Landscape
-                || this.DeviceOrientationService.CurrentOrientation == Orientation.LandscapeFlipped
+            if (this.DeviceOrientationService.CurrentOrientation == Utils.Enums.Orientation.Landscape
+                || this.DeviceOrientationService.CurrentOrientation == Utils.Enums.Orientation.LandscapeFlipped
                 || Device.Idiom != TargetIdiom.Phone)
             {
                 // For example, an allocated width of 800 gives each side a WidthRequest of 400.

@@ -1,5 +1,5 @@
-using System.Windows.Input;
 using Pelbevio.InTouch.XForms.Contracts.Enums;
+using Pelbevio.InTouch.XForms.Utils.Interfaces;
 using Xamarin.Forms;
 
 namespace Pelbevio.InTouch.XForms.Views.Customs
@@ -12,7 +12,7 @@ namespace Pelbevio.InTouch.XForms.Views.Customs
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(CustomToolbarItem));
         public static readonly BindableProperty ImageSourceProperty = BindableProperty.Create(nameof(ImageSource), typeof(ImageSource), typeof(CustomToolbarItem));
-        public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(CustomToolbarItem));
+        public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICustomCommand), typeof(CustomToolbarItem));
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(CustomToolbarItem));
         public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(CustomToolbarItem), true);
         public static readonly BindableProperty OrderProperty = BindableProperty.Create(nameof(Order), typeof(ToolbarItemOrder), typeof(CustomToolbarItem), ToolbarItemOrder.Default);
@@ -24,7 +24,7 @@ namespace Pelbevio.InTouch.XForms.Views.Customs
 
         public ImageSource ImageSource { get => (ImageSource)GetValue(ImageSourceProperty); set => SetValue(ImageSourceProperty, value); }
 
-        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
+        public ICustomCommand Command { get => (ICustomCommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
 
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
 
