@@ -1,5 +1,4 @@
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
-using Pelbevio.InTouch.XForms.ViewModels.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
