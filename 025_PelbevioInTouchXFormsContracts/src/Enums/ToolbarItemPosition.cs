@@ -6,5 +6,7 @@ namespace Pelbevio.InTouch.XForms.Contracts.Enums
         Left,
         Middle,
         Right,
+        Primary = Left,
+        Secondary = Right,
     }
 }
