@@ -11,10 +11,10 @@ using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Extensions;
+using Pelbevio.InTouch.XForms.Utils.Input;
 using Pelbevio.InTouch.XForms.Utils.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Permission;
 using Pelbevio.InTouch.XForms.ViewModels.Customs;
-using Pelbevio.InTouch.XForms.ViewModels.ViewModels.Base;
 using Xamarin.Forms;
 
 namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels;
@@ -38,6 +38,41 @@ public partial class MessageListViewModel : ConnectionAwareViewModel, IMessageLi
 	private bool isReadyToTypeMessage;
 
 	private IList<string> messageTemplates;
+
+	public MessageListViewModel(IViewModelContext viewModelContext)
+		: base(viewModelContext)
+	{
+		Title = Strings.Menu_Messages;
+		// The message field grows up to five lines before it scrolls.
+		MaxLines = 5;
+		addAttachmentSheetItems = new List<ActionSheetItem<IMessageListViewModel>>();
+		Messages = new SmartObservableCollection<IMessageViewModel>();
+		AttachmentsToSend = new SmartObservableCollection<IAttachmentViewModel>();
+		AttachmentsToSend.CollectionChanged += OnAttachmentsToSendCollectionChanged;
+
+		RefreshCommand = new CustomCommand(ExecuteRefreshCommandAsync);
+		SendMessageCommand = new CustomCommand(ExecuteSendMessageCommandAsync);
+		SelectAttachmentCommand = new CustomCommand(ExecuteSelectAttachmentCommandAsync);
+		SelectTemplateCommand = new CustomCommand(ExecuteSelectTemplateCommandAsync, CanExecuteSelectTemplateCommand);
+		StartRecordingAudioCommand = new CustomCommand(ExecuteStartRecordingAudioCommandAsync, CanExecuteStartRecordingAudioCommand);
+		CancelRecordingAudioCommand = new CustomCommand(ExecuteCancelRecordingAudioCommand, CanExecuteCancelRecordingAudioCommand);
+		LockRecordingAudioCommand = new CustomCommand(ExecuteLockRecordingAudioCommand, CanExecuteLockRecordingAudioCommand);
+		FocusCommand = new CustomCommand<bool>(ExecuteFocusCommand);
+		TakePhotoCommand = new CustomCommand(ExecuteTakePhotoCommandAsync);
+		SelectPhotoFromLibraryCommand = new CustomCommand(ExecuteSelectPhotoFromLibraryCommandAsync);
+		ScanDocumentCommand = new CustomCommand(ExecuteScanDocumentCommandAsync);
+		SelectDocumentFromDeviceCommand = new CustomCommand(ExecuteSelectDocumentFromDeviceCommandAsync);
+
+		// The send modes and the can-execute checks follow the text, the recording and the templates.
+		PropertyChangedUpstreamDownStream.Add(nameof(MessageText), new List<string> { nameof(SendTextMessageEnabled), nameof(SendAudioMessageEnabled) });
+		PropertyChangedUpstreamDownStream.Add(nameof(AudioRecordingOnLock), new List<string> { nameof(SendTextMessageEnabled), nameof(SendAudioMessageEnabled) });
+		PropertyChangedFunctions.Add(nameof(MessageText), new List<Action> { StartRecordingAudioCommand.ChangeCanExecute });
+		PropertyChangedFunctions.Add(nameof(IsRecordingAudio), new List<Action> { CancelRecordingAudioCommand.ChangeCanExecute, LockRecordingAudioCommand.ChangeCanExecute });
+		PropertyChangedFunctions.Add(nameof(MessageTemplates), new List<Action> { SelectTemplateCommand.ChangeCanExecute });
+
+		Init();
+		BuildAddAttachmentSheetItems();
+	}
 
 	public bool IsRefreshing
 	{
@@ -311,6 +346,18 @@ public partial class MessageListViewModel : ConnectionAwareViewModel, IMessageLi
 		IsRefreshing = base.ViewModelContext.ConfigurationProvider.Configuration == null;
 	}
 
+	/// <summary>
+	/// Received messages that arrived on the device count as read once the list shows them.
+	/// </summary>
+	public async Task MarkMessagesAsReadAsync()
+	{
+		List<IMessage> unread = Messages.Select(m => m?.Message).Where(m => m != null && !m.FromVehicle && m.Status == InTouchService.Contracts.MessageStatus.Arrived).ToList();
+		if (unread.Count > 0)
+		{
+			await base.ViewModelContext.MessageDataRepository.MessagesReadAsync(unread);
+		}
+	}
+
 	private void BuildAddAttachmentSheetItems()
 	{
 		addAttachmentSheetItems.Add(new ActionSheetItem<IMessageListViewModel>(Strings.MessageList_ActionSheetItemCamera, (IMessageListViewModel s) => true, TakePhotoCommand.Execute));
@@ -354,7 +401,7 @@ public partial class MessageListViewModel : ConnectionAwareViewModel, IMessageLi
 	{
 		// Recording starts only with microphone permission; when it is refused the user is offered
 		// the settings dialog.
-		if (await Permissions.IsMicrophonePermissionGrantedAsync(canRequestAgain: true, () => base.ViewModelContext.NavigationService.DisplayMessageAlertAsync(Strings.Notification_Permission_Title, Strings.Notification_Permission_Microphone, Strings.Alert_Settings, Strings.Dialog_Ok)))
+		if (await Permissions.IsMicrophonePermissionGrantedAsync(request: true, () => base.ViewModelContext.NavigationService.DisplayMessageAlertAsync(Strings.Notification_Permission_Title, Strings.Notification_Permission_Microphone, Strings.Alert_Settings, Strings.Dialog_Ok)))
 		{
 			base.ViewModelContext.AudioRecorder.StartRecording();
 			IsRecordingAudio = true;
@@ -415,7 +462,7 @@ public partial class MessageListViewModel : ConnectionAwareViewModel, IMessageLi
 
 	private async Task ExecuteSelectAttachmentCommandAsync()
 	{
-		(await base.ViewModelContext.NavigationService.DisplaySingleChoiceDialogAsync(Strings.MessageList_ActionSheetTitleAttachment, addAttachmentSheetItems, canBeNull: true, (ActionSheetItem<IMessageListViewModel> q) => q.Caption))?.Action.Invoke(this);
+		(await base.ViewModelContext.NavigationService.DisplaySingleChoiceDialogAsync(Strings.MessageList_ActionSheetTitleAttachment, addAttachmentSheetItems, showCancelButton: true, (ActionSheetItem<IMessageListViewModel> q) => q.Caption))?.Action.Invoke(this);
 	}
 
 	private async Task ExecuteSelectPhotoFromLibraryCommandAsync()
