@@ -13,6 +13,8 @@ using Xunit;
 
 namespace InTouch.Tests.Start
 {
+    using static Ui;
+
     public class LoginTests
     {
         // The start as the README runs it, against the server replacement: the user types the company id and PIN, then
@@ -23,38 +25,13 @@ namespace InTouch.Tests.Start
             using var server = InTouchServerHost.Start("http://127.0.0.1:0");
             using var app = new RunningApp(server.Url);
 
-            var company = WaitFor<CompanyLoginPage>(page => true);
-            Type(company, Strings.CompanyLogOn_CompanyIDLabel, "4711");
-            Type(company, Strings.CompanyLogOn_CompanyPinLabel, "1234");
-            Tap(company, Strings.CompanyLogOn_LogonLabel);
-
-            var vehicle = WaitFor<VehicleLoginPage>(page => true);
-            Type(vehicle, Strings.LogOn_DriverNumberLabel, "D100");
-            Type(vehicle, Strings.LogOn_VehicleIDLabel, "T1");
-            Type(vehicle, Strings.LogOn_DriverPinLabel, "1111");
-            Tap(vehicle, Strings.LogOn_LogonLabel);
+            LogIn();
 
             var expected = server.State.Companies.Single(c => c.CompanyId == 4711).Vehicles.Single(v => v.Login == "T1").Tours.Select(t => t.Id).OrderBy(id => id).ToList();
             var tours = WaitFor<ToursListPage>(page => ShownTours(page).Count == expected.Count);
             Assert.True(AndroidHost.Invoke(() => tours.Parent?.Parent is MainMenuPage), "The tour list is a tab (in its navigation page) of the main menu.");
             Assert.Equal(expected, AndroidHost.Invoke(() => ShownTours(tours).Select(t => t.Tour.Id).OrderBy(id => id).ToList()));
         }
-
-        private static T WaitFor<T>(Func<T, bool> ready) where T : Page
-        {
-            T shown = null;
-            RunningApp.WaitUntil(() => (shown = AppStart.CurrentPage() as T) != null && ready(shown), typeof(T).Name + " not shown");
-            return shown;
-        }
-
-        private static IEnumerable<Element> Descendants(Element element) =>
-            ((IElementController)element).LogicalChildren.SelectMany(child => Descendants(child).Prepend(child));
-
-        private static void Type(Page page, string placeholder, string text) =>
-            AndroidHost.Invoke(() => Descendants(page).OfType<Entry>().Single(e => e.Placeholder == placeholder).Text = text);
-
-        private static void Tap(Page page, string label) =>
-            AndroidHost.Invoke(() => ((IButtonController)Descendants(page).OfType<Button>().Single(b => b.Text == label && b.IsVisible)).SendClicked());
 
         private static List<IToursListElementViewModel> ShownTours(Page page) =>
             ((IEnumerable)Descendants(page).OfType<CollectionView>().Single().ItemsSource)?.Cast<IToursListElementViewModel>().ToList() ?? new List<IToursListElementViewModel>();
