@@ -50,6 +50,8 @@ namespace Android.Content
 
         public virtual void SendBroadcast(Intent intent) => ActivityManager.SendBroadcast(intent);
 
+        public virtual void SendStickyBroadcast(Intent intent) => ActivityManager.SendStickyBroadcast(intent);
+
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => ActivityManager.RegisterReceiver(this, receiver, filter);
 
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, ActivityFlags flags) => ActivityManager.RegisterReceiver(this, receiver, filter);
@@ -166,6 +168,7 @@ namespace Android.Content
         public const string ActionBatteryChanged = "android.intent.action.BATTERY_CHANGED";
         public const string ActionBootCompleted = "android.intent.action.BOOT_COMPLETED";
         public const string ActionChooser = "android.intent.action.CHOOSER";
+        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionView = "android.intent.action.VIEW";
@@ -173,6 +176,7 @@ namespace Android.Content
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
+        public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
         public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraTitle = "android.intent.extra.TITLE";
@@ -451,7 +455,8 @@ namespace Android.Content.Res
     /// <summary>The app's resources: the values the host holds (AndroidHost.ResourceValues).</summary>
     public class Resources : Java.Lang.Object
     {
-        internal static readonly Resources System = new Resources();
+        /// <summary>The system's resources (the display metrics), also there before the app runs.</summary>
+        public static Resources System { get; } = new Resources();
 
         internal Theme AppTheme { get; } = new Theme();
 

@@ -279,7 +279,17 @@ namespace Android.App
             launcher = activities.Select(a => a.Type).FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>().MainLauncher);
             var appType = types.FirstOrDefault(t => typeof(Application).IsAssignableFrom(t) && t.IsDefined(typeof(ApplicationAttribute), false)) ?? typeof(Application);
             appLabel = appType.GetCustomAttribute<ApplicationAttribute>()?.Label ?? AndroidHost.PackageName;
-            Install("com.android.settings", "Settings", new IntentFilter(Android.Provider.Settings.ActionSettings), new IntentFilter(Android.Provider.Settings.ActionLocationSourceSettings));
+            IntentFilter Settings(string action, string scheme = null)
+            {
+                var filter = new IntentFilter(action);
+                filter.AddCategory(Intent.CategoryDefault);
+                if (scheme != null)
+                    filter.AddDataScheme(scheme);
+                return filter;
+            }
+
+            Install("com.android.settings", "Settings", Settings(Android.Provider.Settings.ActionSettings), Settings(Android.Provider.Settings.ActionLocationSourceSettings),
+                Settings(Android.Provider.Settings.ActionApplicationDetailsSettings, "package"));
             var app = (Application)Create(appType);
             Application.Context = app;
             app.OnCreate();
@@ -294,6 +304,11 @@ namespace Android.App
             Apps.Clear();
             lock (Receivers)
                 Receivers.Clear();
+            lock (Sticky)
+            {
+                Sticky.Clear();
+                Sticky.AddRange(DefaultSticky());
+            }
         }
 
         internal static void Install(string packageName, string label, params IntentFilter[] filters)
@@ -604,11 +619,26 @@ namespace Android.App
 
         // ---- broadcasts
 
-        /// <summary>The system's sticky broadcasts: the battery is full and on battery power.</summary>
-        private static readonly Intent[] Sticky =
+        /// <summary>The system's sticky broadcasts, at first: the battery is full and on battery power.</summary>
+        private static readonly List<Intent> Sticky = new List<Intent>(DefaultSticky());
+
+        private static Intent[] DefaultSticky() => new[]
         {
-            new Intent(Intent.ActionBatteryChanged).PutExtra(Android.OS.BatteryManager.ExtraLevel, 100).PutExtra(Android.OS.BatteryManager.ExtraScale, 100).PutExtra(Android.OS.BatteryManager.ExtraPlugged, 0),
+            new Intent(Intent.ActionBatteryChanged).PutExtra(Android.OS.BatteryManager.ExtraLevel, 100).PutExtra(Android.OS.BatteryManager.ExtraScale, 100).PutExtra(Android.OS.BatteryManager.ExtraPlugged, 0)
+                .PutExtra(Android.OS.BatteryManager.ExtraStatus, (int)Android.OS.BatteryStatus.Discharging),
         };
+
+        /// <summary>Replaces the sticky broadcast of the intent's action (as the system does for the battery) and sends it.</summary>
+        internal static void SendStickyBroadcast(Intent intent)
+        {
+            lock (Sticky)
+            {
+                Sticky.RemoveAll(i => i.Action == intent.Action);
+                Sticky.Add(new Intent(intent));
+            }
+
+            SendBroadcast(intent);
+        }
 
         /// <summary>Registers the receiver (none: only asks) and returns the sticky broadcast the filter matches.</summary>
         internal static Intent RegisterReceiver(Context context, BroadcastReceiver receiver, IntentFilter filter)
@@ -619,7 +649,8 @@ namespace Android.App
                     Receivers.Add((context, receiver, filter));
             }
 
-            return Sticky.FirstOrDefault(i => filter.Matches(i, false)) is Intent sticky ? new Intent(sticky) : null;
+            lock (Sticky)
+                return Sticky.FirstOrDefault(i => filter.Matches(i, false)) is Intent sticky ? new Intent(sticky) : null;
         }
 
         internal static void UnregisterReceiver(BroadcastReceiver receiver)

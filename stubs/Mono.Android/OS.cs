@@ -92,6 +92,16 @@ namespace Android.OS
         public const string ExtraLevel = "level";
         public const string ExtraPlugged = "plugged";
         public const string ExtraScale = "scale";
+        public const string ExtraStatus = "status";
+    }
+
+    public enum BatteryStatus
+    {
+        Unknown = 1,
+        Charging = 2,
+        Discharging = 3,
+        NotCharging = 4,
+        Full = 5,
     }
 
     [Flags]
@@ -189,6 +199,7 @@ namespace Android.Provider
 {
     public static class Settings
     {
+        public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
         public const string ActionSettings = "android.settings.SETTINGS";
         public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
     }

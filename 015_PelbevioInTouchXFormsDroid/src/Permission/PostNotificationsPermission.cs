@@ -11,8 +11,7 @@ namespace Pelbevio.InTouch.XForms.Droid.Permission
     {
         public static PostNotificationsPermission Instance { get; } = new ();
 
-        // An override in Essentials' Android build; the reference build used here has no such member to override.
-        public (string androidPermission, bool isRuntime)[] RequiredPermissions
+        public override (string androidPermission, bool isRuntime)[] RequiredPermissions
         {
             get
             {

@@ -3,6 +3,8 @@ using System.Threading;
 using Android.App;
 using Android.Content;
 using Android.Locations;
+using Android.OS;
+using Android.Views;
 using Autofac;
 using InTouchStart;
 using Pelbevio.Mobile.Common;
@@ -33,6 +35,25 @@ namespace InTouch.Tests.Start
             Assert.Null(gps.Position);
             Assert.False(gps.IsEnabled);
         }
+
+        // The screen stays on while the device charges: the system's battery broadcast reaches the app through Essentials'
+        // Battery, and the running activity's window keeps the screen on until the device is unplugged.
+        [Fact]
+        public void ScreenIsKeptOnWhileCharging()
+        {
+            using var app = new RunningApp(AppStart.DefaultServerUrl);
+
+            Battery(BatteryStatus.Charging, plugged: 1);
+            RunningApp.WaitUntil(() => KeepsScreenOn(), "the screen may go off while charging");
+
+            Battery(BatteryStatus.Discharging, plugged: 0);
+            RunningApp.WaitUntil(() => !KeepsScreenOn(), "the screen is kept on on battery");
+        }
+
+        private static void Battery(BatteryStatus status, int plugged) => Application.Context.SendStickyBroadcast(
+            new Intent(Intent.ActionBatteryChanged).PutExtra(BatteryManager.ExtraStatus, (int)status).PutExtra(BatteryManager.ExtraPlugged, plugged).PutExtra(BatteryManager.ExtraLevel, 80).PutExtra(BatteryManager.ExtraScale, 100));
+
+        private static bool KeepsScreenOn() => AndroidHost.ResumedActivity?.Window.Attributes.Flags.HasFlag(WindowManagerFlags.KeepScreenOn) == true;
 
         // A timer's alarm goes as Android sends it: the alarm manager's broadcast reaches the AlarmReceiver, which
         // wakes the service, and the service hands it to the alarm provider, which runs the timer.
