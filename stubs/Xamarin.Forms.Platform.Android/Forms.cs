@@ -30,6 +30,8 @@ namespace Xamarin.Forms
     {
         private static readonly HttpClient Http = new HttpClient();
 
+        private static readonly System.Reflection.MethodInfo RegisterDependency = typeof(DependencyService).GetMethods().Single(m => m.Name == nameof(DependencyService.Register) && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
+
         public static bool IsInitialized { get; private set; }
 
         [Obsolete("Context is obsolete; use a local context instead.")]
@@ -47,11 +49,13 @@ namespace Xamarin.Forms
                 Color.SetAccent(Color.FromHex("#FF2196F3"));
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             Ticker.SetDefault(new ImmediateTicker());
+            // On a device the app's assemblies are all loaded when it calls Init, once a process; here one process
+            // may start several apps, so each Init registers the renderers and dependencies of what is loaded now.
+            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
+            foreach (var dependency in AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetCustomAttributesData()).Where(a => a.AttributeType == typeof(DependencyAttribute)))
+                RegisterDependency.MakeGenericMethod((Type)dependency.ConstructorArguments[0].Value).Invoke(null, null);
             if (!IsInitialized)
-            {
-                Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
                 PlatformDialogs.Subscribe();
-            }
 
             IsInitialized = true;
         }

@@ -25,7 +25,7 @@ namespace InTouch.Tests.Start
             while (!AndroidHost.Invoke(done))
             {
                 if (DateTime.UtcNow > end)
-                    throw new TimeoutException(what, AndroidHost.Crash);
+                    throw new TimeoutException($"{what} (shown: {AppStart.CurrentPage()?.GetType().Name})", AndroidHost.Crash);
                 Thread.Sleep(50);
             }
         }
