@@ -23,5 +23,10 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		Driving = Drive,
 		WorkingWhileDriving = Work,
 		Stopping = Break,
+		// The M4A app's names.
+		Busy = Work,
+		Resting = Break,
+		Stopped = None,
+		Undefined = None,
 	}
 }

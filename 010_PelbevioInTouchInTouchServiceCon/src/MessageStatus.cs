@@ -18,5 +18,11 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		InProgress = 5,
 		Unread = Sent,
 		NotYetReceived = Pending,
+		// The M4A app's names.
+		MessageReceived = Arrived,
+		MessageRead = Read,
+		Send = Pending,
+		MessageShown = 6,
+		MessageAcknowledged,
 	}
 }

@@ -35,5 +35,12 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		Yard = Loading,
 		Pause = Break,
 		Waypoint = ViaPoint,
+		// The M4A app's names.
+		Beladung = Loading,
+		Entladung = Unloading,
+		Start = 30,
+		Destination,
+		Station,
+		TransferPoint,
 	}
 }

@@ -17,5 +17,12 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		Sscc,
 		Message = TextMessage,
 		Item = Order,
+		// The M4A app's checklist storages.
+		Tours = Tour,
+		ChecklistItem = Position,
+		Station = 7,
+		ChecklistGeneral,
+		ChecklistHistory,
+		WorkProgress,
 	}
 }

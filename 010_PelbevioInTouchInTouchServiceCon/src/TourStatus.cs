@@ -49,5 +49,18 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		Damaged = Reset,
 		Arrived = UpdateArrivedUnread,
 		Changed = UpdateArrivedUnread,
+		// The M4A app's names; a tour that reached the device is TourArrived (Downloaded) until accepted.
+		Running = Active,
+		Beendet = Finished,
+		Inaktiv = Inactive,
+		TourArrived = 18,
+		Downloaded = TourArrived,
+		TourClosed,
+		Hidden,
+		OTWToDispatcher,
+		Arrived_open,
+		Arrived_closed,
+		Arrived_wait_Open,
+		Arrived_paused,
 	}
 }

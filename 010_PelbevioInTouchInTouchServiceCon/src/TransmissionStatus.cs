@@ -39,5 +39,20 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		ToDelete = MarkedDelete,
 		Deleted = Delete,
 		Removed = Delete,
+		// The M4A app's names.
+		ToBeUploaded = ToUpload,
+		ToBeDownloaded = ToDownload,
+		ToBeDeleted = MarkedDelete,
+		Sucessfull = Synced,
+		DeletedAtBackend = Delete,
+		ToBeChecked = 12,
+		ToRemove,
+		ReadyToTransmit,
+		Waiting,
+		Failed,
+		Cancelled,
+		NotAvailable,
+		Mandatory,
+		KO,
 	}
 }

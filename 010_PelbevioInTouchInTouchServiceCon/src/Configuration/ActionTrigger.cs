@@ -17,5 +17,16 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		OnWorkStarted = WorkStart,
 		OnWorkFinished = WorkEnd,
 		OnDeparted = Departure,
+		// The M4A app's names (older configuration).
+		NoStatus = None,
+		OnArrive = Arrival,
+		StatusBeginLoadingUnloading = WorkStart,
+		StatusEndLoadingUnloading = WorkEnd,
+		StatusDeparture = Departure,
+		StatusProblemReported,
+		OnConfirm,
+		// A station's Completed status is its departure (StationStatusExtra).
+		OnExecute = Departure,
+		OnFail = StatusProblemReported,
 	}
 }

@@ -140,5 +140,11 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		EntityTable = SubChecklist,
 		Tabgroup = TabGroup,
 		Tab = TabPage,
+		// The M4A app's names (009 ChecklistStorage).
+		Bool = Boolean,
+		Checkbox = Boolean,
+		DateAndTime = DateTime,
+		Label = HintText,
+		File = 24,
 	}
 }

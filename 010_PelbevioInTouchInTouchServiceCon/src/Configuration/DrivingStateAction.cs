@@ -21,5 +21,17 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		Stopping = Pause,
 		WaitingForUserInput = Dialog,
 		OutOfService = Readiness,
+		// The M4A app's names (tour and station configuration).
+		DoNothing = None,
+		DrivingStart = Drive,
+		WorkStart = Work,
+		BreakStart = Pause,
+		End = Readiness,
+		SetDriving = Drive,
+		SetBusy = Work,
+		SetResting = Pause,
+		SetDisabled = Readiness,
+		AskForState = Dialog,
+		Incomplete = 6,
 	}
 }

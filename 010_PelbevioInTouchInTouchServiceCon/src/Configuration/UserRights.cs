@@ -9,5 +9,9 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		Readonly,
 		Hidden,
 		None = Editable,
+		// The M4A app's names: Try lets a change be tried (it may be refused).
+		Clear = Editable,
+		ReadOnly = Readonly,
+		Try,
 	}
 }

@@ -17,6 +17,13 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.DataModel
         DevicePhoneNumber = 5,
         Attachment = 6,
         Count = 7,
-        Barcode = 8
+        Barcode = 8,
+        // The M4A app's names (009 ReportStorage); ImageUnique is an image kept once per report.
+        Date = CurrentDate,
+        Time = CurrentTime,
+        DateTime = CurrentDateTime,
+        PhoneNumber = DevicePhoneNumber,
+        Image = File,
+        ImageUnique = 9,
     }
 }

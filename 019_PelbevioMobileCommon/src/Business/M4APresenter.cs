@@ -106,7 +106,7 @@ namespace Pelbevio.Mobile.Common.Business
         /// A requestCode of -1 is the default when no code is given. The interaction decides what a
         /// given code means.
         /// </summary>
-        protected void StartInteraction(Type type, object parameter, int requestCode = -1)
+        protected void StartInteraction(Type type, object parameter = null, int requestCode = -1)
         {
             this.interaction.StartInteraction(type, parameter, requestCode);
         }

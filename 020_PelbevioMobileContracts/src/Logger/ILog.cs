@@ -6,23 +6,9 @@ namespace Pelbevio.Mobile.Contracts.Logger
     /// Writes log entries of one declaring type through its <see cref="ILogger"/>; each call is dropped
     /// when the logger is not enabled for its level.
     /// </summary>
-    public interface ILog
+    public partial interface ILog
     {
         ILogger Logger { get; }
-
-        void Trace(object message);
-
-        void Trace(object message, Exception exception);
-
-        void TraceFormat(string format, params object[] args);
-
-        void TraceFormat(string format, object arg0);
-
-        void TraceFormat(string format, object arg0, object arg1);
-
-        void TraceFormat(string format, object arg0, object arg1, object arg2);
-
-        void TraceFormat(IFormatProvider provider, string format, params object[] args);
 
         void Debug(object message);
 

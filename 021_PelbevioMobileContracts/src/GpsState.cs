@@ -1,0 +1,24 @@
+namespace Pelbevio.Mobile.Contracts
+{
+    /// <summary>
+    /// State of the M4A GPS as its Android provider (Pelbevio.Mobile.Gps) sets it. The presenters read some
+    /// of these states under other names; those names are aliases of the state they mean.
+    /// </summary>
+    public enum GpsState
+    {
+        Unknown,
+        Fix,
+        NoFix,
+        InvalidHardwareError,
+        SearchingForLocation,
+        SearchingForGpsFix,
+
+        // The provider is switched off.
+        Disabled = InvalidHardwareError,
+
+        // No new position within the lock time: the last one is not confirmed.
+        NotVerified = SearchingForLocation,
+        SignalNotAvailable = SearchingForLocation,
+        Acquiring = SearchingForGpsFix,
+    }
+}
