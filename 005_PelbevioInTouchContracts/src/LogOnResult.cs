@@ -45,5 +45,17 @@ namespace Pelbevio.InTouch.Contracts
         /// The vehicle is already logged-in with a different driver.
         /// </summary>
         DuplicatedVehicleLogin,
+        Ok = Succeeded,
+        Success = Succeeded,
+
+        // The company id and PIN do not match.
+        InvalidPin = BadCompany,
+
+        // No answer of the server (no connection, timeout).
+        Failed = 8,
+        InternetConnectionMissing,
+        LogOnAllowed,
+        CarloNoTrip,
+        CarloMultipleTrips,
     }
 }

@@ -62,6 +62,11 @@ namespace Pelbevio.InTouch.Contracts.Business
         Company,
         Vehicle,
         Application,
-        CompanyVerification
+        CompanyVerification,
+        // The names the menu, the logon screen and the engine ask for.
+        BackToCompany = CompanyVerification,
+        CompletelyLogOut = Vehicle,
+        RemoveCompanyData = Company,
+        DsNotAvailable = Application,
     }
 }

@@ -14,5 +14,10 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         FinishTourMessage,
 
         FinishIncompleteTourMessage,
+        DeclineTour = DeclineTourMessage,
+        ResetTour = ResetTourMessage,
+        FinishTour = FinishTourMessage,
+        FinishTourIncomplete = FinishIncompleteTourMessage,
+        Cancel,
     }
 }

@@ -36,5 +36,13 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         Checklist = 1009,
 
         LoadingUnits = 1010,
+        OpenGallery = Gallery,
+        GalleryPicturePicked = Gallery,
+        TakePicture = Camera,
+        CameraPicturePicked = Camera,
+        SetWeight = Weight,
+        LoadingUnitsReport = LoadingUnits,
+        ShowMessages = 1011,
+        RequestFunctionsMenu = 1012,
     }
 }

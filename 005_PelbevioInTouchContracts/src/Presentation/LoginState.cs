@@ -78,6 +78,41 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         /// <summary>
         /// Vehicle is already logged in on another device.
         /// </summary>
-        DuplicatedVehicleLogin
+        DuplicatedVehicleLogin,
+        // The names the engine, the splash and the logon screen read for the states above.
+        LoggedIn = LogedIn,
+        AuthenticationSuccessful = LogedIn,
+        WaitForFinishWindow = LogedIn,
+        EnterPin = NoLoginData,
+        NonExistingLogin = NoLoginData,
+        CheckCompanyCredentials = CompanyVerificationInProgress,
+        CheckPassword = CompanyVerified,
+        ReadyForVehicleSelection = CompanyVerified,
+        CheckCredentials = LoginInProgress,
+        VehicleSelecting = LoginInProgress,
+        LogInFailed = InvalidData,
+        VehicleSelectionFailed = InvalidData,
+        CommunicationReady = LoginConnectionError,
+        ConnectionFailedWithLocalData = LoginConnectionError,
+        ConnectionWithoutLocalData = CompanyVerificationConnectionError,
+
+        // The session is gone (logged out on the server or the service halted); the stored login is kept.
+        LoggedOut = 15,
+        Inactive = LoggedOut,
+        Error,
+        Started,
+        Successful,
+        DataRequestStarted,
+        DataRequestFailed,
+        SynchronizationStarted,
+        SynchronizationFailed,
+        AuthentificationFailed,
+        LogOnAllowed,
+        NoInternetData,
+        EnterEmail,
+        EnterNewPassword,
+        WaitForFinishWindowGpsAcquired,
+        VehicleNotOnTrip,
+        VehicleOnMultipleTrips,
     }
 }

@@ -24,5 +24,9 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
         ProgressInteraction = 2,
+        // The forms of the logon screen: company verification, vehicle and driver login, waiting.
+        VerificationForm = CompanyInteraction,
+        LoginForm = VehicleInteraction,
+        WaitForResult = ProgressInteraction,
     }
 }

@@ -23,6 +23,14 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         /// <summary>
         /// The local string for logical false.
         /// </summary>
-        LogicalFalseString
+        LogicalFalseString,
+        Loading = LoadingStation,
+        Unloading = UnloadingStation,
+        YES = LogicalTrueString,
+        NO = LogicalFalseString,
+        LoadingDescription,
+        UnloadingDescription,
+        Delivery,
+        Freight,
     }
 }

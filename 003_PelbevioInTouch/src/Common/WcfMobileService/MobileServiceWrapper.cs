@@ -13,7 +13,7 @@ namespace Pelbevio.InTouch.Common.WcfMobileService
     /// Wraps the WCF client's Begin/End pairs in synchronous and Task-based calls. After any
     /// failure it discards the client and builds a new one.
     /// </summary>
-    class MobileServiceWrapper : IMobileServiceEx, Pelbevio.InTouch.InTouchService.Contracts.IMobileService
+    class MobileServiceWrapper : IMobileServiceEx
     {
         private readonly ILog log;
         private readonly TaskFactory taskFactory;
