@@ -33,7 +33,7 @@ namespace Pelbevio.InTouch.Contracts.DataAccess
         /// </summary>
         /// <param name="clear">The clear setting.</param>
         /// <returns>The custom data in string.</returns>
-        string GenerateCustomData(bool clear);
+        string GenerateCustomData(bool clear = false);
 
         /// <summary>
         /// Generates the text messages.

@@ -37,7 +37,7 @@ namespace Pelbevio.InTouch.Contracts.DataAccess
         /// <summary>
         /// The mark flag chooses between flagging the file and removing it outright.
         /// </summary>
-        Task RemoveFileAsync(IFile file, bool mark);
+        Task RemoveFileAsync(IFile file, bool mark = false);
 
         Task UpdateFileAsync(IFile file);
 

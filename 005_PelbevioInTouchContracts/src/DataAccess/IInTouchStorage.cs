@@ -36,7 +36,7 @@ namespace Pelbevio.InTouch.Contracts.DataAccess
         /// </summary>
         /// <param name="key">The key, that references a collection of guids to files.</param>
         /// <returns>Collection of files with given key.</returns>
-        IEnumerable<IFileEx> GetFilesCollection(string key);
+        IEnumerable<IFileEx> GetFilesCollection(string key = null);
 
         /// <summary>
         /// Adds the file to the collection with given key.

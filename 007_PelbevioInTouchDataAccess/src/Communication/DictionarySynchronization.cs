@@ -12,7 +12,7 @@ namespace Pelbevio.InTouch.DataAccess.Communication {
 
         private readonly Func<TElement, object> orderSelector;
 
-        public DictionarySynchronization(Transmit<TElement> communication, IPersistentDictionary<TElement, TKey> dictionary, string tag, Func<TElement, object> orderSelector) {
+        public DictionarySynchronization(Transmit<TElement> communication, IPersistentDictionary<TElement, TKey> dictionary, string tag, Func<TElement, object> orderSelector = null) {
             this.sourceCollection = dictionary;
             this.logTag = tag;
             this.communication = communication;

@@ -22,8 +22,8 @@ namespace Pelbevio.InTouch.DataAccess.Communication
     using Pelbevio.Mobile.Common.Utils;
     using Pelbevio.Mobile.Contracts;
     using Pelbevio.Mobile.Contracts.Logger;
-    using Pelbevio.Mobile.Contracts.Utils;
 
+    using LogOnResult = Pelbevio.InTouch.Contracts.LogOnResult;
     using TourStatus = Pelbevio.InTouch.InTouchService.Contracts.TourStatus;
 
     /// <summary>

@@ -60,6 +60,8 @@ namespace Pelbevio.InTouch.DataAccess.Objects
 		/// </summary>
 		internal void UpdateFiles(IList<IFile> fileList) => files = fileList;
 
+		// Members of the current service contracts that the M4A server does not send.
+		public string AlternativeRestClientUrl { get; set; }
 	}
 
 	public static class CompanyEx

@@ -26,5 +26,8 @@ namespace Pelbevio.InTouch.DataAccess.Objects
 			VehicleSessions = new IVehicleSession[] { vehicleSession };
 			Company = vehicleSession.Vehicle.Company;
 		}
+		// Members of the current service contracts that the M4A server does not send.
+		public string ConfigurationVersion { get; set; }
+		public bool? Inactive { get; set; }
 	}
 }

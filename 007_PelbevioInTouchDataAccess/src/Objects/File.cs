@@ -78,5 +78,12 @@ namespace Pelbevio.InTouch.DataAccess.Objects
 
 			return $"File Guid {Guid} FileName {shortPath} Length {Length} Type {Type} Transmitted {Transmitted} Checksum {Checksum} StationId {StationId} ExternalUrl {ExternalUrl}";
 		}
+		// Members of the current service contracts that the M4A server does not send.
+		public long? DocumentCategoryId { get; set; }
+		public bool IsDisplayable { get; set; }
+		public IFile Parent { get; set; }
+		public int? ParentId { get; set; }
+		public string ProcessedByVersion { get; set; }
+		public IFile Revision { get; set; }
 	}
 }

@@ -402,5 +402,30 @@ namespace Pelbevio.InTouch.DataAccess.Objects
             // ReSharper disable once PossibleNullReferenceException
             return ChecklistDefinitions?.FirstOrDefault(c => (c.Number == number));
         }
+        // Members of the current service contracts that the M4A server does not send.
+        public bool ActivateTour { get; set; }
+        public string[] Articles { get; set; }
+        public bool AttachDocument { get; set; }
+        public bool AutomaticallyDeactiveGpsPositionInStandby { get; set; }
+        public PositionChecklistDisplay ChecklistPositionLoadingDisplayType { get; set; }
+        public PositionChecklistDisplay ChecklistPositionUnloadingDisplayType { get; set; }
+        public bool CreatingPositionsAllowed { get; set; }
+        public bool CreatingSsccOnDeviceAllowed { get; set; }
+        public IInTouchDocumentCategoryAssignment[] DocumentCategoryAssignments { get; set; }
+        public IInTouchLink[] LinksCommon { get; set; }
+        public SignatureMode LoadingUnitReportSignatureModeLoading { get; set; }
+        public SignatureMode LoadingUnitReportSignatureModeUnloading { get; set; }
+        public long LoginChecklistNumber { get; set; }
+        public NavigationAppOption NavigationAppOption { get; set; }
+        public bool OptionalSsccViewUnloading { get; set; }
+        public string[] Packages { get; set; }
+        public IProblemMessage[] ProblemMessagesConfiguration { get; set; }
+        public bool ScanDocument { get; set; }
+        public bool ShowTourTimes { get; set; }
+        public bool SsccConfigurationActive { get; set; }
+        public bool SsccConfigurationLoadingActive { get; set; }
+        public bool SsccConfigurationUnloadingActive { get; set; }
+        public ISccConfiguration[] SsccLoadingConfiguration { get; set; }
+        public ISccConfiguration[] SsccUnloadingConfiguration { get; set; }
     }
 }

@@ -41,5 +41,8 @@ namespace Pelbevio.InTouch.DataAccess.Objects
             // Only Number and Matchcode are shown; a null Matchcode prints as an empty gap.
             return String.Format("Checklist Number {0} Matchcode {1}", Number, Matchcode);
         }
+        // Members of the current service contracts that the M4A server does not send.
+        public Pelbevio.InTouch.InTouchService.Contracts.IntouchChecklistFormatType IntouchChecklistFormat { get; set; }
+        public bool XmlFile { get; set; }
     }
 }

@@ -67,5 +67,22 @@ namespace Pelbevio.InTouch.DataAccess.Objects
                 return ValuesForEnumeration.Where(s => !String.IsNullOrWhiteSpace(s)).Select(s => s.Split(',')[0]).ToArray();
             }
         }
+        // Members of the current service contracts that the M4A server does not send.
+        public CheckListItemAttachmentKinds AttachmentKinds { get; set; }
+        public string BackgroundImage { get; set; }
+        public string BackgroundImageFileGuid { get; set; }
+        public string Condition { get; set; }
+        public string Guid { get; set; }
+        public int MaxAmount { get; set; }
+        public int MinAmount { get; set; }
+        public string ParentItemId { get; set; }
+        public CheckListItemResultFormats ResultFormats { get; set; }
+        public CheckListItemSketchInputTypes SketchInputTypes { get; set; }
+        public CheckListItemSketchPaperTypes SketchPaperTypes { get; set; }
+        public CheckListItemSketchTools SketchTools { get; set; }
+        public string StampColor { get; set; }
+        public string StampSign { get; set; }
+        public long SubChecklist { get; set; }
+        public string ValidationField { get; set; }
     }
 }

@@ -84,11 +84,11 @@ namespace Pelbevio.InTouch.DataAccess.Objects
         /// </summary>
         public IVehicle Sender { get; set; }
 
-        public DateTime Timestamp { get; set; }
+        public DateTimeOffset Timestamp { get; set; }
         /// <summary>
         /// Always null for messages, whatever Timestamp holds.
         /// </summary>
-        public DateTime? CreationTimestamp => null;
+        public DateTime? CreationTimestamp { get => null; set { } }
 
         /// <summary>
         /// Gibt den letzen Indikator an
@@ -115,5 +115,7 @@ namespace Pelbevio.InTouch.DataAccess.Objects
                 AttachedFiles.Add(file);
             }
         }
+        // Members of the current service contracts that the M4A server does not send.
+        public string ProcessedByVersion { get; set; }
     }
 }

@@ -25,5 +25,11 @@ namespace Pelbevio.InTouch.DataAccess.Objects
             Station = station;
             StationId = station.Id;
         }
+        // Members of the current service contracts that the M4A server does not send.
+        public System.Collections.Generic.IEnumerable<ICheckListData> CheckListData { get; set; }
+        public bool? EditAllowed { get; set; }
+        public int Id { get; set; }
+        public Guid? ItemGuid { get; set; }
+        public System.Collections.Generic.IEnumerable<ISscc> SsccCodes { get; set; }
     }
 }

@@ -336,5 +336,10 @@ namespace Pelbevio.InTouch.DataAccess.Objects
             // picked up once this has run.
             return associatedStations;
         }
+        // Members of the current service contracts that the M4A server does not send.
+        public IEnumerable<ICheckListData> CheckListData { get; set; }
+        public bool? PreventNewStatus { get; set; }
+        public bool? PreventScan { get; set; }
+        public IEnumerable<long> TransportOrdersAll { get; set; }
     }
 }

@@ -11,5 +11,7 @@ namespace Pelbevio.InTouch.DataAccess.Objects
         public string TunnelCode { get; set; }
         public string DangerGoodsClass { get; set; }
         public IWaypoint[] Waypoints { get; set; }
+        // Members of the current service contracts that the M4A server does not send.
+        public string[] TourStopLines { get; set; }
     }
 }

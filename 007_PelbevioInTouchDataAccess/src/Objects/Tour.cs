@@ -158,5 +158,8 @@ namespace Pelbevio.InTouch.DataAccess.Objects
                 ((Station)station).UpdateParent(this);
             }
         }
+        // Members of the current service contracts that the M4A server does not send.
+        public IEnumerable<ICheckListData> CheckListData { get; set; }
+        public TourReceiptStatus StatusReceipt { get; set; }
     }
 }

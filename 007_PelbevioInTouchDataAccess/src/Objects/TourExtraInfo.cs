@@ -12,5 +12,8 @@ namespace Pelbevio.InTouch.DataAccess.Objects
         public double? OverallWeight { get; set; }
         public double? Height { get; set; }
         public double? Width { get; set; }
+        // Members of the current service contracts that the M4A server does not send.
+        public string TourCaption { get; set; }
+        public string[] TourLines { get; set; }
     }
 }

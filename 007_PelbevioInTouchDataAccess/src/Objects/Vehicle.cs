@@ -79,6 +79,11 @@ namespace Pelbevio.InTouch.DataAccess.Objects
         {
             return tour.Status != TourStatus.Confirmed && tour.Status != TourStatus.OTWToDispatcher && tour.Status != TourStatus.Rejected;
         }
+        // Members of the current service contracts that the M4A server does not send.
+        public string ConfigurationVersion { get; set; }
+        public bool? Inactive { get; set; }
+        public bool? IsOwnVehicle { get; set; }
+        public IEnumerable<IGenericStatus> StatusToAcknowledge { get; set; }
     }
 
     public static class VehicleEx
