@@ -180,6 +180,18 @@ namespace Pelbevio.InTouch.DataStorage
         }
 
         /// <summary>
+        /// Stores the content read from the stream as a new file named by the caller (its station type).
+        /// </summary>
+        public async Task<IFile> AddNewFileAsync(long tonr, long transportOrder, string stationType, long stationId, FileType fileType, bool pending, System.IO.Stream buffer, Guid? referenceGuid = null, long? positionId = null)
+        {
+            using (var content = new System.IO.MemoryStream())
+            {
+                await buffer.CopyToAsync(content);
+                return await this.AddNewFileAsync(tonr, transportOrder, stationType, stationId, fileType, pending, content.ToArray(), referenceGuid, positionId);
+            }
+        }
+
+        /// <summary>
         /// The add new file.
         /// </summary>
         /// <param name="tonr">

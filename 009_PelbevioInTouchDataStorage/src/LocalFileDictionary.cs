@@ -1,4 +1,5 @@
 using Pelbevio.InTouch.Contracts.ObjectModel;
+using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 
 namespace Pelbevio.InTouch.DataStorage
 {
