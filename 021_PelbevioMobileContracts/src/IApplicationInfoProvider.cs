@@ -10,6 +10,8 @@ namespace Pelbevio.Mobile.Contracts
     {
         string DeviceId { get; }
 
+        string ApplicationVersion { get; }
+
         string CachedApplicationDir { get; }
 
         string PrivateApplicationDir { get; }

@@ -8,8 +8,6 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
   using Pelbevio.InTouch.InTouchService.Contracts;
   using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
   using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
-  using Pelbevio.InTouch.InTouchService.Contracts.Results;
-  using Pelbevio.InTouch.Semantic;
   using Pelbevio.Mobile.Contracts.M4A;
 
   /// <summary>

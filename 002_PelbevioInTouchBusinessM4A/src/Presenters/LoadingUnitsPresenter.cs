@@ -6,7 +6,6 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
   using Pelbevio.InTouch.Contracts.DataAccess;
   using Pelbevio.InTouch.Contracts.Presentation;
   using Pelbevio.InTouch.InTouchService.Contracts;
-  using Pelbevio.InTouch.Semantic;
   using Pelbevio.Mobile.Contracts.M4A;
 
   /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using Pelbevio.InTouch.Business.Presenters;
 using Pelbevio.InTouch.Contracts.Presentation;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;

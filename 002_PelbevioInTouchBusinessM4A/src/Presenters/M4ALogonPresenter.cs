@@ -1,17 +1,13 @@
 using System;
 using System.Globalization;
-using Pelbevio.InTouch.Business.Core;
-using Pelbevio.InTouch.Business.Core.LogIn;
-using Pelbevio.InTouch.Business.Presenters;
 using Pelbevio.InTouch.Contracts;
 using Pelbevio.InTouch.Contracts.Business;
 using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.Contracts.Presentation;
-using Pelbevio.InTouch.Contracts.Common;
 using Pelbevio.InTouch.InTouchService.Contracts;
-using Pelbevio.InTouch.Presentation.Core;
 using Pelbevio.Mobile.Contracts.M4A;
 using Pelbevio.Mobile.Common.Business;
+using LogOnResult = Pelbevio.InTouch.Contracts.LogOnResult;
 
 namespace Pelbevio.InTouch.Business.M4A.Presenters
 {

@@ -1,16 +1,13 @@
 using System;
 using System.Linq;
-using Pelbevio.InTouch.Business.Presenters;
 using Pelbevio.InTouch.Contracts;
 using Pelbevio.InTouch.Contracts.Business;
 using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.Contracts.Presentation;
-using Pelbevio.InTouch.Contracts.Common;
 using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.Mobile.Contracts;
 using Pelbevio.Mobile.Contracts.M4A;
-using Pelbevio.InTouch.Presentation.Core;
 using Pelbevio.Mobile.Common.Business;
 
 namespace Pelbevio.InTouch.Business.M4A.Presenters

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pelbevio.InTouch.Contracts.DataAccess;
-using Pelbevio.InTouch.Contracts.M4A.Controls;
 using Pelbevio.InTouch.Contracts.ObjectModel;
 using Pelbevio.InTouch.Contracts.Presentation;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
-using Pelbevio.InTouch.InTouchService.Contracts.M4A;
 using Pelbevio.Mobile.Contracts;
 
 namespace Pelbevio.InTouch.Business.M4A.Presenters

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Autofac;
-using PCLStorage;
 using Pelbevio.Mobile.Common.Business;
 using Pelbevio.Mobile.Contracts.M4A;
 using Pelbevio.InTouch.Contracts.DataAccess;

@@ -18,6 +18,15 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
   {
     private readonly IStation station;
 
+    // Members of the current service contracts, taken from the station.
+    public IEnumerable<long> TransportOrdersAll => this.station.TransportOrdersAll;
+
+    public IEnumerable<ICheckListData> CheckListData => this.station.CheckListData;
+
+    public bool? PreventScan { get => this.station.PreventScan; set => this.station.PreventScan = value; }
+
+    public bool? PreventNewStatus { get => this.station.PreventNewStatus; set => this.station.PreventNewStatus = value; }
+
     private readonly IInTouchConfiguration configuration;
 
     private readonly IPresentationTour parentTour;

@@ -17,6 +17,11 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
   {
     private readonly ITour tour;
 
+    // Members of the current service contracts, taken from the tour.
+    public IEnumerable<ICheckListData> CheckListData => this.tour.CheckListData;
+
+    public TourReceiptStatus StatusReceipt { get => this.tour.StatusReceipt; set => this.tour.StatusReceipt = value; }
+
     private readonly IStationStorage stationStorage;
     private readonly IInTouchConfiguration configuration;
 

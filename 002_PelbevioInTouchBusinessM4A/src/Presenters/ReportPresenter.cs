@@ -1,16 +1,11 @@
 using System;
 using System.Threading.Tasks;
-using Pelbevio.InTouch.Business.Core;
-using Pelbevio.InTouch.Business.Core.Report;
-using Pelbevio.InTouch.Business.Presenters;
 using Pelbevio.InTouch.Contracts;
 using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.Contracts.Presentation;
-using Pelbevio.InTouch.Contracts.Common;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.Mobile.Contracts.M4A;
-using Pelbevio.InTouch.Presentation.Core;
 
 namespace Pelbevio.InTouch.Business.M4A.Presenters
 {

@@ -13,6 +13,7 @@ using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.Mobile.Contracts.M4A;
+using IFile = Pelbevio.InTouch.InTouchService.Contracts.DataModel.IFile;
 
 namespace Pelbevio.InTouch.Business.M4A.Presenters {
     /// <summary>

@@ -9,12 +9,8 @@ using Pelbevio.InTouch.Contracts.Presentation;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
-using Pelbevio.InTouch.InTouchService.Contracts.Exceptions;
 using Pelbevio.Mobile.Common;
 using Pelbevio.Mobile.Common.Business;
-using Pelbevio.Mobile.Common.Logging;
-using Pelbevio.Mobile.Common.Module;
-using PCLStorage;
 
 namespace Pelbevio.InTouch.Business.M4A.Presenters
 {

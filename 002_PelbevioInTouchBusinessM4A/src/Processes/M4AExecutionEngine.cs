@@ -227,7 +227,7 @@ namespace Pelbevio.InTouch.Business.M4A.Processes
                         var drivingPeriod = database?.DrivingPeriodSet.FirstOrDefault();
                         if (drivingPeriod != null)
                         {
-                            drivingStatus.InitDrivingState(drivingPeriod.Status, drivingPeriod.Timestamp);
+                            drivingStatus.InitDrivingState(drivingPeriod.Status, drivingPeriod.Timestamp.UtcDateTime);
                             drivingStatusRetrieved = true;
                         }
                     }

@@ -125,7 +125,7 @@ namespace Pelbevio.InTouch.Contracts.DataAccess
         /// The wab1 and wab2 values go with the detail XML and the checklist; the two-argument
         /// overload sets only the status.
         /// </summary>
-        void SetStationStatus(IStation station, StationStatus newStationStatus, string detailXml, string wab1, string wab2, IChecklistStorage storage);
+        void SetStationStatus(IStation station, StationStatus newStationStatus, string detailXml, string wab1 = "", string wab2 = "", IChecklistStorage storage = null);
 
         void SetStationStatus(IStation station, StationStatus newStatus);
 

@@ -42,6 +42,10 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		[JsonProperty]
 		bool ReassociateCompany { get; }
 
+		// Whether the driver may quit the app from its menu (M4A).
+		[JsonProperty]
+		bool AllowApplicationExit { get; }
+
 		[JsonProperty]
 		bool ForceTourAccept { get; }
 

@@ -88,6 +88,13 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		/// </summary>
 		public static UserRights GetUserRight(this IInTouchConfiguration configuration, StationStatus status) => configuration.GetUserRight(status, StationType.Loading);
 
+		/// <summary>
+		/// The M4A app's forms without a station type: Loading, as for GetUserRight.
+		/// </summary>
+		public static StationStatus GetLastStatus(this IInTouchConfiguration configuration) => configuration.GetLastStatus(StationType.Loading);
+
+		public static StationStatus GetNextStatus(this IInTouchConfiguration configuration, StationStatus status) => configuration.GetNextStatus(status, StationType.Loading);
+
 		public static UserRights GetUserRight(this IInTouchConfiguration configuration, StationStatus status, StationType type)
 		{
 			// Without a configuration every status counts as editable.

@@ -27,6 +27,8 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Objects
 
         public bool ReassociateCompany { get; private set; }
 
+        public bool AllowApplicationExit { get; private set; }
+
         public bool ForceTourAccept { get; private set; }
 
         public bool TourOrderCanChange { get; private set; }
