@@ -18,6 +18,10 @@ namespace M4A.Tests.DataAccess
 
         public string LoginAnswer { get; set; }
 
+        public int CompanyPin { get; set; }
+
+        public string CompanyUrl { get; set; }
+
         public List<string> Calls { get; } = new List<string>();
 
         public string WebServiceUrl { get; set; }
@@ -38,7 +42,7 @@ namespace M4A.Tests.DataAccess
 
         public Task<string> GetClientUrlAsync(int company) => Task.FromResult<string>(null);
 
-        public Task<Tuple<bool, string>> VerifyCompanyAsync(int company, int companyPin) => throw new NotSupportedException();
+        public Task<Tuple<bool, string>> VerifyCompanyAsync(int company, int companyPin) => Task.FromResult(Tuple.Create(companyPin == this.CompanyPin, this.CompanyUrl));
 
         public Task<bool> LogoutSessionAsync(string session) => throw new NotSupportedException();
 
