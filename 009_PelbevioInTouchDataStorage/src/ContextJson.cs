@@ -121,7 +121,7 @@ namespace Pelbevio.InTouch.DataStorage
             {
                 foreach (var nm in vehicleMessageSet)
                 {
-                    CreateMessage(nm.Guid, nm.Text, nm.Timestamp);
+                    CreateMessage(nm.Guid, nm.Text, nm.Timestamp.DateTime);
                 }
             }
 

@@ -17,6 +17,8 @@ namespace Pelbevio.InTouch.DataStorage
     using Pelbevio.Mobile.Common.Logger;
     using Pelbevio.Mobile.Common.Utils;
     using System.IO;
+    using StationStatusEx = Pelbevio.InTouch.DataStorage.Objects.StationStatusEx;
+    using TourStatusEx = Pelbevio.InTouch.DataStorage.Objects.TourStatusEx;
 
     public class Database : IDatabase
     {
@@ -87,7 +89,7 @@ namespace Pelbevio.InTouch.DataStorage
                 return this.drivingPeriodSet ?? (this.drivingPeriodSet = new PersistentCollection<IDrivingPeriodEx, DrivingPeriodEx>(
                    "DrivingPeriod.xml",
                    this.personalPath,
-                   () => new DrivingPeriodEx(this.contextJson.SessionId, this.drivingPeriodSet.Any() ? this.drivingPeriodSet.Max(m => m.Id) + 1 : 1),
+                   () => new DrivingPeriodEx(this.contextJson.SessionId, this.drivingPeriodSet.Any() ? this.drivingPeriodSet.Max(m => m.Id) + 1 : 1, null),
                    this.synchronizationContext));
             }
         }
@@ -101,7 +103,7 @@ namespace Pelbevio.InTouch.DataStorage
                 return this.gpsDataSet ?? (this.gpsDataSet = new PersistentCollection<IGpsDataEx, GpsDataEx>(
                    "GpsData.xml",
                    this.personalPath,
-                   () => new GpsDataEx(this.contextJson.SessionId, this.gpsDataSet.Any() ? this.gpsDataSet.Max(m => m.Id) + 1 : 1),
+                   () => new GpsDataEx(this.contextJson.SessionId, this.gpsDataSet.Any() ? this.gpsDataSet.Max(m => m.Id) + 1 : 1, null),
                    this.synchronizationContext));
             }
         }        
@@ -113,7 +115,7 @@ namespace Pelbevio.InTouch.DataStorage
                 return this.vehicleMessageSet ?? (this.vehicleMessageSet = new PersistentCollection<IVehicleMessageEx, VehicleMessageEx>(
                   "VehicleMessage.xml",
                   this.personalPath,
-                  () => new VehicleMessageEx(this.contextJson.SessionId),
+                  () => new VehicleMessageEx(this.contextJson.SessionId, null),
                   this.synchronizationContext));
             }
         }
@@ -125,7 +127,7 @@ namespace Pelbevio.InTouch.DataStorage
                 return this.stationSet ?? (this.stationSet = new PersistentCollection<IStationStatusEx, StationStatusEx>(
                    "StationStatus.xml",
                    this.personalPath,
-                   () => new StationStatusEx(this.contextJson.SessionId),
+                   () => new StationStatusEx(this.contextJson.SessionId, null, null),
                    this.synchronizationContext));
             }
         }
@@ -137,7 +139,7 @@ namespace Pelbevio.InTouch.DataStorage
                 return this.tourSet ?? (this.tourSet = new PersistentCollection<ITourStatusEx, TourStatusEx>(
                   "TourStatus.xml",
                   this.personalPath,
-                  () => new TourStatusEx(this.contextJson.SessionId),
+                  () => new TourStatusEx(this.contextJson.SessionId, null, null),
                   this.synchronizationContext));
             }
         }
@@ -149,7 +151,7 @@ namespace Pelbevio.InTouch.DataStorage
                 return this.messageStatusSet ?? (this.messageStatusSet = new PersistentCollection<IMessageStatusEx, MessageStatusEx>(
                           "MessageStatus.xml",
                           this.personalPath,
-                          () => new MessageStatusEx(this.contextJson.SessionId),
+                          () => new MessageStatusEx(this.contextJson.SessionId, null, null),
                           this.synchronizationContext));
             }
         }

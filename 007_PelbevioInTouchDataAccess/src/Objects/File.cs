@@ -81,9 +81,11 @@ namespace Pelbevio.InTouch.DataAccess.Objects
 		// Members of the current service contracts that the M4A server does not send.
 		public long? DocumentCategoryId { get; set; }
 		public bool IsDisplayable { get; set; }
+		[XmlIgnore]
 		public IFile Parent { get; set; }
 		public int? ParentId { get; set; }
 		public string ProcessedByVersion { get; set; }
+		[XmlIgnore]
 		public IFile Revision { get; set; }
 	}
 }

@@ -10,9 +10,10 @@ namespace M4A.Tests.DataAccess
 {
     /// <summary>
     /// The fleet server's WCF service as the tests answer it: the logon calls answer what the test set and
-    /// are recorded; other calls are not part of these tests.
+    /// are recorded; other calls are not part of these tests. It is also the device (folders, alarms) and the
+    /// app's container (the services a test registers).
     /// </summary>
-    internal sealed class FakeMobileService : IMobileServiceEx, IMobileServiceFactory, IAlarmProvider, IMobileServiceProvider
+    internal sealed class FakeMobileService : IMobileServiceEx, IMobileServiceFactory, IAlarmProvider, IMobileServiceProvider, IApplicationInfoProvider
     {
         public string DuplicateAnswer { get; set; } = string.Empty;
 
@@ -101,7 +102,26 @@ namespace M4A.Tests.DataAccess
 
         public bool IsHeld() => true;
 
-        // No other services of the app's container take part.
-        public object GetService(Type serviceType) => null;
+        public Dictionary<Type, object> Services { get; } = new Dictionary<Type, object>();
+
+        public object GetService(Type serviceType) => this.Services.TryGetValue(serviceType, out var service) ? service : null;
+
+        public string Folder { get; set; }
+
+        public string DeviceId => "device";
+
+        public string ApplicationVersion => "1.0";
+
+        public string CachedApplicationDir => this.Folder;
+
+        public string PrivateApplicationDir => this.Folder;
+
+        public string GetNetworkState() => "online";
+
+        public string GetPowerInfo() => "charging";
+
+        public TaskFactory GetCommunicationTaskFactory() => Task.Factory;
+
+        public string GetServicePointInfo(string url, bool clear) => url;
     }
 }
