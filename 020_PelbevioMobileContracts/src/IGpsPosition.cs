@@ -2,7 +2,7 @@ using System;
 
 namespace Pelbevio.Mobile.Contracts
 {
-    public interface IGpsPosition
+    public partial interface IGpsPosition
     {
         /// <summary>
         ///     Gets the radial accuracy of the latitude/longitude fix, in meters.

@@ -9,7 +9,7 @@ namespace Pelbevio.Mobile.Contracts
     /// </summary>
     public interface IAlarmProvider
     {
-        void CreateTimer(Action<CancellationToken> timerCallback, string tag, SynchronizationContext context, TimeSpan? maxExecutionTime = default);
+        void CreateTimer(Action<CancellationToken> timerCallback, string tag, SynchronizationContext context = null, TimeSpan? maxExecutionTime = default);
 
         void StartTimer(string tag, TimeSpan dueTime, TimeSpan period);
 

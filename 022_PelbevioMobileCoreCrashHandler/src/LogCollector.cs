@@ -64,10 +64,10 @@ namespace Pelbevio.Mobile.Core.CrashHandler
 				}
 
 				// Each handler is started asynchronously, so a slow or failing subscriber never
-				// blocks the capture loop.
+				// blocks the capture loop (on the pool: .NET has no delegate BeginInvoke).
 				foreach(EventHandler<NewFileEventArgs> d in invocationList)
 				{
-					d.BeginInvoke(this, new NewFileEventArgs(file), null, null);
+					d.PostEvent(this, new NewFileEventArgs(file));
 				}
 			}
 		}

@@ -5,7 +5,7 @@ using Pelbevio.Mobile.Alk;
 using Pelbevio.Mobile.Common.Logger;
 using Pelbevio.Mobile.Contracts;
 using Pelbevio.Mobile.Contracts.Logger;
-using Pelbevio.Mobile.Sygic;
+using Com.Pelbevio.Sygic;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -123,8 +123,8 @@ namespace Pelbevio.Mobile.Gps
             var eventTmp = this.GeofenceTriggered;
             if (eventTmp != null)
             {
-                //Make sure fragment or activity does not block our runtime
-                eventTmp.BeginInvoke(this, new GeofenceEventArgs(tag, geofence), null, null);
+                //Make sure fragment or activity does not block our runtime (on the pool: .NET has no delegate BeginInvoke)
+                eventTmp.PostEvent(this, new GeofenceEventArgs(tag, geofence));
             }
             else
             {

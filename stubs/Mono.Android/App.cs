@@ -33,7 +33,7 @@ namespace Android.App
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ServiceAttribute : Attribute
+    public sealed partial class ServiceAttribute : Attribute
     {
         public string Label { get; set; }
         public string Name { get; set; }
@@ -66,7 +66,7 @@ namespace Android.App
         public int Priority { get; set; }
     }
 
-    public class Application : ContextWrapper
+    public partial class Application : ContextWrapper
     {
         public interface IActivityLifecycleCallbacks
         {
@@ -102,7 +102,7 @@ namespace Android.App
         Ok = -1,
     }
 
-    public class Activity : ContextWrapper
+    public partial class Activity : ContextWrapper
     {
         internal enum State { Created, Started, Resumed, Paused, Stopped, Destroyed }
 
@@ -119,7 +119,7 @@ namespace Android.App
         public View CurrentFocus => Window.DecorView.FindFocus();
         public string Title { get; set; }
 
-        public virtual void OnBackPressed() => Finish();
+        public virtual void OnBackPressed() { if (fragmentManager?.PopBackStackImmediate() != true) Finish(); }
         public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
         public virtual void OnTrimMemory(TrimMemory level) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
@@ -158,10 +158,11 @@ namespace Android.App
         {
             call();
             Lifecycle = state;
+            AfterDispatch(state);
         }
 
         internal void PerformCreate() => Dispatch(State.Created, () => OnCreate(null));
-        internal void PerformStart(bool restart) => Dispatch(State.Started, () => { if (restart) OnRestart(); OnStart(); });
+        internal void PerformStart(bool restart) => Dispatch(State.Started, () => { if (restart) OnRestart(); OnStart(); if (!restart) OnPostCreate(null); });
         internal void PerformResume() => Dispatch(State.Resumed, OnResume);
         internal void PerformPause() => Dispatch(State.Paused, OnPause);
         internal void PerformStop() => Dispatch(State.Stopped, OnStop);

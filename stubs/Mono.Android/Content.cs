@@ -11,7 +11,7 @@ using Android.OS;
 
 namespace Android.Content
 {
-    public class Context : Java.Lang.Object
+    public partial class Context : Java.Lang.Object
     {
         public const string AlarmService = "alarm";
         public const string InputMethodService = "input_method";
@@ -163,7 +163,7 @@ namespace Android.Content
         public abstract void OnReceive(Context context, Intent intent);
     }
 
-    public class Intent : Java.Lang.Object, IParcelable
+    public partial class Intent : Java.Lang.Object, IParcelable
     {
         public const string ActionBatteryChanged = "android.intent.action.BATTERY_CHANGED";
         public const string ActionBootCompleted = "android.intent.action.BOOT_COMPLETED";
@@ -399,7 +399,7 @@ namespace Android.Content.PM
         public ApplicationInfo ApplicationInfo { get; set; }
     }
 
-    public sealed class PackageInfo : Java.Lang.Object
+    public sealed partial class PackageInfo : Java.Lang.Object
     {
         public string PackageName { get; set; }
         public string VersionName { get; set; }
@@ -411,7 +411,7 @@ namespace Android.Content.PM
     }
 
     /// <summary>The package manager: this app's declared activities, plus apps the host has installed.</summary>
-    public class PackageManager : Java.Lang.Object
+    public partial class PackageManager : Java.Lang.Object
     {
         internal static readonly PackageManager Instance = new PackageManager();
 

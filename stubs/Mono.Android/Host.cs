@@ -54,7 +54,7 @@ namespace Android.App
 
         internal static Java.IO.File AppDirectory(string name)
         {
-            var path = Path.Combine(DataDirectory ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), PackageName), name);
+            var path = Path.Combine(DataDirectory ?? Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), PackageName), name);
             Directory.CreateDirectory(path);
             return new Java.IO.File(path);
         }
@@ -237,6 +237,8 @@ namespace Android.App
             Context.InputMethodService => Android.Views.InputMethods.InputMethodManager.Instance,
             Context.WindowService => Android.Views.WindowManager.Instance,
             Context.LocationService => Android.Locations.LocationManager.Instance,
+            Context.ConnectivityService => Android.Net.ConnectivityManager.Instance,
+            Context.TelephonyService => Android.Telephony.TelephonyManager.Instance,
             _ => null,
         };
     }

@@ -213,7 +213,7 @@ namespace Java.Interop
         };
     }
 
-    public class JniPeerMembers
+    public partial class JniPeerMembers
     {
         public JniPeerMembers(string jniPeerTypeName, Type managedPeerType)
         {
@@ -251,7 +251,7 @@ namespace Java.Interop
         public bool InvokeVirtualBooleanMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) =>
             Convert.ToBoolean(Invoke(encodedMember, self, parameters, encodedMember));
 
-        private object Invoke(string id, IJavaPeerable self, JniArgumentValue* parameters, string signature)
+        internal object Invoke(string id, IJavaPeerable self, JniArgumentValue* parameters, string signature)
         {
             int count = JNIEnv.CountParameters(signature);
             var args = new object[count];
@@ -313,7 +313,7 @@ namespace Android.Runtime
     /// The handle table that stands for JNI references, and the Java classes a test or the start provides:
     /// an implementation gets (peer, "name.(signature)", arguments) and returns the method's result.
     /// </summary>
-    public static class JNIEnv
+    public static partial class JNIEnv
     {
         private static readonly ConcurrentDictionary<IntPtr, object> Refs = new ConcurrentDictionary<IntPtr, object>();
         private static readonly ConcurrentDictionary<string, Func<object, string, object[], object>> Classes = new ConcurrentDictionary<string, Func<object, string, object[], object>>();

@@ -24,7 +24,7 @@ namespace Android.Locations
         void OnStatusChanged(string provider, Availability status, Bundle extras);
     }
 
-    public class Location : Java.Lang.Object
+    public partial class Location : Java.Lang.Object
     {
         private float? accuracy, speed, bearing;
         private double? altitude;
@@ -53,13 +53,13 @@ namespace Android.Locations
         public bool UsedInFix() => false;
     }
 
-    public sealed class GpsStatus : Java.Lang.Object
+    public sealed partial class GpsStatus : Java.Lang.Object
     {
         public Java.Lang.IIterable Satellites { get; } = new Java.Lang.JavaList(Array.Empty<GpsSatellite>());
     }
 
     /// <summary>The providers "gps" and "network", both enabled until switched off; listeners by provider.</summary>
-    public class LocationManager : Java.Lang.Object
+    public partial class LocationManager : Java.Lang.Object
     {
         public const string GpsProvider = "gps";
         public const string NetworkProvider = "network";
@@ -113,6 +113,7 @@ namespace Android.Locations
                 last[provider] = location;
             }
 
+            NotifyGpsStatus(provider);
             Notify(provider, l => l.OnLocationChanged(location));
         }
 

@@ -17,7 +17,7 @@ namespace Android.OS
         public static long ElapsedRealtime() => Clock.ElapsedMilliseconds;
     }
 
-    public sealed class Looper : Java.Lang.Object
+    public sealed partial class Looper : Java.Lang.Object
     {
         [ThreadStatic]
         private static Looper current;
@@ -148,7 +148,7 @@ namespace Android.OS
         public override SynchronizationContext CreateCopy() => this;
     }
 
-    public class Handler : Java.Lang.Object
+    public partial class Handler : Java.Lang.Object
     {
         public Handler() : this(Looper.MyLooper() ?? throw new Java.Lang.RuntimeException("Can't create handler inside thread that has not called Looper.prepare()"))
         {

@@ -32,20 +32,20 @@ namespace Android.OS
     }
 
     /// <summary>The device's build facts; a test may set them (e.g. Manufacturer to pick a scanner).</summary>
-    public static class Build
+    public static partial class Build
     {
         public static string Manufacturer { get; set; } = "Google";
         public static string Model { get; set; } = "Android SDK built for x86_64";
         public static string Brand { get; set; } = "google";
 
-        public static class VERSION
+        public static partial class VERSION
         {
             public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.Tiramisu;
             public static string Release => ((int)SdkInt - 20).ToString();
         }
     }
 
-    public class Bundle : Java.Lang.Object, IParcelable
+    public partial class Bundle : Java.Lang.Object, IParcelable
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 

@@ -24,7 +24,7 @@ namespace Android
 
 namespace Android.Net
 {
-    public sealed class Uri : Java.Lang.Object, IParcelable
+    public sealed partial class Uri : Java.Lang.Object, IParcelable
     {
         private readonly string text;
 
@@ -47,11 +47,12 @@ namespace Android.Net
 
 namespace Android.Util
 {
-    public static class Log
+    public static partial class Log
     {
         private static int Write(string level, string tag, string msg)
         {
             System.Diagnostics.Trace.WriteLine($"{level}/{tag}: {msg}");
+            ToLogcat(level, tag, msg);
             return 0;
         }
 
@@ -147,7 +148,7 @@ namespace Android.Views
         public float GetY() => y;
     }
 
-    public class View : Java.Lang.Object
+    public partial class View : Java.Lang.Object
     {
         private readonly List<View> children = new List<View>();
         private bool focused;
@@ -205,7 +206,7 @@ namespace Android.Views
         public void SetBackgroundResource(int resid) { }
         public void Invalidate() { }
         public void PostInvalidate() { }
-        public void Measure(int widthMeasureSpec, int heightMeasureSpec) => MeasuredHeight = MeasureSpec.GetSize(heightMeasureSpec);
+        public void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
 
         /// <summary>A long press as a user makes it.</summary>
         public void PerformLongClick() => LongClick?.Invoke(this, new LongClickEventArgs(true));
@@ -403,7 +404,7 @@ namespace Android.Text.Method
 
 namespace Android.Widget
 {
-    public class TextView : Android.Views.View
+    public partial class TextView : Android.Views.View
     {
         public TextView(Context context) : base(context) { }
 
@@ -447,7 +448,7 @@ namespace Android.Widget
         public EditText(Context context) : base(context) { }
     }
 
-    public class Button : TextView
+    public partial class Button : TextView
     {
         public Button(Context context) : base(context) { }
     }

@@ -161,7 +161,7 @@ namespace Xamarin.Forms
         /// <summary>The app's private files, under the user's local application data.</summary>
         private sealed class IsolatedStorage : IIsolatedStorageFile
         {
-            private static readonly string Root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), global::Android.App.AndroidHost.PackageName ?? "app");
+            private static readonly string Root = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), global::Android.App.AndroidHost.PackageName ?? "app");
 
             private static string Full(string path) => Path.Combine(Root, path);
 

@@ -301,7 +301,7 @@ namespace Pelbevio.Mobile.Forms.Service
         /// <summary>
         /// Wraps  <see cref="AutofacServiceProvider"/> for mobile interface
         /// </summary>
-        class ServiceProviderBinder : Binder, IMobileServiceProvider
+        class ServiceProviderBinder : global::Android.OS.Binder, IMobileServiceProvider
         {
             private readonly AutofacServiceProvider service;
 
