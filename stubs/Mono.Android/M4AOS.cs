@@ -49,7 +49,7 @@ namespace Android.OS
         }
     }
 
-    /// <summary>A thread with its own looper, prepared before OnLooperPrepared and looping until Quit.</summary>
+    /// <summary>A thread with its own looper, looping until Quit; Looper is there once OnLooperPrepared has run.</summary>
     public class HandlerThread : Java.Lang.Thread
     {
         public HandlerThread(string name) : base(name) { }
@@ -61,8 +61,8 @@ namespace Android.OS
         public override void Run()
         {
             Looper.Prepare();
-            Looper = Looper.MyLooper();
             OnLooperPrepared();
+            Looper = Looper.MyLooper();
             Looper.Loop();
         }
 

@@ -13,7 +13,7 @@ namespace M4A.Tests.DataAccess
     /// are recorded; other calls are not part of these tests. It is also the device (folders, alarms) and the
     /// app's container (the services a test registers).
     /// </summary>
-    internal sealed class FakeMobileService : IMobileServiceEx, IMobileServiceFactory, IAlarmProvider, IMobileServiceProvider, IApplicationInfoProvider
+    internal sealed class FakeMobileService : IMobileServiceEx, IMobileServiceFactory, IAlarmProvider, IMobileServiceProvider, IApplicationInfoProvider, IApplicationSettingsStore
     {
         public string DuplicateAnswer { get; set; } = string.Empty;
 
@@ -123,5 +123,17 @@ namespace M4A.Tests.DataAccess
         public TaskFactory GetCommunicationTaskFactory() => Task.Factory;
 
         public string GetServicePointInfo(string url, bool clear) => url;
+
+        public Dictionary<string, string> Settings { get; } = new Dictionary<string, string>();
+
+        public string GetString(string key, string defaultValue = null) => this.Settings.GetValueOrDefault(key, defaultValue);
+
+        public double GetDouble(string key, double defaultValue) => this.Settings.TryGetValue(key, out var value) ? double.Parse(value) : defaultValue;
+
+        public void PutString(string key, string value, bool commit) => this.Settings[key] = value;
+
+        public void PutInt(string key, int value, bool commit) => this.Settings[key] = value.ToString();
+
+        public void DeleteAttribute(string key) => this.Settings.Remove(key);
     }
 }
