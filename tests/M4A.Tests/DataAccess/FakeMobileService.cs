@@ -10,7 +10,7 @@ namespace M4A.Tests.DataAccess
 {
     /// <summary>
     /// The fleet server's WCF service as the tests answer it: the logon calls answer what the test set and
-    /// are recorded; other calls are not part of these tests. It is also the device (folders, alarms) and the
+    /// are recorded; other calls are not part of these tests. It is also the device (folders, alarms, settings) and the
     /// app's container (the services a test registers).
     /// </summary>
     internal sealed class FakeMobileService : IMobileServiceEx, IMobileServiceFactory, IAlarmProvider, IMobileServiceProvider, IApplicationInfoProvider, IApplicationSettingsStore
