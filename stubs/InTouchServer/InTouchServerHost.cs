@@ -27,16 +27,70 @@ namespace InTouchServer
     {
         public const string ApiRoot = "/api/v1";
 
-        private readonly WebApplication app;
         private readonly BlobStorage blobStorage;
+        private WebApplication app;
+        private string address;
 
         private InTouchServerHost(string[] args, string seedPath)
         {
+            blobStorage = new BlobStorage(Environment.GetEnvironmentVariable("INTOUCH_BLOB_CONNECTION"));
+            app = Build(args);
+            State = new ServerState(seedPath ?? app.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json"), blobStorage.Connection);
+        }
+
+        public ServerState State { get; }
+
+        /// <summary>The address the app's server-URL preference takes, e.g. http://127.0.0.1:5080/api/v1.</summary>
+        public string Url => address ?? app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First() + ApiRoot;
+
+        /// <summary>Starts on the url (port 0 takes a free port; see Url) with the seed file, default seed.json beside the assembly.</summary>
+        public static InTouchServerHost Start(string url, string seedPath = null)
+        {
+            var host = new InTouchServerHost(new[] { "--urls", url }, seedPath);
+            host.app.Start();
+            return host;
+        }
+
+        public static void Main(string[] args)
+        {
+            var host = new InTouchServerHost(args, null);
+            host.app.Start();
+            Console.WriteLine($"InTouchServer listening on {host.Url}, blob storage {host.State.BlobConnection}");
+            host.app.WaitForShutdown();
+        }
+
+        /// <summary>Takes the server off the network (its port refuses connections); its state stays.</summary>
+        public void Suspend()
+        {
+            var url = Url;
+            Dispose();
+            address = url;
+        }
+
+        /// <summary>Back on the address it had, with the state it had.</summary>
+        public void Resume()
+        {
+            app = Build(new[] { "--urls", address[..^ApiRoot.Length] });
+            app.Start();
+            address = null;
+        }
+
+        public void Dispose()
+        {
+            if (address != null)
+            {
+                return;
+            }
+
+            app.StopAsync().GetAwaiter().GetResult();
+            ((IDisposable)app).Dispose();
+        }
+
+        private WebApplication Build(string[] args)
+        {
             var builder = WebApplication.CreateBuilder(args);
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
-            blobStorage = new BlobStorage(Environment.GetEnvironmentVariable("INTOUCH_BLOB_CONNECTION"));
-            State = new ServerState(seedPath ?? builder.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json"), blobStorage.Connection);
-            app = builder.Build();
+            var app = builder.Build();
             var api = app.MapGroup(ApiRoot);
             api.MapGet(Routes.Root, () => Json(true));
             api.MapGet("_state", () => Locked(() => Json(State)));
@@ -55,33 +109,7 @@ namespace InTouchServer
                 return Locked(() => Json(State.Login(dto)));
             });
             api.MapMethods("companies/{companyId:int}/vehicles/{vehicleLogin}/sessions/{sessionId}/{action}", new[] { "GET", "POST" }, SessionRouteAsync);
-        }
-
-        public ServerState State { get; }
-
-        /// <summary>The address the app's server-URL preference takes, e.g. http://127.0.0.1:5080/api/v1.</summary>
-        public string Url => app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First() + ApiRoot;
-
-        /// <summary>Starts on the url (port 0 takes a free port; see Url) with the seed file, default seed.json beside the assembly.</summary>
-        public static InTouchServerHost Start(string url, string seedPath = null)
-        {
-            var host = new InTouchServerHost(new[] { "--urls", url }, seedPath);
-            host.app.Start();
-            return host;
-        }
-
-        public static void Main(string[] args)
-        {
-            var host = new InTouchServerHost(args, null);
-            host.app.Start();
-            Console.WriteLine($"InTouchServer listening on {host.Url}, blob storage {host.State.BlobConnection}");
-            host.app.WaitForShutdown();
-        }
-
-        public void Dispose()
-        {
-            app.StopAsync().GetAwaiter().GetResult();
-            ((IDisposable)app).Dispose();
+            return app;
         }
 
         private static IResult Json(object value)

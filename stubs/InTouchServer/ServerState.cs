@@ -413,7 +413,8 @@ namespace InTouchServer
             return string.Equals(a?.Trim(), b?.Trim(), StringComparison.OrdinalIgnoreCase);
         }
 
-        private static void Bump(IVehicle vehicle)
+        /// <summary>A change to the vehicle's data (the app's or dispatch's): the app downloads it at its next check.</summary>
+        public static void Bump(IVehicle vehicle)
         {
             vehicle.ModificationCounter = (vehicle.ModificationCounter ?? 0) + 1;
         }

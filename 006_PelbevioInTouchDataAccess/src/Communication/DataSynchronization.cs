@@ -276,7 +276,7 @@ namespace Pelbevio.InTouch.DataAccess.Communication
 			var now = DateTimeOffset.Now.DateTime;
 
 			var lastSynchTime = AppPreferences.Get(LastSynchTimePreferenceKey, DateTime.MinValue);
-			TimeSpan nextPeriod = TimeSpan.FromMinutes(1);
+			TimeSpan nextPeriod = this.period;
 
 			log.Debug($"TimerCallback - Synchronization started. Poor quality: {this.communication.PoorQuality}, Next period: {nextPeriod}");
 

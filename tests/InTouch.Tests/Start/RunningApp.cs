@@ -19,9 +19,9 @@ namespace InTouch.Tests.Start
             WaitUntil(() => SoloDependencyProvider.MainScope != null, "the app's service made no container");
         }
 
-        public static void WaitUntil(Func<bool> done, string what)
+        public static void WaitUntil(Func<bool> done, string what, int seconds = 60)
         {
-            var end = DateTime.UtcNow.AddSeconds(60);
+            var end = DateTime.UtcNow.AddSeconds(seconds);
             while (!AndroidHost.Invoke(done))
             {
                 if (DateTime.UtcNow > end)
