@@ -81,11 +81,11 @@ namespace InTouch.Tests.Jobs
             RunningApp.WaitUntil(() => sent.All(route => Received<object>(server, route).Any()), "not all was sent", 40);
         }
 
-        /// <summary>Logs in and waits for the first download, whose tours the app notifies.</summary>
+        /// <summary>Logs in and waits for the first download, whose message from dispatch the app notifies.</summary>
         internal static void LogInAndDownload()
         {
             Ui.LogIn();
-            RunningApp.WaitUntil(() => AndroidHost.Notifications.Values.Any(n => n.ChannelId.EndsWith(".Tours")), "the first download was not notified");
+            RunningApp.WaitUntil(() => AndroidHost.Notifications.Values.Any(n => n.ChannelId.EndsWith(".Messages")), "the first download was not notified");
         }
 
         internal static Guid DispatchWrites(InTouchServerHost server, string text)
