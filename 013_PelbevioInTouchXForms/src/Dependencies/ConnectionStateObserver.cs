@@ -127,9 +127,9 @@ namespace Pelbevio.InTouch.XForms.Dependencies
          await connectionLocker.WaitAsync();
          try
          {
-            // Disabled GPS or missing permission clears the warning; every other state raises it
-            // with the current time.
-            if (gpsStateChangedEventArgs.GpsState == GpsState.Disabled || gpsStateChangedEventArgs.GpsState == GpsState.PermissionNotGranted)
+            // A fix in time, disabled GPS or missing permission clears the warning; every other
+            // state raises it with the current time.
+            if (gpsStateChangedEventArgs.GpsState == GpsState.GpsInTime || gpsStateChangedEventArgs.GpsState == GpsState.Disabled || gpsStateChangedEventArgs.GpsState == GpsState.PermissionNotGranted)
             {
                await notificationManager.NotifyGpsReceptionLossAsync(false, DateTime.MinValue);
                return;
