@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using Android.App;
+using Android.Content;
 using InTouchStart;
 using Pelbevio.Mobile.Common;
 
@@ -28,6 +29,15 @@ namespace InTouch.Tests.Start
                     throw new TimeoutException(what, AndroidHost.Crash);
                 Thread.Sleep(50);
             }
+        }
+
+        /// <summary>The device restarts: the app's process ends, and a new one (not launched) gets the boot broadcast.</summary>
+        public void Reboot()
+        {
+            AndroidHost.Invoke(SoloDependencyProvider.Reset);
+            AndroidHost.Stop();
+            AndroidHost.Start(AppStart.App);
+            AndroidHost.Invoke(() => Application.Context.SendBroadcast(new Intent(Intent.ActionBootCompleted)));
         }
 
         public void Dispose()
