@@ -103,7 +103,31 @@ namespace Xamarin.Forms
 
             public Ticker CreateTicker() => new ImmediateTicker();
 
-            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+            /// <summary>
+            /// The app's assemblies as its package holds them: those loaded and all they reference, so the attributes
+            /// of one not loaded yet (the head's [assembly: Dependency]) are found when Forms first looks.
+            /// </summary>
+            public Assembly[] GetAssemblies()
+            {
+                var all = AppDomain.CurrentDomain.GetAssemblies().GroupBy(a => a.FullName).ToDictionary(g => g.Key, g => g.First());
+                var todo = new Queue<Assembly>(all.Values);
+                while (todo.Count > 0)
+                {
+                    foreach (var name in todo.Dequeue().GetReferencedAssemblies().Where(n => !all.ContainsKey(n.FullName)))
+                    {
+                        try
+                        {
+                            todo.Enqueue(all[name.FullName] = Assembly.Load(name));
+                        }
+                        catch (IOException)
+                        {
+                            all[name.FullName] = null;
+                        }
+                    }
+                }
+
+                return all.Values.Where(a => a != null).ToArray();
+            }
 
             public string GetHash(string input) => GetMD5Hash(input);
 

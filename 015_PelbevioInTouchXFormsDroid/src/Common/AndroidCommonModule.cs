@@ -1,5 +1,4 @@
 using Autofac;
-using Pelbevio.Mobile.Common.Logger;
 using Pelbevio.Mobile.Contracts;
 using Pelbevio.Mobile.Contracts.Logger;
 using Pelbevio.Mobile.Forms.Service;
@@ -17,7 +16,7 @@ namespace Pelbevio.Mobile.Common.Android
             base.Load(builder);
             var applicationInfo = new ApplicationInfoProvider();
             var logFiles = new LogFileProvider(applicationInfo.LogDir);
-            LogManager.SetLoggerFactory(logFiles);
+            logFiles.Attach();
 
             builder.RegisterInstance(applicationInfo).As<IDevice>().As<IDeviceFolders>();
             builder.RegisterInstance(logFiles).As<ILoggerFactory>().As<ILogProvider>();

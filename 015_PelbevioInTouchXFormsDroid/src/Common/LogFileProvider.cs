@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Pelbevio.Mobile.Common.Logger;
 using Pelbevio.Mobile.Contracts;
@@ -15,6 +16,7 @@ namespace Pelbevio.Mobile.Common.Android
     /// </summary>
     internal sealed class LogFileProvider : ILoggerFactory, ILogProvider
     {
+        private static LogFileProvider running;
         private readonly object sync = new object();
         private readonly string logDir;
         private string currentFile;
@@ -36,6 +38,18 @@ namespace Pelbevio.Mobile.Common.Android
         public int MaxFileSize { get; set; } = 10 * 1024 * 1024;
 
         public ILogger CreateLogger(Type type) => new FileLogger(this, type);
+
+        /// <summary>
+        /// Makes these files the log manager's output for every logger, also one made before them (a static logger
+        /// outlives the container, and on the host the app's process): one sink, writing to the running app's files.
+        /// </summary>
+        public void Attach()
+        {
+            if (Interlocked.Exchange(ref running, this) == null)
+            {
+                LogManager.RegisterAdditionalLogger(new FileLogger(null, typeof(LogFileProvider)));
+            }
+        }
 
         public Task<IEnumerable<FileInfo>> GetLogListAsync()
         {
@@ -85,7 +99,7 @@ namespace Pelbevio.Mobile.Common.Android
 
             public override bool IsEnabledFor(Level level) => LogManager.Threshold.CompareTo(level) <= 0;
 
-            public override void Log(LoggingEventData logEventData) => this.owner.Write(logEventData);
+            public override void Log(LoggingEventData logEventData) => (this.owner ?? running).Write(logEventData);
         }
     }
 }
