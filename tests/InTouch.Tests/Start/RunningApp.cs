@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using Android.App;
+using Android.Content;
 using InTouchStart;
 using Pelbevio.Mobile.Common;
 
@@ -19,15 +20,24 @@ namespace InTouch.Tests.Start
             WaitUntil(() => SoloDependencyProvider.MainScope != null, "the app's service made no container");
         }
 
-        public static void WaitUntil(Func<bool> done, string what)
+        public static void WaitUntil(Func<bool> done, string what, int seconds = 60)
         {
-            var end = DateTime.UtcNow.AddSeconds(60);
+            var end = DateTime.UtcNow.AddSeconds(seconds);
             while (!AndroidHost.Invoke(done))
             {
                 if (DateTime.UtcNow > end)
                     throw new TimeoutException($"{what} (shown: {AppStart.CurrentPage()?.GetType().Name})", AndroidHost.Crash);
                 Thread.Sleep(50);
             }
+        }
+
+        /// <summary>The device restarts: the app's process ends, and a new one (not launched) gets the boot broadcast.</summary>
+        public void Reboot()
+        {
+            AndroidHost.Invoke(SoloDependencyProvider.Reset);
+            AndroidHost.Stop();
+            AndroidHost.Start(AppStart.App);
+            AndroidHost.Invoke(() => Application.Context.SendBroadcast(new Intent(Intent.ActionBootCompleted)));
         }
 
         public void Dispose()
