@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Android.App;
+using InTouchServer;
 using InTouchStart;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Views;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 
 namespace InTouch.Tests.Start
 {
@@ -34,13 +37,61 @@ namespace InTouch.Tests.Start
             return shown;
         }
 
+        /// <summary>The element's children and theirs, with a list view's header and footer.</summary>
         public static IEnumerable<Element> Descendants(Element element) =>
-            ((IElementController)element).LogicalChildren.SelectMany(child => Descendants(child).Prepend(child));
+            ((IElementController)element).LogicalChildren.Concat(element is IListViewController list ? new[] { list.HeaderElement, list.FooterElement }.Where(e => e != null) : Enumerable.Empty<Element>())
+                .SelectMany(child => Descendants(child).Prepend(child));
 
         public static void Type(Page page, string placeholder, string text) =>
             AndroidHost.Invoke(() => Descendants(page).OfType<Entry>().Single(e => e.Placeholder == placeholder).Text = text);
 
-        public static void Tap(Page page, string label) =>
-            AndroidHost.Invoke(() => ((IButtonController)Descendants(page).OfType<Button>().Single(b => b.Text == label && b.IsVisible)).SendClicked());
+        /// <summary>Taps the visible button with the label once it responds (its command is not still busy).</summary>
+        public static void Tap(Page page, string label)
+        {
+            var button = AndroidHost.Invoke(() => Descendants(page).OfType<Button>().Single(b => b.Text == label && b.IsVisible));
+            RunningApp.WaitUntil(() => button.Command?.CanExecute(button.CommandParameter) ?? true, label + " does not respond");
+            AndroidHost.Invoke(() => ((IButtonController)button).SendClicked());
+        }
+
+        /// <summary>Taps the first item of the page's list (list or collection view) that matches, once the list shows it.</summary>
+        public static void Select<T>(Page page, Func<T, bool> item) where T : class
+        {
+            RunningApp.WaitUntil(() => Descendants(page).Any(v => v is ListView l ? Pick(l.ItemsSource, item, i => l.SelectedItem = i) : v is SelectableItemsView c && Pick(c.ItemsSource, item, i => c.SelectedItem = i)), typeof(T).Name + " not listed");
+
+            static bool Pick(System.Collections.IEnumerable items, Func<T, bool> match, Action<object> select)
+            {
+                var found = items?.OfType<T>().FirstOrDefault(match);
+                if (found != null)
+                    select(found);
+                return found != null;
+            }
+        }
+
+        /// <summary>Waits for the alert with the title and taps its accept (true) or cancel button.</summary>
+        public static void Answer(string title, bool accept)
+        {
+            Xamarin.Forms.Internals.AlertArguments alert = null;
+            RunningApp.WaitUntil(() => (alert = PlatformDialogs.Alerts.FirstOrDefault(a => a.Title == title)) != null, "alert " + title + " not shown");
+            AndroidHost.Invoke(() => PlatformDialogs.Answer(alert, accept));
+        }
+
+        /// <summary>Waits until the server has received a call on the route whose body matches (the app sends on its sync timer).</summary>
+        public static T Received<T>(InTouchServerHost server, string route, Func<T, bool> match = null) where T : class
+        {
+            var end = DateTime.UtcNow.AddSeconds(150);
+            while (true)
+            {
+                lock (server.State)
+                {
+                    var body = server.State.Received.Where(r => r.Route == route).Select(r => r.Body).OfType<T>().FirstOrDefault(b => match?.Invoke(b) ?? true);
+                    if (body != null)
+                        return body;
+                }
+
+                if (DateTime.UtcNow > end)
+                    throw new TimeoutException("the server received no " + route, AndroidHost.Crash);
+                Thread.Sleep(200);
+            }
+        }
     }
 }
