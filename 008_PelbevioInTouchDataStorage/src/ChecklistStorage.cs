@@ -21,7 +21,7 @@ namespace Pelbevio.InTouch.DataStorage
     /// <summary>
     /// The answers to one checklist, stored under the item numbers; the state flags are stored
     /// under their own tags. A sub-checklist (Scope) keeps its answers in a file of its own beside
-    /// this one, its KeyPrefix naming the scope.
+    /// this one, its KeyPrefix naming the scope; they are sent and cleared with this one's.
     /// </summary>
     internal class ChecklistStorage : InTouchStorage, IChecklistStorage
     {
@@ -117,6 +117,11 @@ namespace Pelbevio.InTouch.DataStorage
             if (clear)
             {
                 this.Clear();
+                foreach (var scope in this.scopes.Values)
+                {
+                    scope.Clear();
+                    await scope.SaveAsync();
+                }
             }
 
             this.Sent = sent;
@@ -340,6 +345,8 @@ namespace Pelbevio.InTouch.DataStorage
                 result.Add(new CarloFieldValue { Number = item.Number, Matchcode = item.Matchcode, CarloFieldPropertyPath = item.CarloFieldPropertyPath, Value = value, FieldType = item.FieldType });
             }
 
+            // The answers of its sub-checklists go with the checklist's own.
+            result.AddRange(this.scopes.Values.Select(scope => scope.BuildResult()).Where(r => r != null).SelectMany(r => r.Items));
             log.Debug($"GenerateCustomData {this.Checklist?.Number} {this.Checklist?.Matchcode} items {result.Count}");
             return result.Any() ? new ChecklistResult { Number = this.Checklist.Number, Matchcode = this.Checklist.Matchcode, Items = result.ToArray() } : null;
         }

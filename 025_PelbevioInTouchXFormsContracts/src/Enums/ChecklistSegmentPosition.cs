@@ -5,11 +5,13 @@ namespace Pelbevio.InTouch.XForms.Contracts.Enums
         Null,
         Start,
         End,
-        First,
-        Next,
-        NonConfigurable,
-        Left,
-        Right,
+        // The view model sets Start (left column), End (right column) and NonConfigurable (whole width); the checklist
+        // view reads First/Next (open a segment group) and Null (close it), the segment group Left/Right.
+        First = Start,
+        Next = End,
+        NonConfigurable = Null,
+        Left = Start,
+        Right = End,
         Undefined,
     }
 }

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using Com.Honeywell.Aidc;
 using Android.App;
 using InTouch.Tests.Start;
 using InTouchServer;
@@ -7,7 +9,10 @@ using Pelbevio.InTouch.InTouchService.Contracts.Rest;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
+using Pelbevio.InTouch.XForms.Utils.Views;
 using Pelbevio.InTouch.XForms.Views;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -39,9 +44,65 @@ namespace InTouch.Tests.Jobs
             Tap(checklist, Strings.Checklist_Done);
             Answer(Strings.Dialog_Checklist_Done_Caption, true);
 
-            WaitFor<TourPage>(p => ((ITourDetailsViewModel)p.BindingContext).Tour.Status == TourStatus.Active);
+            WaitFor<TourPage>(p => !((ITourDetailsViewModel)p.BindingContext).IsTourStartVisible);
             var status = Received<TourStatusDto>(server, Routes.SendTourStatus, s => s.Status == TourStatus.Active);
             Assert.Contains("123456", status.CustomData);
+        }
+
+        // The login checklist (40), turned on in the server's configuration: every field type the checklist page builds
+        // is filled as a user does, the contact from a vCard read by the device's scanner, the sub-checklist in its own
+        // page; sent, its answers (the sub-checklist's too) reach the server and its drawings the blob storage.
+        [Fact]
+        public void LoginChecklistTakesEveryFieldTypeAndSendsAnswersAndDrawings()
+        {
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            lock (server.State)
+                JsonConvert.PopulateObject("{ \"LoginChecklistNumber\": 40 }", server.State.Companies[0].Vehicles[0].Configuration);
+            using var app = new RunningApp(server.Url, "Honeywell");
+            LogIn();
+
+            var checklist = WaitFor<ChecklistPage>(p => Descendants(p).OfType<SketchPad>().Any());
+            AndroidHost.Invoke(() =>
+            {
+                Descendants(checklist).OfType<DatePicker>().First().Date = new DateTime(2025, 3, 3);
+                Descendants(checklist).OfType<Picker>().Single().SelectedItem = "Half";
+                Descendants(checklist).OfType<Switch>().Single().IsToggled = true;
+            });
+            TapText(checklist, "Wet");
+            Type(checklist, "Front remarks", "Scratch on bumper");
+            Type(checklist, "Reefer temperature", "-18.5");
+            TapText(checklist, "Trailer");
+            Type(checklist, "Axles", "3");
+
+            Tap(checklist, "First-aid kit");
+            var sub = WaitFor<ChecklistPage>(p => p != checklist);
+            Type(sub, "Kit number *", "FA-7");
+            Tap(sub, Strings.Checklist_Done);
+            Answer(Strings.Dialog_Checklist_Done_Caption, true);
+            WaitFor<ChecklistPage>(p => p == checklist);
+
+            Assert.True(AndroidHost.Invoke(() => BarcodeReader.Scan("BEGIN:VCARD\nVERSION:3.0\nN:Lager;Max\nFN:Max Lager\nORG:Demo Transport Hub\nEND:VCARD")));
+            WaitFor<ChecklistPage>(p => Descendants(p).OfType<Entry>().Any(e => e.Placeholder == "Company" && e.Text == "Demo Transport Hub"));
+
+            var pads = AndroidHost.Invoke(() => Descendants(checklist).OfType<SketchPad>().ToList());
+            Draw(pads[0], new Point(50, 50), new Point(150, 60), new Point(250, 70));
+            Tap(checklist, "Stamps");
+            Tap(checklist, "Dent");
+            Draw(pads[1], new Point(100, 100));
+            Tap(checklist, Strings.Checklist_Done);
+            Answer(Strings.Dialog_Checklist_Done_Caption, true);
+
+            WaitFor<ToursListPage>(p => true);
+            var status = Received<StatusDto>(server, Routes.SendStatus, s => s.Type == "XmlChecklistStatus");
+            var values = JObject.Parse(status.StatusJson).SelectTokens("Result.Items[*]").ToDictionary(i => (string)i["Matchcode"], i => (string)i["Value"]);
+            Assert.Equal(("Wet", "Half", "Scratch on bumper", "-18.5", "3", "FA-7", "1"), (values["WEATHER"], values["FUEL"], values["FRONTNOTE"], values["TEMP"], values["AXLES"], values["KITNO"], values["DENT"]));
+            Assert.Contains("Demo Transport Hub", values["CONTACT"]);
+            foreach (var drawing in new[] { "_SHIFT_SIGN_1.jpg", "_SHIFT_DAMAGE_1.jpg" })
+            {
+                var file = Received<FileDto>(server, Routes.AddFile, f => f.Filename.EndsWith(drawing));
+                var url = Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url;
+                Assert.Equal(file.Length, Blob(server, url).Length);
+            }
         }
     }
 }

@@ -12,8 +12,10 @@ namespace InTouch.Tests.Start
     {
         private readonly string dataDir = Environment.GetEnvironmentVariable("INTOUCH_DATA_DIR");
 
-        public RunningApp(string serverUrl)
+        /// <summary>Starts the app on a device of the manufacturer (its scanner: "Honeywell", "Zebra", "POINTMOBILE").</summary>
+        public RunningApp(string serverUrl, string manufacturer = "Google")
         {
+            Android.OS.Build.Manufacturer = manufacturer;
             Environment.SetEnvironmentVariable("INTOUCH_DATA_DIR", Directory.CreateTempSubdirectory("intouch-start").FullName);
             AppStart.Launch(serverUrl);
             WaitUntil(() => SoloDependencyProvider.MainScope != null, "the app's service made no container");
@@ -35,6 +37,7 @@ namespace InTouch.Tests.Start
             // The app's container goes while its process still runs, so what it holds can let go of Android.
             AndroidHost.Invoke(SoloDependencyProvider.Reset);
             AndroidHost.Stop();
+            Android.OS.Build.Manufacturer = "Google";
             Environment.SetEnvironmentVariable("INTOUCH_DATA_DIR", dataDir);
         }
     }

@@ -6,6 +6,8 @@ using Android.App;
 using InTouchServer;
 using InTouchStart;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
+using Pelbevio.InTouch.XForms.Utils.Effects.Touch;
+using Pelbevio.InTouch.XForms.Utils.Views;
 using Pelbevio.InTouch.XForms.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -53,6 +55,37 @@ namespace InTouch.Tests.Start
             AndroidHost.Invoke(() => ((IButtonController)button).SendClicked());
         }
 
+        /// <summary>Taps the visible text where it reacts to a tap: a tab, a radio button, a tappable label.</summary>
+        public static void TapText(Page page, string text) => AndroidHost.Invoke(() =>
+        {
+            Element shown = Descendants(page).OfType<Label>().First(l => l.IsVisible && (l.Text ?? l.FormattedText?.ToString()) == text);
+            for (; shown is View view; shown = shown.Parent)
+            {
+                if (view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is { } tap)
+                {
+                    tap.SendTapped(view);
+                    return;
+                }
+            }
+
+            throw new InvalidOperationException(text + " does not react to a tap");
+        });
+
+        /// <summary>Draws a stroke (or a dot) with a finger on the pad, laid out at a phone's size as the page is not.</summary>
+        public static void Draw(SketchPad pad, params Point[] points) => AndroidHost.Invoke(() =>
+        {
+            if (pad.Width <= 0)
+                pad.Layout(new Rectangle(0, 0, 540, 270));
+            var touch = pad.Effects.OfType<TouchEffect>().Single();
+            for (var i = 0; i < points.Length; i++)
+            {
+                var type = i == 0 ? TouchActionType.Pressed : i == points.Length - 1 ? TouchActionType.Released : TouchActionType.Moved;
+                touch.OnTouchAction(pad, new TouchActionEventArgs(1, type, points[i], true));
+                if (points.Length == 1)
+                    touch.OnTouchAction(pad, new TouchActionEventArgs(1, TouchActionType.Released, points[i], false));
+            }
+        });
+
         /// <summary>Taps the first item of the page's list (list or collection view) that matches, once the list shows it.</summary>
         public static void Select<T>(Page page, Func<T, bool> item) where T : class
         {
@@ -73,6 +106,15 @@ namespace InTouch.Tests.Start
             Xamarin.Forms.Internals.AlertArguments alert = null;
             RunningApp.WaitUntil(() => (alert = PlatformDialogs.Alerts.FirstOrDefault(a => a.Title == title)) != null, "alert " + title + " not shown");
             AndroidHost.Invoke(() => PlatformDialogs.Answer(alert, accept));
+        }
+
+        /// <summary>The content of a file the app uploaded, from the server's blob storage (the app's "customer" container).</summary>
+        public static byte[] Blob(InTouchServerHost server, string name)
+        {
+            var uri = new UriBuilder(server.State.BlobConnection);
+            uri.Path += "/customer/" + name;
+            using var client = new System.Net.Http.HttpClient();
+            return client.GetByteArrayAsync(uri.Uri).GetAwaiter().GetResult();
         }
 
         /// <summary>Waits until the server has received a call on the route whose body matches (the app sends on its sync timer).</summary>
