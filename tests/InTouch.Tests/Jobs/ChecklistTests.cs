@@ -104,5 +104,36 @@ namespace InTouch.Tests.Jobs
                 Assert.Equal(file.Length, Blob(server, url).Length);
             }
         }
+
+        // The loading stop's checklist (20), opened from the stop page's menu: its answer goes with the stop's
+        // "checklist done" status and its signature to the blob storage.
+        [Fact]
+        public void StopChecklistGoesWithTheStopStatusAndItsSignatureToTheBlobStorage()
+        {
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            using var app = new RunningApp(server.Url);
+            LogIn();
+            var stop = OpenStop(501, 5011);
+
+            ToolbarItem(stop, Strings.Functions_Checklist);
+            var checklist = WaitFor<ChecklistPage>(p => Descendants(p).OfType<SketchPad>().Any());
+            AndroidHost.Invoke(() => Descendants(checklist).OfType<Picker>().Single().SelectedItem = "Yes");
+            Draw(AndroidHost.Invoke(() => Descendants(checklist).OfType<SketchPad>().Single()), new Point(50, 50), new Point(250, 70));
+            Tap(checklist, Strings.Checklist_Done);
+            Answer(Strings.Dialog_Checklist_Done_Caption, true);
+
+            WaitFor<StopsPage>(p => true);
+            var status = Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.StationId == 5011 && s.Status == StationStatus.ChecklistDone);
+            Assert.Contains("\"Yes\"", status.Checklist);
+            var file = Received<FileDto>(server, Routes.AddFile, f => f.Filename == "900501_80011_LOADING_SIGN_1.jpg");
+            Assert.Equal(file.Length, Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url).Length);
+        }
+
+        private static StopsPage OpenStop(int tour, int stop)
+        {
+            Select<IToursListElementViewModel>(WaitFor<ToursListPage>(p => true), t => t.Tour.Id == tour);
+            Select<IStopListElementViewModel>(WaitFor<TourPage>(p => p.BindingContext != null), s => s.Stop.Id == stop);
+            return WaitFor<StopsPage>(p => ((IStopCarouselViewModel)p.BindingContext).ActiveStopViewModel?.Station?.Id == stop);
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Android.App;
 using InTouchServer;
@@ -9,6 +10,7 @@ using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Utils.Effects.Touch;
 using Pelbevio.InTouch.XForms.Utils.Views;
 using Pelbevio.InTouch.XForms.Views;
+using Pelbevio.InTouch.XForms.Views.Customs;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
@@ -39,10 +41,41 @@ namespace InTouch.Tests.Start
             return shown;
         }
 
-        /// <summary>The element's children and theirs, with a list view's header and footer.</summary>
-        public static IEnumerable<Element> Descendants(Element element) =>
-            ((IElementController)element).LogicalChildren.Concat(element is IListViewController list ? new[] { list.HeaderElement, list.FooterElement }.Where(e => e != null) : Enumerable.Empty<Element>())
-                .SelectMany(child => Descendants(child).Prepend(child));
+        private static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> Realized = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+
+        /// <summary>The element's children and theirs, with a list view's header and footer and a collection's views.</summary>
+        public static IEnumerable<Element> Descendants(Element element)
+        {
+            if (element is ItemsView items)
+                Realize(items);
+            return ((IElementController)element).LogicalChildren.Concat(element is IListViewController list ? new[] { list.HeaderElement, list.FooterElement }.Where(e => e != null) : Enumerable.Empty<Element>())
+                .ToList().SelectMany(child => Descendants(child).Prepend(child));
+        }
+
+        /// <summary>Makes a collection's header, footer and item views as its platform renderer does when it shows them.</summary>
+        private static void Realize(ItemsView list)
+        {
+            foreach (var view in new[] { (list as StructuredItemsView)?.Header, (list as StructuredItemsView)?.Footer }.OfType<View>().Where(v => v.Parent == null))
+                list.AddLogicalChild(view);
+            var shown = Realized.GetOrCreateValue(list);
+            var items = list.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            foreach (var gone in shown.Keys.Except(items).ToList())
+            {
+                list.RemoveLogicalChild(shown[gone]);
+                shown.Remove(gone);
+            }
+
+            foreach (var item in items.Where(i => !shown.ContainsKey(i)))
+            {
+                var template = list.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : list.ItemTemplate;
+                if (template?.CreateContent() is View view)
+                {
+                    view.BindingContext = item;
+                    list.AddLogicalChild(view);
+                    shown[item] = view;
+                }
+            }
+        }
 
         public static void Type(Page page, string placeholder, string text) =>
             AndroidHost.Invoke(() => Descendants(page).OfType<Entry>().Single(e => e.Placeholder == placeholder).Text = text);
@@ -70,6 +103,14 @@ namespace InTouch.Tests.Start
 
             throw new InvalidOperationException(text + " does not react to a tap");
         });
+
+        /// <summary>Chooses the item with the text from the page's title bar (shown there or in its overflow menu).</summary>
+        public static void ToolbarItem(Page page, string text)
+        {
+            var item = AndroidHost.Invoke(() => ((CustomTitleView)NavigationPage.GetTitleView(page)).ToolbarItems.Single(i => i.Text == text));
+            RunningApp.WaitUntil(() => item.Command?.CanExecute(item.CommandParameter) == true, text + " is not offered");
+            AndroidHost.Invoke(() => item.Command.Execute(item.CommandParameter));
+        }
 
         /// <summary>Draws a stroke (or a dot) with a finger on the pad, laid out at a phone's size as the page is not.</summary>
         public static void Draw(SketchPad pad, params Point[] points) => AndroidHost.Invoke(() =>
