@@ -11,6 +11,7 @@ using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Views;
 using Pelbevio.InTouch.XForms.Views;
+using Pelbevio.InTouch.XForms.Views.Stop;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
@@ -105,15 +106,23 @@ namespace InTouch.Tests.Jobs
             }
         }
 
-        // The loading stop's checklist (20), opened from the stop page's menu: its answer goes with the stop's
-        // "checklist done" status and its signature to the blob storage.
+        // At the loading stop, the first position's checklist (50) opened from its button, then the stop's checklist
+        // (20) from the stop page's menu: their answers go with the stop's statuses, the signature to the blob storage.
         [Fact]
-        public void StopChecklistGoesWithTheStopStatusAndItsSignatureToTheBlobStorage()
+        public void PositionAndStopChecklistsGoWithTheStopStatusesAndTheSignatureToTheBlobStorage()
         {
             using var server = InTouchServerHost.Start("http://127.0.0.1:0");
             using var app = new RunningApp(server.Url);
             LogIn();
             var stop = OpenStop(501, 5011);
+
+            WaitFor<StopsPage>(p => Descendants(p).OfType<StopItemPositionsView>().Any());
+            Tap(AndroidHost.Invoke(() => Descendants(stop).OfType<StopItemPositionsView>().First()), "Pallet check");
+            var position = WaitFor<ChecklistPage>(p => p.BindingContext != null);
+            Type(position, "Layers *", "4");
+            Tap(position, Strings.Checklist_Done);
+            Answer(Strings.Dialog_Checklist_Done_Caption, true);
+            WaitFor<StopsPage>(p => true);
 
             ToolbarItem(stop, Strings.Functions_Checklist);
             var checklist = WaitFor<ChecklistPage>(p => Descendants(p).OfType<SketchPad>().Any());
@@ -125,6 +134,7 @@ namespace InTouch.Tests.Jobs
             WaitFor<StopsPage>(p => true);
             var status = Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.StationId == 5011 && s.Status == StationStatus.ChecklistDone);
             Assert.Contains("\"Yes\"", status.Checklist);
+            Assert.Contains("\"LAYERS\",\"CarloFieldPropertyPath\":null,\"Value\":\"4\"", Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.Status == StationStatus.PositionInfo).Checklist);
             var file = Received<FileDto>(server, Routes.AddFile, f => f.Filename == "900501_80011_LOADING_SIGN_1.jpg");
             Assert.Equal(file.Length, Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url).Length);
         }

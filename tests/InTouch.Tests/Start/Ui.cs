@@ -80,10 +80,10 @@ namespace InTouch.Tests.Start
         public static void Type(Page page, string placeholder, string text) =>
             AndroidHost.Invoke(() => Descendants(page).OfType<Entry>().Single(e => e.Placeholder == placeholder).Text = text);
 
-        /// <summary>Taps the visible button with the label once it responds (its command is not still busy).</summary>
-        public static void Tap(Page page, string label)
+        /// <summary>Taps the visible button with the label (on the page or in one of its views) once it responds (its command is not still busy).</summary>
+        public static void Tap(Element view, string label)
         {
-            var button = AndroidHost.Invoke(() => Descendants(page).OfType<Button>().Single(b => b.Text == label && b.IsVisible));
+            var button = AndroidHost.Invoke(() => Descendants(view).OfType<Button>().Single(b => b.Text == label && b.IsVisible));
             RunningApp.WaitUntil(() => button.Command?.CanExecute(button.CommandParameter) ?? true, label + " does not respond");
             AndroidHost.Invoke(() => ((IButtonController)button).SendClicked());
         }
