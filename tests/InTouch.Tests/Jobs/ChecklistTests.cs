@@ -11,6 +11,7 @@ using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Views;
 using Pelbevio.InTouch.XForms.Views;
+using Pelbevio.InTouch.XForms.Views.Customs;
 using Pelbevio.InTouch.XForms.Views.Stop;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -34,7 +35,6 @@ namespace InTouch.Tests.Jobs
             LogIn();
             Select<IToursListElementViewModel>(WaitFor<ToursListPage>(p => true), t => t.Tour.Id == 501);
             Tap(WaitFor<TourPage>(p => p.BindingContext != null), Strings.StationList_StartTourButton);
-
             var checklist = WaitFor<ChecklistPage>(p => Descendants(p).OfType<Switch>().Any());
             Tap(checklist, Strings.Checklist_Done);
             Assert.Empty(PlatformDialogs.Alerts);
@@ -114,7 +114,8 @@ namespace InTouch.Tests.Jobs
             using var server = InTouchServerHost.Start("http://127.0.0.1:0");
             using var app = new RunningApp(server.Url);
             LogIn();
-            var stop = OpenStop(501, 5011);
+            Select<IToursListElementViewModel>(WaitFor<ToursListPage>(p => true), t => t.Tour.Id == 501);
+            var stop = OpenStop(WaitFor<TourPage>(p => p.BindingContext != null), 5011);
 
             WaitFor<StopsPage>(p => Descendants(p).OfType<StopItemPositionsView>().Any());
             Tap(AndroidHost.Invoke(() => Descendants(stop).OfType<StopItemPositionsView>().First()), "Pallet check");
@@ -139,10 +140,41 @@ namespace InTouch.Tests.Jobs
             Assert.Equal(file.Length, Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url).Length);
         }
 
-        private static StopsPage OpenStop(int tour, int stop)
+        // With SSCC scanning on at loading stops (a switch of the server's configuration), the driver arrives at the
+        // started tour's first stop and marks a pallet "Damaged" from its menu: the SSCC checklist (60) asks how, and
+        // the answer goes with the code's status when the driver departs (the other pallets left unscanned).
+        [Fact]
+        public void SsccChecklistGoesWithTheCodesStatus()
         {
-            Select<IToursListElementViewModel>(WaitFor<ToursListPage>(p => true), t => t.Tour.Id == tour);
-            Select<IStopListElementViewModel>(WaitFor<TourPage>(p => p.BindingContext != null), s => s.Stop.Id == stop);
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            lock (server.State)
+                JsonConvert.PopulateObject("{ \"SsccConfigurationLoadingActive\": true, \"StrictStatusOrder\": true }", server.State.Companies[0].Vehicles[0].Configuration);
+            using var app = new RunningApp(server.Url);
+            LogIn();
+            var stop = OpenStop(StartTour(501), 5011);
+            ToolbarItem(stop, Strings.Functions_Status);
+            Choose(Strings.StationDetails_StatusSelectionTitle, Strings.StationStatusView_ActionMarkAsArrived);
+
+            var pallet = WaitFor<StopsPage>(p => Descendants(p).OfType<StopItemSSCCView>().Any(v => Shown(v.Children.OfType<CustomButton>().Single())));
+            Tap(AndroidHost.Invoke(() => Descendants(pallet).OfType<StopItemSSCCView>().First()), null);
+            Choose(Strings.Function_ScanningStatus, "Damaged");
+            var checklist = WaitFor<ChecklistPage>(p => Descendants(p).OfType<Picker>().Any());
+            AndroidHost.Invoke(() => Descendants(checklist).OfType<Picker>().Single().SelectedItem = "Crushed");
+            Tap(checklist, Strings.Checklist_Done);
+            Answer(Strings.Dialog_Checklist_Done_Caption, true);
+
+            WaitFor<StopsPage>(p => Descendants(p).OfType<Label>().Any(l => l.Text == "Damaged"));
+            ToolbarItem(stop, Strings.Functions_Status);
+            Choose(Strings.StationDetails_StatusSelectionTitle, Strings.StationStatusView_ActionMarkAsDeparted);
+            Answer(Strings.Dialog_ScanningIncomplete_Caption, true);
+            var status = Received<StatusDto>(server, Routes.SendStatus, s => s.Type == "SsccScannedStatus");
+            Assert.Contains("340123450000000017", status.StatusJson);
+            Assert.Contains("Crushed", status.StatusJson);
+        }
+
+        private static StopsPage OpenStop(Page tourPage, int stop)
+        {
+            Select<IStopListElementViewModel>(tourPage, s => s.Stop.Id == stop);
             return WaitFor<StopsPage>(p => ((IStopCarouselViewModel)p.BindingContext).ActiveStopViewModel?.Station?.Id == stop);
         }
     }

@@ -7,6 +7,7 @@ using Android.App;
 using InTouchServer;
 using InTouchStart;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
+using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Effects.Touch;
 using Pelbevio.InTouch.XForms.Utils.Views;
 using Pelbevio.InTouch.XForms.Views;
@@ -80,10 +81,10 @@ namespace InTouch.Tests.Start
         public static void Type(Page page, string placeholder, string text) =>
             AndroidHost.Invoke(() => Descendants(page).OfType<Entry>().Single(e => e.Placeholder == placeholder).Text = text);
 
-        /// <summary>Taps the visible button with the label (on the page or in one of its views) once it responds (its command is not still busy).</summary>
+        /// <summary>Taps the shown button with the label (null: the icon button) on the page or in one of its views once it responds (its command is not still busy).</summary>
         public static void Tap(Element view, string label)
         {
-            var button = AndroidHost.Invoke(() => Descendants(view).OfType<Button>().Single(b => b.Text == label && b.IsVisible));
+            var button = AndroidHost.Invoke(() => Descendants(view).OfType<Button>().Single(b => b.Text == label && Shown(b)));
             RunningApp.WaitUntil(() => button.Command?.CanExecute(button.CommandParameter) ?? true, label + " does not respond");
             AndroidHost.Invoke(() => ((IButtonController)button).SendClicked());
         }
@@ -139,6 +140,30 @@ namespace InTouch.Tests.Start
                     select(found);
                 return found != null;
             }
+        }
+
+        /// <summary>True if the element and all that hold it are visible.</summary>
+        public static bool Shown(Element element) => element is not VisualElement v || v.IsVisible && (v.Parent == null || Shown(v.Parent));
+
+        /// <summary>Waits for the action sheet with the title and taps the button with the text.</summary>
+        public static void Choose(string title, string button)
+        {
+            Xamarin.Forms.Internals.ActionSheetArguments sheet = null;
+            RunningApp.WaitUntil(() => (sheet = PlatformDialogs.ActionSheets.FirstOrDefault(a => a.Title == title)) != null, "action sheet " + title + " not shown");
+            AndroidHost.Invoke(() => PlatformDialogs.Answer(sheet, button));
+        }
+
+        /// <summary>Opens the tour from the tour list and starts it, filling the seed's tour start checklist.</summary>
+        public static TourPage StartTour(int tour)
+        {
+            Select<IToursListElementViewModel>(WaitFor<ToursListPage>(p => true), t => t.Tour.Id == tour);
+            Tap(WaitFor<TourPage>(p => p.BindingContext != null), Strings.StationList_StartTourButton);
+            var checklist = WaitFor<ChecklistPage>(p => Descendants(p).OfType<Switch>().Any());
+            AndroidHost.Invoke(() => Descendants(checklist).OfType<Switch>().Single().IsToggled = true);
+            Type(checklist, "Mileage (km) *", "123456");
+            Tap(checklist, Strings.Checklist_Done);
+            Answer(Strings.Dialog_Checklist_Done_Caption, true);
+            return WaitFor<TourPage>(p => !((ITourDetailsViewModel)p.BindingContext).IsTourStartVisible);
         }
 
         /// <summary>Waits for the alert with the title and taps its accept (true) or cancel button.</summary>
