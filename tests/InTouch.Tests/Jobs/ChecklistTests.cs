@@ -11,10 +11,12 @@ using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Views;
 using Pelbevio.InTouch.XForms.Views;
+using Pelbevio.InTouch.XForms.Views.Checklist;
 using Pelbevio.InTouch.XForms.Views.Customs;
 using Pelbevio.InTouch.XForms.Views.Stop;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SkiaSharp;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -107,9 +109,9 @@ namespace InTouch.Tests.Jobs
         }
 
         // At the loading stop, the first position's checklist (50) opened from its button, then the stop's checklist
-        // (20) from the stop page's menu: their answers go with the stop's statuses, the signature to the blob storage.
+        // (20) from the stop page's menu: their answers go with the stop's statuses, the photo and the signature to the blob storage.
         [Fact]
-        public void PositionAndStopChecklistsGoWithTheStopStatusesAndTheSignatureToTheBlobStorage()
+        public void PositionAndStopChecklistsGoWithTheStopStatusesAndPhotoAndSignatureToTheBlobStorage()
         {
             using var server = InTouchServerHost.Start("http://127.0.0.1:0");
             using var app = new RunningApp(server.Url);
@@ -128,6 +130,10 @@ namespace InTouch.Tests.Jobs
             ToolbarItem(stop, Strings.Functions_Checklist);
             var checklist = WaitFor<ChecklistPage>(p => Descendants(p).OfType<SketchPad>().Any());
             AndroidHost.Invoke(() => Descendants(checklist).OfType<Picker>().Single().SelectedItem = "Yes");
+            Photograph(640, 480, canvas => canvas.DrawRect(100, 100, 300, 200, new SKPaint { Color = SKColors.SaddleBrown }));
+            Tap(AndroidHost.Invoke(() => Descendants(checklist).OfType<ChecklistItemDocumentView>().Single()), null);
+            Choose(Strings.Functions_Checklist, Strings.Functions_Camera);
+            WaitFor<ChecklistPage>(p => Descendants(p).OfType<ChecklistItemDocumentView>().Single().BindingContext is IChecklistItemDocumentViewModel { Attachments.Count: 1 });
             Draw(AndroidHost.Invoke(() => Descendants(checklist).OfType<SketchPad>().Single()), new Point(50, 50), new Point(250, 70));
             Tap(checklist, Strings.Checklist_Done);
             Answer(Strings.Dialog_Checklist_Done_Caption, true);
@@ -136,8 +142,11 @@ namespace InTouch.Tests.Jobs
             var status = Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.StationId == 5011 && s.Status == StationStatus.ChecklistDone);
             Assert.Contains("\"Yes\"", status.Checklist);
             Assert.Contains("\"LAYERS\",\"CarloFieldPropertyPath\":null,\"Value\":\"4\"", Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.Status == StationStatus.PositionInfo).Checklist);
-            var file = Received<FileDto>(server, Routes.AddFile, f => f.Filename == "900501_80011_LOADING_SIGN_1.jpg");
-            Assert.Equal(file.Length, Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url).Length);
+            foreach (var name in new[] { "900501_80011_LOADING_SIGN_1.jpg", "900501_80011_LOADING_PHOTO.jpg" })
+            {
+                var file = Received<FileDto>(server, Routes.AddFile, f => f.Filename == name);
+                Assert.Equal(file.Length, Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url).Length);
+            }
         }
 
         // With SSCC scanning on at loading stops (a switch of the server's configuration), the driver arrives at the

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -12,6 +13,7 @@ using Pelbevio.InTouch.XForms.Utils.Effects.Touch;
 using Pelbevio.InTouch.XForms.Utils.Views;
 using Pelbevio.InTouch.XForms.Views;
 using Pelbevio.InTouch.XForms.Views.Customs;
+using SkiaSharp;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
@@ -111,6 +113,21 @@ namespace InTouch.Tests.Start
             var item = AndroidHost.Invoke(() => ((CustomTitleView)NavigationPage.GetTitleView(page)).ToolbarItems.Single(i => i.Text == text));
             RunningApp.WaitUntil(() => item.Command?.CanExecute(item.CommandParameter) == true, text + " is not offered");
             AndroidHost.Invoke(() => item.Command.Execute(item.CommandParameter));
+        }
+
+        /// <summary>Puts a picture (drawn on a white sheet of the size) before the camera; the next photo taken is it.</summary>
+        public static void Photograph(int width, int height, Action<SKCanvas> draw)
+        {
+            var path = Path.Combine(Directory.CreateTempSubdirectory("camera").FullName, "photo.jpg");
+            using (var surface = SKSurface.Create(new SKImageInfo(width, height)))
+            {
+                surface.Canvas.Clear(SKColors.White);
+                draw(surface.Canvas);
+                using var data = surface.Snapshot().Encode(SKEncodedImageFormat.Jpeg, 90);
+                File.WriteAllBytes(path, data.ToArray());
+            }
+
+            Plugin.Media.CrossMedia.CameraImages.Enqueue(path);
         }
 
         /// <summary>Draws a stroke (or a dot) with a finger on the pad, laid out at a phone's size as the page is not.</summary>
