@@ -66,7 +66,8 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         MasterLabelUnLoading,
         MasterLabelConfigured,
         MasterLabelAlreadyConfiugred,
-        StartFromUnloading,
+        // A master label scanned at a loading stop: the collector keeps the master and its page gathers the pallets.
+        StartFromUnloading = MasterLabelConfigured,
         NotFound = Unknown,
         NoMasterScanned = Unknown,
         NoActiveTour = NoActive,

@@ -337,8 +337,9 @@ namespace Pelbevio.InTouch.DataAccess.Processes
                 return;    
             }
 
-            // A master can only be assigned from an unloading station; at a loading station the
-            // user is told to start from unloading.
+            // At a loading station the master label page opens and gathers the pallets scanned
+            // next (the master stays current); at an unloading station the labels carrying the
+            // master are set at once.
             if (station.Type == StationType.Loading)
             {
                 notificationManager.BarcodeNotification(BarcodeNotificationKind.StartFromUnloading, CurrentMaster, null);

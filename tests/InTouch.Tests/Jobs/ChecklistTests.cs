@@ -116,8 +116,7 @@ namespace InTouch.Tests.Jobs
             using var server = InTouchServerHost.Start("http://127.0.0.1:0");
             using var app = new RunningApp(server.Url);
             LogIn();
-            Select<IToursListElementViewModel>(WaitFor<ToursListPage>(p => true), t => t.Tour.Id == 501);
-            var stop = OpenStop(WaitFor<TourPage>(p => p.BindingContext != null), 5011);
+            var stop = OpenStop(501, 5011);
 
             WaitFor<StopsPage>(p => Descendants(p).OfType<StopItemPositionsView>().Any());
             Tap(AndroidHost.Invoke(() => Descendants(stop).OfType<StopItemPositionsView>().First()), "Pallet check");
@@ -160,9 +159,7 @@ namespace InTouch.Tests.Jobs
                 JsonConvert.PopulateObject("{ \"SsccConfigurationLoadingActive\": true, \"StrictStatusOrder\": true }", server.State.Companies[0].Vehicles[0].Configuration);
             using var app = new RunningApp(server.Url);
             LogIn();
-            var stop = OpenStop(StartTour(501), 5011);
-            ToolbarItem(stop, Strings.Functions_Status);
-            Choose(Strings.StationDetails_StatusSelectionTitle, Strings.StationStatusView_ActionMarkAsArrived);
+            var stop = OpenStop(StartTour(501), 5011, arrive: true);
 
             var pallet = WaitFor<StopsPage>(p => Descendants(p).OfType<StopItemSSCCView>().Any(v => Shown(v.Children.OfType<CustomButton>().Single())));
             Tap(AndroidHost.Invoke(() => Descendants(pallet).OfType<StopItemSSCCView>().First()), null);
@@ -179,12 +176,6 @@ namespace InTouch.Tests.Jobs
             var status = Received<StatusDto>(server, Routes.SendStatus, s => s.Type == "SsccScannedStatus");
             Assert.Contains("340123450000000017", status.StatusJson);
             Assert.Contains("Crushed", status.StatusJson);
-        }
-
-        private static StopsPage OpenStop(Page tourPage, int stop)
-        {
-            Select<IStopListElementViewModel>(tourPage, s => s.Stop.Id == stop);
-            return WaitFor<StopsPage>(p => ((IStopCarouselViewModel)p.BindingContext).ActiveStopViewModel?.Station?.Id == stop);
         }
     }
 }

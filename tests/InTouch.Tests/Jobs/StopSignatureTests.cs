@@ -8,6 +8,8 @@ using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Views;
 using Pelbevio.InTouch.XForms.Views;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xunit;
 
@@ -66,11 +68,32 @@ namespace InTouch.Tests.Jobs
             Assert.Equal(file.Length, Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url).Length);
         }
 
-        internal static StopsPage OpenStop(int tour, int stop)
+        // With SSCC scanning on at loading stops, the driver at the started tour's first stop reads a master label with
+        // the device's scanner: the master label page opens and gathers the two pallets read next; saved, they go to
+        // the server under the master when the driver departs.
+        [Fact]
+        public void MasterLabelGathersTheScannedPalletsUnderTheMaster()
         {
-            Select<IToursListElementViewModel>(WaitFor<ToursListPage>(p => true), t => t.Tour.Id == tour);
-            Select<IStopListElementViewModel>(WaitFor<TourPage>(p => p.BindingContext != null), s => s.Stop.Id == stop);
-            return WaitFor<StopsPage>(p => ((IStopCarouselViewModel)p.BindingContext).ActiveStopViewModel?.Station?.Id == stop);
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            lock (server.State)
+                JsonConvert.PopulateObject("{ \"SsccConfigurationLoadingActive\": true, \"StrictStatusOrder\": true }", server.State.Companies[0].Vehicles[0].Configuration);
+            using var app = new InTouch.Tests.Start.RunningApp(server.Url, "Honeywell");
+            LogIn();
+            var stop = OpenStop(StartTour(501), 5011, arrive: true);
+
+            Scan("M100");
+            var master = WaitFor<MasterLabelPage>(p => p.BindingContext != null);
+            Scan("340123450000000017");
+            Scan("340123450000000024");
+            WaitFor<MasterLabelPage>(p => ((IMasterLabelViewModel)p.BindingContext).Ssccs.Count == 2);
+            ToolbarItem(master, Strings.Master_Label_Done);
+
+            WaitFor<StopsPage>(p => p == stop);
+            ToolbarItem(stop, Strings.Functions_Status);
+            Choose(Strings.StationDetails_StatusSelectionTitle, Strings.StationStatusView_ActionMarkAsDeparted);
+            Answer(Strings.Dialog_ScanningIncomplete_Caption, true);
+            foreach (var code in new[] { "340123450000000017", "340123450000000024" })
+                Assert.Equal("M100", (string)JObject.Parse(Received<StatusDto>(server, Routes.SendStatus, s => s.Type == "SsccScannedStatus" && s.StatusJson.Contains(code)).StatusJson)["Master"]);
         }
     }
 }

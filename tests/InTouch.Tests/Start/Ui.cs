@@ -115,6 +115,10 @@ namespace InTouch.Tests.Start
             AndroidHost.Invoke(() => item.Command.Execute(item.CommandParameter));
         }
 
+        /// <summary>Reads the code with the device's scanner (a Honeywell device: RunningApp's manufacturer).</summary>
+        public static void Scan(string code) =>
+            RunningApp.WaitUntil(() => Com.Honeywell.Aidc.BarcodeReader.Scan(code), "the scanner does not read " + code);
+
         /// <summary>Puts a picture (drawn on a white sheet of the size) before the camera; the next photo taken is it.</summary>
         public static void Photograph(int width, int height, Action<SKCanvas> draw)
         {
@@ -181,6 +185,27 @@ namespace InTouch.Tests.Start
             Tap(checklist, Strings.Checklist_Done);
             Answer(Strings.Dialog_Checklist_Done_Caption, true);
             return WaitFor<TourPage>(p => !((ITourDetailsViewModel)p.BindingContext).IsTourStartVisible);
+        }
+
+        /// <summary>Opens the tour from the tour list, then the stop from the tour page.</summary>
+        public static StopsPage OpenStop(int tour, int stop)
+        {
+            Select<IToursListElementViewModel>(WaitFor<ToursListPage>(p => true), t => t.Tour.Id == tour);
+            return OpenStop(WaitFor<TourPage>(p => p.BindingContext != null), stop);
+        }
+
+        /// <summary>Opens the stop from the tour page, and marks it arrived from the stop page's menu if asked to.</summary>
+        public static StopsPage OpenStop(TourPage tour, int stop, bool arrive = false)
+        {
+            Select<IStopListElementViewModel>(tour, s => s.Stop.Id == stop);
+            var page = WaitFor<StopsPage>(p => ((IStopCarouselViewModel)p.BindingContext).ActiveStopViewModel?.Station?.Id == stop);
+            if (arrive)
+            {
+                ToolbarItem(page, Strings.Functions_Status);
+                Choose(Strings.StationDetails_StatusSelectionTitle, Strings.StationStatusView_ActionMarkAsArrived);
+            }
+
+            return page;
         }
 
         /// <summary>Waits for the alert with the title and taps its accept (true) or cancel button.</summary>
