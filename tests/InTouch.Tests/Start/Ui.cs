@@ -115,6 +115,17 @@ namespace InTouch.Tests.Start
             AndroidHost.Invoke(() => item.Command.Execute(item.CommandParameter));
         }
 
+        /// <summary>Taps the main menu's tab with the title and returns the page it shows.</summary>
+        public static Page Tab(string title) => AndroidHost.Invoke(() =>
+        {
+            var menu = (MainMenuPage)Xamarin.Forms.Application.Current.MainPage;
+            return menu.CurrentPage = menu.Children.Single(p => p.Title == title);
+        });
+
+        /// <summary>Waits until a snackbar with the text is shown.</summary>
+        public static void Snackbar(string text) =>
+            RunningApp.WaitUntil(() => Google.Android.Material.Snackbar.Snackbar.Shown.Any(s => s.Text == text), "no snackbar: " + text);
+
         /// <summary>Reads the code with the device's scanner (a Honeywell device: RunningApp's manufacturer).</summary>
         public static void Scan(string code) =>
             RunningApp.WaitUntil(() => Com.Honeywell.Aidc.BarcodeReader.Scan(code), "the scanner does not read " + code);
