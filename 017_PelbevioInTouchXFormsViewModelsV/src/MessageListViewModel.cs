@@ -35,7 +35,8 @@ public partial class MessageListViewModel : ConnectionAwareViewModel, IMessageLi
 
 	private bool scrollToLastMessageRequested;
 
-	private bool isReadyToTypeMessage;
+	// Nothing is being recorded at first, so typing and attaching are open.
+	private bool isReadyToTypeMessage = true;
 
 	private IList<string> messageTemplates;
 

@@ -297,6 +297,25 @@ namespace InTouchServer
             Change(session, Routes.SendMessage, dto);
         }
 
+        /// <summary>A dispatcher's message to the vehicle; the app gets it with its next download of the session.</summary>
+        public IMessage SendToVehicle(int companyId, string vehicleLogin, string text, bool needsConfirmation)
+        {
+            var vehicle = Companies.Single(c => c.CompanyId == companyId).Vehicles.Single(v => Same(v.Login, vehicleLogin));
+            var message = vehicle.AddMessage(new Message
+            {
+                Guid = Guid.NewGuid(),
+                Text = text,
+                Timestamp = DateTimeOffset.Now,
+                Status = MessageStatus.Sent,
+                NeedsConfirmation = needsConfirmation,
+                SenderFirstName = "Eva",
+                SenderLastName = "Dispatch",
+                CreationTimestamp = DateTime.UtcNow,
+            });
+            Bump(vehicle);
+            return message;
+        }
+
         /// <summary>
         /// A generic status is applied to the vehicle's data by its own Update, as the app applies
         /// it locally, and listed in StatusToAcknowledge until the app sends its AcknowledgeStatus.

@@ -718,11 +718,16 @@ namespace Android.Media
         }
     }
 
-    /// <summary>A recorder with no microphone behind it: the output file is made, and stays empty (silence).</summary>
+    /// <summary>
+    /// A recorder with no microphone behind it: it records silence, written on Stop as AAC-LC ADTS frames (44.1 kHz
+    /// mono, about 43 a second) of empty payload.
+    /// </summary>
     public class MediaRecorder : Java.Lang.Object
     {
+        private static readonly byte[] SilentFrame = { 0xFF, 0xF1, 0x50, 0x40, 0x01, 0x7F, 0xFC, 0, 0, 0, 0 };
         private string outputFile;
         private bool started;
+        private DateTime startedAt;
 
         public void SetAudioSource(AudioSource audioSource) { }
         public void SetOutputFormat(OutputFormat outputFormat) { }
@@ -731,13 +736,21 @@ namespace Android.Media
 
         public void Prepare() => File.Create(outputFile ?? throw new Java.Lang.IllegalStateException("No output file")).Dispose();
 
-        public void Start() => started = true;
+        public void Start()
+        {
+            started = true;
+            startedAt = DateTime.UtcNow;
+        }
 
         public void Stop()
         {
             if (!started)
                 throw new Java.Lang.IllegalStateException("stop called in an invalid state");
             started = false;
+            var frames = Math.Clamp((int)((DateTime.UtcNow - startedAt).TotalSeconds * 43), 1, 43 * 60);
+            using var file = File.OpenWrite(outputFile);
+            for (var i = 0; i < frames; i++)
+                file.Write(SilentFrame);
         }
 
         public void Release() => started = false;

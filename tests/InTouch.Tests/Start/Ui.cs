@@ -91,6 +91,25 @@ namespace InTouch.Tests.Start
             AndroidHost.Invoke(() => ((IButtonController)button).SendClicked());
         }
 
+        /// <summary>Taps the shown icon button (no label) that runs its view model's command of that name.</summary>
+        public static void TapIcon(Element view, string command)
+        {
+            Button button = null;
+            RunningApp.WaitUntil(() => (button = Descendants(view).OfType<Button>().SingleOrDefault(b => b.Text == null && Shown(b) && b.IsEnabled && b.Command != null
+                && b.Command == b.BindingContext?.GetType().GetProperty(command)?.GetValue(b.BindingContext))) != null && button.Command.CanExecute(button.CommandParameter), command + " does not respond");
+            AndroidHost.Invoke(() => ((IButtonController)button).SendClicked());
+        }
+
+        /// <summary>Holds a finger on the view (its touch effect) for the time, then lets go.</summary>
+        public static void Press(View view, TimeSpan hold)
+        {
+            void Touch(TouchActionType type) => AndroidHost.Invoke(() => view.Effects.OfType<TouchEffect>().Single().OnTouchAction(view, new TouchActionEventArgs(1, type, new Point(10, 10), type != TouchActionType.Released)));
+            Touch(TouchActionType.Pressed);
+            Touch(TouchActionType.Entered);
+            Thread.Sleep(hold);
+            Touch(TouchActionType.Released);
+        }
+
         /// <summary>Taps the visible text where it reacts to a tap: a tab, a radio button, a tappable label.</summary>
         public static void TapText(Page page, string text) => AndroidHost.Invoke(() =>
         {
@@ -116,11 +135,12 @@ namespace InTouch.Tests.Start
         }
 
         /// <summary>Taps the main menu's tab with the title and returns the page it shows.</summary>
-        public static Page Tab(string title) => AndroidHost.Invoke(() =>
+        public static Page Tab(string title)
         {
-            var menu = (MainMenuPage)Xamarin.Forms.Application.Current.MainPage;
-            return menu.CurrentPage = menu.Children.Single(p => p.Title == title);
-        });
+            Page tab = null;
+            RunningApp.WaitUntil(() => (tab = (Xamarin.Forms.Application.Current.MainPage as MainMenuPage)?.Children.SingleOrDefault(p => p.Title == title)) != null, "no tab " + title);
+            return AndroidHost.Invoke(() => ((MainMenuPage)tab.Parent).CurrentPage = tab);
+        }
 
         /// <summary>Waits until a snackbar with the text is shown.</summary>
         public static void Snackbar(string text) =>
