@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -55,13 +56,17 @@ namespace InTouch.Tests.Start
                 .ToList().SelectMany(child => Descendants(child).Prepend(child));
         }
 
+        /// <summary>A collection's items; those of its groups if it is grouped.</summary>
+        private static IEnumerable<object> Items(ItemsView list) =>
+            list is GroupableItemsView { IsGrouped: true } ? list.ItemsSource?.Cast<IEnumerable>().SelectMany(g => g.Cast<object>()) ?? Enumerable.Empty<object>() : list.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>();
+
         /// <summary>Makes a collection's header, footer and item views as its platform renderer does when it shows them.</summary>
         private static void Realize(ItemsView list)
         {
             foreach (var view in new[] { (list as StructuredItemsView)?.Header, (list as StructuredItemsView)?.Footer }.OfType<View>().Where(v => v.Parent == null))
                 list.AddLogicalChild(view);
             var shown = Realized.GetOrCreateValue(list);
-            var items = list.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            var items = Items(list).ToList();
             foreach (var gone in shown.Keys.Except(items).ToList())
             {
                 list.RemoveLogicalChild(shown[gone]);
@@ -183,9 +188,9 @@ namespace InTouch.Tests.Start
         /// <summary>Taps the first item of the page's list (list or collection view) that matches, once the list shows it.</summary>
         public static void Select<T>(Page page, Func<T, bool> item) where T : class
         {
-            RunningApp.WaitUntil(() => Descendants(page).Any(v => v is ListView l ? Pick(l.ItemsSource, item, i => l.SelectedItem = i) : v is SelectableItemsView c && Pick(c.ItemsSource, item, i => c.SelectedItem = i)), typeof(T).Name + " not listed");
+            RunningApp.WaitUntil(() => Descendants(page).Any(v => v is ListView l ? Pick(l.ItemsSource?.Cast<object>(), item, i => l.SelectedItem = i) : v is SelectableItemsView c && Pick(Items(c), item, i => c.SelectedItem = i)), typeof(T).Name + " not listed");
 
-            static bool Pick(System.Collections.IEnumerable items, Func<T, bool> match, Action<object> select)
+            static bool Pick(IEnumerable<object> items, Func<T, bool> match, Action<object> select)
             {
                 var found = items?.OfType<T>().FirstOrDefault(match);
                 if (found != null)
