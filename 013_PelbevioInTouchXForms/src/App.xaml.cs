@@ -316,6 +316,9 @@ namespace Pelbevio.InTouch.XForms
 				case LoginState.AppVersionMismatch:
                     return this.navigationService.CompanyLoginAsync();
                     
+				// A verified company and a login in progress (with its result) are shown on the vehicle login page.
+				case LoginState.CompanyVerified:
+				case LoginState.LoginRequest:
 				case LoginState.MercuryNameOrPasswordWasWrong:
 				case LoginState.MercuryCompanyDoesntHaveLicense:
 				case LoginState.FormatedData:

@@ -407,25 +407,26 @@ namespace Pelbevio.InTouch.DataAccess.Processes
                     logOnDataStorage.AppState = LoginAppState.Initial;
                     break;
                 // Each "wrong" result clears only the rejected field and keeps the result for the
-                // screen. Clearing it keeps that value out of the next Save.
+                // screen (both before the state: its change is handled on other threads, which read them).
+                // Clearing it keeps that value out of the next Save.
                 case LogOnResult.WrongVehicle:
-                    LoginState = LoginState.VehicleNotAssigned;
                     LoginResult = e.Result;
                     logOnDataStorage.VehicleIdentification = string.Empty;
+                    LoginState = LoginState.VehicleNotAssigned;
                     break;
                 case LogOnResult.WrongDriver:
-                    LoginState = LoginState.VehicleNotAssigned;
                     LoginResult = e.Result;
                     logOnDataStorage.DriverIdentification = string.Empty;
+                    LoginState = LoginState.VehicleNotAssigned;
                     break;
                 case LogOnResult.WrongVehiclePin:
-                    LoginState = LoginState.VehicleNotAssigned;
                     LoginResult = e.Result;
                     logOnDataStorage.VehiclePin = -1;
+                    LoginState = LoginState.VehicleNotAssigned;
                     break;
                 default:
-                    LoginState = LoginState.VehicleNotAssigned;
                     LoginResult = e.Result;
+                    LoginState = LoginState.VehicleNotAssigned;
                     break;
             }
 
