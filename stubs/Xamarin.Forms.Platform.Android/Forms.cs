@@ -57,11 +57,6 @@ namespace Xamarin.Forms
             if (!IsInitialized)
                 PlatformDialogs.Subscribe();
 
-            // One process here may run several apps one after another: each app's [assembly: Dependency] types are
-            // registered at its Init, even when DependencyService made its one scan before the app was loaded.
-            foreach (var dependency in activity.GetType().Assembly.GetCustomAttributesData().Where(a => a.AttributeType == typeof(DependencyAttribute)))
-                typeof(DependencyService).GetMethod(nameof(DependencyService.Register), 1, Type.EmptyTypes).MakeGenericMethod((Type)dependency.ConstructorArguments[0].Value).Invoke(null, null);
-
             IsInitialized = true;
         }
 

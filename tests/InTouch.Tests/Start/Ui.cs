@@ -40,14 +40,7 @@ namespace InTouch.Tests.Start
         public static T WaitFor<T>(Func<T, bool> ready) where T : Page
         {
             T shown = null;
-            try
-            {
-                RunningApp.WaitUntil(() => (shown = AppStart.CurrentPage() as T) != null && ready(shown), typeof(T).Name + " not shown");
-            }
-            catch (TimeoutException e) when (AndroidHost.IsRunning)
-            {
-                throw new TimeoutException(e.Message + ", but " + AppStart.CurrentPage()?.GetType().Name, e);
-            }
+            RunningApp.WaitUntil(() => (shown = AppStart.CurrentPage() as T) != null && ready(shown), typeof(T).Name + " not shown");
             return shown;
         }
 
