@@ -296,6 +296,8 @@ namespace Pelbevio.InTouch.DataAccess.Communication
 				if (Math.Abs(interval.TotalSeconds) < MinimumSynchronizationIntervalInSeconds - 1)
 				{
 					log.Warn("Too many synchronization trials.");
+					// The skipped pass (a trigger's) runs once the minimum interval is over, not a whole period later.
+					nextPeriod = TimeSpan.FromSeconds(MinimumSynchronizationIntervalInSeconds - Math.Abs(interval.TotalSeconds));
 					return;
 				}
 

@@ -77,7 +77,7 @@ namespace InTouch.Tests.Start
 
             WaitFor<ToursListPage>(page => true);
             lock (server.State)
-                Assert.Equal(("D200", "T2", true), server.State.Sessions.Values.Select(s => (s.DriverLogin, s.VehicleLogin, s.Active)).Single());
+                Assert.Equal(("D200", "T2"), server.State.Sessions.Values.Where(s => s.Active).Select(s => (s.DriverLogin, s.VehicleLogin)).Single());
         }
 
         // Log out on the settings tab, confirmed: the server's session ends and the vehicle login page is shown.

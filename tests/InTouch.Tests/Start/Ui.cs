@@ -1,10 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
 using Android.App;
+using InTouchServer;
 using InTouchStart;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
+using Pelbevio.InTouch.XForms.Contracts.Interfaces;
+using Pelbevio.InTouch.XForms.Utils.Effects.Touch;
+using Pelbevio.InTouch.XForms.Utils.Views;
 using Pelbevio.InTouch.XForms.Views;
+using Pelbevio.InTouch.XForms.Views.Customs;
+using SkiaSharp;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
@@ -44,59 +53,194 @@ namespace InTouch.Tests.Start
             return shown;
         }
 
-        public static IEnumerable<Element> Descendants(Element element) =>
-            ((IElementController)element).LogicalChildren.SelectMany(child => Descendants(child).Prepend(child));
+        private static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> Realized = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+
+        /// <summary>The element's children and theirs, with a list view's header and footer and a collection's views.</summary>
+        public static IEnumerable<Element> Descendants(Element element)
+        {
+            if (element is ItemsView items)
+                Realize(items);
+            return ((IElementController)element).LogicalChildren.Concat(element is IListViewController list ? new[] { list.HeaderElement, list.FooterElement }.Where(e => e != null) : Enumerable.Empty<Element>())
+                .ToList().SelectMany(child => Descendants(child).Prepend(child));
+        }
+
+        /// <summary>Makes a collection's header, footer and item views as its platform renderer does when it shows them.</summary>
+        private static void Realize(ItemsView list)
+        {
+            foreach (var view in new[] { (list as StructuredItemsView)?.Header, (list as StructuredItemsView)?.Footer }.OfType<View>().Where(v => v.Parent == null))
+                list.AddLogicalChild(view);
+            var shown = Realized.GetOrCreateValue(list);
+            var items = list.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            foreach (var gone in shown.Keys.Except(items).ToList())
+            {
+                list.RemoveLogicalChild(shown[gone]);
+                shown.Remove(gone);
+            }
+
+            foreach (var item in items.Where(i => !shown.ContainsKey(i)))
+            {
+                var template = list.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : list.ItemTemplate;
+                if (template?.CreateContent() is View view)
+                {
+                    view.BindingContext = item;
+                    list.AddLogicalChild(view);
+                    shown[item] = view;
+                }
+            }
+        }
 
         public static void Type(Page page, string placeholder, string text) =>
             AndroidHost.Invoke(() => Field(page, placeholder).Text = text);
 
         public static Entry Field(Page page, string placeholder) => Descendants(page).OfType<Entry>().Single(e => e.Placeholder == placeholder);
 
-        /// <summary>Whether the page shows a label with the text (on a visible path).</summary>
-        public static bool Shows(Page page, string text) =>
-            Descendants(page).OfType<Label>().Any(l => l.Text == text && Visible(l));
+        /// <summary>Whether the page shows a label with the text.</summary>
+        public static bool Shows(Page page, string text) => Descendants(page).OfType<Label>().Any(l => l.Text == text && Shown(l));
 
-        /// <summary>Waits for an alert with the title and taps its accept (true) or cancel button.</summary>
-        public static void Answer(string title, bool accept)
-        {
-            Xamarin.Forms.Internals.AlertArguments alert = null;
-            RunningApp.WaitUntil(() => (alert = PlatformDialogs.Alerts.LastOrDefault(a => a.Title == title)) != null, "no alert " + title);
-            System.Threading.Thread.Sleep(300); // the user reads it
-            PlatformDialogs.Answer(alert, accept);
-        }
-
-        /// <summary>Selects the main menu's tab with the title; returns the page it shows.</summary>
+        /// <summary>Selects the main menu's tab with the title (once it has it); returns the page it shows.</summary>
         public static Page SelectTab(string title)
         {
-            var menu = WaitFor<Page>(page => page.Parent?.Parent is MainMenuPage).Parent.Parent as MainMenuPage;
-            AndroidHost.Invoke(() => menu.CurrentPage = menu.Children.Single(c => c.Title == title));
+            Page tab = null;
+            var menu = WaitFor<Page>(page => page.Parent?.Parent is MainMenuPage menu && (tab = menu.Children.SingleOrDefault(c => c.Title == title)) != null).Parent.Parent as MainMenuPage;
+            AndroidHost.Invoke(() => menu.CurrentPage = tab);
             return AppStart.CurrentPage();
         }
 
-        /// <summary>Taps the visible view (label, image...) that shows the text, as its tap gesture takes it.</summary>
-        public static void TapText(Page page, string text) => AndroidHost.Invoke(() =>
+        /// <summary>Taps the shown button with the label (null: the icon button) on the page or in one of its views once it responds (its command is not still busy).</summary>
+        public static void Tap(Element view, string label)
         {
-            var view = Descendants(page).OfType<Label>().First(l => l.Text == text && Visible(l));
-            var tapped = view.AncestorsAndSelf().OfType<View>().First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
-            tapped.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(tapped);
-        });
-
-        private static IEnumerable<Element> AncestorsAndSelf(this Element element)
-        {
-            for (; element != null; element = element.Parent)
-                yield return element;
+            var button = AndroidHost.Invoke(() => Descendants(view).OfType<Button>().Single(b => b.Text == label && Shown(b)));
+            RunningApp.WaitUntil(() => button.Command?.CanExecute(button.CommandParameter) ?? true, label + " does not respond");
+            AndroidHost.Invoke(() => ((IButtonController)button).SendClicked());
         }
 
-        private static bool Visible(Element element) =>
-            element == null || element is Page || ((element as VisualElement)?.IsVisible != false && Visible(element.Parent));
-
-        /// <summary>Taps the visible button with the label once it takes taps (enabled, its command not busy).</summary>
-        public static void Tap(Page page, string label)
+        /// <summary>Taps the visible text where it reacts to a tap: a tab, a radio button, a tappable label.</summary>
+        public static void TapText(Page page, string text) => AndroidHost.Invoke(() =>
         {
-            Button button = null;
-            RunningApp.WaitUntil(() => (button = Descendants(page).OfType<Button>().Single(b => b.Text == label && b.IsVisible)).IsEnabled
-                && button.Command?.CanExecute(button.CommandParameter) != false, label + " does not take taps");
-            AndroidHost.Invoke(((IButtonController)button).SendClicked);
+            Element shown = Descendants(page).OfType<Label>().First(l => l.IsVisible && (l.Text ?? l.FormattedText?.ToString()) == text);
+            for (; shown is View view; shown = shown.Parent)
+            {
+                if (view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is { } tap)
+                {
+                    tap.SendTapped(view);
+                    return;
+                }
+            }
+
+            throw new InvalidOperationException(text + " does not react to a tap");
+        });
+
+        /// <summary>Chooses the item with the text from the page's title bar (shown there or in its overflow menu).</summary>
+        public static void ToolbarItem(Page page, string text)
+        {
+            var item = AndroidHost.Invoke(() => ((CustomTitleView)NavigationPage.GetTitleView(page)).ToolbarItems.Single(i => i.Text == text));
+            RunningApp.WaitUntil(() => item.Command?.CanExecute(item.CommandParameter) == true, text + " is not offered");
+            AndroidHost.Invoke(() => item.Command.Execute(item.CommandParameter));
+        }
+
+        /// <summary>Puts a picture (drawn on a white sheet of the size) before the camera; the next photo taken is it.</summary>
+        public static void Photograph(int width, int height, Action<SKCanvas> draw)
+        {
+            var path = Path.Combine(Directory.CreateTempSubdirectory("camera").FullName, "photo.jpg");
+            using (var surface = SKSurface.Create(new SKImageInfo(width, height)))
+            {
+                surface.Canvas.Clear(SKColors.White);
+                draw(surface.Canvas);
+                using var data = surface.Snapshot().Encode(SKEncodedImageFormat.Jpeg, 90);
+                File.WriteAllBytes(path, data.ToArray());
+            }
+
+            Plugin.Media.CrossMedia.CameraImages.Enqueue(path);
+        }
+
+        /// <summary>Draws a stroke (or a dot) with a finger on the pad, laid out at a phone's size as the page is not.</summary>
+        public static void Draw(SketchPad pad, params Point[] points) => AndroidHost.Invoke(() =>
+        {
+            if (pad.Width <= 0)
+                pad.Layout(new Rectangle(0, 0, 540, 270));
+            var touch = pad.Effects.OfType<TouchEffect>().Single();
+            for (var i = 0; i < points.Length; i++)
+            {
+                var type = i == 0 ? TouchActionType.Pressed : i == points.Length - 1 ? TouchActionType.Released : TouchActionType.Moved;
+                touch.OnTouchAction(pad, new TouchActionEventArgs(1, type, points[i], true));
+                if (points.Length == 1)
+                    touch.OnTouchAction(pad, new TouchActionEventArgs(1, TouchActionType.Released, points[i], false));
+            }
+        });
+
+        /// <summary>Taps the first item of the page's list (list or collection view) that matches, once the list shows it.</summary>
+        public static void Select<T>(Page page, Func<T, bool> item) where T : class
+        {
+            RunningApp.WaitUntil(() => Descendants(page).Any(v => v is ListView l ? Pick(l.ItemsSource, item, i => l.SelectedItem = i) : v is SelectableItemsView c && Pick(c.ItemsSource, item, i => c.SelectedItem = i)), typeof(T).Name + " not listed");
+
+            static bool Pick(System.Collections.IEnumerable items, Func<T, bool> match, Action<object> select)
+            {
+                var found = items?.OfType<T>().FirstOrDefault(match);
+                if (found != null)
+                    select(found);
+                return found != null;
+            }
+        }
+
+        /// <summary>True if the element and all that hold it are visible.</summary>
+        public static bool Shown(Element element) => element is not VisualElement v || v.IsVisible && (v.Parent == null || Shown(v.Parent));
+
+        /// <summary>Waits for the action sheet with the title and taps the button with the text.</summary>
+        public static void Choose(string title, string button)
+        {
+            Xamarin.Forms.Internals.ActionSheetArguments sheet = null;
+            RunningApp.WaitUntil(() => (sheet = PlatformDialogs.ActionSheets.FirstOrDefault(a => a.Title == title)) != null, "action sheet " + title + " not shown");
+            AndroidHost.Invoke(() => PlatformDialogs.Answer(sheet, button));
+        }
+
+        /// <summary>Opens the tour from the tour list and starts it, filling the seed's tour start checklist.</summary>
+        public static TourPage StartTour(int tour)
+        {
+            Select<IToursListElementViewModel>(WaitFor<ToursListPage>(p => true), t => t.Tour.Id == tour);
+            Tap(WaitFor<TourPage>(p => p.BindingContext != null), Strings.StationList_StartTourButton);
+            var checklist = WaitFor<ChecklistPage>(p => Descendants(p).OfType<Switch>().Any());
+            AndroidHost.Invoke(() => Descendants(checklist).OfType<Switch>().Single().IsToggled = true);
+            Type(checklist, "Mileage (km) *", "123456");
+            Tap(checklist, Strings.Checklist_Done);
+            Answer(Strings.Dialog_Checklist_Done_Caption, true);
+            return WaitFor<TourPage>(p => !((ITourDetailsViewModel)p.BindingContext).IsTourStartVisible);
+        }
+
+        /// <summary>Waits for the alert with the title and taps its accept (true) or cancel button.</summary>
+        public static void Answer(string title, bool accept)
+        {
+            Xamarin.Forms.Internals.AlertArguments alert = null;
+            RunningApp.WaitUntil(() => (alert = PlatformDialogs.Alerts.FirstOrDefault(a => a.Title == title)) != null, "alert " + title + " not shown");
+            Thread.Sleep(300); // the user reads it (a command tapped just before takes no tap for 100 ms)
+            AndroidHost.Invoke(() => PlatformDialogs.Answer(alert, accept));
+        }
+
+        /// <summary>The content of a file the app uploaded, from the server's blob storage (the app's "customer" container).</summary>
+        public static byte[] Blob(InTouchServerHost server, string name)
+        {
+            var uri = new UriBuilder(server.State.BlobConnection);
+            uri.Path += "/customer/" + name;
+            using var client = new System.Net.Http.HttpClient();
+            return client.GetByteArrayAsync(uri.Uri).GetAwaiter().GetResult();
+        }
+
+        /// <summary>Waits until the server has received a call on the route whose body matches (the app sends on its sync timer).</summary>
+        public static T Received<T>(InTouchServerHost server, string route, Func<T, bool> match = null) where T : class
+        {
+            var end = DateTime.UtcNow.AddSeconds(150);
+            while (true)
+            {
+                lock (server.State)
+                {
+                    var body = server.State.Received.Where(r => r.Route == route).Select(r => r.Body).OfType<T>().FirstOrDefault(b => match?.Invoke(b) ?? true);
+                    if (body != null)
+                        return body;
+                }
+
+                if (DateTime.UtcNow > end)
+                    throw new TimeoutException("the server received no " + route, AndroidHost.Crash);
+                Thread.Sleep(200);
+            }
         }
     }
 }
