@@ -325,7 +325,9 @@ namespace Pelbevio.InTouch.DataStorage
 
         private IEnumerable<OrderedUpdate> GetTourStatusUpdates(IVehicleSession session)
         {
-            var tourStatusBufferContent = database.TourSet?.ToList() ?? new List<ITourStatusEx>();
+            // A sent status the server has counted in since (its counter moved on) is in the session already; replayed,
+            // it would undo what came later, e.g. a reset. CleanStatusSet drops it after this merge.
+            var tourStatusBufferContent = database.TourSet?.Where(t => !t.Sent || t.ModificationCounter == session.Vehicle.ModificationCounter).ToList() ?? new List<ITourStatusEx>();
 
             foreach (var tourStatus in tourStatusBufferContent)
             {

@@ -76,6 +76,22 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 
         private IList<IStation> AllStops { get; set; }
 
+        /// <summary>
+        /// The stop list passes the id of the chosen stop; the carousel pages through the visible
+        /// stops of its tour, starting at that one.
+        /// </summary>
+        public override async Task UpdateAsync(object data)
+        {
+            await base.UpdateAsync(data);
+
+            var stop = this.ViewModelContext.TourDataRepository.AccessTourData()?.SelectMany(t => t.Stations).FirstOrDefault(s => s.Id == data as int?);
+            if (stop != null)
+            {
+                this.AllStops = stop.Tour.Stations.Where(s => s == stop || this.ViewModelContext.StationStatusHelper.IsVisible(s)).ToList();
+                this.Position = this.AllStops.IndexOf(stop);
+            }
+        }
+
         public override void OnShow()
         {
             // Guards against repeated show calls reaching the active stop twice.

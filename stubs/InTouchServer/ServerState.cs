@@ -83,6 +83,14 @@ namespace InTouchServer
             foreach (JObject company in seed["Companies"])
             {
                 var configuration = company["Configuration"]?.ToObject<IInTouchConfiguration>(Serializer);
+                // A vehicle's own configuration names only the settings where it differs from its company's.
+                foreach (var own in company["Vehicles"].Select(v => v["Configuration"]).OfType<JObject>())
+                {
+                    var merged = (JObject)company["Configuration"].DeepClone();
+                    merged.Merge(own);
+                    own.Replace(merged);
+                }
+
                 company["ConnectionString"] = blobConnection;
                 var state = new CompanyState
                 {

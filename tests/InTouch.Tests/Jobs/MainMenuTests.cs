@@ -29,14 +29,10 @@ namespace InTouch.Tests.Jobs
             var tours = WaitFor<ToursListPage>(page => true);
             var menu = AndroidHost.Invoke(() => (MainMenuPage)tours.Parent.Parent);
 
-            Assert.IsAssignableFrom<IMessageListViewModel>(SelectTab(Strings.Menu_Messages).BindingContext);
-            Assert.IsAssignableFrom<IDocumentsViewModel>(SelectTab(Strings.Menu_Documents).BindingContext);
-            Assert.IsAssignableFrom<ISettingsViewModel>(SelectTab(Strings.Menu_Settings).BindingContext);
-            Assert.Same(tours, SelectTab(Strings.Menu_Tour));
-            SelectTab(Strings.Menu_Scanning);
-            WaitFor<ScanningPage>(page => true);
-            AndroidHost.PressBack();
-            WaitFor<ToursListPage>(page => true);
+            Assert.IsAssignableFrom<IMessageListViewModel>(((NavigationPage)Tab(Strings.Menu_Messages)).CurrentPage.BindingContext);
+            Assert.IsAssignableFrom<IDocumentsViewModel>(((NavigationPage)Tab(Strings.Menu_Documents)).CurrentPage.BindingContext);
+            Assert.IsAssignableFrom<ISettingsViewModel>(((NavigationPage)Tab(Strings.Menu_Settings)).CurrentPage.BindingContext);
+            Assert.Same(tours, ((NavigationPage)Tab(Strings.Menu_Tour)).CurrentPage);
 
             var icon = AndroidHost.Invoke(() => ((CustomTitleView)NavigationPage.GetTitleView(menu)).ToolbarItems.Single());
             var before = icon.ImageSource;

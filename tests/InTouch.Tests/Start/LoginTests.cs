@@ -89,7 +89,7 @@ namespace InTouch.Tests.Start
             LogIn();
             WaitFor<ToursListPage>(page => true);
 
-            TapText(SelectTab(Strings.Menu_Settings), Strings.Options_LogOut);
+            TapText(((NavigationPage)Tab(Strings.Menu_Settings)).CurrentPage, Strings.Options_LogOut);
             Answer(Strings.Menu_DriverLogout, true);
 
             WaitFor<VehicleLoginPage>(page => true);

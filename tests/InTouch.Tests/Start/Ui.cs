@@ -9,6 +9,7 @@ using InTouchServer;
 using InTouchStart;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
+using Pelbevio.InTouch.XForms.Utils.Effects;
 using Pelbevio.InTouch.XForms.Utils.Effects.Touch;
 using Pelbevio.InTouch.XForms.Utils.Views;
 using Pelbevio.InTouch.XForms.Views;
@@ -16,6 +17,7 @@ using Pelbevio.InTouch.XForms.Views.Customs;
 using SkiaSharp;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using Xunit;
 
 namespace InTouch.Tests.Start
 {
@@ -97,13 +99,12 @@ namespace InTouch.Tests.Start
         /// <summary>Whether the page shows a label with the text.</summary>
         public static bool Shows(Page page, string text) => Descendants(page).OfType<Label>().Any(l => l.Text == text && Shown(l));
 
-        /// <summary>Selects the main menu's tab with the title (once it has it); returns the page it shows.</summary>
-        public static Page SelectTab(string title)
+        /// <summary>Taps the main menu's tab with the title and returns the page it shows.</summary>
+        public static Page Tab(string title)
         {
             Page tab = null;
-            var menu = WaitFor<Page>(page => page.Parent?.Parent is MainMenuPage menu && (tab = menu.Children.SingleOrDefault(c => c.Title == title)) != null).Parent.Parent as MainMenuPage;
-            AndroidHost.Invoke(() => menu.CurrentPage = tab);
-            return AppStart.CurrentPage();
+            RunningApp.WaitUntil(() => (tab = (Xamarin.Forms.Application.Current.MainPage as MainMenuPage)?.Children.SingleOrDefault(p => p.Title == title)) != null, "no tab " + title);
+            return AndroidHost.Invoke(() => ((MainMenuPage)tab.Parent).CurrentPage = tab);
         }
 
         /// <summary>Taps the shown button with the label (null: the icon button) on the page or in one of its views once it responds (its command is not still busy).</summary>
@@ -131,10 +132,13 @@ namespace InTouch.Tests.Start
         });
 
         /// <summary>Chooses the item with the text from the page's title bar (shown there or in its overflow menu).</summary>
-        public static void ToolbarItem(Page page, string text)
+        public static void ToolbarItem(Page page, string text) => ToolbarItem(page, i => i.Text == text, text);
+
+        /// <summary>Chooses the item (an icon: the one running the command) from the page's title bar.</summary>
+        public static void ToolbarItem(Page page, Func<CustomToolbarItem, bool> which, string what = "the icon")
         {
-            var item = AndroidHost.Invoke(() => ((CustomTitleView)NavigationPage.GetTitleView(page)).ToolbarItems.Single(i => i.Text == text));
-            RunningApp.WaitUntil(() => item.Command?.CanExecute(item.CommandParameter) == true, text + " is not offered");
+            var item = AndroidHost.Invoke(() => ((CustomTitleView)NavigationPage.GetTitleView(page)).ToolbarItems.Single(which));
+            RunningApp.WaitUntil(() => item.Command?.CanExecute(item.CommandParameter) == true, what + " is not offered");
             AndroidHost.Invoke(() => item.Command.Execute(item.CommandParameter));
         }
 
@@ -182,6 +186,13 @@ namespace InTouch.Tests.Start
             }
         }
 
+        /// <summary>Drags the list's row to another place, as the platform's drag of a sortable list moves it in the list's items.</summary>
+        public static void Drag(ListView list, int from, int to) => AndroidHost.Invoke(() =>
+        {
+            Assert.True(Sorting.GetIsSortable(list), "the list is not sortable");
+            list.ItemsSource.GetType().GetMethod("Move").Invoke(list.ItemsSource, new object[] { from, to });
+        });
+
         /// <summary>True if the element and all that hold it are visible.</summary>
         public static bool Shown(Element element) => element is not VisualElement v || v.IsVisible && (v.Parent == null || Shown(v.Parent));
 
@@ -197,7 +208,13 @@ namespace InTouch.Tests.Start
         public static TourPage StartTour(int tour)
         {
             Select<IToursListElementViewModel>(WaitFor<ToursListPage>(p => true), t => t.Tour.Id == tour);
-            Tap(WaitFor<TourPage>(p => p.BindingContext != null), Strings.StationList_StartTourButton);
+            return StartTour(WaitFor<TourPage>(p => p.BindingContext != null));
+        }
+
+        /// <summary>Starts the tour shown, filling the seed's tour start checklist.</summary>
+        public static TourPage StartTour(TourPage tour)
+        {
+            Tap(tour, Strings.StationList_StartTourButton);
             var checklist = WaitFor<ChecklistPage>(p => Descendants(p).OfType<Switch>().Any());
             AndroidHost.Invoke(() => Descendants(checklist).OfType<Switch>().Single().IsToggled = true);
             Type(checklist, "Mileage (km) *", "123456");
