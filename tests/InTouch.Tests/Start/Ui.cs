@@ -10,6 +10,7 @@ using InTouchServer;
 using InTouchStart;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
+using Pelbevio.InTouch.XForms.Utils.Effects;
 using Pelbevio.InTouch.XForms.Utils.Effects.Touch;
 using Pelbevio.InTouch.XForms.Utils.Views;
 using Pelbevio.InTouch.XForms.Views;
@@ -17,6 +18,7 @@ using Pelbevio.InTouch.XForms.Views.Customs;
 using SkiaSharp;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using Xunit;
 
 namespace InTouch.Tests.Start
 {
@@ -26,11 +28,20 @@ namespace InTouch.Tests.Start
         /// <summary>Logs in as a user on the login pages (company id and PIN, then driver, vehicle and PIN) of the seed's company.</summary>
         public static void LogIn(string vehicle = "T1", string driver = "D100", string vehiclePin = "1111")
         {
+            LogInCompany("1234");
+            LogInVehicle(vehicle, driver, vehiclePin);
+        }
+
+        public static void LogInCompany(string pin)
+        {
             var company = WaitFor<CompanyLoginPage>(page => true);
             Type(company, Strings.CompanyLogOn_CompanyIDLabel, "4711");
-            Type(company, Strings.CompanyLogOn_CompanyPinLabel, "1234");
+            Type(company, Strings.CompanyLogOn_CompanyPinLabel, pin);
             Tap(company, Strings.CompanyLogOn_LogonLabel);
+        }
 
+        public static void LogInVehicle(string vehicle = "T1", string driver = "D100", string vehiclePin = "1111")
+        {
             var login = WaitFor<VehicleLoginPage>(page => true);
             Type(login, Strings.LogOn_DriverNumberLabel, driver);
             Type(login, Strings.LogOn_VehicleIDLabel, vehicle);
@@ -86,7 +97,12 @@ namespace InTouch.Tests.Start
         }
 
         public static void Type(Page page, string placeholder, string text) =>
-            AndroidHost.Invoke(() => Descendants(page).OfType<Entry>().Single(e => e.Placeholder == placeholder).Text = text);
+            AndroidHost.Invoke(() => Field(page, placeholder).Text = text);
+
+        public static Entry Field(Page page, string placeholder) => Descendants(page).OfType<Entry>().Single(e => e.Placeholder == placeholder);
+
+        /// <summary>Whether the page shows a label with the text.</summary>
+        public static bool Shows(Page page, string text) => Descendants(page).OfType<Label>().Any(l => l.Text == text && Shown(l));
 
         /// <summary>Taps the shown button with the label (null: the icon button) on the page or in one of its views once it responds (its command is not still busy).</summary>
         public static void Tap(Element view, string label)
@@ -132,10 +148,13 @@ namespace InTouch.Tests.Start
         });
 
         /// <summary>Chooses the item with the text from the page's title bar (shown there or in its overflow menu).</summary>
-        public static void ToolbarItem(Page page, string text)
+        public static void ToolbarItem(Page page, string text) => ToolbarItem(page, i => i.Text == text, text);
+
+        /// <summary>Chooses the item (an icon: the one running the command) from the page's title bar.</summary>
+        public static void ToolbarItem(Page page, Func<CustomToolbarItem, bool> which, string what = "the icon")
         {
-            var item = AndroidHost.Invoke(() => ((CustomTitleView)NavigationPage.GetTitleView(page)).ToolbarItems.Single(i => i.Text == text));
-            RunningApp.WaitUntil(() => item.Command?.CanExecute(item.CommandParameter) == true, text + " is not offered");
+            var item = AndroidHost.Invoke(() => ((CustomTitleView)NavigationPage.GetTitleView(page)).ToolbarItems.Single(which));
+            RunningApp.WaitUntil(() => item.Command?.CanExecute(item.CommandParameter) == true, what + " is not offered");
             AndroidHost.Invoke(() => item.Command.Execute(item.CommandParameter));
         }
 
@@ -199,6 +218,13 @@ namespace InTouch.Tests.Start
             }
         }
 
+        /// <summary>Drags the list's row to another place, as the platform's drag of a sortable list moves it in the list's items.</summary>
+        public static void Drag(ListView list, int from, int to) => AndroidHost.Invoke(() =>
+        {
+            Assert.True(Sorting.GetIsSortable(list), "the list is not sortable");
+            list.ItemsSource.GetType().GetMethod("Move").Invoke(list.ItemsSource, new object[] { from, to });
+        });
+
         /// <summary>True if the element and all that hold it are visible.</summary>
         public static bool Shown(Element element) => element is not VisualElement v || v.IsVisible && (v.Parent == null || Shown(v.Parent));
 
@@ -214,7 +240,13 @@ namespace InTouch.Tests.Start
         public static TourPage StartTour(int tour)
         {
             Select<IToursListElementViewModel>(WaitFor<ToursListPage>(p => true), t => t.Tour.Id == tour);
-            Tap(WaitFor<TourPage>(p => p.BindingContext != null), Strings.StationList_StartTourButton);
+            return StartTour(WaitFor<TourPage>(p => p.BindingContext != null));
+        }
+
+        /// <summary>Starts the tour shown, filling the seed's tour start checklist.</summary>
+        public static TourPage StartTour(TourPage tour)
+        {
+            Tap(tour, Strings.StationList_StartTourButton);
             var checklist = WaitFor<ChecklistPage>(p => Descendants(p).OfType<Switch>().Any());
             AndroidHost.Invoke(() => Descendants(checklist).OfType<Switch>().Single().IsToggled = true);
             Type(checklist, "Mileage (km) *", "123456");
@@ -249,6 +281,7 @@ namespace InTouch.Tests.Start
         {
             Xamarin.Forms.Internals.AlertArguments alert = null;
             RunningApp.WaitUntil(() => (alert = PlatformDialogs.Alerts.FirstOrDefault(a => a.Title == title)) != null, "alert " + title + " not shown");
+            Thread.Sleep(300); // the user reads it (a command tapped just before takes no tap for 100 ms)
             AndroidHost.Invoke(() => PlatformDialogs.Answer(alert, accept));
         }
 
