@@ -269,6 +269,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         /// </summary>
         private void ExecuteSynchronizationTriggerCommand()
         {
+            ViewModelContext.DataRepositoryChangeTrigger.TriggerSynchronization();
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ namespace Pelbevio.InTouch.XForms.Contracts.Interfaces
         IViewModelFactory ViewModelFactory { get; }
         ITourDataRepository TourDataRepository { get; }
         IDataRepository DataRepository { get; }
+        IDataRepositoryChangeTrigger DataRepositoryChangeTrigger { get; }
         INetworkState NetworkState { get; }
         IGps Gps { get; }
         IStationStatusHelper StationStatusHelper { get; }
