@@ -3,7 +3,7 @@
 // so that they lay out and show their alerts, and the activity's lifecycle starts, sleeps and resumes the app.
 // While the activity is resumed, the pages that come into view get Appearing and those that leave it Disappearing,
 // as the page renderers send them: the main page, the top modal page, a navigation page's and a tabbed page's
-// current page.
+// current page. A VIEW intent with a data uri (the one that starts it, or a new one) goes to the app as an app link.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -53,6 +53,19 @@ namespace Xamarin.Forms.Platform.Android
             application.PropertyChanged += OnApplicationPropertyChanged;
             Enable(application);
             UpdateSoftInputMode();
+            SendAppLink(Intent);
+        }
+
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            SendAppLink(intent);
+        }
+
+        private void SendAppLink(Intent intent)
+        {
+            if (intent?.Action == Intent.ActionView && intent.Data != null)
+                application?.SendOnAppLinkRequestReceived(new Uri(intent.Data.ToString()));
         }
 
         public override void OnBackPressed()

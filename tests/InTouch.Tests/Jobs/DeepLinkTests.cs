@@ -1,0 +1,42 @@
+using System;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using InTouch.Tests.Start;
+using InTouchServer;
+using Pelbevio.InTouch.XForms.Contracts.Interfaces;
+using Pelbevio.InTouch.XForms.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace InTouch.Tests.Jobs
+{
+    using static Ui;
+
+    public class DeepLinkTests
+    {
+        // Links (a VIEW intent, as a notification or another app sends it) open the settings, messages, documents and
+        // tour list tabs, a tour and a stop.
+        [Fact]
+        public void AppLinksOpenTheirPages()
+        {
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            using var app = new RunningApp(server.Url);
+            SynchronisationTests.LogInAndDownload();
+
+            void Open<T>(string link, Func<T, bool> ready = null) where T : Page
+            {
+                AndroidHost.Invoke(() => Android.App.Application.Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse("intouch://" + link))
+                    .AddCategory(Intent.CategoryBrowsable).AddFlags(ActivityFlags.NewTask)));
+                WaitFor<T>(ready ?? (page => true));
+            }
+
+            Open<SettingsPage>("settings");
+            Open<MessagesPage>("messages");
+            Open<DocumentsPage>("documents");
+            Open<ToursListPage>("tours");
+            Open<TourPage>("tour?tour=501", page => ((ITourDetailsViewModel)page.BindingContext)?.Stops?.Any(s => s.Stop.Id == 5011) == true);
+            Open<StopsPage>("stop?tour=501&stop=5011", page => ((IStopCarouselViewModel)page.BindingContext)?.ActiveStopViewModel?.Station?.Id == 5011);
+        }
+    }
+}
