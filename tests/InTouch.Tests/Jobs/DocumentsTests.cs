@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using Android.Content;
 using Android.App;
 using InTouchServer;
 using Pelbevio.InTouch.Contracts.DataAccess;
@@ -43,6 +45,37 @@ namespace InTouch.Tests.Jobs
             var file = Received<FileDto>(server, Routes.AddFile, f => f.MessageGuid == message.Guid);
             Assert.Equal(file.Length, Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url).Length);
             WaitFor<DocumentsPage>(p => Listed(p, Strings.Checklists_Transferred, "Fuel receipt - 55.5") && !Listed(p, Strings.Checklists_Pending, "Fuel receipt"));
+        }
+
+        // At a stop the driver takes a photo and attaches a text document picked in a files app: tapped, the photo
+        // opens in the app's gallery and the document in the viewer app installed for it; both reach the server.
+        [Fact]
+        public void StopAttachmentsOpenInTheGalleryOrInAnotherApp()
+        {
+            InstallApp("com.example.files", Intent.ActionGetContent, "*/*");
+            InstallApp("com.example.viewer", Intent.ActionView, "text/plain");
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            using var app = new InTouch.Tests.Start.RunningApp(server.Url);
+            LogIn();
+            var stop = OpenStop(501, 5011);
+
+            Photograph(640, 480, canvas => canvas.DrawRect(50, 50, 300, 200, new SKPaint { Color = SKColors.SteelBlue }));
+            ToolbarItem(stop, Strings.Functions_Camera);
+            var note = Path.Combine(Directory.CreateTempSubdirectory("files").FullName, "note.txt");
+            File.WriteAllText(note, "Gate code 4711");
+            ToolbarItem(stop, Strings.Functions_Document);
+            InTouch.Tests.Start.RunningApp.WaitUntil(() => AndroidHost.ExternalActivities.Any(a => a.PackageName == "com.example.files"), "no files app");
+            AndroidHost.ExternalActivities.Single(a => a.PackageName == "com.example.files").Finish(Result.Ok, new Intent().SetData(Android.Net.Uri.Parse("file://" + note)));
+
+            var attachments = ((IStopCarouselViewModel)WaitFor<StopsPage>(p => ((IStopCarouselViewModel)p.BindingContext).ActiveStopViewModel.Attachments.Count == 2).BindingContext).ActiveStopViewModel.Attachments;
+            TapView(AndroidHost.Invoke(() => Descendants(stop).OfType<View>().First(v => v.BindingContext == attachments[0] && v.GestureRecognizers.Any())));
+            var gallery = WaitFor<GalleryPage>(p => ((IGalleryViewModel)p.BindingContext).Attachments.Count == 2);
+            ToolbarItem(gallery, Strings.Gallery_Close);
+
+            TapView(AndroidHost.Invoke(() => Descendants(WaitFor<StopsPage>(p => true)).OfType<View>().First(v => v.BindingContext == attachments[1] && v.GestureRecognizers.Any())));
+            InTouch.Tests.Start.RunningApp.WaitUntil(() => AndroidHost.ExternalActivities.Any(a => a.PackageName == "com.example.viewer" && a.Intent.Data.ToString().EndsWith(".txt")), "the viewer got no document");
+            foreach (var extension in new[] { ".jpg", ".txt" })
+                Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == Received<FileDto>(server, Routes.AddFile, f => f.Filename.EndsWith(extension)).Guid);
         }
 
         private static bool Listed(Page page, string group, string document) =>

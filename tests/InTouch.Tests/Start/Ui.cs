@@ -132,9 +132,12 @@ namespace InTouch.Tests.Start
         }
 
         /// <summary>Taps the visible text where it reacts to a tap: a tab, a radio button, a tappable label.</summary>
-        public static void TapText(Page page, string text) => AndroidHost.Invoke(() =>
+        public static void TapText(Page page, string text) =>
+            TapView(AndroidHost.Invoke(() => Descendants(page).OfType<Label>().First(l => l.IsVisible && (l.Text ?? l.FormattedText?.ToString()) == text)));
+
+        /// <summary>Taps the view where it (or what holds it) reacts to a tap.</summary>
+        public static void TapView(Element shown) => AndroidHost.Invoke(() =>
         {
-            Element shown = Descendants(page).OfType<Label>().First(l => l.IsVisible && (l.Text ?? l.FormattedText?.ToString()) == text);
             for (; shown is View view; shown = shown.Parent)
             {
                 if (view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is { } tap)
@@ -144,7 +147,7 @@ namespace InTouch.Tests.Start
                 }
             }
 
-            throw new InvalidOperationException(text + " does not react to a tap");
+            throw new InvalidOperationException("nothing reacts to a tap");
         });
 
         /// <summary>Chooses the item with the text from the page's title bar (shown there or in its overflow menu).</summary>
@@ -173,6 +176,14 @@ namespace InTouch.Tests.Start
         /// <summary>Reads the code with the device's scanner (a Honeywell device: RunningApp's manufacturer).</summary>
         public static void Scan(string code) =>
             RunningApp.WaitUntil(() => Com.Honeywell.Aidc.BarcodeReader.Scan(code), "the scanner does not read " + code);
+
+        /// <summary>Installs another app whose activity handles the action for the MIME type (e.g. a files app, a viewer).</summary>
+        public static void InstallApp(string package, string action, string mimeType)
+        {
+            var filter = new Android.Content.IntentFilter(action, mimeType);
+            filter.AddCategory(Android.Content.Intent.CategoryDefault);
+            AndroidHost.InstallApp(package, package, filter);
+        }
 
         /// <summary>Puts a picture (drawn on a white sheet of the size) before the camera; the next photo taken is it.</summary>
         public static void Photograph(int width, int height, Action<SKCanvas> draw)
