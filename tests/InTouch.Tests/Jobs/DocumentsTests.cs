@@ -78,6 +78,21 @@ namespace InTouch.Tests.Jobs
                 Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == Received<FileDto>(server, Routes.AddFile, f => f.Filename.EndsWith(extension)).Guid);
         }
 
+        // On the documents tab the driver opens the company's link: the app's web page shows it and loads its address.
+        [Fact]
+        public void CompanyLinkOpensInTheWebPage()
+        {
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            using var app = new InTouch.Tests.Start.RunningApp(server.Url);
+            LogIn();
+            Tab(Strings.Menu_Documents);
+            Select<IDocument>(WaitFor<DocumentsPage>(p => p.BindingContext != null), d => d.Designation == "Delivery terms");
+
+            var web = WaitFor<WebPage>(p => Descendants(NavigationPage.GetTitleView(p)).OfType<Label>().Any(l => l.Text == "Delivery terms") && Descendants(p).OfType<WebView>().Single().Source is UrlWebViewSource { Url: "https://example.com/terms" });
+            ToolbarItem(web, Strings.Checklist_Cancel);
+            WaitFor<DocumentsPage>(p => true);
+        }
+
         private static bool Listed(Page page, string group, string document) =>
             ((IDocumentsViewModel)page.BindingContext).Documents.Any(g => g.Name == group && g.Any(d => d.Designation.StartsWith(document)));
     }
