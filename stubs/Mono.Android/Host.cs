@@ -159,6 +159,7 @@ namespace Android.App
             AlarmManager.Instance.Clear();
             Android.Locations.LocationManager.Reset();
             AndroidEnvironment.Reset();
+            Android.Net.ConnectivityManager.Instance.Connected = true;
             Application.Context = null;
         }
 
@@ -220,6 +221,17 @@ namespace Android.App
 
         /// <summary>Installs another app that handles the given intents (e.g. a navigation app for "geo:").</summary>
         public static void InstallApp(string packageName, string label, params IntentFilter[] filters) => ActivityManager.Install(packageName, label, filters);
+
+        /// <summary>The device's data connection goes or comes back: the connectivity manager has (no) active network, and
+        /// the runtime's NetworkChange raises NetworkAvailabilityChanged, as it does on Android.</summary>
+        public static void SetDataConnection(bool connected)
+        {
+            Android.Net.ConnectivityManager.Instance.Connected = connected;
+            var args = Activator.CreateInstance(typeof(System.Net.NetworkInformation.NetworkAvailabilityEventArgs), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { connected }, null);
+            var subscribers = (System.Collections.IDictionary)typeof(System.Net.NetworkInformation.NetworkChange).GetField("s_availabilityChangedSubscribers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            foreach (var handler in subscribers.Keys.Cast<System.Net.NetworkInformation.NetworkAvailabilityChangedEventHandler>().ToArray())
+                handler(null, (System.Net.NetworkInformation.NetworkAvailabilityEventArgs)args);
+        }
 
         internal static void Uncaught(Exception e)
         {

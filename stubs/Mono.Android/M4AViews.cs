@@ -255,21 +255,23 @@ namespace Android.Net
         internal NetworkInfo(ConnectivityType type) => Type = type;
 
         public ConnectivityType Type { get; }
-        public bool IsConnected => Type == ConnectivityType.Wifi;
+        public bool IsConnected => Type == ConnectivityType.Wifi && ConnectivityManager.Instance.Connected;
         public bool IsConnectedOrConnecting => IsConnected;
         public bool IsRoaming => false;
 
         public override string ToString() => $"[type: {(Type == ConnectivityType.Wifi ? "WIFI" : "MOBILE")}, state: {(IsConnected ? "CONNECTED" : "DISCONNECTED")}, roaming: false]";
     }
 
-    /// <summary>The host's network, as Wi-Fi (connected); no mobile data without a SIM.</summary>
+    /// <summary>The host's network, as Wi-Fi (connected unless AndroidHost.SetDataConnection took it); no mobile data without a SIM.</summary>
     public class ConnectivityManager : Java.Lang.Object
     {
         internal static readonly ConnectivityManager Instance = new ConnectivityManager();
 
         private readonly NetworkInfo[] networks = { new NetworkInfo(ConnectivityType.Wifi), new NetworkInfo(ConnectivityType.Mobile) };
 
-        public NetworkInfo ActiveNetworkInfo => networks[0];
+        internal bool Connected { get; set; } = true;
+
+        public NetworkInfo ActiveNetworkInfo => Connected ? networks[0] : null;
 
         public NetworkInfo GetNetworkInfo(ConnectivityType networkType) => networks.FirstOrDefault(n => n.Type == networkType);
 

@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Autofac;
 using Android.App;
 using Android.Content;
 using Android.Locations;
@@ -7,6 +11,8 @@ using Com.Honeywell.Aidc;
 using Google.Android.Material.Snackbar;
 using InTouch.Tests.Start;
 using InTouchServer;
+using Pelbevio.Mobile.Common;
+using Pelbevio.Mobile.Contracts;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Xunit;
 
@@ -44,6 +50,25 @@ namespace InTouch.Tests.Jobs
             {
                 Build.Manufacturer = "Google";
             }
+        }
+
+        // The data connection lost (for the observer's warning span, here shortened from 5 minutes) warns the
+        // logged in driver; the warning goes when the connection is back.
+        [Fact]
+        public void DataConnectionLossIsWarnedAfterItsSpan()
+        {
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            using var app = new RunningApp(server.Url);
+            Ui.LogIn();
+            Ui.WaitFor<Pelbevio.InTouch.XForms.Views.ToursListPage>(p => true);
+            var observer = SoloDependencyProvider.MainScope.Resolve<IEnumerable<IStartableTask>>().Single(t => t.GetType().Name == "ConnectionStateObserver");
+            observer.GetType().GetField("connectivityWarningTimeSpan", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(observer, TimeSpan.FromSeconds(3));
+
+            AndroidHost.SetDataConnection(false);
+            Assert.DoesNotContain(AndroidHost.Notifications.Values, n => n.ContentTitle == Strings.Connection_Error_No_Data);
+            RunningApp.WaitUntil(() => AndroidHost.Notifications.Values.Any(n => n.ContentTitle == Strings.Connection_Error_No_Data), "no data connection warning");
+            AndroidHost.SetDataConnection(true);
+            RunningApp.WaitUntil(() => AndroidHost.Notifications.Values.All(n => n.ContentTitle != Strings.Connection_Error_No_Data), "the data connection warning stays");
         }
     }
 }
