@@ -6,7 +6,6 @@ using Autofac;
 using Android.App;
 using Android.Content;
 using Android.Locations;
-using Android.OS;
 using Com.Honeywell.Aidc;
 using Google.Android.Material.Snackbar;
 using InTouch.Tests.Start;
@@ -26,30 +25,22 @@ namespace InTouch.Tests.Jobs
         [Fact]
         public void ToursMessagesGpsLossAndBarcodesAreTold()
         {
-            Build.Manufacturer = "Honeywell";
-            try
-            {
-                using var server = InTouchServerHost.Start("http://127.0.0.1:0");
-                using var app = new RunningApp(server.Url);
-                SynchronisationTests.LogInAndDownload();
-                var shown = AndroidHost.Notifications.Values.Select(n => (n.ContentTitle, n.ContentText)).ToList();
-                Assert.Contains(shown, n => n.ContentTitle == Strings.Notification_TourNew && n.ContentText.StartsWith("From Berlin"));
-                Assert.Contains((Strings.Notification_MessageTitle, "Please call dispatch before unloading in Leipzig."), shown);
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            using var app = new RunningApp(server.Url, "Honeywell");
+            SynchronisationTests.LogInAndDownload();
+            var shown = AndroidHost.Notifications.Values.Select(n => (n.ContentTitle, n.ContentText)).ToList();
+            Assert.Contains(shown, n => n.ContentTitle == Strings.Notification_TourNew && n.ContentText.StartsWith("From Berlin"));
+            Assert.Contains((Strings.Notification_MessageTitle, "Please call dispatch before unloading in Leipzig."), shown);
 
-                var locations = (LocationManager)Application.Context.GetSystemService(Context.LocationService);
-                locations.SetTestProviderEnabled(LocationManager.GpsProvider, false);
-                locations.SetTestProviderEnabled(LocationManager.GpsProvider, true);
-                RunningApp.WaitUntil(() => AndroidHost.Notifications.Values.Any(n => n.ContentTitle == Strings.Connection_Error_No_GPS), "no GPS warning");
-                locations.SetTestProviderLocation(LocationManager.GpsProvider, new Location(LocationManager.GpsProvider) { Latitude = 51.34, Longitude = 12.37, Accuracy = 8 });
-                RunningApp.WaitUntil(() => AndroidHost.Notifications.Values.All(n => n.ContentTitle != Strings.Connection_Error_No_GPS), "the GPS warning stays");
+            var locations = (LocationManager)Application.Context.GetSystemService(Context.LocationService);
+            locations.SetTestProviderEnabled(LocationManager.GpsProvider, false);
+            locations.SetTestProviderEnabled(LocationManager.GpsProvider, true);
+            RunningApp.WaitUntil(() => AndroidHost.Notifications.Values.Any(n => n.ContentTitle == Strings.Connection_Error_No_GPS), "no GPS warning");
+            locations.SetTestProviderLocation(LocationManager.GpsProvider, new Location(LocationManager.GpsProvider) { Latitude = 51.34, Longitude = 12.37, Accuracy = 8 });
+            RunningApp.WaitUntil(() => AndroidHost.Notifications.Values.All(n => n.ContentTitle != Strings.Connection_Error_No_GPS), "the GPS warning stays");
 
-                RunningApp.WaitUntil(() => BarcodeReader.Scan("340123450000000017"), "the scanner was not on");
-                RunningApp.WaitUntil(() => Snackbar.Shown.Any(s => s.Text == string.Format(Strings.Notification_Barcode_NotFound, "340123450000000017")), "the read was not told");
-            }
-            finally
-            {
-                Build.Manufacturer = "Google";
-            }
+            RunningApp.WaitUntil(() => BarcodeReader.Scan("340123450000000017"), "the scanner was not on");
+            RunningApp.WaitUntil(() => Snackbar.Shown.Any(s => s.Text == string.Format(Strings.Notification_Barcode_NotFound, "340123450000000017")), "the read was not told");
         }
 
         // The data connection lost (for the observer's warning span, here shortened from 5 minutes) warns the
