@@ -577,7 +577,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                 // Existing row view models are reused where possible instead of rebuilding the
                 // whole list.
                 var itemViewModels = await ViewModelContext.ViewModelFactory
-                    .CreateOrUpdateViewModelsAsync(stops, visibleStops, true);
+                    .CreateOrUpdateViewModelsAsync(stops.ToList(), visibleStops, true);
 
                 await stops.UpdateAsync(itemViewModels, false);
 
