@@ -480,7 +480,7 @@ namespace Android.Webkit
         public virtual void OnPageFinished(WebView view, string url) { }
     }
 
-    /// <summary>A web view that keeps what it is told to load and the objects bridged to scripts; no page runs.</summary>
+    /// <summary>A web view that keeps what it is told to load and the objects bridged to scripts; of pages only the app's PDF viewer runs (PdfViewerPage).</summary>
     public class WebView : Android.Views.View
     {
         public WebView(Context context) : base(context) { }
@@ -492,8 +492,20 @@ namespace Android.Webkit
         public void SetWebViewClient(WebViewClient client) => WebViewClient = client;
         public void AddJavascriptInterface(Java.Lang.Object obj, string name) => JavascriptInterfaces[name] = obj;
         public void RemoveJavascriptInterface(string name) => JavascriptInterfaces.Remove(name);
-        public void LoadUrl(string url) => Url = url;
-        public void EvaluateJavascript(string script, IValueCallback resultCallback) => resultCallback?.OnReceiveValue(null);
+        public PdfViewerPage Page { get; private set; }
+
+        public void LoadUrl(string url)
+        {
+            Url = url;
+            Page = url.EndsWith("/pdfjs/web/viewer.html", StringComparison.Ordinal) ? new PdfViewerPage(this) : null;
+            Android.App.AndroidHost.Post(() => WebViewClient?.OnPageFinished(this, url));
+        }
+
+        public void EvaluateJavascript(string script, IValueCallback resultCallback)
+        {
+            var result = Page?.Evaluate(script);
+            resultCallback?.OnReceiveValue(result);
+        }
     }
 
     public sealed class MimeTypeMap : Java.Lang.Object

@@ -3,11 +3,13 @@
 // so that they lay out and show their alerts, and the activity's lifecycle starts, sleeps and resumes the app.
 // While the activity is resumed, the pages that come into view get Appearing and those that leave it Disappearing,
 // as the page renderers send them: the main page, the top modal page, a navigation page's and a tabbed page's
-// current page.
+// current page. Web views (web content runs on the Android host's web view) get their registered renderer.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using global::Android.Content;
 using global::Android.OS;
 using global::Android.Text;
@@ -30,6 +32,13 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
+    public static class Platform
+    {
+        internal static readonly ConditionalWeakTable<VisualElement, AView> Renderers = new ConditionalWeakTable<VisualElement, AView>();
+
+        public static AView GetRenderer(VisualElement element) => Renderers.TryGetValue(element, out var renderer) ? renderer : null;
+    }
+
     public class FormsAppCompatActivity : AppCompatActivity
     {
         private readonly List<Page> shown = new List<Page>();
@@ -46,6 +55,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             this.application = application ?? throw new ArgumentNullException(nameof(application));
             FormsApplication.Current = application;
+            application.NavigationProxy.Inner = new ModalNavigation();
             application.DescendantAdded += (s, e) => Enable(e.Element);
             application.ModalPushing += (s, e) => Enable(e.Modal);
             application.ModalPushed += (s, e) => UpdateShownPages();
@@ -115,6 +125,13 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (element is VisualElement visual)
                 visual.IsPlatformEnabled = true;
+            if (element is WebView web && Platform.GetRenderer(web) == null)
+            {
+                var renderer = (WebViewRenderer)Activator.CreateInstance(Internals.Registrar.Registered.GetHandlerType(web.GetType()) ?? typeof(WebViewRenderer), this);
+                Platform.Renderers.Add(web, renderer);
+                renderer.SetElement(web);
+            }
+
             if (element is NavigationPage || element is MultiPage<Page> || element is FlyoutPage)
             {
                 element.PropertyChanged -= OnContainerPropertyChanged;
@@ -169,6 +186,39 @@ namespace Xamarin.Forms.Platform.Android
             Window.SetSoftInputMode(application.On<PlatformConfiguration.Android>().GetWindowSoftInputModeAdjust() == WindowSoftInputModeAdjust.Pan
                 ? global::Android.Views.SoftInput.AdjustPan
                 : global::Android.Views.SoftInput.AdjustResize);
+    }
+
+    /// <summary>The platform's modal pages: a push or pop is done once the page is presented or gone, on a later turn of the main loop.</summary>
+    internal sealed class ModalNavigation : INavigation
+    {
+        private readonly List<Page> modals = new List<Page>();
+
+        public IReadOnlyList<Page> ModalStack => modals;
+        public IReadOnlyList<Page> NavigationStack => new List<Page>();
+
+        public Task PushModalAsync(Page page) => PushModalAsync(page, true);
+        public Task PushModalAsync(Page page, bool animated)
+        {
+            modals.Add(page);
+            return Device.InvokeOnMainThreadAsync(() => { });
+        }
+
+        public Task<Page> PopModalAsync() => PopModalAsync(true);
+        public Task<Page> PopModalAsync(bool animated)
+        {
+            var page = modals.Last();
+            modals.Remove(page);
+            return Device.InvokeOnMainThreadAsync(() => page);
+        }
+
+        public Task PushAsync(Page page) => PushAsync(page, true);
+        public Task PushAsync(Page page, bool animated) => throw new InvalidOperationException("PushAsync is not supported globally on Android, please use a NavigationPage.");
+        public Task<Page> PopAsync() => PopAsync(true);
+        public Task<Page> PopAsync(bool animated) => throw new InvalidOperationException("PopAsync is not supported globally on Android, please use a NavigationPage.");
+        public Task PopToRootAsync() => PopToRootAsync(true);
+        public Task PopToRootAsync(bool animated) => throw new InvalidOperationException("PopToRootAsync is not supported globally on Android, please use a NavigationPage.");
+        public void InsertPageBefore(Page page, Page before) => throw new InvalidOperationException("InsertPageBefore is not supported globally on Android, please use a NavigationPage.");
+        public void RemovePage(Page page) => throw new InvalidOperationException("RemovePage is not supported globally on Android, please use a NavigationPage.");
     }
 
     internal static class Elements
@@ -297,8 +347,26 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
         {
             base.OnElementChanged(e);
+            if (e.OldElement != null)
+                ((IWebViewController)e.OldElement).EvaluateJavaScriptRequested -= EvaluateJavaScript;
+            if (e.NewElement != null)
+                ((IWebViewController)e.NewElement).EvaluateJavaScriptRequested += EvaluateJavaScript;
             if (e.NewElement?.Source is UrlWebViewSource source)
                 Control.LoadUrl(source.Url);
+        }
+
+        private Task<string> EvaluateJavaScript(string script)
+        {
+            var result = new JavascriptResult();
+            Control.EvaluateJavascript(script, result);
+            return result.Result.Task;
+        }
+
+        private sealed class JavascriptResult : Java.Lang.Object, global::Android.Webkit.IValueCallback
+        {
+            public TaskCompletionSource<string> Result { get; } = new TaskCompletionSource<string>();
+
+            public void OnReceiveValue(Java.Lang.Object value) => Result.TrySetResult(value?.ToString());
         }
     }
 

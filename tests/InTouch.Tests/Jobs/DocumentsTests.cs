@@ -1,7 +1,14 @@
 using System;
+using System.IO;
 using System.Linq;
+using Android.Webkit;
 using Android.App;
 using InTouchServer;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Pdf;
+using PdfSharpCore.Pdf.AcroForms;
+using PdfSharpCore.Pdf.Advanced;
+using PdfSharpCore.Pdf.IO;
 using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
@@ -9,11 +16,14 @@ using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Enums;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.ImageProcessing;
+using Pelbevio.InTouch.XForms.Utils.Views;
 using Pelbevio.InTouch.XForms.Views;
 using Pelbevio.InTouch.XForms.Views.Checklist;
 using Pelbevio.InTouch.XForms.Views.Customs;
 using SkiaSharp;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using PdfPage = Pelbevio.InTouch.XForms.Views.Customs.PdfPage;
 using Xunit;
 
 namespace InTouch.Tests.Jobs
@@ -80,6 +90,60 @@ namespace InTouch.Tests.Jobs
             var file = Received<FileDto>(server, Routes.AddFile, f => f.Filename.EndsWith(".pdf"));
             var pdf = Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url);
             Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(pdf, 0, 4));
+        }
+
+        // On a stop the driver attaches a delivery note (a PDF form) from the phone's files, opens it in the app's viewer,
+        // fills its receiver field, signs on the pad and saves: the signed PDF, filled in, is attached and reaches the server.
+        [Fact]
+        public void PdfDocumentIsFilledSignedAttachedAndSent()
+        {
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            using var app = new InTouch.Tests.Start.RunningApp(server.Url);
+            LogIn();
+            var stop = OpenStop(501, 5011);
+            PickFile(DeliveryNote(), () => ToolbarItem(stop, Strings.Functions_Document));
+            Frame thumb = null;
+            WaitFor<StopsPage>(p => (thumb = Descendants(p).OfType<Frame>().SingleOrDefault(f => f.BindingContext is IAttachmentViewModel)) != null);
+            AndroidHost.Invoke(() => thumb.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(thumb));
+
+            var pdf = WaitFor<PdfPage>(p => Viewer(p)?.EditingEnabled == true);
+            Viewer(pdf).Fill("Receiver", "Anna Berger");
+            Viewer(pdf).Press("EnableSignature");
+            var pad = Descendants(pdf).OfType<SketchPad>().Single();
+            InTouch.Tests.Start.RunningApp.WaitUntil(() => pad.IsEnabled, "no signature pad");
+            Draw(pad, new Point(60, 60), new Point(200, 120), new Point(300, 80));
+            Viewer(pdf).Press("CloseDocument");
+            Choose(Strings.Dialog_PdfDocument_Close_Caption, Strings.Signature_Save);
+
+            WaitFor<StopsPage>(p => ((IStopCarouselViewModel)p.BindingContext).ActiveStopViewModel.Attachments.Single().FileName.EndsWith("_signed.pdf"));
+            var file = Received<FileDto>(server, Routes.AddFile, f => f.Filename.EndsWith("_signed.pdf"));
+            using var signed = PdfReader.Open(new MemoryStream(Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url)), PdfDocumentOpenMode.Import);
+            Assert.Equal("Anna Berger", ((PdfTextField)signed.AcroForm.Fields["Receiver"]).Text);
+            Assert.Equal(2, signed.Pages[0].Contents.Elements.Count);
+        }
+
+        private static PdfViewerPage Viewer(PdfPage page) =>
+            ((WebViewRenderer)Platform.GetRenderer(Descendants(page).OfType<PdfWebView>().Single()))?.Control.Page;
+
+        /// <summary>A one-page delivery note with a text field "Receiver", in a file as the phone keeps it.</summary>
+        private static string DeliveryNote()
+        {
+            var document = new PdfDocument();
+            var page = document.AddPage();
+            using (var graphics = XGraphics.FromPdfPage(page))
+                graphics.DrawRectangle(XPens.Black, 50, 700, 300, 30);
+            var field = new PdfDictionary(document);
+            foreach (var (key, value) in new (string, PdfItem)[] { ("/FT", new PdfName("/Tx")), ("/T", new PdfString("Receiver")), ("/Type", new PdfName("/Annot")), ("/Subtype", new PdfName("/Widget")), ("/Rect", new PdfRectangle(new XRect(50, 50, 300, 30))) })
+                field.Elements[key] = value;
+            document.Internals.AddObject(field);
+            page.Elements["/Annots"] = new PdfArray(document, field.Reference);
+            var form = new PdfDictionary(document);
+            form.Elements["/Fields"] = new PdfArray(document, field.Reference);
+            document.Internals.AddObject(form);
+            document.Internals.Catalog.Elements["/AcroForm"] = form.Reference;
+            var path = Path.Combine(Directory.CreateTempSubdirectory("files").FullName, "delivery-note.pdf");
+            document.Save(path);
+            return path;
         }
 
         private static bool Listed(Page page, string group, string document) =>

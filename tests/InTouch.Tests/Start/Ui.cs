@@ -189,6 +189,18 @@ namespace InTouch.Tests.Start
             Plugin.Media.CrossMedia.CameraImages.Enqueue(path);
         }
 
+        /// <summary>Does what asks for a file (ask) and picks the file in the device's file app that answers.</summary>
+        public static void PickFile(string path, Action ask)
+        {
+            var filter = new Android.Content.IntentFilter(Android.Content.Intent.ActionGetContent, "*/*");
+            filter.AddCategory(Android.Content.Intent.CategoryDefault);
+            AndroidHost.InstallApp("com.android.documentsui", "Files", filter);
+            ask();
+            ExternalActivity picker = null;
+            RunningApp.WaitUntil(() => (picker = AndroidHost.ExternalActivities.FirstOrDefault(a => a.Intent.Action == Android.Content.Intent.ActionGetContent)) != null, "no file app asked");
+            picker.Finish(Result.Ok, new Android.Content.Intent().SetData(Android.Net.Uri.Parse("file://" + path)));
+        }
+
         /// <summary>Draws a stroke (or a dot) with a finger on the pad, laid out at a phone's size as the page is not.</summary>
         public static void Draw(SketchPad pad, params Point[] points) => AndroidHost.Invoke(() =>
         {
