@@ -58,7 +58,7 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 
 		/// <summary>
 		/// Advances from the given status to the next step, moving past every step whose right is
-		/// not Hidden; Departed and higher come back unchanged.
+		/// Hidden; Departed and higher come back unchanged.
 		/// </summary>
 		public static StationStatus GetNextStatus(this IInTouchConfiguration configuration, StationStatus status, StationType type)
 		{
@@ -70,9 +70,8 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 			// Relies on the StationStatus values from Unknown to Departed being consecutive.
 			status = status + 1;
 
-			// A Hidden step is returned, not skipped; the recursion stops at Departed at the
-			// latest.
-			if (GetUserRight(configuration, status, type) == UserRights.Hidden)
+			// A Hidden step is skipped; the recursion stops at Departed at the latest.
+			if (GetUserRight(configuration, status, type) != UserRights.Hidden)
 			{
 				return status;
 			}

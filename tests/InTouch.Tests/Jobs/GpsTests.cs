@@ -17,9 +17,9 @@ namespace InTouch.Tests.Jobs
 {
     public class GpsTests
     {
-        // With arrival and departure set automatically, the truck's fix at the running tour's first stop (a loading
-        // stop) makes it arrived, a fix far off makes it departed; the app tells the driver each time, and the server
-        // gets both statuses and the positions.
+        // With arrival and departure set automatically (no loading steps between), the truck's fix at the running
+        // tour's first stop (a loading stop) makes it arrived, a fix far off makes it departed; the app tells the driver
+        // each time, and the server gets both statuses and the positions.
         [Fact]
         public void PositionsAreSentAndStopsArrivedAndDepartedByGeofence()
         {
@@ -27,6 +27,7 @@ namespace InTouch.Tests.Jobs
             {
                 var configuration = Seed.Configuration(seed);
                 configuration["SetArrivalAutomatically"] = configuration["SetDepartureAutomatically"] = true;
+                configuration["UserRightBeginLoadingUnloading"] = configuration["UserRightEndLoadingUnloading"] = "Hidden";
                 configuration["DataTransportTimeSpan"] = "00:00:15";
                 seed["Companies"][0]["Vehicles"][0]["Tours"][0]["Status"] = "Active";
             });

@@ -104,11 +104,11 @@ namespace InTouch.Tests.Start
         /// <summary>Whether the page shows a label with the text.</summary>
         public static bool Shows(Page page, string text) => Descendants(page).OfType<Label>().Any(l => l.Text == text && Shown(l));
 
-        /// <summary>Taps the shown button with the label (null: the icon button) on the page or in one of its views once it responds (its command is not still busy).</summary>
+        /// <summary>Taps the shown button with the label (null: the icon button) on the page or in one of its views once it is shown and responds (its command is not still busy).</summary>
         public static void Tap(Element view, string label)
         {
-            var button = AndroidHost.Invoke(() => Descendants(view).OfType<Button>().Single(b => b.Text == label && Shown(b)));
-            RunningApp.WaitUntil(() => button.Command?.CanExecute(button.CommandParameter) ?? true, label + " does not respond");
+            Button button = null;
+            RunningApp.WaitUntil(() => (button = Descendants(view).OfType<Button>().SingleOrDefault(b => b.Text == label && Shown(b))) != null && (button.Command?.CanExecute(button.CommandParameter) ?? true), label + " does not respond");
             AndroidHost.Invoke(() => ((IButtonController)button).SendClicked());
         }
 
@@ -165,6 +165,10 @@ namespace InTouch.Tests.Start
             RunningApp.WaitUntil(() => (tab = (Xamarin.Forms.Application.Current.MainPage as MainMenuPage)?.Children.SingleOrDefault(p => p.Title == title)) != null, "no tab " + title);
             return AndroidHost.Invoke(() => ((MainMenuPage)tab.Parent).CurrentPage = tab);
         }
+
+        /// <summary>Swipes the page's carousel to the next card (or the previous one).</summary>
+        public static void Swipe(Page page, bool next = true) => AndroidHost.Invoke(() => Descendants(page).OfType<PanCardView.CardsView>().Single()
+            .OnUserInteracted(new PanCardView.EventArgs.UserInteractedEventArgs(0, next ? -100 : 100, PanCardView.Enums.UserInteractionStatus.Ended)));
 
         /// <summary>Waits until a snackbar with the text is shown.</summary>
         public static void Snackbar(string text) =>

@@ -1,0 +1,60 @@
+using System.Linq;
+using Android.App;
+using InTouch.Tests.Start;
+using InTouchServer;
+using Newtonsoft.Json;
+using Pelbevio.InTouch.InTouchService.Contracts;
+using Pelbevio.InTouch.InTouchService.Contracts.Rest;
+using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
+using Pelbevio.InTouch.XForms.AppResources.Properties;
+using Pelbevio.InTouch.XForms.Contracts.Interfaces;
+using Pelbevio.InTouch.XForms.Views;
+using SkiaSharp;
+using Xunit;
+
+namespace InTouch.Tests.Jobs
+{
+    using static Ui;
+
+    public class StopTests
+    {
+        // The started tour's first stop shows the seed's details: its lines, the associated unloading stop, positions
+        // and SSCC codes; swiping the carousel shows the next stops with their address and contact. A photo taken there
+        // shows among its attachments. The status button steps through arrival, start and end of loading and departure
+        // (a problem reported on the way), each reaching the server; the departed stop leaves the carousel.
+        [Fact]
+        public void StopShowsItsDetailsAndItsStatusesReachTheServer()
+        {
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            lock (server.State)
+                JsonConvert.PopulateObject("{ \"SsccConfigurationLoadingActive\": true, \"AllowToSelectMessagesForProblems\": true, \"LoadingChecklistAction\": \"None\" }", server.State.Companies[0].Vehicles[0].Configuration);
+            using var app = new RunningApp(server.Url);
+            LogIn();
+            var stop = OpenStop(StartTour(501), 5011);
+            foreach (var text in new[] { "Ramp 4", "DE, 04109 Leipzig, Markt 1", "2 positions", "2<br />Beverages", "Pallet 2/2" })
+                RunningApp.WaitUntil(() => Shows(stop, text), text + " not shown");
+            Swipe(stop);
+            RunningApp.WaitUntil(() => Shows(stop, "Lena Kauf") && Shows(stop, "DE, 10115 Berlin, Invalidenstrasse 1"), "the next stop is not shown");
+            Swipe(stop, false);
+
+            Photograph(400, 300, c => c.DrawCircle(200, 150, 80, new SKPaint { Color = SKColors.Blue }));
+            ToolbarItem(WaitFor<StopsPage>(p => Shows(p, "Ramp 4")), Strings.Functions_Camera);
+            WaitFor<StopsPage>(p => ((IStopCarouselViewModel)p.BindingContext).ActiveStopViewModel.Attachments.Count == 1);
+            Received<FileDto>(server, Routes.AddFile, f => f.Type == FileType.Picture && f.StationId == 80011);
+
+            Tap(stop, Strings.StationStatusView_ActionMarkAsArrived);
+            Tap(stop, Strings.StationStatusView_ActionStartLoading);
+            ToolbarItem(stop, Strings.Functions_Problem);
+            Choose(Strings.Functions_Problem, "Goods damaged");
+            Tap(stop, Strings.StationStatusView_ActionEndLoading);
+            Tap(stop, Strings.StationStatusView_ActionMarkAsDeparted);
+            WaitFor<TourPage>(p => true);
+
+            Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.StationId == 5011 && s.Status == StationStatus.Departed);
+            lock (server.State)
+                Assert.Equal(new[] { StationStatus.Arrived, StationStatus.WorkStarted, StationStatus.Error, StationStatus.WorkEnded, StationStatus.Departed },
+                    server.State.Received.Select(r => r.Body).OfType<StationStatusDto>().Where(s => s.StationId == 5011).Select(s => s.Status));
+            Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.Status == StationStatus.Error && s.DetailXml == "Goods damaged");
+        }
+    }
+}
