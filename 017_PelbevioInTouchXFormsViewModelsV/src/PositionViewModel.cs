@@ -75,6 +75,9 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                 async () => await ExecuteOpenChecklistCommandAsync(),
                 () => OpenChecklistInSeparateDialog);
 
+            // Whether the edit commands can run follows IsEditAllowed, set with the position.
+            PropertyChangedFunctions.Add(nameof(IsEditAllowed), new List<Action> { ShowEditCommand.ChangeCanExecute, EditCommand.ChangeCanExecute, RemoveCommand.ChangeCanExecute });
+
             this.ViewModelContext.ScanningStateChanged += OnScanningStateChanged;
 
             // This keeps OptionalSsccViewActive in line with the preference when it changes while

@@ -9,7 +9,9 @@ using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Views;
+using Pelbevio.InTouch.InTouchService.Contracts.Status;
 using SkiaSharp;
+using Xamarin.Forms;
 using Xunit;
 
 namespace InTouch.Tests.Jobs
@@ -55,6 +57,49 @@ namespace InTouch.Tests.Jobs
                 Assert.Equal(new[] { StationStatus.Arrived, StationStatus.WorkStarted, StationStatus.Error, StationStatus.WorkEnded, StationStatus.Departed },
                     server.State.Received.Select(r => r.Body).OfType<StationStatusDto>().Where(s => s.StationId == 5011).Select(s => s.Status));
             Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.Status == StationStatus.Error && s.DetailXml == "Goods damaged");
+        }
+
+        // At the arrived loading stop the driver adds a position (amount and packaging; articles are configured) and
+        // edits it from its menu: the stop lists it with the changed values, and the position reaches the server, for
+        // the stop and its unloading stop, when the driver departs.
+        [Fact]
+        public void PositionIsAddedEditedAndSentOnDeparture()
+        {
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            lock (server.State)
+                JsonConvert.PopulateObject("{ \"CreatingPositionsAllowed\": true, \"Articles\": [ \"Beverages\", \"Spare parts\" ], \"LoadingChecklistAction\": \"None\" }", server.State.Companies[0].Vehicles[0].Configuration);
+            using var app = new RunningApp(server.Url);
+            LogIn();
+            var stop = OpenStop(StartTour(501), 5011);
+            Tap(stop, Strings.StationStatusView_ActionMarkAsArrived);
+            ToolbarItem(stop, Strings.Functions_Create_Position);
+            Fill(WaitFor<AddItemPage>(p => p.BindingContext != null), "3", "Euro pallet", "Beverages");
+            RunningApp.WaitUntil(() => Shows(stop, "3<br />Euro pallet<br />Beverages"), "the new position is not listed");
+            TapIcon(stop, nameof(IPositionViewModel.ShowEditCommand));
+            Choose(Strings.Edit_Position_Functions, Strings.Functions_Edit_Position);
+            Fill(WaitFor<AddItemPage>(p => p.BindingContext != null), "5", "Euro pallet", "Spare parts");
+            RunningApp.WaitUntil(() => Shows(stop, "5<br />Euro pallet<br />Spare parts") && !Shows(stop, "3<br />Euro pallet<br />Beverages"), "the edited position is not listed");
+
+            Tap(stop, Strings.StationStatusView_ActionStartLoading);
+            Tap(stop, Strings.StationStatusView_ActionEndLoading);
+            Tap(stop, Strings.StationStatusView_ActionMarkAsDeparted);
+            var item = JsonConvert.DeserializeObject<UpdateOrderItemStatus>(Received<StatusDto>(server, Routes.SendStatus, s => s.Type == nameof(UpdateOrderItemStatus)).StatusJson);
+            Assert.Equal((5011, 5013, 5m, "Euro pallet", "Spare parts"), (item.StationId, item.UnloadingStationId, item.Amount, item.Package, item.Content));
+            lock (server.State)
+                Assert.Equal(2, server.State.Companies[0].Vehicles[0].Tours.First().Stations.Count(s => s.Positions.Any(p => p.ItemGuid == item.ItemGuid)));
+        }
+
+        /// <summary>Fills the add item page with the amount, packaging and article and saves the position.</summary>
+        private static void Fill(AddItemPage page, string amount, string packaging, string article)
+        {
+            AndroidHost.Invoke(() =>
+            {
+                Descendants(page).OfType<Entry>().Single().Text = amount;
+                var pickers = Descendants(page).OfType<Picker>().ToList();
+                (pickers[0].SelectedItem, pickers[1].SelectedItem) = (packaging, article);
+            });
+            ToolbarItem(page, Strings.AddItem_Save);
+            Choose(Strings.Item, Strings.Position_Save);
         }
     }
 }
