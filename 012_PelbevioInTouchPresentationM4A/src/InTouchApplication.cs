@@ -9,14 +9,12 @@ using Pelbevio.Mobile.Common.Logger;
 using Pelbevio.Mobile.Contracts;
 using Pelbevio.Mobile.Core.CrashHandler;
 using Pelbevio.Mobile.Core.Logger;
-using Pelbevio.InTouch.Presentation.Common.Managers;
 using Pelbevio.InTouch.Presentation.M4A.Receivers;
 using Android.Content;
 
 namespace Pelbevio.InTouch.Presentation.M4A
 {
     using global::Android.Runtime;
-    using Pelbevio.InTouch.Presentation.Common.M4A.Managers;
 
     [global::Android.App.Application]
     public class InTouchApplication : global::Android.App.Application, ILogProvider

@@ -19,7 +19,7 @@ namespace Android.App
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ActivityAttribute : Attribute
+    public sealed partial class ActivityAttribute : Attribute
     {
         public string Label { get; set; }
         public string Theme { get; set; }
@@ -240,7 +240,7 @@ namespace Android.App
         Public = 1,
     }
 
-    public class Notification : Java.Lang.Object
+    public partial class Notification : Java.Lang.Object
     {
         public string ChannelId { get; set; }
         public string ContentTitle { get; set; }
@@ -475,7 +475,7 @@ namespace Android.App
     }
 
     /// <summary>A dialog; shown ones are listed in AndroidHost.Dialogs, where a test or person clicks a button.</summary>
-    public class AlertDialog : Java.Lang.Object
+    public partial class AlertDialog : Java.Lang.Object
     {
         private readonly Dictionary<DialogButtonType, (string Text, EventHandler<DialogClickEventArgs> Handler)> buttons;
 
@@ -505,7 +505,7 @@ namespace Android.App
                 button.Handler?.Invoke(this, new DialogClickEventArgs((int)which));
         });
 
-        public class Builder : Java.Lang.Object
+        public partial class Builder : Java.Lang.Object
         {
             internal readonly Dictionary<DialogButtonType, (string, EventHandler<DialogClickEventArgs>)> Buttons = new Dictionary<DialogButtonType, (string, EventHandler<DialogClickEventArgs>)>();
 

@@ -114,6 +114,7 @@ namespace Android.Views
     {
         AdjustResize = 16,
         AdjustPan = 32,
+        StateVisible = 4,
     }
 
     public enum MotionEventActions

@@ -1,4 +1,4 @@
-// Stands in for PCLStorage's FileSystem (not served): the app's files, looked up by path.
+// Stands in for PCLStorage's FileSystem (not served): the app's files, looked up by path; its resource ids.
 using System.IO;
 using System.Threading.Tasks;
 
@@ -19,14 +19,17 @@ namespace PCLStorage
 
     public static class FileSystem
     {
-        public static IFileSystem Current { get; } = new LocalFileSystem();
+        public static IFileSystem Current { get; private set; } = new DesktopFileSystem();
 
-        private sealed class LocalFileSystem : IFileSystem
+        public static void SetFileSystem(IFileSystem fileSystem) => Current = fileSystem;
+    }
+
+    /// <summary>The files of the machine's file system.</summary>
+    public class DesktopFileSystem : IFileSystem
+    {
+        public Task<IFile> GetFileFromPathAsync(string path)
         {
-            public Task<IFile> GetFileFromPathAsync(string path)
-            {
-                return Task.FromResult<IFile>(File.Exists(path) ? new LocalFile(path) : null);
-            }
+            return Task.FromResult<IFile>(File.Exists(path) ? new LocalFile(path) : null);
         }
 
         private sealed class LocalFile : IFile
@@ -37,6 +40,14 @@ namespace PCLStorage
             }
 
             public string Path { get; }
+        }
+    }
+
+    public class Resource
+    {
+        public class String
+        {
+            public static int ApplicationName, Hello;
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using Android.App;
 using Android.Content.PM;
-using Android.Net.Wifi;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
@@ -12,10 +11,7 @@ using Pelbevio.InTouch.Contracts;
 using Pelbevio.InTouch.Contracts.Presentation;
 using Pelbevio.InTouch.Presentation.Common;
 using Pelbevio.InTouch.Presentation.M4A.Fragments;
-using Pelbevio.Mobile.Core.M4A.Activities;
-using Pelbevio.Mobile.Forms.M4A.Activities;
 using Pelbevio.Mobile.Forms.UI;
-using Pelbevio.Mobile.Forms.UI.Fragments;
 
 namespace Pelbevio.InTouch.Presentation.M4A.Activities
 {

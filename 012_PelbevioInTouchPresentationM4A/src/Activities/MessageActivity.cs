@@ -20,8 +20,6 @@ using Pelbevio.Mobile.Common.Extensions;
 using Pelbevio.Mobile.Common.Logger;
 using Pelbevio.Mobile.Contracts.Logger;
 using Pelbevio.Mobile.Forms.UI;
-using Pelbevio.Mobile.M4A;
-using Pelbevio.Mobile.M4A.Android.Activities;
 using Pelbevio.InTouch.Business.M4A.Presenters;
 
 namespace Pelbevio.InTouch.Presentation.M4A.Activities

@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Pelbevio.InTouch.Presentation.Common;
-using Pelbevio.InTouch.Presentation.M4A.Activities.Presenter;
 using Pelbevio.InTouch.Presentation.M4A.Fragments;
 using Pelbevio.Mobile.Forms.M4A;
 using Pelbevio.Mobile.Forms.UI;

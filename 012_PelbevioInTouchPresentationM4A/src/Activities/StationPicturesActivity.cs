@@ -10,7 +10,6 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using Pelbevio.InTouch.Presentation.Common;
-using Pelbevio.InTouch.Presentation.M4A.Activities.Presenter;
 using Pelbevio.Mobile.Forms.M4A;
 using Pelbevio.Mobile.Forms.UI;
 using File = Java.IO.File;

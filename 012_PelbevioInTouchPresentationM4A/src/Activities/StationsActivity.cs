@@ -10,12 +10,8 @@ using Pelbevio.InTouch.Business.M4A.Presenters;
 using Pelbevio.InTouch.Contracts;
 using Pelbevio.InTouch.Contracts.Presentation;
 using Pelbevio.InTouch.Presentation.Common;
-using Pelbevio.InTouch.Presentation.M4A.Activities.Presenter;
 using Pelbevio.InTouch.Presentation.M4A.Fragments;
-using Pelbevio.Mobile.Core.Android;
 using Pelbevio.Mobile.Forms.M4A;
-using Pelbevio.Mobile.Forms.PluginInterfaces;
-using Pelbevio.Mobile.Forms.Presentation;
 using Pelbevio.Mobile.Forms.UI;
 
 namespace Pelbevio.InTouch.Presentation.M4A.Activities

@@ -3,8 +3,6 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Pelbevio.InTouch.Presentation.M4A.Activities.Presenter;
-using Pelbevio.Mobile.Core.Android;
 using Pelbevio.Mobile.Forms.UI;
 
 namespace Pelbevio.InTouch.Presentation.M4A.Activities

@@ -9,7 +9,6 @@ using Pelbevio.InTouch.Contracts.Presentation;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.Presentation.Common;
 using Pelbevio.InTouch.Presentation.M4A.ActionProviders;
-using Pelbevio.Mobile.Forms.Presentation;
 using Pelbevio.Mobile.Forms.UI;
 
 namespace Pelbevio.InTouch.Presentation.M4A.Activities

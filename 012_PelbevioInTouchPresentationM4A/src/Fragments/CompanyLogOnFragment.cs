@@ -4,7 +4,6 @@ using Android.Views;
 using Android.Widget;
 using Pelbevio.InTouch.Contracts;
 using Pelbevio.InTouch.Presentation.Common;
-using Pelbevio.InTouch.Presentation.Common.Style;
 using Pelbevio.Mobile.Forms.M4A;
 using Android.Text;
 using Resource = Pelbevio.InTouch.Presentation.Common.Resource;

@@ -12,7 +12,6 @@ namespace Pelbevio.InTouch.Presentation.M4A.Fragments
 
     using Pelbevio.InTouch.Contracts;
     using Pelbevio.InTouch.Presentation.Common;
-    using Pelbevio.InTouch.Presentation.Common.Style;
     using Pelbevio.Mobile.Forms.M4A;
 
     using Resource = Pelbevio.InTouch.Presentation.Common.Resource;

@@ -15,7 +15,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Fragments
     using Android.OS;
     using Android.Provider;
 
-    using InTouchService.Contracts.DataModel;
+    using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
     using Pelbevio.InTouch.Contracts.Presentation;
     using Pelbevio.Mobile.Common.Logger;
     using Pelbevio.Mobile.Contracts.Logger;

@@ -12,13 +12,11 @@ using Android.Media;
 using Android.OS;
 using Android.Text;
 using Android.Text.Method;
-using Android.Text.Util;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using Java.IO;
 using Pelbevio.InTouch.Contracts;
-using Pelbevio.InTouch.Contracts.Configuration;
 using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.Contracts.ObjectModel;
 using Pelbevio.InTouch.Contracts.Presentation;
@@ -38,12 +36,10 @@ using TextViewExtensions = Pelbevio.Mobile.Forms.UI.TextViewExtensions;
 using static Android.Webkit.MimeTypeMap;
 using Android.Support.V4.App;
 using ZXing.QrCode;
-using ZXing.Net.Mobile.Android;
 using zxingcore = ZXing;
 using Pelbevio.Mobile.Contracts.Logger;
 using Pelbevio.Mobile.Common.Logger;
 using System.Reflection;
-using static Pelbevio.InTouch.Contracts.DataAccess.DataStoreErrors;
 
 namespace Pelbevio.InTouch.Presentation.M4A.Fragments
 {

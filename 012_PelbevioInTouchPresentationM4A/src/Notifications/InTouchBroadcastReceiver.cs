@@ -1,5 +1,6 @@
 using System.Reflection;
 
+using Android.App;
 using Android.Content;
 using Android.OS;
 

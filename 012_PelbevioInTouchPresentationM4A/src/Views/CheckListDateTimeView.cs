@@ -7,7 +7,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Views
     using Android.Util;
     using Android.Views;
     using Android.Widget;
-    using InTouchService.Contracts.Configuration;
+    using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
     using Pelbevio.InTouch.Contracts.DataAccess;
     using Pelbevio.InTouch.Presentation.Common;
 

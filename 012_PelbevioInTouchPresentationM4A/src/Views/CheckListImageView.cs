@@ -12,7 +12,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Views
     using Contracts.DataAccess;
 
     using Contracts.ObjectModel;
-    using InTouchService.Contracts.DataModel;
+    using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
     using Pelbevio.InTouch.Presentation.Common;
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Views
     using Android.Widget;
     using Contracts.DataAccess;
 
-    using InTouchService.Contracts.Configuration;
+    using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
     using Contracts.ObjectModel;
     using Pelbevio.InTouch.Presentation.Common;
 

@@ -10,7 +10,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Views
     using Android.Views;
     using Android.Widget;
     using Contracts.DataAccess;
-    using InTouchService.Contracts.Configuration;
+    using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
     using Pelbevio.InTouch.Presentation.Common;
 
     /// <summary>

@@ -11,7 +11,6 @@ using Android.Widget;
 using Pelbevio.InTouch.Contracts.Presentation;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
-using Pelbevio.Mobile.Forms.M4A.ViewModels;
 
 namespace Pelbevio.InTouch.Presentation.M4A.Views
 {

@@ -1,0 +1,137 @@
+// Stand-in for the parts of Android the M4A app's own screens call beyond those of its libraries: manifest
+// attributes, the activity's and application's further lifecycle calls (post-resume, saved state, memory,
+// recreation), notification and dialog builders, managed queries (none has rows here), text change events,
+// paint flags and paths. Nothing is drawn.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Content.PM;
+using Android.Database;
+using Android.OS;
+using Android.Views;
+
+namespace Android.App
+{
+    public sealed partial class ActivityAttribute
+    {
+        public SoftInput WindowSoftInputMode { get; set; }
+        public bool ClearTaskOnLaunch { get; set; }
+    }
+
+    public partial class Application
+    {
+        public virtual void OnTerminate() { }
+        public virtual void OnLowMemory() { }
+        public virtual void OnTrimMemory(TrimMemory level) { }
+        public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
+    }
+
+    public partial class Activity
+    {
+        /// <summary>Called after each OnResume.</summary>
+        protected virtual void OnPostResume() { }
+        protected virtual void OnSaveInstanceState(Bundle outState) { }
+        protected virtual Dialog OnCreateDialog(int id) => null;
+
+        /// <summary>The rebuild of the activity: here it runs its creation again in place.</summary>
+        public virtual void Recreate() => OnCreate(null);
+
+        /// <summary>No content provider has rows here.</summary>
+        public ICursor ManagedQuery(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
+    }
+
+    public partial class Notification
+    {
+        public int Icon { get; set; }
+        public Android.Graphics.Bitmap LargeIcon { get; set; }
+
+        public partial class Builder : Java.Lang.Object
+        {
+            public Builder(Context context) { }
+
+            /// <summary>The notification as the builder holds it now.</summary>
+            public Notification Notification { get; } = new Notification();
+
+            public Builder SetOngoing(bool ongoing) { Notification.Ongoing = ongoing; return this; }
+            public Builder SetContentTitle(string title) { Notification.ContentTitle = title; return this; }
+            public Builder SetContentText(string text) { Notification.ContentText = text; return this; }
+            public Builder SetContentIntent(PendingIntent intent) { Notification.ContentIntent = intent; return this; }
+            public Builder SetSmallIcon(int icon) { Notification.SmallIcon = icon; return this; }
+            public Builder SetLargeIcon(Android.Graphics.Bitmap icon) { Notification.LargeIcon = icon; return this; }
+            public Builder SetWhen(long when) { Notification.When = when; return this; }
+            public Notification Build() => Notification;
+        }
+    }
+
+    public partial class AlertDialog
+    {
+        public partial class Builder
+        {
+            private Context context;
+
+            public Builder(Context context, int theme) : this(context) => this.context = context;
+
+            private string Text(int resId) => (context ?? Application.Context).GetString(resId);
+
+            public Builder SetTitle(int titleId) => SetTitle(Text(titleId));
+            public Builder SetMessage(int messageId) => SetMessage(Text(messageId));
+            public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(Text(textId), handler);
+            public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(Text(textId), handler);
+            public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(Text(textId), handler);
+        }
+    }
+}
+
+namespace Android.Database
+{
+    public interface ICursor : IDisposable
+    {
+        int Count { get; }
+        bool MoveToFirst();
+        int GetColumnIndexOrThrow(string columnName);
+        string GetString(int columnIndex);
+    }
+}
+
+namespace Android.Text
+{
+    public sealed class AfterTextChangedEventArgs : EventArgs
+    {
+        public AfterTextChangedEventArgs(string text) => Editable = text;
+
+        public string Editable { get; }
+    }
+}
+
+namespace Android.Graphics
+{
+    [Flags]
+    public enum PaintFlags
+    {
+        None = 0,
+        AntiAlias = 1,
+        UnderlineText = 8,
+    }
+
+    /// <summary>A drawn path: the points it goes through.</summary>
+    public class Path : Java.Lang.Object
+    {
+        public List<(float X, float Y)> Points { get; } = new List<(float, float)>();
+
+        public void MoveTo(float x, float y) => Points.Add((x, y));
+        public void LineTo(float x, float y) => Points.Add((x, y));
+        public void QuadTo(float x1, float y1, float x2, float y2) => Points.Add((x2, y2));
+        public void Reset() => Points.Clear();
+        public bool IsEmpty => Points.Count == 0;
+    }
+}
+
+namespace Android.Widget
+{
+    public partial class TextView
+    {
+        public Android.Graphics.PaintFlags PaintFlags { get; set; }
+
+        public event EventHandler<Android.Text.AfterTextChangedEventArgs> AfterTextChanged;
+    }
+}
