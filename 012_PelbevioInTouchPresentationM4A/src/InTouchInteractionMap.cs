@@ -16,13 +16,10 @@ namespace Pelbevio.InTouch.Presentation.M4A
             RegisterActivity(typeof(IMessageInteraction), typeof(MessageActivity));
             RegisterActivity(typeof(IOptionsInteraction), typeof(OptionsActivity));
             RegisterActivity(typeof(IGeneralChecklistInteraction), typeof(GeneralChecklistActivity));
-            RegisterActivity(typeof(IStationInteraction), typeof(StationsActivity));
             RegisterActivity(typeof(IStationDetailInteraction), typeof(StationDetailsActivity));
             RegisterActivity(typeof(IChecklistInteraction), typeof(ChecklistActivity));
             RegisterActivity(typeof(ISignatureInteraction), typeof(SignatureActivity));
             RegisterActivity(typeof(ILoadingUnitsInteraction), typeof(LoadingUnitsActivity));
-            RegisterActivity(typeof(IReportInteraction), typeof(ReportActivity));
-            RegisterActivity(typeof(ICameraInteraction), typeof(CameraActivity));
         }
     }
 }

@@ -475,7 +475,7 @@ namespace Android.App
     }
 
     /// <summary>A dialog; shown ones are listed in AndroidHost.Dialogs, where a test or person clicks a button.</summary>
-    public partial class AlertDialog : Java.Lang.Object
+    public partial class AlertDialog : Dialog
     {
         private readonly Dictionary<DialogButtonType, (string Text, EventHandler<DialogClickEventArgs> Handler)> buttons;
 

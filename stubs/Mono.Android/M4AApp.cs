@@ -56,6 +56,13 @@ namespace Android.App
         public virtual void OnPause() { }
         public virtual void OnStop() { }
         public virtual void OnDestroy() { }
+        public virtual void OnSaveInstanceState(Bundle outState) { }
+        public virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
+        public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
+        public virtual void OnPrepareOptionsMenu(IMenu menu) { }
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+        public virtual void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo) { }
+        public virtual bool OnContextItemSelected(IMenuItem item) => false;
 
         /// <summary>Steps up or down to the level (0 gone, 1 created, 2 started, 3 resumed).</summary>
         internal void MoveTo(int target)

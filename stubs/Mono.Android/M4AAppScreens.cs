@@ -32,6 +32,8 @@ namespace Android.App
         protected virtual void OnPostResume() { }
         protected virtual void OnSaveInstanceState(Bundle outState) { }
         protected virtual Dialog OnCreateDialog(int id) => null;
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+        public virtual void OnContextMenuClosed(IMenu menu) { }
 
         /// <summary>The rebuild of the activity: here it runs its creation again in place.</summary>
         public virtual void Recreate() => OnCreate(null);
@@ -123,6 +125,51 @@ namespace Android.Graphics
         public void QuadTo(float x1, float y1, float x2, float y2) => Points.Add((x2, y2));
         public void Reset() => Points.Clear();
         public bool IsEmpty => Points.Count == 0;
+    }
+}
+
+namespace Android.Graphics
+{
+    /// <summary>Image files are not decoded here (no image codec in the host): decoding gives null.</summary>
+    public static partial class BitmapFactory
+    {
+        public class Options : Java.Lang.Object
+        {
+            public bool InJustDecodeBounds { get; set; }
+            public int InSampleSize { get; set; }
+            public int OutWidth { get; set; }
+            public int OutHeight { get; set; }
+        }
+
+        public static Bitmap DecodeFile(string pathName, Options opts) => null;
+    }
+}
+
+namespace Android.Webkit
+{
+    public partial class WebViewClient
+    {
+        public virtual void OnPageStarted(WebView view, string url, Android.Graphics.Bitmap favicon) { }
+    }
+}
+
+namespace Android.Views
+{
+    public partial class View
+    {
+        public event EventHandler<FocusChangeEventArgs> FocusChange;
+
+        protected virtual void OnFinishInflate() { }
+        public virtual bool OnTouchEvent(MotionEvent e) => false;
+        protected virtual void OnDraw(Android.Graphics.Canvas canvas) { }
+        protected virtual int[] OnCreateDrawableState(int extraSpace) => new int[extraSpace];
+
+        public sealed class FocusChangeEventArgs : EventArgs
+        {
+            public FocusChangeEventArgs(bool hasFocus) => HasFocus = hasFocus;
+
+            public bool HasFocus { get; }
+        }
     }
 }
 

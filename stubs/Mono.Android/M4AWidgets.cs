@@ -318,12 +318,35 @@ namespace Android.App
     {
         public Dialog(Context context) => Context = context;
 
+        internal Dialog() { }
+
         public Context Context { get; }
         public bool IsShowing { get; private set; }
 
         public virtual void Show() => IsShowing = true;
         public virtual void Dismiss() => IsShowing = false;
         public void SetCanceledOnTouchOutside(bool cancel) { }
+    }
+
+    /// <summary>A fragment that shows the dialog it creates.</summary>
+    public class DialogFragment : Fragment
+    {
+        public Dialog Dialog { get; private set; }
+
+        public virtual Dialog OnCreateDialog(Android.OS.Bundle savedInstanceState) => null;
+
+        public void Show(FragmentManager manager, string tag)
+        {
+            manager.BeginTransaction().Add(0, this, tag).Commit();
+            Dialog = OnCreateDialog(null);
+            Dialog?.Show();
+        }
+
+        public void Dismiss()
+        {
+            Dialog?.Dismiss();
+            FragmentManager?.BeginTransaction().Remove(this).Commit();
+        }
     }
 
     public class DatePickerDialog : Dialog
@@ -417,5 +440,14 @@ namespace Android.Webkit
     public class WebChromeClient : Java.Lang.Object
     {
         public virtual bool OnConsoleMessage(ConsoleMessage consoleMessage) => false;
+    }
+}
+
+namespace Android.Support.V4.App
+{
+    /// <summary>Replies typed on a wearable: the host has none, so an intent carries no results.</summary>
+    public static class RemoteInput
+    {
+        public static Android.OS.Bundle GetResultsFromIntent(Intent intent) => null;
     }
 }

@@ -476,7 +476,7 @@ namespace Android.Webkit
         void OnReceiveValue(Java.Lang.Object value);
     }
 
-    public class WebViewClient : Java.Lang.Object
+    public partial class WebViewClient : Java.Lang.Object
     {
         public virtual void OnPageFinished(WebView view, string url) { }
     }
@@ -594,7 +594,7 @@ namespace Android.Graphics
     }
 
     /// <summary>Resource images are not bundled with the host: decoding gives null, as for an undecodable resource.</summary>
-    public static class BitmapFactory
+    public static partial class BitmapFactory
     {
         public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id) => null;
     }

@@ -16,7 +16,6 @@ using Android.Widget;
 using Pelbevio.InTouch.Contracts.Presentation;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.InTouch.Presentation.Common;
-using Pelbevio.Mobile.Common.Extensions;
 using Pelbevio.Mobile.Common.Logger;
 using Pelbevio.Mobile.Contracts.Logger;
 using Pelbevio.Mobile.Forms.UI;

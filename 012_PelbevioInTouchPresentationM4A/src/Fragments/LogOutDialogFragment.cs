@@ -11,7 +11,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Fragments
     /// <summary>
     /// Dialog fragment for choosing the kind of log-out.
     /// </summary>
-    public class LogOutDialogFragment : DialogFragment
+    public class LogOutDialogFragment : Android.App.DialogFragment
     {
         #region Constants (1) 
 
