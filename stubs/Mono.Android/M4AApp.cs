@@ -35,7 +35,7 @@ namespace Android.App
     }
 
     /// <summary>A fragment: its lifecycle follows its activity's from the time a transaction adds it.</summary>
-    public class Fragment : Java.Lang.Object
+    public partial class Fragment : Java.Lang.Object
     {
         private int level;
         private ViewGroup container;

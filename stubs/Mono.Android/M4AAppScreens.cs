@@ -35,6 +35,17 @@ namespace Android.App
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public virtual void OnContextMenuClosed(IMenu menu) { }
 
+        public ActionBar ActionBar { get; } = new ActionBar();
+        public LayoutInflater LayoutInflater => LayoutInflater.From(this);
+        public int ThemeResId { get; private set; }
+
+        /// <summary>The layout becomes the window's content (layouts inflate empty here).</summary>
+        public void SetContentView(int layoutResID) => Window.DecorView.AddView(LayoutInflater.Inflate(layoutResID, null));
+        public void SetTheme(int resid) => ThemeResId = resid;
+        public void SetTitle(int titleId) => Title = GetString(titleId);
+        public void InvalidateOptionsMenu() { }
+        public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
+
         /// <summary>The rebuild of the activity: here it runs its creation again in place.</summary>
         public virtual void Recreate() => OnCreate(null);
 
@@ -81,6 +92,49 @@ namespace Android.App
             public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(Text(textId), handler);
             public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(Text(textId), handler);
         }
+    }
+}
+
+namespace Android.App
+{
+    public class ActionBar : Java.Lang.Object
+    {
+        public bool DisplayHomeAsUp { get; private set; }
+        public bool DisplayShowHome { get; private set; }
+
+        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => DisplayHomeAsUp = showHomeAsUp;
+        public void SetDisplayShowHomeEnabled(bool showHome) => DisplayShowHome = showHome;
+        public void SetBackgroundDrawable(Android.Graphics.Drawables.Drawable d) { }
+        public void SetSplitBackgroundDrawable(Android.Graphics.Drawables.Drawable d) { }
+    }
+
+    public partial class Fragment
+    {
+        public Android.Content.Res.Resources Resources => Activity.Resources;
+        public bool RetainInstance { get; set; }
+        public bool HasOptionsMenu { get; private set; }
+
+        public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
+        public void StartActivity(Intent intent) => Activity.StartActivity(intent);
+        public void StartActivityForResult(Intent intent, int requestCode) => Activity.StartActivityForResult(intent, requestCode);
+    }
+}
+
+namespace Android.Content.Res
+{
+    /// <summary>Members of classes declared elsewhere in the stand-in.</summary>
+    public static class M4AResourcesExtensions
+    {
+        /// <summary>Drawables are not bundled with the host: a plain drawable.</summary>
+        public static Android.Graphics.Drawables.Drawable GetDrawable(this Resources resources, int id) => new Android.Graphics.Drawables.Drawable();
+    }
+}
+
+namespace Android.Graphics
+{
+    public static class M4ABitmapExtensions
+    {
+        public static void Recycle(this Bitmap bitmap) { }
     }
 }
 
@@ -159,6 +213,11 @@ namespace Android.Views
     {
         public event EventHandler<FocusChangeEventArgs> FocusChange;
 
+        public bool Enabled { get; set; } = true;
+        public bool Clickable { get; set; } = true;
+
+        public T FindViewById<T>(int id) where T : View => FindViewById(id) as T;
+
         protected virtual void OnFinishInflate() { }
         public virtual bool OnTouchEvent(MotionEvent e) => false;
         protected virtual void OnDraw(Android.Graphics.Canvas canvas) { }
@@ -178,6 +237,10 @@ namespace Android.Widget
     public partial class TextView
     {
         public Android.Graphics.PaintFlags PaintFlags { get; set; }
+        public int TextColor { get; private set; }
+
+        public void SetTextColor(Android.Graphics.Color color) => TextColor = color;
+        public void SetText(int resid) => Text = Context.GetString(resid);
 
         public event EventHandler<Android.Text.AfterTextChangedEventArgs> AfterTextChanged;
     }
