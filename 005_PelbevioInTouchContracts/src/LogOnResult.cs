@@ -57,5 +57,10 @@ namespace Pelbevio.InTouch.Contracts
         LogOnAllowed,
         CarloNoTrip,
         CarloMultipleTrips,
+        // The names the logon fragments read (012).
+        CompanyInvalid = BadCompany,
+        ConnectionError = InternetConnectionMissing,
+        DuplicateDriverLogin = DuplicatedDriverLogin,
+        DuplicateVehicleLogin = DuplicatedVehicleLogin,
     }
 }

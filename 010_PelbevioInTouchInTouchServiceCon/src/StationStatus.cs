@@ -99,5 +99,14 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		Weight,
 		WAY,
 		UpdateChangedValues,
+		// The M4A station views' names.
+		None = Unknown,
+		NotProcessed = Unknown,
+		LoadingStarted = WorkStarted,
+		Processing = WorkStarted,
+		LoadingEnded = WorkEnded,
+		Processed = WorkEnded,
+		Left = Departed,
+		ProcessingError = Error,
 	}
 }

@@ -42,5 +42,6 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		Destination,
 		Station,
 		TransferPoint,
+		Via = ViaPoint,
 	}
 }

@@ -54,5 +54,6 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		NotAvailable,
 		Mandatory,
 		KO,
+		Transferred = Synced,
 	}
 }

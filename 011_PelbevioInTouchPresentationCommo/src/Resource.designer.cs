@@ -1534,6 +1534,26 @@ namespace Pelbevio.InTouch.Presentation.Common {
 				// aapt resource value: 0x7f06007f
 				public static int Dialog_ResetTourMessage_Text = 2131099775;
 				
+				public static int Dialog_Question_Accept_Message = 2131099935;
+				
+				public static int Dialog_Question_Accept_Title = 2131099936;
+				
+				public static int Dialog_Question_Activate_Message = 2131099937;
+				
+				public static int Dialog_Question_Activate_Title = 2131099938;
+				
+				public static int Dialog_Question_Cancel_Message = 2131099939;
+				
+				public static int Dialog_Question_Cancel_Title = 2131099940;
+				
+				public static int Dialog_Question_Discard_Message = 2131099941;
+				
+				public static int Dialog_Question_Discard_Title = 2131099942;
+				
+				public static int Dialog_Question_SavePosition_Message = 2131099943;
+				
+				public static int Dialog_Question_SavePosition_Title = 2131099944;
+				
 				// aapt resource value: 0x7f060079
 				public static int Dialog_Yes = 2131099769;
 				

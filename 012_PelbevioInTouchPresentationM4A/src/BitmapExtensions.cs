@@ -14,7 +14,7 @@ namespace Pelbevio.InTouch.Presentation.M4A
         /// <param name="thumbnailWidth">Thumbnail Breite.</param>
         /// <param name="thumbnailHeight">Thumbnail Höhe.</param>
         /// <returns>Bitmap oder null, falls der Bitmap nicht erstellt werden kann.</returns>
-        public static Bitmap CreateBitmapThumbnail(string filePath, int thumbnailWidth, int thumbnailHeight)
+        public static Bitmap CreateBitmapThumbnail(this string filePath, int thumbnailWidth, int thumbnailHeight)
         {
             // First decode with inJustDecodeBounds=true to check dimensions
             BitmapFactory.Options options = new BitmapFactory.Options

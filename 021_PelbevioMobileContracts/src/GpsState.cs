@@ -20,5 +20,13 @@ namespace Pelbevio.Mobile.Contracts
         NotVerified = SearchingForLocation,
         SignalNotAvailable = SearchingForLocation,
         Acquiring = SearchingForGpsFix,
+        // The names the service's GPS notification reads (012).
+        Good = Fix,
+        Bad = NoFix,
+        Off = InvalidHardwareError,
+        TimeOut = SearchingForLocation,
+        Ok = 6,
+        Updating,
+        SensorUnavailable,
     }
 }

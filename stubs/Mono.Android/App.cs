@@ -193,7 +193,7 @@ namespace Android.App
         Detach = 2,
     }
 
-    public abstract class Service : ContextWrapper
+    public abstract partial class Service : ContextWrapper
     {
         internal int? ForegroundId;
 
@@ -364,7 +364,7 @@ namespace Android.App
     }
 
     /// <summary>An intent to be sent later, by a notification tap or an alarm, as an activity start, broadcast or service start.</summary>
-    public sealed class PendingIntent : Java.Lang.Object
+    public sealed partial class PendingIntent : Java.Lang.Object
     {
         private enum Kind { Activity, Broadcast, Service }
 
@@ -521,7 +521,7 @@ namespace Android.App
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { Buttons[DialogButtonType.Positive] = (text, handler); return this; }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { Buttons[DialogButtonType.Negative] = (text, handler); return this; }
             public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { Buttons[DialogButtonType.Neutral] = (text, handler); return this; }
-            public AlertDialog Create() => new AlertDialog(this);
+            public AlertDialog Create() { var dialog = new AlertDialog(this); ApplyItems(dialog); return dialog; }
 
             public AlertDialog Show()
             {

@@ -127,6 +127,7 @@ namespace Android.Content
         NoAnimation = 65536,
         ClearTask = 32768,
         TaskOnHome = 16384,
+        NewDocument = 524288,
     }
 
     public enum TrimMemory
@@ -447,13 +448,13 @@ namespace Android.Content.Res
         public int Size() => 1;
     }
 
-    public sealed class Configuration : Java.Lang.Object
+    public sealed partial class Configuration : Java.Lang.Object
     {
         public LocaleList Locales { get; } = new LocaleList();
     }
 
     /// <summary>The app's resources: the values the host holds (AndroidHost.ResourceValues).</summary>
-    public class Resources : Java.Lang.Object
+    public partial class Resources : Java.Lang.Object
     {
         /// <summary>The system's resources (the display metrics), also there before the app runs.</summary>
         public static Resources System { get; } = new Resources();

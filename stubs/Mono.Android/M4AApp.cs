@@ -42,7 +42,8 @@ namespace Android.App
 
         public Activity Activity { get; internal set; }
         public string Tag { get; internal set; }
-        public int Id { get; internal set; }
+        /// <summary>The container's id (Android's Fragment.Id; named apart so the app's own Id aliases resolve).</summary>
+        internal int ContainerId { get; set; }
         public View View { get; private set; }
         public bool IsAdded => Activity != null;
         public bool IsResumed => level == 3;
@@ -72,7 +73,7 @@ namespace Android.App
                 if (level == 0)
                 {
                     OnCreate(null);
-                    container = Activity.FindViewById<ViewGroup>(Id);
+                    container = Activity.FindViewById<ViewGroup>(ContainerId);
                     View = OnCreateView(LayoutInflater.From(Activity), container, null);
                     if (View != null)
                         container?.AddView(View);
@@ -100,7 +101,7 @@ namespace Android.App
         }
     }
 
-    public sealed class FragmentManager : Java.Lang.Object
+    public sealed partial class FragmentManager : Java.Lang.Object
     {
         private readonly Activity activity;
         private readonly List<Fragment> added = new List<Fragment>();
@@ -113,7 +114,7 @@ namespace Android.App
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
-        public Fragment FindFragmentById(int id) => added.LastOrDefault(f => f.Id == id);
+        public Fragment FindFragmentById(int id) => added.LastOrDefault(f => f.ContainerId == id);
 
         public Fragment FindFragmentByTag(string tag) => added.LastOrDefault(f => f.Tag == tag);
 
@@ -162,10 +163,10 @@ namespace Android.App
         {
             var done = new List<(Fragment, bool)>();
             if (op.Replace)
-                done.AddRange(added.Where(f => f.Id == op.Container).ToList().Select(f => (Apply(f, false), false)));
+                done.AddRange(added.Where(f => f.ContainerId == op.Container).ToList().Select(f => (Apply(f, false), false)));
             if (op.Add)
             {
-                op.Fragment.Id = op.Container;
+                op.Fragment.ContainerId = op.Container;
                 op.Fragment.Tag = op.Tag ?? op.Fragment.Tag;
             }
 
@@ -191,7 +192,7 @@ namespace Android.App
         }
     }
 
-    public sealed class FragmentTransaction : Java.Lang.Object
+    public sealed partial class FragmentTransaction : Java.Lang.Object
     {
         private readonly FragmentManager manager;
 
@@ -209,7 +210,7 @@ namespace Android.App
 
         public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) => Op(fragment, containerViewId, tag, true, true);
 
-        public FragmentTransaction Remove(Fragment fragment) => Op(fragment, fragment.Id, null, false, false);
+        public FragmentTransaction Remove(Fragment fragment) => Op(fragment, fragment.ContainerId, null, false, false);
 
         public FragmentTransaction AddToBackStack(string name)
         {

@@ -122,12 +122,6 @@ namespace Android.App
 
 namespace Android.Content
 {
-    /// <summary>Members of classes declared elsewhere in the stand-in (in the namespace the callers import).</summary>
-    public static class M4AResourcesExtensions
-    {
-        /// <summary>Drawables are not bundled with the host: a plain drawable.</summary>
-        public static Android.Graphics.Drawables.Drawable GetDrawable(this Android.Content.Res.Resources resources, int id) => new Android.Graphics.Drawables.Drawable();
-    }
 }
 
 namespace Android.Graphics

@@ -81,7 +81,7 @@ namespace Android.OS
         public static string ExternalStorageState => MediaMounted;
     }
 
-    public static class Process
+    public static partial class Process
     {
         public static int MyPid() => System.Environment.ProcessId;
 

@@ -151,7 +151,7 @@ namespace Android.Views
     }
 
     /// <summary>The app's layouts are not compiled here: an inflated layout is an empty view group.</summary>
-    public class LayoutInflater : Java.Lang.Object
+    public partial class LayoutInflater : Java.Lang.Object
     {
         private readonly Context context;
 
@@ -179,7 +179,7 @@ namespace Android.Widget
         protected Button(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
-    public class ImageView : Android.Views.View
+    public partial class ImageView : Android.Views.View
     {
         public ImageView(Context context) : base(context) { }
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -208,7 +208,7 @@ namespace Android.Widget
     }
 
     /// <summary>A list adapter over its items; each item's view is its layout inflated.</summary>
-    public class ArrayAdapter<T> : Java.Lang.Object
+    public class ArrayAdapter<T> : Java.Lang.Object, IListAdapter
     {
         private readonly List<T> items = new List<T>();
         private readonly int resource;
@@ -225,6 +225,7 @@ namespace Android.Widget
         public event EventHandler DataSetChanged;
 
         public T GetItem(int position) => items[position];
+        Java.Lang.Object IListAdapter.GetItem(int position) => items[position] as Java.Lang.Object ?? new Java.Lang.Boxed<T>(items[position]);
         public void Add(T item) => items.Add(item);
         public void AddAll(ICollection collection) => items.AddRange(collection.Cast<T>());
         public void Clear() => items.Clear();
@@ -302,7 +303,7 @@ namespace Android.Telephony
 namespace Android.Media
 {
     /// <summary>The media scanner: a scanned file gets a media store uri, reported to the client on the main thread.</summary>
-    public class MediaScannerConnection : Java.Lang.Object
+    public partial class MediaScannerConnection : Java.Lang.Object
     {
         private static int nextId;
         private readonly IMediaScannerConnectionClient client;

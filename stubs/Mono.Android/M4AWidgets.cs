@@ -18,6 +18,7 @@ namespace Android.Views
         IMenuItem SetVisible(bool visible);
         IMenuItem SetEnabled(bool enabled);
         IMenuItem SetTitle(string title);
+        IMenuItem SetTitle(int title);
         IMenuItem SetIcon(int iconRes);
     }
 
@@ -75,6 +76,7 @@ namespace Android.Views
             public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
             public IMenuItem SetEnabled(bool enabled) { IsEnabled = enabled; return this; }
             public IMenuItem SetTitle(string title) { Title = title; return this; }
+            public IMenuItem SetTitle(int title) => SetTitle(Android.App.Application.Context.GetString(title));
             public IMenuItem SetIcon(int iconRes) => this;
         }
     }
@@ -99,10 +101,11 @@ namespace Android.Widget
         Vertical = 1,
     }
 
-    public class LinearLayout : ViewGroup
+    public partial class LinearLayout : ViewGroup
     {
         public LinearLayout(Context context) : base(context) { }
         public LinearLayout(Context context, IAttributeSet attrs) : base(context) { }
+        public LinearLayout(Context context, IAttributeSet attrs, int defStyle) : base(context) { }
         protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(Android.App.Application.Context) { }
 
         public Orientation Orientation { get; set; }
@@ -111,6 +114,7 @@ namespace Android.Widget
     public interface IListAdapter
     {
         int Count { get; }
+        Java.Lang.Object GetItem(int position);
         View GetView(int position, View convertView, ViewGroup parent);
     }
 
@@ -160,7 +164,7 @@ namespace Android.Widget
         AlwaysScroll = 2,
     }
 
-    public class ListView : AdapterView
+    public partial class ListView : AdapterView
     {
         public ListView(Context context) : base(context) { }
         public ListView(Context context, IAttributeSet attrs) : base(context) { }
@@ -172,7 +176,7 @@ namespace Android.Widget
         public void AddFooterView(View view) => AddView(view);
     }
 
-    public class Spinner : AdapterView
+    public partial class Spinner : AdapterView
     {
         public Spinner(Context context) : base(context) { }
 
@@ -329,7 +333,7 @@ namespace Android.App
     }
 
     /// <summary>A fragment that shows the dialog it creates.</summary>
-    public class DialogFragment : Fragment
+    public partial class DialogFragment : Fragment
     {
         public Dialog Dialog { get; private set; }
 
@@ -359,7 +363,9 @@ namespace Android.App
             Date = new DateTime(year, monthOfYear + 1, dayOfMonth);
         }
 
-        public DateTime Date { get; }
+        public DateTime Date { get; private set; }
+
+        public void UpdateDate(DateTime date) => Date = date.Date;
 
         /// <summary>The user picks a date (month counted from 0, as Android does).</summary>
         public void Set(int year, int monthOfYear, int dayOfMonth)
@@ -383,7 +389,12 @@ namespace Android.App
         public TimePickerDialog(Context context, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView) : base(context)
         {
             this.callBack = callBack;
+            UpdateTime(hourOfDay, minute);
         }
+
+        public TimeSpan Time { get; private set; }
+
+        public void UpdateTime(int hourOfDay, int minute) => Time = new TimeSpan(hourOfDay, minute, 0);
 
         /// <summary>The user picks a time.</summary>
         public void Set(int hourOfDay, int minute)
@@ -401,11 +412,6 @@ namespace Android.App
         }
     }
 
-    public enum UiMode
-    {
-        Normal = 1,
-        Car = 3,
-    }
 
     [Flags]
     public enum EnableCarModeFlags { None = 0, GoCarHome = 1 }
@@ -415,10 +421,10 @@ namespace Android.App
 
     public class UiModeManager : Java.Lang.Object
     {
-        public UiMode CurrentModeType { get; private set; } = UiMode.Normal;
+        public Android.Content.Res.UiMode CurrentModeType { get; private set; } = Android.Content.Res.UiMode.Normal;
 
-        public void EnableCarMode(EnableCarModeFlags flags) => CurrentModeType = UiMode.Car;
-        public void DisableCarMode(DisableCarModeFlags flags) => CurrentModeType = UiMode.Normal;
+        public void EnableCarMode(EnableCarModeFlags flags) => CurrentModeType = Android.Content.Res.UiMode.Car;
+        public void DisableCarMode(DisableCarModeFlags flags) => CurrentModeType = Android.Content.Res.UiMode.Normal;
     }
 }
 

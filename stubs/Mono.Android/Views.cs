@@ -8,14 +8,14 @@ using Android.OS;
 
 namespace Android
 {
-    public static class Resource
+    public static partial class Resource
     {
-        public static class Attribute
+        public static partial class Attribute
         {
             public const int SelectableItemBackground = 16843534;
         }
 
-        public static class Id
+        public static partial class Id
         {
             public const int Content = 16908290;
         }
@@ -132,7 +132,7 @@ namespace Android.Views
         AtMost = int.MinValue,
     }
 
-    public sealed class MotionEvent : Java.Lang.Object
+    public sealed partial class MotionEvent : Java.Lang.Object
     {
         private readonly float x;
         private readonly float y;
@@ -245,7 +245,7 @@ namespace Android.Views
         }
     }
 
-    public class ViewGroup : View
+    public partial class ViewGroup : View
     {
         public ViewGroup(Context context) : base(context) { }
     }
@@ -262,7 +262,7 @@ namespace Android.Views
     }
 
     /// <summary>An activity's window: its flags and settings are kept, nothing is drawn.</summary>
-    public sealed class Window : Java.Lang.Object
+    public sealed partial class Window : Java.Lang.Object
     {
         private sealed class InsetsControllerImpl : Java.Lang.Object, IWindowInsetsController
         {
@@ -355,7 +355,7 @@ namespace Android.Text
         NumberFlagDecimal = 8192,
     }
 
-    public interface ISpanned
+    public interface ISpanned : Java.Lang.ICharSequence
     {
         Java.Lang.Object[] GetSpans(int start, int end, Java.Lang.Class type);
     }
@@ -397,7 +397,7 @@ namespace Android.Text.Method
         }
     }
 
-    public class LinkMovementMethod : Java.Lang.Object
+    public partial class LinkMovementMethod : Java.Lang.Object
     {
         public virtual bool OnTouchEvent(Android.Widget.TextView widget, ISpannable buffer, Android.Views.MotionEvent e) => false;
     }
@@ -444,7 +444,7 @@ namespace Android.Widget
         }
     }
 
-    public class EditText : TextView
+    public partial class EditText : TextView
     {
         public EditText(Context context) : base(context) { }
     }
@@ -482,7 +482,7 @@ namespace Android.Webkit
     }
 
     /// <summary>A web view that keeps what it is told to load and the objects bridged to scripts; no page runs.</summary>
-    public class WebView : Android.Views.View
+    public partial class WebView : Android.Views.View
     {
         public WebView(Context context) : base(context) { }
 
@@ -517,7 +517,7 @@ namespace Android.Webkit
 
 namespace Android.Graphics
 {
-    public struct Color
+    public partial struct Color
     {
         public Color(int argb) => Argb = argb;
 
@@ -545,6 +545,7 @@ namespace Android.Graphics
             SrcOver = 3,
             SrcIn = 5,
             SrcAtop = 9,
+            Multiply = 13,
         }
     }
 
@@ -564,7 +565,7 @@ namespace Android.Graphics
         public BlendMode Mode { get; }
     }
 
-    public sealed class Bitmap : Java.Lang.Object
+    public sealed partial class Bitmap : Java.Lang.Object
     {
         private Bitmap(int width, int height)
         {
@@ -599,11 +600,11 @@ namespace Android.Graphics
         public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id) => null;
     }
 
-    public sealed class Paint : Java.Lang.Object
+    public sealed partial class Paint : Java.Lang.Object
     {
     }
 
-    public sealed class Canvas : Java.Lang.Object
+    public sealed partial class Canvas : Java.Lang.Object
     {
         public Canvas(Bitmap bitmap) => Bitmap = bitmap;
 
@@ -614,7 +615,7 @@ namespace Android.Graphics
         public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) { }
     }
 
-    public sealed class Rect : Java.Lang.Object
+    public sealed partial class Rect : Java.Lang.Object
     {
     }
 
@@ -625,7 +626,7 @@ namespace Android.Graphics
 
 namespace Android.Graphics.Drawables
 {
-    public class Drawable : Java.Lang.Object
+    public partial class Drawable : Java.Lang.Object
     {
         public ColorFilter ColorFilter { get; private set; }
 

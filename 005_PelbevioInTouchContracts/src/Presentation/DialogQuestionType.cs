@@ -19,5 +19,9 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         FinishTour = FinishTourMessage,
         FinishTourIncomplete = FinishIncompleteTourMessage,
         Cancel,
+        Save,
+        Activate,
+        Accept,
+        Discard,
     }
 }

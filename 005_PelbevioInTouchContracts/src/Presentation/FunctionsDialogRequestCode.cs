@@ -44,5 +44,11 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         LoadingUnitsReport = LoadingUnits,
         ShowMessages = 1011,
         RequestFunctionsMenu = 1012,
+        // The names of the station details' functions (012).
+        PictureTakeRequest = Gallery,
+        CameraTakeRequest = Camera,
+        Problems = Problem,
+        Return = Reset,
+        WorkStart = RequestFunctionsMenu,
     }
 }

@@ -114,5 +114,19 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         WaitForFinishWindowGpsAcquired,
         VehicleNotOnTrip,
         VehicleOnMultipleTrips,
+        // The names the service's notification reads (012 InTouchService.UpdateLoginState).
+        LogedOut = LoggedOut,
+        WrongCred = InvalidData,
+        WrongDep = CompanyNotVerified,
+        InProgress = LoginInProgress,
+        NoInternetConnection = CompanyVerificationConnectionError,
+        InternetConnectionFailed = LoginConnectionError,
+        Delete = 31,
+        GpsNotActive,
+        OldVersion,
+        PollingCommunicationError,
+        ServerBusy,
+        LogedInUpdating,
+        LogedOutUpdating,
     }
 }

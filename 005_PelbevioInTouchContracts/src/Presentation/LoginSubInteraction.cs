@@ -28,5 +28,8 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         VerificationForm = CompanyInteraction,
         LoginForm = VehicleInteraction,
         WaitForResult = ProgressInteraction,
+        Company = CompanyInteraction,
+        Driver = VehicleInteraction,
+        Progress = ProgressInteraction,
     }
 }

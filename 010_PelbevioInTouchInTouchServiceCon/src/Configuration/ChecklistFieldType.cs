@@ -146,5 +146,11 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		DateAndTime = DateTime,
 		Label = HintText,
 		File = 24,
+		// The M4A checklist views' names.
+		Character = String,
+		Real = Float,
+		DateUtc = Date,
+		TimeUtc = Time,
+		MemoText = 25,
 	}
 }

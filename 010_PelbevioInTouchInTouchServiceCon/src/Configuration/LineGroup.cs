@@ -22,5 +22,6 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		/// </summary>
 		Position,
 		StationDetail = Details,
+		MainFooter = Details,
 	}
 }

@@ -9,6 +9,11 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		Email,
 		String,
 		Number,
-		WebUrl
+		WebUrl,
+		// The M4A station details' names.
+		LinkPhone = Phone,
+		LinkEmail = Email,
+		LinkHtml = WebUrl,
+		LinkAll,
 	}
 }

@@ -13,5 +13,9 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Configuration
 		Clear = Editable,
 		ReadOnly = Readonly,
 		Try,
+		// The M4A station details' names of the status buttons' rights.
+		AllowClick = Editable,
+		NotAvailableNoVisible = Readonly,
+		NotAvailableHide = Hidden,
 	}
 }

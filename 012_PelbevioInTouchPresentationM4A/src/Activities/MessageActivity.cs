@@ -82,7 +82,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
         {
             // Template newlines are converted to the platform newline before being appended at the
             // end of the current text.
-            this.editBox.Text += messageTemplate.Replace("\n", Environment.NewLine); 
+            this.editBox.Text += messageTemplate.Replace("\n", System.Environment.NewLine); 
             // Put the caret after the appended template so typing continues from there.
             this.editBox.SetSelection(this.editBox.Text.Length);
         }

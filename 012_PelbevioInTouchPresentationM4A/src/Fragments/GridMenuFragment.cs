@@ -60,7 +60,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Fragments
             // The layout is chosen by the current orientation. Both layouts must hold every id
             // looked up below, or FindViewById returns null and the Click hookup throws.
             View view = inflater.Inflate(
-                this.Resources.Configuration.Orientation == Orientation.Landscape ? AResource.Layout.GridMenuLandscape : AResource.Layout.GridMenuPortrait,
+                this.Resources.Configuration.Orientation == Android.Content.Res.Orientation.Landscape ? AResource.Layout.GridMenuLandscape : AResource.Layout.GridMenuPortrait,
                 null);
 
             this.companylogOutView = view.FindViewById(AResource.Id.GridMenu_CompanyLogout);

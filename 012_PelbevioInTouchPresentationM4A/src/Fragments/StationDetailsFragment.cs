@@ -12,6 +12,7 @@ using Android.Media;
 using Android.OS;
 using Android.Text;
 using Android.Text.Method;
+using Android.Text.Util;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
