@@ -16,7 +16,6 @@ namespace Pelbevio.InTouch.Presentation.M4A
             RegisterActivity(typeof(IMessageInteraction), typeof(MessageActivity));
             RegisterActivity(typeof(IOptionsInteraction), typeof(OptionsActivity));
             RegisterActivity(typeof(IGeneralChecklistInteraction), typeof(GeneralChecklistActivity));
-            RegisterActivity(typeof(IStationDetailInteraction), typeof(StationDetailsActivity));
             RegisterActivity(typeof(IChecklistInteraction), typeof(ChecklistActivity));
             RegisterActivity(typeof(ISignatureInteraction), typeof(SignatureActivity));
             RegisterActivity(typeof(ILoadingUnitsInteraction), typeof(LoadingUnitsActivity));

@@ -334,6 +334,8 @@ namespace Android.Views
 
     public partial class LayoutInflater
     {
+        public static LayoutInflater FromContext(Context context) => From(context);
+
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
             var view = Inflate(resource, root);
