@@ -16,12 +16,9 @@ using Android.Widget;
 using Pelbevio.InTouch.Contracts.Presentation;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.InTouch.Presentation.Common;
-using Pelbevio.Mobile.Common.Extensions;
 using Pelbevio.Mobile.Common.Logger;
 using Pelbevio.Mobile.Contracts.Logger;
 using Pelbevio.Mobile.Forms.UI;
-using Pelbevio.Mobile.M4A;
-using Pelbevio.Mobile.M4A.Android.Activities;
 using Pelbevio.InTouch.Business.M4A.Presenters;
 
 namespace Pelbevio.InTouch.Presentation.M4A.Activities
@@ -85,7 +82,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
         {
             // Template newlines are converted to the platform newline before being appended at the
             // end of the current text.
-            this.editBox.Text += messageTemplate.Replace("\n", Environment.NewLine); 
+            this.editBox.Text += messageTemplate.Replace("\n", System.Environment.NewLine); 
             // Put the caret after the appended template so typing continues from there.
             this.editBox.SetSelection(this.editBox.Text.Length);
         }
