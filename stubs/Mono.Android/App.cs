@@ -19,7 +19,7 @@ namespace Android.App
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ActivityAttribute : Attribute
+    public sealed partial class ActivityAttribute : Attribute
     {
         public string Label { get; set; }
         public string Theme { get; set; }
@@ -193,7 +193,7 @@ namespace Android.App
         Detach = 2,
     }
 
-    public abstract class Service : ContextWrapper
+    public abstract partial class Service : ContextWrapper
     {
         internal int? ForegroundId;
 
@@ -240,7 +240,7 @@ namespace Android.App
         Public = 1,
     }
 
-    public class Notification : Java.Lang.Object
+    public partial class Notification : Java.Lang.Object
     {
         public string ChannelId { get; set; }
         public string ContentTitle { get; set; }
@@ -364,7 +364,7 @@ namespace Android.App
     }
 
     /// <summary>An intent to be sent later, by a notification tap or an alarm, as an activity start, broadcast or service start.</summary>
-    public sealed class PendingIntent : Java.Lang.Object
+    public sealed partial class PendingIntent : Java.Lang.Object
     {
         private enum Kind { Activity, Broadcast, Service }
 
@@ -475,7 +475,7 @@ namespace Android.App
     }
 
     /// <summary>A dialog; shown ones are listed in AndroidHost.Dialogs, where a test or person clicks a button.</summary>
-    public class AlertDialog : Java.Lang.Object
+    public partial class AlertDialog : Dialog
     {
         private readonly Dictionary<DialogButtonType, (string Text, EventHandler<DialogClickEventArgs> Handler)> buttons;
 
@@ -505,7 +505,7 @@ namespace Android.App
                 button.Handler?.Invoke(this, new DialogClickEventArgs((int)which));
         });
 
-        public class Builder : Java.Lang.Object
+        public partial class Builder : Java.Lang.Object
         {
             internal readonly Dictionary<DialogButtonType, (string, EventHandler<DialogClickEventArgs>)> Buttons = new Dictionary<DialogButtonType, (string, EventHandler<DialogClickEventArgs>)>();
 
@@ -521,7 +521,7 @@ namespace Android.App
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { Buttons[DialogButtonType.Positive] = (text, handler); return this; }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { Buttons[DialogButtonType.Negative] = (text, handler); return this; }
             public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { Buttons[DialogButtonType.Neutral] = (text, handler); return this; }
-            public AlertDialog Create() => new AlertDialog(this);
+            public AlertDialog Create() { var dialog = new AlertDialog(this); ApplyItems(dialog); return dialog; }
 
             public AlertDialog Show()
             {

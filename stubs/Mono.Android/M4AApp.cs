@@ -35,14 +35,15 @@ namespace Android.App
     }
 
     /// <summary>A fragment: its lifecycle follows its activity's from the time a transaction adds it.</summary>
-    public class Fragment : Java.Lang.Object
+    public partial class Fragment : Java.Lang.Object
     {
         private int level;
         private ViewGroup container;
 
         public Activity Activity { get; internal set; }
         public string Tag { get; internal set; }
-        public int Id { get; internal set; }
+        /// <summary>The container's id (Android's Fragment.Id; named apart so the app's own Id aliases resolve).</summary>
+        internal int ContainerId { get; set; }
         public View View { get; private set; }
         public bool IsAdded => Activity != null;
         public bool IsResumed => level == 3;
@@ -56,6 +57,13 @@ namespace Android.App
         public virtual void OnPause() { }
         public virtual void OnStop() { }
         public virtual void OnDestroy() { }
+        public virtual void OnSaveInstanceState(Bundle outState) { }
+        public virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
+        public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
+        public virtual void OnPrepareOptionsMenu(IMenu menu) { }
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+        public virtual void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo) { }
+        public virtual bool OnContextItemSelected(IMenuItem item) => false;
 
         /// <summary>Steps up or down to the level (0 gone, 1 created, 2 started, 3 resumed).</summary>
         internal void MoveTo(int target)
@@ -65,7 +73,7 @@ namespace Android.App
                 if (level == 0)
                 {
                     OnCreate(null);
-                    container = Activity.FindViewById<ViewGroup>(Id);
+                    container = Activity.FindViewById<ViewGroup>(ContainerId);
                     View = OnCreateView(LayoutInflater.From(Activity), container, null);
                     if (View != null)
                         container?.AddView(View);
@@ -93,7 +101,7 @@ namespace Android.App
         }
     }
 
-    public sealed class FragmentManager : Java.Lang.Object
+    public sealed partial class FragmentManager : Java.Lang.Object
     {
         private readonly Activity activity;
         private readonly List<Fragment> added = new List<Fragment>();
@@ -106,7 +114,7 @@ namespace Android.App
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
-        public Fragment FindFragmentById(int id) => added.LastOrDefault(f => f.Id == id);
+        public Fragment FindFragmentById(int id) => added.LastOrDefault(f => f.ContainerId == id);
 
         public Fragment FindFragmentByTag(string tag) => added.LastOrDefault(f => f.Tag == tag);
 
@@ -155,10 +163,10 @@ namespace Android.App
         {
             var done = new List<(Fragment, bool)>();
             if (op.Replace)
-                done.AddRange(added.Where(f => f.Id == op.Container).ToList().Select(f => (Apply(f, false), false)));
+                done.AddRange(added.Where(f => f.ContainerId == op.Container).ToList().Select(f => (Apply(f, false), false)));
             if (op.Add)
             {
-                op.Fragment.Id = op.Container;
+                op.Fragment.ContainerId = op.Container;
                 op.Fragment.Tag = op.Tag ?? op.Fragment.Tag;
             }
 
@@ -184,7 +192,7 @@ namespace Android.App
         }
     }
 
-    public sealed class FragmentTransaction : Java.Lang.Object
+    public sealed partial class FragmentTransaction : Java.Lang.Object
     {
         private readonly FragmentManager manager;
 
@@ -202,7 +210,7 @@ namespace Android.App
 
         public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) => Op(fragment, containerViewId, tag, true, true);
 
-        public FragmentTransaction Remove(Fragment fragment) => Op(fragment, fragment.Id, null, false, false);
+        public FragmentTransaction Remove(Fragment fragment) => Op(fragment, fragment.ContainerId, null, false, false);
 
         public FragmentTransaction AddToBackStack(string name)
         {

@@ -151,7 +151,7 @@ namespace Android.Views
     }
 
     /// <summary>The app's layouts are not compiled here: an inflated layout is an empty view group.</summary>
-    public class LayoutInflater : Java.Lang.Object
+    public partial class LayoutInflater : Java.Lang.Object
     {
         private readonly Context context;
 
@@ -179,7 +179,7 @@ namespace Android.Widget
         protected Button(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
-    public class ImageView : Android.Views.View
+    public partial class ImageView : Android.Views.View
     {
         public ImageView(Context context) : base(context) { }
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -208,7 +208,7 @@ namespace Android.Widget
     }
 
     /// <summary>A list adapter over its items; each item's view is its layout inflated.</summary>
-    public class ArrayAdapter<T> : Java.Lang.Object
+    public class ArrayAdapter<T> : Java.Lang.Object, IListAdapter
     {
         private readonly List<T> items = new List<T>();
         private readonly int resource;
@@ -225,6 +225,7 @@ namespace Android.Widget
         public event EventHandler DataSetChanged;
 
         public T GetItem(int position) => items[position];
+        Java.Lang.Object IListAdapter.GetItem(int position) => items[position] as Java.Lang.Object ?? new Java.Lang.Boxed<T>(items[position]);
         public void Add(T item) => items.Add(item);
         public void AddAll(ICollection collection) => items.AddRange(collection.Cast<T>());
         public void Clear() => items.Clear();
@@ -255,21 +256,23 @@ namespace Android.Net
         internal NetworkInfo(ConnectivityType type) => Type = type;
 
         public ConnectivityType Type { get; }
-        public bool IsConnected => Type == ConnectivityType.Wifi;
+        public bool IsConnected => Type == ConnectivityType.Wifi && ConnectivityManager.Instance.Connected;
         public bool IsConnectedOrConnecting => IsConnected;
         public bool IsRoaming => false;
 
         public override string ToString() => $"[type: {(Type == ConnectivityType.Wifi ? "WIFI" : "MOBILE")}, state: {(IsConnected ? "CONNECTED" : "DISCONNECTED")}, roaming: false]";
     }
 
-    /// <summary>The host's network, as Wi-Fi (connected); no mobile data without a SIM.</summary>
+    /// <summary>The host's network, as Wi-Fi (connected unless AndroidHost.SetDataConnection took it); no mobile data without a SIM.</summary>
     public class ConnectivityManager : Java.Lang.Object
     {
         internal static readonly ConnectivityManager Instance = new ConnectivityManager();
 
         private readonly NetworkInfo[] networks = { new NetworkInfo(ConnectivityType.Wifi), new NetworkInfo(ConnectivityType.Mobile) };
 
-        public NetworkInfo ActiveNetworkInfo => networks[0];
+        internal bool Connected { get; set; } = true;
+
+        public NetworkInfo ActiveNetworkInfo => Connected ? networks[0] : null;
 
         public NetworkInfo GetNetworkInfo(ConnectivityType networkType) => networks.FirstOrDefault(n => n.Type == networkType);
 
@@ -302,7 +305,7 @@ namespace Android.Telephony
 namespace Android.Media
 {
     /// <summary>The media scanner: a scanned file gets a media store uri, reported to the client on the main thread.</summary>
-    public class MediaScannerConnection : Java.Lang.Object
+    public partial class MediaScannerConnection : Java.Lang.Object
     {
         private static int nextId;
         private readonly IMediaScannerConnectionClient client;

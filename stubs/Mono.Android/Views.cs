@@ -8,14 +8,14 @@ using Android.OS;
 
 namespace Android
 {
-    public static class Resource
+    public static partial class Resource
     {
-        public static class Attribute
+        public static partial class Attribute
         {
             public const int SelectableItemBackground = 16843534;
         }
 
-        public static class Id
+        public static partial class Id
         {
             public const int Content = 16908290;
         }
@@ -114,6 +114,7 @@ namespace Android.Views
     {
         AdjustResize = 16,
         AdjustPan = 32,
+        StateVisible = 4,
     }
 
     public enum MotionEventActions
@@ -131,7 +132,7 @@ namespace Android.Views
         AtMost = int.MinValue,
     }
 
-    public sealed class MotionEvent : Java.Lang.Object
+    public sealed partial class MotionEvent : Java.Lang.Object
     {
         private readonly float x;
         private readonly float y;
@@ -244,7 +245,7 @@ namespace Android.Views
         }
     }
 
-    public class ViewGroup : View
+    public partial class ViewGroup : View
     {
         public ViewGroup(Context context) : base(context) { }
     }
@@ -261,7 +262,7 @@ namespace Android.Views
     }
 
     /// <summary>An activity's window: its flags and settings are kept, nothing is drawn.</summary>
-    public sealed class Window : Java.Lang.Object
+    public sealed partial class Window : Java.Lang.Object
     {
         private sealed class InsetsControllerImpl : Java.Lang.Object, IWindowInsetsController
         {
@@ -354,7 +355,7 @@ namespace Android.Text
         NumberFlagDecimal = 8192,
     }
 
-    public interface ISpanned
+    public interface ISpanned : Java.Lang.ICharSequence
     {
         Java.Lang.Object[] GetSpans(int start, int end, Java.Lang.Class type);
     }
@@ -396,7 +397,7 @@ namespace Android.Text.Method
         }
     }
 
-    public class LinkMovementMethod : Java.Lang.Object
+    public partial class LinkMovementMethod : Java.Lang.Object
     {
         public virtual bool OnTouchEvent(Android.Widget.TextView widget, ISpannable buffer, Android.Views.MotionEvent e) => false;
     }
@@ -443,7 +444,7 @@ namespace Android.Widget
         }
     }
 
-    public class EditText : TextView
+    public partial class EditText : TextView
     {
         public EditText(Context context) : base(context) { }
     }
@@ -475,13 +476,13 @@ namespace Android.Webkit
         void OnReceiveValue(Java.Lang.Object value);
     }
 
-    public class WebViewClient : Java.Lang.Object
+    public partial class WebViewClient : Java.Lang.Object
     {
         public virtual void OnPageFinished(WebView view, string url) { }
     }
 
-    /// <summary>A web view that keeps what it is told to load and the objects bridged to scripts; no page runs.</summary>
-    public class WebView : Android.Views.View
+    /// <summary>A web view that keeps what it is told to load and the objects bridged to scripts; of pages only the app's PDF viewer runs (PdfViewerPage).</summary>
+    public partial class WebView : Android.Views.View
     {
         public WebView(Context context) : base(context) { }
 
@@ -492,8 +493,20 @@ namespace Android.Webkit
         public void SetWebViewClient(WebViewClient client) => WebViewClient = client;
         public void AddJavascriptInterface(Java.Lang.Object obj, string name) => JavascriptInterfaces[name] = obj;
         public void RemoveJavascriptInterface(string name) => JavascriptInterfaces.Remove(name);
-        public void LoadUrl(string url) => Url = url;
-        public void EvaluateJavascript(string script, IValueCallback resultCallback) => resultCallback?.OnReceiveValue(null);
+        public PdfViewerPage Page { get; private set; }
+
+        public void LoadUrl(string url)
+        {
+            Url = url;
+            Page = url.EndsWith("/pdfjs/web/viewer.html", StringComparison.Ordinal) ? new PdfViewerPage(this) : null;
+            Android.App.AndroidHost.Post(() => WebViewClient?.OnPageFinished(this, url));
+        }
+
+        public void EvaluateJavascript(string script, IValueCallback resultCallback)
+        {
+            var result = Page?.Evaluate(script);
+            resultCallback?.OnReceiveValue(result);
+        }
     }
 
     public sealed class MimeTypeMap : Java.Lang.Object
@@ -516,7 +529,7 @@ namespace Android.Webkit
 
 namespace Android.Graphics
 {
-    public struct Color
+    public partial struct Color
     {
         public Color(int argb) => Argb = argb;
 
@@ -544,6 +557,7 @@ namespace Android.Graphics
             SrcOver = 3,
             SrcIn = 5,
             SrcAtop = 9,
+            Multiply = 13,
         }
     }
 
@@ -563,7 +577,7 @@ namespace Android.Graphics
         public BlendMode Mode { get; }
     }
 
-    public sealed class Bitmap : Java.Lang.Object
+    public sealed partial class Bitmap : Java.Lang.Object
     {
         private Bitmap(int width, int height)
         {
@@ -593,16 +607,16 @@ namespace Android.Graphics
     }
 
     /// <summary>Resource images are not bundled with the host: decoding gives null, as for an undecodable resource.</summary>
-    public static class BitmapFactory
+    public static partial class BitmapFactory
     {
         public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id) => null;
     }
 
-    public sealed class Paint : Java.Lang.Object
+    public sealed partial class Paint : Java.Lang.Object
     {
     }
 
-    public sealed class Canvas : Java.Lang.Object
+    public sealed partial class Canvas : Java.Lang.Object
     {
         public Canvas(Bitmap bitmap) => Bitmap = bitmap;
 
@@ -613,7 +627,7 @@ namespace Android.Graphics
         public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) { }
     }
 
-    public sealed class Rect : Java.Lang.Object
+    public sealed partial class Rect : Java.Lang.Object
     {
     }
 
@@ -624,7 +638,7 @@ namespace Android.Graphics
 
 namespace Android.Graphics.Drawables
 {
-    public class Drawable : Java.Lang.Object
+    public partial class Drawable : Java.Lang.Object
     {
         public ColorFilter ColorFilter { get; private set; }
 

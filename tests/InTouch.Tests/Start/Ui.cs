@@ -104,11 +104,11 @@ namespace InTouch.Tests.Start
         /// <summary>Whether the page shows a label with the text.</summary>
         public static bool Shows(Page page, string text) => Descendants(page).OfType<Label>().Any(l => l.Text == text && Shown(l));
 
-        /// <summary>Taps the shown button with the label (null: the icon button) on the page or in one of its views once it responds (its command is not still busy).</summary>
+        /// <summary>Taps the shown button with the label (null: the icon button) on the page or in one of its views once it is shown and responds (its command is not still busy).</summary>
         public static void Tap(Element view, string label)
         {
-            var button = AndroidHost.Invoke(() => Descendants(view).OfType<Button>().Single(b => b.Text == label && Shown(b)));
-            RunningApp.WaitUntil(() => button.Command?.CanExecute(button.CommandParameter) ?? true, label + " does not respond");
+            Button button = null;
+            RunningApp.WaitUntil(() => (button = Descendants(view).OfType<Button>().SingleOrDefault(b => b.Text == label && Shown(b))) != null && (button.Command?.CanExecute(button.CommandParameter) ?? true), label + " does not respond");
             AndroidHost.Invoke(() => ((IButtonController)button).SendClicked());
         }
 
@@ -132,9 +132,12 @@ namespace InTouch.Tests.Start
         }
 
         /// <summary>Taps the visible text where it reacts to a tap: a tab, a radio button, a tappable label.</summary>
-        public static void TapText(Page page, string text) => AndroidHost.Invoke(() =>
+        public static void TapText(Page page, string text) =>
+            TapView(AndroidHost.Invoke(() => Descendants(page).OfType<Label>().First(l => l.IsVisible && (l.Text ?? l.FormattedText?.ToString()) == text)));
+
+        /// <summary>Taps the view where it (or what holds it) reacts to a tap.</summary>
+        public static void TapView(Element shown) => AndroidHost.Invoke(() =>
         {
-            Element shown = Descendants(page).OfType<Label>().First(l => l.IsVisible && (l.Text ?? l.FormattedText?.ToString()) == text);
             for (; shown is View view; shown = shown.Parent)
             {
                 if (view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is { } tap)
@@ -144,7 +147,7 @@ namespace InTouch.Tests.Start
                 }
             }
 
-            throw new InvalidOperationException(text + " does not react to a tap");
+            throw new InvalidOperationException("nothing reacts to a tap");
         });
 
         /// <summary>Chooses the item with the text from the page's title bar (shown there or in its overflow menu).</summary>
@@ -166,6 +169,10 @@ namespace InTouch.Tests.Start
             return AndroidHost.Invoke(() => ((MainMenuPage)tab.Parent).CurrentPage = tab);
         }
 
+        /// <summary>Swipes the page's carousel to the next card (or the previous one).</summary>
+        public static void Swipe(Page page, bool next = true) => AndroidHost.Invoke(() => Descendants(page).OfType<PanCardView.CardsView>().Single()
+            .OnUserInteracted(new PanCardView.EventArgs.UserInteractedEventArgs(0, next ? -100 : 100, PanCardView.Enums.UserInteractionStatus.Ended)));
+
         /// <summary>Waits until a snackbar with the text is shown.</summary>
         public static void Snackbar(string text) =>
             RunningApp.WaitUntil(() => Google.Android.Material.Snackbar.Snackbar.Shown.Any(s => s.Text == text), "no snackbar: " + text);
@@ -173,6 +180,14 @@ namespace InTouch.Tests.Start
         /// <summary>Reads the code with the device's scanner (a Honeywell device: RunningApp's manufacturer).</summary>
         public static void Scan(string code) =>
             RunningApp.WaitUntil(() => Com.Honeywell.Aidc.BarcodeReader.Scan(code), "the scanner does not read " + code);
+
+        /// <summary>Installs another app whose activity handles the action for the MIME type (e.g. a files app, a viewer).</summary>
+        public static void InstallApp(string package, string action, string mimeType)
+        {
+            var filter = new Android.Content.IntentFilter(action, mimeType);
+            filter.AddCategory(Android.Content.Intent.CategoryDefault);
+            AndroidHost.InstallApp(package, package, filter);
+        }
 
         /// <summary>Puts a picture (drawn on a white sheet of the size) before the camera; the next photo taken is it.</summary>
         public static void Photograph(int width, int height, Action<SKCanvas> draw)
@@ -187,6 +202,18 @@ namespace InTouch.Tests.Start
             }
 
             Plugin.Media.CrossMedia.CameraImages.Enqueue(path);
+        }
+
+        /// <summary>Does what asks for a file (ask) and picks the file in the device's file app that answers.</summary>
+        public static void PickFile(string path, Action ask)
+        {
+            var filter = new Android.Content.IntentFilter(Android.Content.Intent.ActionGetContent, "*/*");
+            filter.AddCategory(Android.Content.Intent.CategoryDefault);
+            AndroidHost.InstallApp("com.android.documentsui", "Files", filter);
+            ask();
+            ExternalActivity picker = null;
+            RunningApp.WaitUntil(() => (picker = AndroidHost.ExternalActivities.FirstOrDefault(a => a.Intent.Action == Android.Content.Intent.ActionGetContent)) != null, "no file app asked");
+            picker.Finish(Result.Ok, new Android.Content.Intent().SetData(Android.Net.Uri.Parse("file://" + path)));
         }
 
         /// <summary>Draws a stroke (or a dot) with a finger on the pad, laid out at a phone's size as the page is not.</summary>
