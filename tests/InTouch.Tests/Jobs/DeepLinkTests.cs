@@ -4,6 +4,9 @@ using Android.App;
 using Android.Content;
 using InTouch.Tests.Start;
 using InTouchServer;
+using Pelbevio.InTouch.InTouchService.Contracts;
+using Pelbevio.InTouch.InTouchService.Contracts.Rest;
+using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Views;
 using Xamarin.Forms;
@@ -16,7 +19,8 @@ namespace InTouch.Tests.Jobs
     public class DeepLinkTests
     {
         // Links (a VIEW intent, as a notification or another app sends it) open the settings, messages, documents and
-        // tour list tabs, a tour and a stop.
+        // tour list tabs, a tour and a stop; a stop's link with a status sets it (the next one, in the seed's strict
+        // order): the server gets it.
         [Fact]
         public void AppLinksOpenTheirPages()
         {
@@ -37,6 +41,8 @@ namespace InTouch.Tests.Jobs
             Open<ToursListPage>("tours");
             Open<TourPage>("tour?tour=501", page => ((ITourDetailsViewModel)page.BindingContext)?.Stops?.Any(s => s.Stop.Id == 5011) == true);
             Open<StopsPage>("stop?tour=501&stop=5011", page => ((IStopCarouselViewModel)page.BindingContext)?.ActiveStopViewModel?.Station?.Id == 5011);
+            Open<Page>("stop?tour=501&stop=5011&status=Arrived");
+            Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.StationId == 5011 && s.Status == StationStatus.Arrived);
         }
     }
 }
