@@ -49,7 +49,8 @@ namespace InTouch.Tests.Jobs
             Tap(tour, Strings.StationList_ResetButton);
             Answer(Strings.Dialog_ResetTourMessage_Caption, true);
             RunningApp.WaitUntil(() => Stops(tour).SequenceEqual(new[] { 6011, 6013, 6012 }), "the reset stop is not open");
-            Tap(WaitFor<TourPage>(page => details.IsRejectAcceptVisible), Strings.StationList_AcceptButton);
+            RunningApp.WaitUntil(() => details.IsRejectAcceptVisible, "the reset tour is not offered again", 150); // with the server's next download
+            Tap(WaitFor<TourPage>(page => true), Strings.StationList_AcceptButton);
             Tap(StartTour(WaitFor<TourPage>(page => details.IsTourStartVisible)), Strings.StationList_EndTourButton);
             Answer(Strings.Dialog_FinishIncompleteTourMessage_Caption, true);
             WaitFor<ToursListPage>(page => !Shows(page, "Tour 900601"));
