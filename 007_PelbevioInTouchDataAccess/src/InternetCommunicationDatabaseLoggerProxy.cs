@@ -22,7 +22,7 @@ namespace Pelbevio.InTouch.DataAccess
 
 		private readonly IDatabase database;
 
-		public InternetCommunicationDatabaseLoggerProxy(IMobileServiceFactory mobileServiceFactory, IDataAccessContext context, IApplicationInfoProvider appInfoProvider, IAlarmProvider alarmProvider, IMobileServiceProvider serviceProvider, IDatabase database, IPushNotificationManager pushNotificationManager)
+		public InternetCommunicationDatabaseLoggerProxy(IMobileServiceFactory mobileServiceFactory, IDataAccessContext context, IApplicationInfoProvider appInfoProvider, IAlarmProvider alarmProvider, IMobileServiceProvider serviceProvider, IDatabase database, IPushNotificationManager pushNotificationManager = null)
 			: base(mobileServiceFactory, context, appInfoProvider, alarmProvider, serviceProvider, pushNotificationManager)
 		{
 			this.database = database;

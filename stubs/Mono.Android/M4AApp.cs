@@ -20,6 +20,17 @@ namespace Android.App
     public partial class Application
     {
         public static System.Threading.SynchronizationContext SynchronizationContext => new LooperSynchronizationContext(Looper.MainLooper);
+
+        /// <summary>The app's process starts with its application: the personal folder (SpecialFolder.Personal) is the app's
+        /// files directory, as on Android, and the library resource ids are the app's.</summary>
+        private readonly bool processStarted = StartProcess();
+
+        private static bool StartProcess()
+        {
+            System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", AndroidHost.AppDirectory("files").AbsolutePath);
+            Android.Runtime.ResourceDesignerAttribute.UpdateLibraryIds();
+            return true;
+        }
     }
 
     public partial class Activity
@@ -31,7 +42,13 @@ namespace Android.App
         /// <summary>Called once after the first OnStart.</summary>
         protected virtual void OnPostCreate(Bundle savedInstanceState) { }
 
-        private void AfterDispatch(State state) => fragmentManager?.MoveTo(state);
+        /// <summary>Fragments follow the activity; after a resume comes OnPostResume, as Android calls it.</summary>
+        private void AfterDispatch(State state)
+        {
+            fragmentManager?.MoveTo(state);
+            if (state == State.Resumed)
+                OnPostResume();
+        }
     }
 
     /// <summary>A fragment: its lifecycle follows its activity's from the time a transaction adds it.</summary>

@@ -125,4 +125,25 @@ namespace Android.Runtime
 
         public static void ExceptionClear() { }
     }
+
+    /// <summary>Names an assembly's resource designer class; the application's (IsApplication) holds the ids of the one
+    /// resource table and sets the library designers' ids to them in its UpdateIdValues.</summary>
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public sealed class ResourceDesignerAttribute : Attribute
+    {
+        public ResourceDesignerAttribute(string fullName) => FullName = fullName;
+
+        public string FullName { get; }
+        public bool IsApplication { get; set; }
+
+        /// <summary>At the process start: the application designer of the loaded assemblies updates the library ids.</summary>
+        internal static void UpdateLibraryIds()
+        {
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (System.Reflection.CustomAttributeExtensions.GetCustomAttribute<ResourceDesignerAttribute>(assembly) is { IsApplication: true } designer)
+                    assembly.GetType(designer.FullName)?.GetMethod("UpdateIdValues")?.Invoke(null, null);
+            }
+        }
+    }
 }

@@ -21,6 +21,7 @@ namespace Pelbevio.InTouch.Presentation.IoC
             builder.RegisterModule<InTouchDataAccessModule>();
             builder.RegisterModule<MobileGpsModule>();
             builder.RegisterType<MobileServiceFactory>().AsImplementedInterfaces().SingleInstance();
+            builder.RegisterType<LoggerProvider>().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<Database>().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<FileStorage>().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<LogfileHandler>().AsImplementedInterfaces().SingleInstance();

@@ -1,5 +1,7 @@
 using System;
 
+[assembly: Android.Runtime.ResourceDesigner("Pelbevio.InTouch.Presentation.Resource", IsApplication = true)]
+
 namespace Pelbevio.InTouch.Presentation
 {
 	/// <summary>
