@@ -39,7 +39,7 @@ namespace Android.App
         public void Finish(Result resultCode = Result.Canceled, Intent data = null) => AndroidHost.Post(() => ActivityManager.FinishExternal(this, resultCode, data));
     }
 
-    public static class AndroidHost
+    public static partial class AndroidHost
     {
         internal static readonly List<AlertDialog> ShownDialogs = new List<AlertDialog>();
         private static Thread mainThread;

@@ -12,6 +12,24 @@ using Android.Views;
 
 namespace Android.App
 {
+    public static partial class AndroidHost
+    {
+        /// <summary>The app's compiled layouts by id, with the Id class of their view ids.</summary>
+        internal static readonly Dictionary<int, (System.Xml.Linq.XElement Root, Type Ids)> Layouts = new Dictionary<int, (System.Xml.Linq.XElement, Type)>();
+
+        /// <summary>Compiles the app's layouts as aapt would: each layout XML file of the directory gets the id that the
+        /// app's Resource class declares (its nested Layout class); view ids are those of its Id class.</summary>
+        public static void LoadLayouts(Type resourceClass, string layoutDirectory)
+        {
+            foreach (var file in System.IO.Directory.GetFiles(layoutDirectory, "*.xml"))
+            {
+                var field = resourceClass.GetNestedType("Layout")?.GetField(System.IO.Path.GetFileNameWithoutExtension(file));
+                if (field != null)
+                    Layouts[(int)field.GetValue(null)] = (System.Xml.Linq.XDocument.Load(file).Root, resourceClass.GetNestedType("Id"));
+            }
+        }
+    }
+
     public sealed partial class ActivityAttribute
     {
         public SoftInput WindowSoftInputMode { get; set; }

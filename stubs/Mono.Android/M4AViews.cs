@@ -150,7 +150,10 @@ namespace Android.Views
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight) => (MeasuredWidth, MeasuredHeight) = (measuredWidth, measuredHeight);
     }
 
-    /// <summary>The app's layouts are not compiled here: an inflated layout is an empty view group.</summary>
+    /// <summary>
+    /// Inflates the layouts the host loaded (AndroidHost.LoadLayouts): each element becomes the view of its name (the
+    /// framework's widgets, or a class by its full name) with its android:id; another layout inflates an empty view group.
+    /// </summary>
     public partial class LayoutInflater : Java.Lang.Object
     {
         private readonly Context context;
@@ -159,7 +162,23 @@ namespace Android.Views
 
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
 
-        public View Inflate(int resource, ViewGroup root) => new ViewGroup(context);
+        public View Inflate(int resource, ViewGroup root) =>
+            Android.App.AndroidHost.Layouts.TryGetValue(resource, out var layout) ? Create(layout.Root, layout.Ids) : new ViewGroup(context);
+
+        private View Create(System.Xml.Linq.XElement element, Type ids)
+        {
+            var name = element.Name.LocalName;
+            var type = name.Contains('.') ? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
+                : new[] { "Android.Widget.", "Android.Views." }.Select(ns => typeof(View).Assembly.GetType(ns + name)).FirstOrDefault(t => t != null);
+            var view = (View)(type?.GetConstructor(new[] { typeof(Context) }) != null ? Activator.CreateInstance(type, context)
+                : type != null ? Activator.CreateInstance(type, context, null) : new ViewGroup(context));
+            var id = (string)element.Attribute(System.Xml.Linq.XName.Get("id", "http://schemas.android.com/apk/res/android"));
+            if (id != null)
+                view.Id = (int)ids.GetField(id.Substring(id.IndexOf('/') + 1)).GetValue(null);
+            foreach (var child in element.Elements())
+                ((ViewGroup)view).AddView(Create(child, ids));
+            return view;
+        }
     }
 }
 

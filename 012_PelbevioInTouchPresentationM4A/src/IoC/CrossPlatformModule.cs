@@ -22,9 +22,10 @@ namespace Pelbevio.InTouch.Presentation.IoC
             builder.RegisterModule<MobileGpsModule>();
             builder.RegisterType<MobileServiceFactory>().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<LoggerProvider>().AsImplementedInterfaces().SingleInstance();
-            builder.RegisterType<Database>().AsImplementedInterfaces().SingleInstance();
+            builder.RegisterType<Database>().AsSelf().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<FileStorage>().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<LogfileHandler>().AsImplementedInterfaces().SingleInstance();
+            builder.RegisterType<ReportStorageCleaner>().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<M4AAlarmProvider>().AsSelf().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<M4AApplicationInfoProvider>().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<M4ABundleProxy>().AsImplementedInterfaces().SingleInstance();

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using Android.App;
+using Pelbevio.InTouch.Presentation;
 using Pelbevio.InTouch.Presentation.M4A.Activities;
+using Pelbevio.InTouch.Presentation.M4A.Fragments;
 using Xunit;
 
 namespace M4A.Tests.App
@@ -24,16 +26,20 @@ namespace M4A.Tests.App
         public void Launch_without_a_logon_reaches_the_logon_activity()
         {
             AndroidHost.DataDirectory = this.dataDir;
-            AndroidHost.LoadResources(typeof(Pelbevio.InTouch.Presentation.Resource), Path.Combine(AppContext.BaseDirectory, "Resources", "values"));
+            var resources = Path.Combine(AppContext.BaseDirectory, "Resources");
+            AndroidHost.LoadResources(typeof(Pelbevio.InTouch.Presentation.Resource), Path.Combine(resources, "values"));
+            AndroidHost.LoadLayouts(typeof(Pelbevio.InTouch.Presentation.Resource), Path.Combine(resources, "layout"));
             AndroidHost.Start(typeof(ProgressActivity).Assembly);
             AndroidHost.Launch();
 
             var end = DateTime.UtcNow.AddSeconds(20);
             while (!(AndroidHost.ResumedActivity is LogOnFragmentActivity) && DateTime.UtcNow < end && AndroidHost.IsRunning)
                 System.Threading.Thread.Sleep(50);
+            AndroidHost.WaitIdle(TimeSpan.FromSeconds(10));
+
             Assert.Null(AndroidHost.Crash);
-            Assert.IsType<LogOnFragmentActivity>(AndroidHost.ResumedActivity);
-            Assert.Single(AndroidHost.Activities);
+            var logOn = Assert.IsType<LogOnFragmentActivity>(Assert.Single(AndroidHost.Activities));
+            Assert.IsType<CompanyLogOnFragment>(AndroidHost.Invoke(() => logOn.FragmentManager.FindFragmentById(Resource.Id.LogOnFragmentFrame)));
         }
     }
 }
