@@ -27,8 +27,8 @@ namespace M4A.Tests.App
         {
             AndroidHost.DataDirectory = this.dataDir;
             var resources = Path.Combine(AppContext.BaseDirectory, "Resources");
-            AndroidHost.LoadResources(typeof(Pelbevio.InTouch.Presentation.Resource), Path.Combine(resources, "values"));
-            AndroidHost.LoadLayouts(typeof(Pelbevio.InTouch.Presentation.Resource), Path.Combine(resources, "layout"));
+            AndroidHost.LoadResources(typeof(Resource), Path.Combine(resources, "values"));
+            AndroidHost.LoadLayouts(typeof(Resource), Path.Combine(resources, "layout"));
             AndroidHost.Start(typeof(ProgressActivity).Assembly);
             AndroidHost.Launch();
 
