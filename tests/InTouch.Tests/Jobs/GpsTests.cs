@@ -28,7 +28,6 @@ namespace InTouch.Tests.Jobs
                 var configuration = Seed.Configuration(seed);
                 configuration["SetArrivalAutomatically"] = configuration["SetDepartureAutomatically"] = true;
                 configuration["UserRightBeginLoadingUnloading"] = configuration["UserRightEndLoadingUnloading"] = "Hidden";
-                configuration["DataTransportTimeSpan"] = "00:00:15";
                 seed["Companies"][0]["Vehicles"][0]["Tours"][0]["Status"] = "Active";
             });
             using var server = InTouchServerHost.Start("http://127.0.0.1:0", seed);

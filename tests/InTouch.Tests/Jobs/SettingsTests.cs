@@ -22,7 +22,7 @@ namespace InTouch.Tests.Jobs
         [Fact]
         public void SettingsShowTheSessionSyncNowAndSwitchToNightMode()
         {
-            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0", SynchronisationTests.OneMinuteSeed);
             using var app = new RunningApp(server.Url);
             SynchronisationTests.LogInAndDownload();
             ((LocationManager)Android.App.Application.Context.GetSystemService(Context.LocationService)).SetTestProviderLocation(LocationManager.GpsProvider,

@@ -20,15 +20,15 @@ namespace InTouch.Tests.Jobs
 {
     public class SynchronisationTests
     {
-        /// <summary>The shortest transport interval the app allows.</summary>
-        private static readonly string FifteenSecondSeed = Seed.With(seed => Seed.Configuration(seed)["DataTransportTimeSpan"] = "00:00:15");
+        /// <summary>A transport interval of one minute (the seed has the shortest the app allows, 15 s).</summary>
+        internal static readonly string OneMinuteSeed = Seed.With(seed => Seed.Configuration(seed)["DataTransportTimeSpan"] = "00:01:00");
 
         // Dispatch writes to the driver; the server's push (Type Update) makes the app download at once, long before
         // its one-minute timer: the new message is notified.
         [Fact]
         public void APushMakesTheAppDownloadTheServersChangeAtOnce()
         {
-            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0", OneMinuteSeed);
             using var app = new RunningApp(server.Url);
             LogInAndDownload();
             Thread.Sleep(TimeSpan.FromSeconds(15)); // passes closer together than the app's minimum interval are skipped
@@ -39,12 +39,12 @@ namespace InTouch.Tests.Jobs
             RunningApp.WaitUntil(() => AndroidHost.Notifications.Values.Any(n => n.ContentText == "Load two more pallets in Leipzig."), "the new message was not notified", 20);
         }
 
-        // With the shortest transport interval the app allows (15 s), its timer alone brings dispatch's message, and
+        // With the seed's transport interval (15 s, the shortest the app allows), its timer alone brings dispatch's message, and
         // the next pass sends the message's arrival back.
         [Fact]
         public void OnItsTimerTheAppDownloadsAndSendsBack()
         {
-            using var server = InTouchServerHost.Start("http://127.0.0.1:0", FifteenSecondSeed);
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
             using var app = new RunningApp(server.Url);
             LogInAndDownload();
 
@@ -59,7 +59,7 @@ namespace InTouch.Tests.Jobs
         [Fact]
         public void WhatIsQueuedWhileTheServerIsOutOfReachIsSentWhenItIsBack()
         {
-            using var server = InTouchServerHost.Start("http://127.0.0.1:0", FifteenSecondSeed);
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
             using var app = new RunningApp(server.Url);
             LogInAndDownload();
             var scope = AndroidHost.Invoke(() => SoloDependencyProvider.MainScope);
