@@ -47,6 +47,9 @@ namespace InTouch.Tests.Start
             // The app's container goes while its process still runs, so what it holds can let go of Android.
             AndroidHost.Invoke(SoloDependencyProvider.Reset);
             AndroidHost.Stop();
+            foreach (var snackbar in Google.Android.Material.Snackbar.Snackbar.Shown)
+                snackbar.Dismiss(); // they go with the process (its main loop no longer times them out)
+            Plugin.Media.CrossMedia.CameraImages.Clear(); // what a test put before the camera and no step took
             Android.OS.Build.Manufacturer = "Google";
             Environment.SetEnvironmentVariable("INTOUCH_DATA_DIR", dataDir);
         }
