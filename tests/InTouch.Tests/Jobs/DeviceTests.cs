@@ -49,7 +49,7 @@ namespace InTouch.Tests.Jobs
                 return Crashes.Reports.Any(r => r.Exception == crash);
             }, "no crash report");
 
-            var attachments = Crashes.Reports.Single(r => r.Exception == crash).Attachments;
+            var attachments = Crashes.Reports.First(r => r.Exception == crash).Attachments; // more than one of the crashes posted may be reported
             var description = Encoding.UTF8.GetString(attachments.Single(a => a.FileName == "Description").Data);
             Assert.Contains("T1 4711", description);
             Assert.Contains(attachments, a => a.FileName.EndsWith(".log") && a.ContentType == "text/plain" && Encoding.UTF8.GetString(a.Data).Contains("A crash on the main thread"));
