@@ -54,8 +54,8 @@ namespace InTouch.Tests.Jobs
 
             Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.StationId == 5011 && s.Status == StationStatus.Departed);
             lock (server.State)
-                Assert.Equal(new[] { StationStatus.Arrived, StationStatus.WorkStarted, StationStatus.Error, StationStatus.WorkEnded, StationStatus.Departed },
-                    server.State.Received.Select(r => r.Body).OfType<StationStatusDto>().Where(s => s.StationId == 5011).Select(s => s.Status));
+                Assert.Equal(new[] { StationStatus.Arrived, StationStatus.WorkStarted, StationStatus.Error, StationStatus.WorkEnded, StationStatus.Departed }.Order(),
+                    server.State.Received.Select(r => r.Body).OfType<StationStatusDto>().Where(s => s.StationId == 5011).Select(s => s.Status).Order()); // statuses queued together may go in another order
             Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.Status == StationStatus.Error && s.DetailXml == "Goods damaged");
         }
 

@@ -44,6 +44,14 @@ namespace InTouch.Tests.Start
 
         public void Dispose()
         {
+            // Dialogs still open close with the app (as if dismissed), so the next app starts without them.
+            AndroidHost.Invoke(() =>
+            {
+                foreach (var alert in Xamarin.Forms.Platform.Android.PlatformDialogs.Alerts)
+                    Xamarin.Forms.Platform.Android.PlatformDialogs.Answer(alert, false);
+                foreach (var sheet in Xamarin.Forms.Platform.Android.PlatformDialogs.ActionSheets)
+                    Xamarin.Forms.Platform.Android.PlatformDialogs.Answer(sheet, sheet.Cancel);
+            });
             // The app's container goes while its process still runs, so what it holds can let go of Android.
             AndroidHost.Invoke(SoloDependencyProvider.Reset);
             AndroidHost.Stop();
