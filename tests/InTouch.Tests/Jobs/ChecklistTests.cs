@@ -103,8 +103,7 @@ namespace InTouch.Tests.Jobs
             foreach (var drawing in new[] { "_SHIFT_SIGN_1.jpg", "_SHIFT_DAMAGE_1.jpg" })
             {
                 var file = Received<FileDto>(server, Routes.AddFile, f => f.Filename.EndsWith(drawing));
-                var url = Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url;
-                Assert.Equal(file.Length, Blob(server, url).Length);
+                Assert.Equal(file.Length, Uploaded(server, file).Length);
             }
         }
 
@@ -144,7 +143,7 @@ namespace InTouch.Tests.Jobs
             foreach (var name in new[] { "900501_80011_LOADING_SIGN_1.jpg", "900501_80011_LOADING_PHOTO.jpg" })
             {
                 var file = Received<FileDto>(server, Routes.AddFile, f => f.Filename == name);
-                Assert.Equal(file.Length, Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url).Length);
+                Assert.Equal(file.Length, Uploaded(server, file).Length);
             }
         }
 

@@ -56,7 +56,7 @@ namespace InTouch.Tests.Jobs
             WaitFor<DocumentsPage>(p => Listed(p, Strings.Checklists_Pending, "Fuel receipt - 55.5"));
             var message = Received<MessageDto>(server, Routes.SendMessage, m => m.Text.Contains("Litres:55.5"));
             var file = Received<FileDto>(server, Routes.AddFile, f => f.MessageGuid == message.Guid);
-            Assert.Equal(file.Length, Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url).Length);
+            Assert.Equal(file.Length, Uploaded(server, file).Length);
             WaitFor<DocumentsPage>(p => Listed(p, Strings.Checklists_Transferred, "Fuel receipt - 55.5") && !Listed(p, Strings.Checklists_Pending, "Fuel receipt"));
         }
 
@@ -135,7 +135,7 @@ namespace InTouch.Tests.Jobs
 
             WaitFor<StopsPage>(p => ((IStopCarouselViewModel)p.BindingContext).ActiveStopViewModel.Attachments.Any(a => a.FileName.EndsWith(".pdf")));
             var file = Received<FileDto>(server, Routes.AddFile, f => f.Filename.EndsWith(".pdf"));
-            var pdf = Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url);
+            var pdf = Uploaded(server, file);
             Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(pdf, 0, 4));
         }
 
@@ -164,7 +164,7 @@ namespace InTouch.Tests.Jobs
 
             WaitFor<StopsPage>(p => ((IStopCarouselViewModel)p.BindingContext).ActiveStopViewModel.Attachments.Any(a => a.FileName.Contains("_signed")));
             var file = Received<FileDto>(server, Routes.AddFile, f => f.Filename.Contains("_signed"));
-            using var signed = PdfReader.Open(new MemoryStream(Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url)), PdfDocumentOpenMode.Import);
+            using var signed = PdfReader.Open(new MemoryStream(Uploaded(server, file)), PdfDocumentOpenMode.Import);
             Assert.Equal("Anna Berger", ((PdfTextField)signed.AcroForm.Fields["Receiver"]).Text);
             Assert.Equal(2, signed.Pages[0].Contents.Elements.Count);
         }

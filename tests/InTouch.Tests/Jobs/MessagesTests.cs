@@ -54,7 +54,7 @@ namespace InTouch.Tests.Jobs
                 if (attachment != null)
                 {
                     var file = Received<FileDto>(server, Routes.AddFile, f => f.MessageGuid == sent.Guid && f.Filename.EndsWith(attachment));
-                    Assert.Equal(file.Length, Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url).Length);
+                    Assert.Equal(file.Length, Uploaded(server, file).Length);
                 }
             }
 

@@ -35,7 +35,7 @@ namespace InTouch.Tests.Jobs
             ToolbarItem(signature, Strings.Signature_Save);
 
             var file = Received<FileDto>(server, Routes.AddFile, f => f.Type == FileType.Sketch);
-            Assert.Equal(file.Length, Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url).Length);
+            Assert.Equal(file.Length, Uploaded(server, file).Length);
             WaitFor<StopsPage>(p => ((IStopCarouselViewModel)p.BindingContext).ActiveStopViewModel.Attachments.Count == 1);
         }
 
@@ -65,7 +65,7 @@ namespace InTouch.Tests.Jobs
             var status = Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.Status == StationStatus.Confirmed);
             Assert.Equal("[{\"LoadingUnitMatchcode\":\"EUR\",\"Given\":2,\"Taken\":1}]", status.LoadingUnitsExchange);
             var file = Received<FileDto>(server, Routes.AddFile, f => f.Type == FileType.LoadingUnitSignature);
-            Assert.Equal(file.Length, Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url).Length);
+            Assert.Equal(file.Length, Uploaded(server, file).Length);
         }
 
         // With SSCC scanning on at loading stops, the driver at the started tour's first stop reads a master label with

@@ -8,6 +8,8 @@ using System.Threading;
 using Android.App;
 using InTouchServer;
 using InTouchStart;
+using Pelbevio.InTouch.InTouchService.Contracts.Rest;
+using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Utils.Effects;
@@ -320,6 +322,10 @@ namespace InTouch.Tests.Start
             using var client = new System.Net.Http.HttpClient();
             return client.GetByteArrayAsync(uri.Uri).GetAwaiter().GetResult();
         }
+
+        /// <summary>The file's content in blob storage, once the app has told the server its upload finished.</summary>
+        public static byte[] Uploaded(InTouchServerHost server, FileDto file) =>
+            Blob(server, Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid).Url);
 
         /// <summary>Waits until the server has received a call on the route whose body matches (the app sends on its sync timer).</summary>
         public static T Received<T>(InTouchServerHost server, string route, Func<T, bool> match = null) where T : class
