@@ -1,3 +1,5 @@
+using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
 using Pelbevio.Mobile.Contracts;
@@ -92,6 +94,11 @@ namespace Pelbevio.Mobile.Common
                 if (startTask != null)
                 {
                     MainScope.Resolve<IExecutionEngine>().Halt();
+
+                    // A timer callback still running (a synchronisation pass) holds the wake lock; it ends before what it
+                    // uses is disposed. The app also leaves the lock held at times, so the wait is short.
+                    var alarms = MainScope.ResolveOptional<IAlarmProvider>();
+                    SpinWait.SpinUntil(() => alarms?.IsHeld() != true, TimeSpan.FromSeconds(5));
                 }
 
                 Scope?.Dispose();
