@@ -54,6 +54,8 @@ namespace Com.Honeywell.Aidc
         private static readonly List<BarcodeReader> Readers = new List<BarcodeReader>();
         private readonly List<IBarcodeListener> barcodeListeners = new List<IBarcodeListener>();
         private readonly List<ITriggerListener> triggerListeners = new List<ITriggerListener>();
+        // A reader is the process's that made it: the device frees its claim when that process ends.
+        private readonly Context process = Android.App.Application.Context;
         private bool claimed;
         private bool decoding;
 
@@ -112,7 +114,7 @@ namespace Com.Honeywell.Aidc
         {
             BarcodeReader reader;
             lock (Readers)
-                reader = Readers.LastOrDefault(r => r.claimed);
+                reader = Readers.LastOrDefault(r => r.claimed && r.process == Android.App.Application.Context);
             if (reader == null)
                 return false;
             bool clientControl = reader.Properties.TryGetValue("TRIG_CONTROL_MODE", out var mode) && mode?.ToString() == "clientControl";
