@@ -88,7 +88,7 @@ namespace InTouch.Tests.Jobs
             TapView(AndroidHost.Invoke(() => Descendants(WaitFor<StopsPage>(p => true)).OfType<View>().First(v => v.BindingContext == attachments[1] && v.GestureRecognizers.Any())));
             InTouch.Tests.Start.RunningApp.WaitUntil(() => AndroidHost.ExternalActivities.Any(a => a.PackageName == "com.example.viewer" && a.Intent.Data.ToString().EndsWith(".txt")), "the viewer got no document");
             foreach (var extension in new[] { ".jpg", ".txt" })
-                Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == Received<FileDto>(server, Routes.AddFile, f => f.Filename.EndsWith(extension)).Guid);
+                Uploaded(server, Received<FileDto>(server, Routes.AddFile, f => f.Filename.EndsWith(extension)));
         }
 
         // On the documents tab the driver opens the company's link: the app's web page shows it and loads its address.
