@@ -8,6 +8,7 @@ using System.Threading;
 using Android.App;
 using InTouchServer;
 using InTouchStart;
+using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
 using Pelbevio.InTouch.XForms.AppResources.Properties;
@@ -300,6 +301,7 @@ namespace InTouch.Tests.Start
             {
                 ToolbarItem(page, Strings.Functions_Status);
                 Choose(Strings.StationDetails_StatusSelectionTitle, Strings.StationStatusView_ActionMarkAsArrived);
+                RunningApp.WaitUntil(() => ((IStopCarouselViewModel)page.BindingContext).ActiveStopViewModel.Station.Status != StationStatus.NotarrivedYet, "the stop is not arrived");
             }
 
             return page;
