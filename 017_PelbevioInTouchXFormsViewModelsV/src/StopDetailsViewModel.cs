@@ -468,8 +468,19 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 				if (attachment != null)
 				{
 					// Collection changes are marshalled to the main thread because the bound
-					// collection drives the UI.
-					await DeviceEx.InvokeOnMainThreadAsync(() => Attachments?.Add(attachment));
+					// collection drives the UI. A refresh that ran while the view model was made may
+					// already show the file; it is not shown twice.
+					await DeviceEx.InvokeOnMainThreadAsync(() =>
+					{
+						if (Attachments?.Any(a => a.File?.Guid == attachment.File.Guid) == true)
+						{
+							attachment.DisposeSafely();
+						}
+						else
+						{
+							Attachments?.Add(attachment);
+						}
+					});
 				}
 			}
 		}
