@@ -278,8 +278,10 @@ namespace Pelbevio.InTouch.DataStorage
         private IEnumerable<OrderedUpdate> GetStationStatusUpdates(IVehicleSession session)
         {
             // Entries with status ToBeSent or New are not replayed. Only entries with the
-            // remaining statuses reach the switch.
-            var stationStatusBufferContent = database.StationSet?.Where(s => s.Status != StationStatus.ToBeSent && s.Status != StationStatus.New).ToList() ?? new List<IStationStatusEx>();
+            // remaining statuses reach the switch. As for tours, a sent status the server has counted in since is in the
+            // session already; replayed, it would undo a newer status of the stop.
+            var stationStatusBufferContent = database.StationSet?.Where(s => s.Status != StationStatus.ToBeSent && s.Status != StationStatus.New)
+                .Where(s => !s.Sent || s.ModificationCounter == session.Vehicle.ModificationCounter).ToList() ?? new List<IStationStatusEx>();
 
             foreach (var stationStatus in stationStatusBufferContent)
             {

@@ -147,9 +147,9 @@ namespace Pelbevio.InTouch.DataAccess.Communication
             foreach (var msg in session.Vehicle.Messages)
             {
                 // Messages not yet acknowledged as arrived get a queued Arrived status. They are
-                // also set to Arrived in memory, so a later pass does not queue them again.
-                if (msg.Status == MessageStatus.InProgress || msg.Status == MessageStatus.Read ||
-                    msg.Status == MessageStatus.Unread)
+                // also set to Arrived in memory, so a later pass does not queue them again. A read
+                // message (the driver's own Read, replayed by the merge or held by the server) has arrived.
+                if (msg.Status == MessageStatus.InProgress || msg.Status == MessageStatus.Unread)
                 {
                     // We are offline and need to mark the message Arrived ourselves
                     log.Debug($"Message mark as arrived guid:{msg.Guid} status:{msg.Status}");
