@@ -1,5 +1,6 @@
 // Replacement of the fleet server for local runs: ASP.NET Core on 127.0.0.1 serving the REST
-// routes the app's RestMobileServiceClient calls, under /api/v1. Start it with
+// routes the app's RestMobileServiceClient calls, under /api/v1, and the older M4A app's SOAP
+// service (MobileSoapService.Path) on the same state. Start it with
 //   dotnet run --project stubs/InTouchServer -- --urls http://127.0.0.1:5080 [--seed path]
 // or in-process with InTouchServerHost.Start(url, seedPath).
 using System;
@@ -20,6 +21,7 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
+using SoapCore;
 
 namespace InTouchServer
 {
@@ -90,7 +92,11 @@ namespace InTouchServer
         {
             var builder = WebApplication.CreateBuilder(args);
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
+            builder.Services.AddSoapCore();
+            builder.Services.AddHttpContextAccessor();
+            builder.Services.AddSingleton<IMobileService>(services => new MobileSoapService(this, services.GetRequiredService<IHttpContextAccessor>()));
             var app = builder.Build();
+            ((IApplicationBuilder)app).UseSoapEndpoint<IMobileService>(MobileSoapService.Path, new SoapEncoderOptions(), SoapSerializer.DataContractSerializer);
             var api = app.MapGroup(ApiRoot);
             api.MapGet(Routes.Root, () => Json(true));
             api.MapGet("_state", () => Locked(() => Json(State)));
@@ -112,6 +118,9 @@ namespace InTouchServer
             return app;
         }
 
+        /// <summary>The app's blob containers, before a session that hands out their address.</summary>
+        internal void EnsureBlobContainers() => blobStorage.EnsureContainersAsync().GetAwaiter().GetResult();
+
         private static IResult Json(object value)
         {
             return Results.Text(JsonConvert.SerializeObject(value), "application/json");
@@ -129,7 +138,7 @@ namespace InTouchServer
         }
 
         /// <summary>SendGpsData's body: gzip of an XML list of "sessionId#lat#lon#timestamp" lines.</summary>
-        private static List<GpsPoint> ParseGps(byte[] body)
+        internal static List<GpsPoint> ParseGps(byte[] body)
         {
             using var zip = new GZipStream(new MemoryStream(body), CompressionMode.Decompress);
             var lines = (List<string>)new XmlSerializer(typeof(List<string>)).Deserialize(zip);

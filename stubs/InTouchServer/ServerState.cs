@@ -214,6 +214,12 @@ namespace InTouchServer
             return Sessions.TryGetValue(sessionId, out var s) && s.Active && s.CompanyId == companyId && Same(s.VehicleLogin, vehicleLogin) ? s : null;
         }
 
+        /// <summary>The active session of that id (the older app's calls name only the id), or null.</summary>
+        public Session FindSession(string sessionId)
+        {
+            return sessionId != null && Sessions.TryGetValue(sessionId, out var s) && s.Active ? s : null;
+        }
+
         public bool Logout(Session session)
         {
             session.Active = false;

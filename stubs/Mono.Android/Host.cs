@@ -149,7 +149,7 @@ namespace Android.App
         public static void Stop()
         {
             var thread = mainThread;
-            Looper.MainLooper?.Quit();
+            Looper.QuitAll();
             if (thread != null && thread != Thread.CurrentThread)
                 thread.Join();
             mainThread = null;

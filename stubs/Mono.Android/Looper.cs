@@ -22,6 +22,9 @@ namespace Android.OS
         [ThreadStatic]
         private static Looper current;
 
+        /// <summary>The loops of the app's process, which end with it.</summary>
+        private static readonly List<Looper> Prepared = new List<Looper>();
+
         private readonly SortedSet<(long Due, long Seq)> order = new SortedSet<(long, long)>();
         private readonly Dictionary<long, (Action Action, object Token)> messages = new Dictionary<long, (Action, object)>();
         private long seq;
@@ -43,6 +46,18 @@ namespace Android.OS
             if (current != null)
                 throw new Java.Lang.RuntimeException("Only one Looper may be created per thread");
             current = new Looper();
+            lock (Prepared)
+                Prepared.Add(current);
+        }
+
+        /// <summary>The process ends: each of its loops stops, as its threads die with it.</summary>
+        internal static void QuitAll()
+        {
+            lock (Prepared)
+            {
+                Prepared.ForEach(l => l.Quit());
+                Prepared.Clear();
+            }
         }
 
         internal static void PrepareMainLooper()

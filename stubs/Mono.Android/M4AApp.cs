@@ -47,7 +47,10 @@ namespace Android.App
         {
             fragmentManager?.MoveTo(state);
             if (state == State.Resumed)
+            {
                 OnPostResume();
+                InvalidateOptionsMenu();
+            }
         }
     }
 

@@ -4,6 +4,7 @@
 // paint flags and paths. Nothing is drawn.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Content.PM;
 using Android.Database;
@@ -14,6 +15,33 @@ namespace Android.App
 {
     public static partial class AndroidHost
     {
+        /// <summary>The app's menus by id, with its Resource class (its Id and String classes).</summary>
+        internal static readonly Dictionary<int, (System.Xml.Linq.XElement Root, Type Resources)> Menus = new Dictionary<int, (System.Xml.Linq.XElement, Type)>();
+
+        /// <summary>The resumed activity's options menu (the action bar and its overflow), as the app last built it.</summary>
+        public static Menu OptionsMenu => Invoke(() => ResumedActivity?.OptionsMenu);
+
+        /// <summary>Loads the app's menu XML files: each gets the id its name has in the Resource class's Menu class.</summary>
+        public static void LoadMenus(Type resourceClass, string menuDirectory)
+        {
+            foreach (var file in System.IO.Directory.GetFiles(menuDirectory, "*.xml"))
+            {
+                var field = resourceClass.GetNestedType("Menu")?.GetField(System.IO.Path.GetFileNameWithoutExtension(file));
+                if (field != null)
+                    Menus[(int)field.GetValue(null)] = (System.Xml.Linq.XDocument.Load(file).Root, resourceClass);
+            }
+        }
+
+        /// <summary>A tap on the options menu's item of the id, as a user makes it: the activity, then its fragments handle it.</summary>
+        public static bool SelectOptionsItem(int id) => Invoke(() =>
+        {
+            var activity = ResumedActivity;
+            var item = activity?.OptionsMenu?.FindItem(id);
+            if (item == null || !item.IsVisible)
+                throw new InvalidOperationException($"The options menu shows no item {id}.");
+            return activity.OnOptionsItemSelected(item) || activity.FragmentManager.Fragments.Any(f => f.HasOptionsMenu && f.OnOptionsItemSelected(item));
+        });
+
         /// <summary>The app's compiled layouts by id, with the Id class of their view ids.</summary>
         internal static readonly Dictionary<int, (System.Xml.Linq.XElement Root, Type Ids)> Layouts = new Dictionary<int, (System.Xml.Linq.XElement, Type)>();
 
@@ -61,7 +89,22 @@ namespace Android.App
         public void SetContentView(int layoutResID) => Window.DecorView.AddView(LayoutInflater.Inflate(layoutResID, null));
         public void SetTheme(int resid) => ThemeResId = resid;
         public void SetTitle(int titleId) => Title = GetString(titleId);
-        public void InvalidateOptionsMenu() { }
+        internal Menu OptionsMenu { get; private set; }
+
+        /// <summary>The options menu is built anew on a later turn of the main loop (as after each resume).</summary>
+        public void InvalidateOptionsMenu() => new Handler(Looper.MainLooper).Post(BuildOptionsMenu);
+
+        /// <summary>The menu of the fragments that have one (OnCreateOptionsMenu, then OnPrepareOptionsMenu), while resumed.</summary>
+        internal void BuildOptionsMenu()
+        {
+            if (Lifecycle != State.Resumed)
+                return;
+            var menu = new Menu();
+            var fragments = FragmentManager.Fragments.Where(f => f.HasOptionsMenu).ToList();
+            fragments.ForEach(f => f.OnCreateOptionsMenu(menu, new MenuInflater()));
+            fragments.ForEach(f => f.OnPrepareOptionsMenu(menu));
+            OptionsMenu = menu;
+        }
         public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
 
         /// <summary>The rebuild of the activity: here it runs its creation again in place.</summary>

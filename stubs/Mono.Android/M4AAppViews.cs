@@ -53,7 +53,9 @@ namespace Android.Content
         ISharedPreferencesEditor PutBoolean(string key, bool value);
         ISharedPreferencesEditor PutInt(string key, int value);
         ISharedPreferencesEditor PutString(string key, string value);
+        ISharedPreferencesEditor Remove(string key);
         bool Commit();
+        void Apply();
     }
 
     public interface ISharedPreferences
@@ -61,6 +63,7 @@ namespace Android.Content
         bool GetBoolean(string key, bool defValue);
         int GetInt(string key, int defValue);
         string GetString(string key, string defValue);
+        bool Contains(string key);
         ISharedPreferencesEditor Edit();
     }
 
@@ -79,6 +82,7 @@ namespace Android.Content
         public bool GetBoolean(string key, bool defValue) => Get(key) is string v ? bool.Parse(v) : defValue;
         public int GetInt(string key, int defValue) => Get(key) is string v ? int.Parse(v) : defValue;
         public string GetString(string key, string defValue) => Get(key) ?? defValue;
+        public bool Contains(string key) => Read().ContainsKey(key);
         public ISharedPreferencesEditor Edit() => new Editor(this);
 
         private sealed class Editor : Java.Lang.Object, ISharedPreferencesEditor
@@ -91,15 +95,26 @@ namespace Android.Content
             public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value ? "true" : "false");
             public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value.ToString());
             public ISharedPreferencesEditor PutString(string key, string value) => Put(key, value);
+            public ISharedPreferencesEditor Remove(string key) => Put(key, null);
 
+            /// <summary>Writes the changes (a removed key, null here, goes).</summary>
             public bool Commit()
             {
                 var values = owner.Read();
                 foreach (var change in changes)
-                    values[change.Key] = change.Value;
+                {
+                    if (change.Value == null)
+                        values.Remove(change.Key);
+                    else
+                        values[change.Key] = change.Value;
+                }
+
                 File.WriteAllText(owner.path, JsonSerializer.Serialize(values));
                 return true;
             }
+
+            /// <summary>Android writes in the background; here at once.</summary>
+            public void Apply() => Commit();
 
             private ISharedPreferencesEditor Put(string key, string value)
             {

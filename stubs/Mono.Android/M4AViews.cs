@@ -152,10 +152,14 @@ namespace Android.Views
 
     /// <summary>
     /// Inflates the layouts the host loaded (AndroidHost.LoadLayouts): each element becomes the view of its name (the
-    /// framework's widgets, or a class by its full name) with its android:id; another layout inflates an empty view group.
+    /// framework's widgets, or a class by its full name or its Java name: [Register] or the lower-cased namespace) with
+    /// its android:id and android:visibility; a &lt;fragment&gt; becomes a container of its id, to which the fragment (by
+    /// android:name or class) is added with its android:tag, as Android adds a layout's fragments to the activity;
+    /// another layout inflates an empty view group.
     /// </summary>
     public partial class LayoutInflater : Java.Lang.Object
     {
+        private const string AndroidNs = "http://schemas.android.com/apk/res/android";
         private readonly Context context;
 
         private LayoutInflater(Context context) => this.context = context;
@@ -165,16 +169,33 @@ namespace Android.Views
         public View Inflate(int resource, ViewGroup root) =>
             Android.App.AndroidHost.Layouts.TryGetValue(resource, out var layout) ? Create(layout.Root, layout.Ids) : new ViewGroup(context);
 
+        /// <summary>The app's class of a layout's element name.</summary>
+        internal static Type AppType(string name) => AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => new[] { a.GetType(name) }
+                .Concat(a.IsDynamic ? Type.EmptyTypes : a.GetExportedTypes().Where(t => string.Equals(t.GetCustomAttributes(typeof(RegisterAttribute), false).Cast<RegisterAttribute>().FirstOrDefault()?.Name, name, StringComparison.Ordinal)
+                    || t.Namespace != null && t.Namespace.ToLowerInvariant() + "." + t.Name == name)))
+            .FirstOrDefault(t => t != null);
+
         private View Create(System.Xml.Linq.XElement element, Type ids)
         {
             var name = element.Name.LocalName;
-            var type = name.Contains('.') ? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
+            var id = (string)element.Attribute(System.Xml.Linq.XName.Get("id", AndroidNs));
+            var idValue = id == null ? 0 : (int)ids.GetField(id.Substring(id.IndexOf('/') + 1)).GetValue(null);
+            if (name == "fragment")
+            {
+                var fragment = (Android.App.Fragment)Activator.CreateInstance(AppType((string)element.Attribute(System.Xml.Linq.XName.Get("name", AndroidNs)) ?? (string)element.Attribute("class")));
+                ((Android.App.Activity)context).FragmentManager.BeginTransaction().Add(idValue, fragment, (string)element.Attribute(System.Xml.Linq.XName.Get("tag", AndroidNs))).Commit();
+                return new ViewGroup(context) { Id = idValue };
+            }
+
+            var type = name.Contains('.') ? AppType(name)
                 : new[] { "Android.Widget.", "Android.Views." }.Select(ns => typeof(View).Assembly.GetType(ns + name)).FirstOrDefault(t => t != null);
             var view = (View)(type?.GetConstructor(new[] { typeof(Context) }) != null ? Activator.CreateInstance(type, context)
                 : type != null ? Activator.CreateInstance(type, context, null) : new ViewGroup(context));
-            var id = (string)element.Attribute(System.Xml.Linq.XName.Get("id", "http://schemas.android.com/apk/res/android"));
             if (id != null)
-                view.Id = (int)ids.GetField(id.Substring(id.IndexOf('/') + 1)).GetValue(null);
+                view.Id = idValue;
+            var visibility = (string)element.Attribute(System.Xml.Linq.XName.Get("visibility", AndroidNs));
+            if (visibility != null)
+                view.Visibility = visibility == "gone" ? ViewStates.Gone : visibility == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
             foreach (var child in element.Elements())
                 ((ViewGroup)view).AddView(Create(child, ids));
             return view;

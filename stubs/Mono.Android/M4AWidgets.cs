@@ -13,6 +13,7 @@ namespace Android.Views
     public interface IMenuItem
     {
         int ItemId { get; }
+        string Title { get; }
         bool IsVisible { get; }
         ActionProvider ActionProvider { get; }
         IMenuItem SetVisible(bool visible);
@@ -47,10 +48,13 @@ namespace Android.Views
         public virtual View OnCreateActionView() => null;
     }
 
-    /// <summary>A menu: the items the app adds (menu resources are not compiled here, so inflating adds none).</summary>
+    /// <summary>A menu: the items the app adds or inflates from its menu resources (AndroidHost.LoadMenus).</summary>
     public sealed class Menu : Java.Lang.Object, IContextMenu
     {
         private readonly List<MenuItem> items = new List<MenuItem>();
+
+        /// <summary>The items in their order, as a user sees them (visible or not).</summary>
+        public IReadOnlyList<IMenuItem> Items => items;
 
         public IMenuItem FindItem(int id) => items.Find(i => i.ItemId == id);
 
@@ -81,9 +85,36 @@ namespace Android.Views
         }
     }
 
+    /// <summary>
+    /// Inflates the menus the host loaded: each item (also inside a group, whose id it takes) with its id, title
+    /// (@string/ of the app's resources) and visibility, and the action provider android:actionProviderClass names.
+    /// </summary>
     public class MenuInflater : Java.Lang.Object
     {
-        public void Inflate(int menuRes, IMenu menu) { }
+        private const string AndroidNs = "http://schemas.android.com/apk/res/android";
+
+        public void Inflate(int menuRes, IMenu menu)
+        {
+            if (!Android.App.AndroidHost.Menus.TryGetValue(menuRes, out var resource))
+                return;
+            int Id(System.Xml.Linq.XElement e)
+            {
+                var id = (string)e.Attribute(System.Xml.Linq.XName.Get("id", AndroidNs));
+                return id == null ? 0 : (int)resource.Resources.GetNestedType("Id").GetField(id.Substring(id.IndexOf('/') + 1)).GetValue(null);
+            }
+
+            foreach (var element in resource.Root.Descendants("item"))
+            {
+                var title = (string)element.Attribute(System.Xml.Linq.XName.Get("title", AndroidNs));
+                if (title != null && title.StartsWith("@string/"))
+                    title = Android.App.Application.Context.GetString((int)resource.Resources.GetNestedType("String").GetField(title.Substring(8)).GetValue(null));
+                var item = (Menu.MenuItem)menu.Add(element.Parent.Name.LocalName == "group" ? Id(element.Parent) : 0, Id(element), 0, title);
+                item.SetVisible((string)element.Attribute(System.Xml.Linq.XName.Get("visible", AndroidNs)) != "false");
+                var provider = (string)element.Attribute(System.Xml.Linq.XName.Get("actionProviderClass", AndroidNs));
+                if (provider != null)
+                    item.ActionProvider = (ActionProvider)Activator.CreateInstance(LayoutInflater.AppType(provider), Android.App.Application.Context);
+            }
+        }
     }
 }
 

@@ -181,6 +181,11 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
 							logonInteraction.ShowSubinteraction(LoginSubInteraction.LoginForm);
 							error = logOnProcess.LoginResult;
 							break;
+						// A refused company goes back to the company's form with the reason.
+						case LoginState.CompanyNotVerified:
+							logonInteraction.ShowSubinteraction(LoginSubInteraction.VerificationForm);
+							error = logOnProcess.LoginResult;
+							break;
 						case LoginState.WaitForFinishWindow:
 						case LoginState.WaitForFinishWindowGpsAcquired:
 							// Change to the main interaction

@@ -147,7 +147,7 @@ namespace Pelbevio.InTouch.Business.M4A.Processes
             else
             {
                 this.ClearCompany();
-                this.SetState(LoginState.InvalidData);
+                this.SetState(LoginState.CompanyNotVerified);
             }
         }
 

@@ -28,6 +28,7 @@ namespace Pelbevio.InTouch.Presentation.IoC
             builder.RegisterType<ReportStorageCleaner>().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<M4AAlarmProvider>().AsSelf().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<M4AApplicationInfoProvider>().AsImplementedInterfaces().SingleInstance();
+            builder.RegisterType<M4AApplicationSettingsStore>().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<M4ABundleProxy>().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<MediaScanner>().AsImplementedInterfaces().SingleInstance();
         }

@@ -24,7 +24,7 @@ namespace M4A.Tests.Business
 
             // A wrong PIN sends the driver back to the company's entry, with the reason.
             process.CompanyVerificationRequest(4711, 9999);
-            Assert.Equal(new[] { LoginState.CheckCompanyCredentials, LoginState.LogInFailed }, states);
+            Assert.Equal(new[] { LoginState.CheckCompanyCredentials, LoginState.CompanyNotVerified }, states);
             Assert.Equal((LogOnResult.InvalidPin, -1), (process.LoginResult, process.CompanyIdentification));
 
             states.Clear();

@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using Android.Views;
+using Android.Widget;
+
+namespace M4A.Tests.App
+{
+    /// <summary>The M4A app started as its start command starts it, with a data folder of its own; disposing ends its process.</summary>
+    internal sealed class RunningM4AApp : IDisposable
+    {
+        private readonly string dataDir = Directory.CreateTempSubdirectory("m4a-start").FullName;
+
+        public RunningM4AApp(string serverUrl)
+        {
+            Environment.SetEnvironmentVariable("INTOUCH_M4A_DATA_DIR", this.dataDir);
+            M4AStart.M4AStart.Launch(serverUrl);
+        }
+
+        public static void WaitUntil(Func<bool> done, string what, int seconds = 60)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!AndroidHost.Invoke(done))
+            {
+                if (DateTime.UtcNow > end || AndroidHost.Crash != null)
+                    throw new TimeoutException($"{what} (shown: {AndroidHost.ResumedActivity?.GetType().Name})", AndroidHost.Crash);
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>Waits until an activity of the type is in front, and gives it.</summary>
+        public static T WaitFor<T>(Func<T, bool> ready = null) where T : Activity
+        {
+            T shown = null;
+            WaitUntil(() => (shown = AndroidHost.ResumedActivity as T) != null && (ready == null || ready(shown)), $"{typeof(T).Name} was not shown");
+            return shown;
+        }
+
+        /// <summary>The view of the id in the activity in front, once it is there and visible.</summary>
+        public static T View<T>(int id) where T : View
+        {
+            T view = null;
+            WaitUntil(() => (view = AndroidHost.ResumedActivity?.FindViewById<T>(id)) != null && view.Visibility == ViewStates.Visible, $"view {id} was not shown");
+            return view;
+        }
+
+        public static void Type(int id, string text)
+        {
+            var edit = View<EditText>(id);
+            AndroidHost.Invoke(() => edit.Text = text);
+        }
+
+        public static void Tap(int id)
+        {
+            var view = View<View>(id);
+            AndroidHost.Invoke(() => view.PerformClick());
+        }
+
+        /// <summary>Waits for a dialog whose message or title contains the text, and gives it.</summary>
+        public static AlertDialog Dialog(string text)
+        {
+            AlertDialog dialog = null;
+            WaitUntil(() => (dialog = AndroidHost.Dialogs.FirstOrDefault(d => (d.Message ?? string.Empty).Contains(text) || (d.Title ?? string.Empty).Contains(text))) != null, $"no dialog \"{text}\"");
+            return dialog;
+        }
+
+        public void Dispose()
+        {
+            AndroidHost.Stop();
+            Environment.SetEnvironmentVariable("INTOUCH_M4A_DATA_DIR", null);
+            try
+            {
+                Directory.Delete(this.dataDir, true);
+            }
+            catch (IOException)
+            {
+                // a file the ended process still held
+            }
+        }
+    }
+}
