@@ -62,5 +62,7 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		Arrived_closed,
 		Arrived_wait_Open,
 		Arrived_paused,
+		// The M4A tour list's name of a tour not read yet.
+		Base = ArrivedUnread,
 	}
 }

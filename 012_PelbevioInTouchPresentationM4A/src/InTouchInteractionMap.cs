@@ -19,6 +19,9 @@ namespace Pelbevio.InTouch.Presentation.M4A
             RegisterActivity(typeof(IChecklistInteraction), typeof(ChecklistActivity));
             RegisterActivity(typeof(ISignatureInteraction), typeof(SignatureActivity));
             RegisterActivity(typeof(ILoadingUnitsInteraction), typeof(LoadingUnitsActivity));
+            RegisterActivity(typeof(ITourInteraction), typeof(TourActivity));
+            RegisterActivity(typeof(IStationInteraction), typeof(StationsActivity));
+            RegisterActivity(typeof(IStationDetailInteraction), typeof(StationDetailsActivity));
         }
     }
 }

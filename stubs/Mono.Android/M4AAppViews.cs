@@ -335,6 +335,7 @@ namespace Android.Views
     {
         Left = 3,
         Right = 5,
+        Top = 48,
     }
 
     public enum FocusSearchDirection
@@ -673,7 +674,7 @@ namespace Android.Widget
 
     public partial class ListView
     {
-        public int Count => Adapter?.Count ?? 0;
+        public int Count => HeaderViewsCount + (Adapter?.Count ?? 0) + FooterViewsCount;
     }
 
     public partial class Spinner

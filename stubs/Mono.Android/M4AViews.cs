@@ -179,7 +179,7 @@ namespace Android.Views
         {
             var name = element.Name.LocalName;
             var id = (string)element.Attribute(System.Xml.Linq.XName.Get("id", AndroidNs));
-            var idValue = id == null ? 0 : (int)ids.GetField(id.Substring(id.IndexOf('/') + 1)).GetValue(null);
+            var idValue = id == null ? 0 : IdValue(id, ids);
             if (name == "fragment")
             {
                 var fragment = (Android.App.Fragment)Activator.CreateInstance(AppType((string)element.Attribute(System.Xml.Linq.XName.Get("name", AndroidNs)) ?? (string)element.Attribute("class")));
@@ -190,7 +190,7 @@ namespace Android.Views
             var type = name.Contains('.') ? AppType(name)
                 : new[] { "Android.Widget.", "Android.Views." }.Select(ns => typeof(View).Assembly.GetType(ns + name)).FirstOrDefault(t => t != null);
             var view = (View)(type?.GetConstructor(new[] { typeof(Context) }) != null ? Activator.CreateInstance(type, context)
-                : type != null ? Activator.CreateInstance(type, context, null) : new ViewGroup(context));
+                : type != null ? type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) })?.Invoke(new object[] { context, null }) ?? Activator.CreateInstance(type, context, null) : new ViewGroup(context));
             if (id != null)
                 view.Id = idValue;
             var visibility = (string)element.Attribute(System.Xml.Linq.XName.Get("visibility", AndroidNs));
@@ -198,6 +198,7 @@ namespace Android.Views
                 view.Visibility = visibility == "gone" ? ViewStates.Gone : visibility == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
             foreach (var child in element.Elements())
                 ((ViewGroup)view).AddView(Create(child, ids));
+            view.FinishInflate();
             return view;
         }
     }

@@ -203,8 +203,8 @@ namespace Android.Widget
         public TranscriptMode TranscriptMode { get; set; }
         public bool StackFromBottom { get; set; }
 
-        public void AddHeaderView(View view) => AddView(view);
-        public void AddFooterView(View view) => AddView(view);
+        public void AddHeaderView(View view) { AddView(view); headers.Add(view); }
+        public void AddFooterView(View view) { AddView(view); footers.Add(view); }
     }
 
     public partial class Spinner : AdapterView
@@ -310,7 +310,7 @@ namespace Android.Widget
         public MultiAutoCompleteTextView(Context context) : base(context) { }
     }
 
-    public sealed class SparseBooleanArray : Java.Lang.Object
+    public sealed partial class SparseBooleanArray : Java.Lang.Object
     {
         private readonly Dictionary<int, bool> values = new Dictionary<int, bool>();
 

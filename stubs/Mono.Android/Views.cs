@@ -89,7 +89,11 @@ namespace Android.Views
     [Flags]
     public enum WindowManagerFlags
     {
+        NotFocusable = 8,
+        NotTouchable = 16,
         KeepScreenOn = 128,
+        LayoutInScreen = 256,
+        LayoutNoLimits = 512,
         Fullscreen = 1024,
         TranslucentStatus = 67108864,
         DrawsSystemBarBackgrounds = int.MinValue,
@@ -250,7 +254,7 @@ namespace Android.Views
         public ViewGroup(Context context) : base(context) { }
     }
 
-    public sealed class WindowManagerLayoutParams : Java.Lang.Object
+    public sealed partial class WindowManagerLayoutParams : ViewGroup.LayoutParams
     {
         public WindowManagerFlags Flags { get; set; }
         public LayoutInDisplayCutoutMode LayoutInDisplayCutoutMode { get; set; }
@@ -289,12 +293,12 @@ namespace Android.Views
         public SurfaceOrientation Rotation { get; set; }
     }
 
-    public interface IWindowManager
+    public partial interface IWindowManager
     {
         Display DefaultDisplay { get; }
     }
 
-    internal sealed class WindowManager : Java.Lang.Object, IWindowManager
+    internal sealed partial class WindowManager : Java.Lang.Object, IWindowManager
     {
         internal static readonly WindowManager Instance = new WindowManager();
 

@@ -81,6 +81,26 @@ namespace Pelbevio.InTouch.Presentation.M4A.Fragments
                     titleResource = Resource.String.Dialog_Question_Discard_Title;
                     messageResource = Resource.String.Dialog_Question_Discard_Message;
                     break;
+                case DialogQuestionType.DeclineTourMessage:
+                    titleResource = Resource.String.Dialog_DeclineTourMessage_Caption;
+                    messageResource = Resource.String.Dialog_DeclineTourMessage_Text;
+                    break;
+                case DialogQuestionType.ResetTourMessage:
+                    titleResource = Resource.String.Dialog_ResetTourMessage_Caption;
+                    messageResource = Resource.String.Dialog_ResetTourMessage_Text;
+                    break;
+                case DialogQuestionType.ResetStationMessage:
+                    titleResource = Resource.String.Dialog_ResetStationMessage_Caption;
+                    messageResource = Resource.String.Dialog_ResetStationMessage_Text;
+                    break;
+                case DialogQuestionType.FinishTourMessage:
+                    titleResource = Resource.String.Dialog_FinishTourMessage_Caption;
+                    messageResource = Resource.String.Dialog_FinishTourMessage_Text;
+                    break;
+                case DialogQuestionType.FinishIncompleteTourMessage:
+                    titleResource = Resource.String.Dialog_FinishIncompleteTourMessage_Caption;
+                    messageResource = Resource.String.Dialog_FinishIncompleteTourMessage_Text;
+                    break;
                 default:
                     throw new System.ComponentModel.InvalidEnumArgumentException("Unknown message");
             }

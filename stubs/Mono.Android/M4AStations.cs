@@ -1,0 +1,219 @@
+// Stand-in for the parts of Android the M4A app's tour and station screens call: a list's rows (the list binds its
+// adapter's row for a position when the row is looked at, and lays its rows out one row height apart from the top,
+// header rows first and footer rows last), the checked positions of its choice mode, the drag of a row (touch
+// positions, the window manager's floating views, drawing caches), and views that finish their inflation. Nothing is
+// drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+    public enum ChoiceMode
+    {
+        None = 0,
+        Single = 1,
+        Multiple = 2,
+    }
+
+    public partial class ListView
+    {
+        /// <summary>The height of each row here.</summary>
+        internal const int RowHeight = 100;
+
+        private readonly List<View> headers = new List<View>();
+        private readonly List<View> footers = new List<View>();
+
+        /// <summary>The adapter's rows by list position, and whether each shows its item now.</summary>
+        private readonly Dictionary<int, (View Row, bool Bound)> rows = new Dictionary<int, (View, bool)>();
+
+        public ListView(Context context, IAttributeSet attrs, int defStyle) : base(context) { }
+
+        public ChoiceMode ChoiceMode { get; set; }
+        public SparseBooleanArray CheckedItemPositions { get; } = new SparseBooleanArray();
+        public int HeaderViewsCount => headers.Count;
+        public int FooterViewsCount => footers.Count;
+
+        /// <summary>Every row is shown here, from the first.</summary>
+        public int FirstVisiblePosition => 0;
+
+        /// <summary>Checks the position (in choice mode), and a checkable row shown for it.</summary>
+        public void SetItemChecked(int position, bool value)
+        {
+            if (ChoiceMode == ChoiceMode.None)
+                return;
+            if (ChoiceMode == ChoiceMode.Single)
+                CheckedItemPositions.Clear();
+            CheckedItemPositions.Put(position, value);
+            if (rows.TryGetValue(position, out var row) && row.Row is ICheckable checkable)
+                checkable.Checked = value;
+        }
+
+        public void ClearChoices() => CheckedItemPositions.Clear();
+
+        /// <summary>The rows show their items anew when next looked at.</summary>
+        public void InvalidateViews()
+        {
+            foreach (var position in rows.Keys.ToList())
+                rows[position] = (rows[position].Row, false);
+        }
+
+        /// <summary>The list position of the row at the point, or -1 below the last row.</summary>
+        public int PointToPosition(int x, int y) => y >= 0 && y / RowHeight < Count ? y / RowHeight : -1;
+
+        public long GetItemIdAtPosition(int position)
+        {
+            int item = position - HeaderViewsCount;
+            if (Adapter == null || item < 0 || item >= Adapter.Count)
+                return -1;
+            return Adapter is BaseAdapter adapter ? adapter.GetItemId(item) : item;
+        }
+
+        /// <summary>
+        /// The row at the list position: a header, the adapter's view of the item (bound as Android binds a row, with its
+        /// check state in choice mode) or a footer.
+        /// </summary>
+        public View GetChildAt(int index)
+        {
+            if (index < 0 || index >= Count)
+                return null;
+            View row;
+            if (index < HeaderViewsCount)
+                row = headers[index];
+            else if (index >= Count - FooterViewsCount)
+                row = footers[index - (Count - FooterViewsCount)];
+            else if (rows.TryGetValue(index, out var shown) && shown.Bound)
+                row = shown.Row;
+            else
+            {
+                row = Adapter.GetView(index - HeaderViewsCount, shown.Row, this);
+                row.Parent = this;
+                if (ChoiceMode != ChoiceMode.None && row is ICheckable checkable)
+                    checkable.Checked = CheckedItemPositions.Get(index);
+                rows[index] = (row, true);
+            }
+
+            row.Top = index * RowHeight;
+            row.Height = RowHeight;
+            return row;
+        }
+    }
+
+    public sealed partial class SparseBooleanArray
+    {
+        public int KeyAt(int index) => values.Keys.OrderBy(k => k).ElementAt(index);
+        public bool ValueAt(int index) => values[KeyAt(index)];
+        public void Clear() => values.Clear();
+    }
+}
+
+namespace Android.Views
+{
+    public partial class View
+    {
+        public int Left { get; set; }
+        public int Top { get; set; }
+        public bool DrawingCacheEnabled { get; set; }
+        public Android.Graphics.Color DrawingCacheBackgroundColor { get; set; }
+
+        /// <summary>The view's image while its drawing cache is on (a blank bitmap of its size).</summary>
+        public Android.Graphics.Bitmap DrawingCache =>
+            DrawingCacheEnabled ? Android.Graphics.Bitmap.CreateBitmap(Math.Max(Width, 1), Math.Max(Height, 1), Android.Graphics.Bitmap.Config.Argb8888) : null;
+
+        public void DestroyDrawingCache() { }
+
+        /// <summary>The inflater calls OnFinishInflate once the view's children are added.</summary>
+        internal void FinishInflate() => OnFinishInflate();
+    }
+
+    public sealed partial class MotionEvent
+    {
+        /// <summary>The point on the screen: views lie at the screen's origin here.</summary>
+        public float RawY => GetY();
+    }
+
+    public partial interface IWindowManager
+    {
+        void AddView(View view, ViewGroup.LayoutParams @params);
+        void UpdateViewLayout(View view, ViewGroup.LayoutParams @params);
+        void RemoveView(View view);
+    }
+
+    /// <summary>The views shown in windows of their own (as a dragged row's image), with their window's settings.</summary>
+    internal sealed partial class WindowManager
+    {
+        internal List<View> Views { get; } = new List<View>();
+
+        public void AddView(View view, ViewGroup.LayoutParams @params)
+        {
+            view.LayoutParameters = @params;
+            Views.Add(view);
+        }
+
+        public void UpdateViewLayout(View view, ViewGroup.LayoutParams @params) => view.LayoutParameters = @params;
+
+        public void RemoveView(View view) => Views.Remove(view);
+    }
+
+    public sealed partial class WindowManagerLayoutParams
+    {
+        public WindowManagerLayoutParams() : base(MatchParent, MatchParent) { }
+
+        public GravityFlags Gravity { get; set; }
+        public int X { get; set; }
+        public int Y { get; set; }
+        public Android.Graphics.Format Format { get; set; }
+        public int WindowAnimations { get; set; }
+    }
+}
+
+namespace Android.Graphics
+{
+    public enum Format
+    {
+        Opaque = -1,
+        Transparent = -2,
+        Translucent = -3,
+    }
+
+    public sealed partial class Bitmap
+    {
+        public static Bitmap CreateBitmap(Bitmap source) => new Bitmap(source.Width, source.Height);
+    }
+}
+
+namespace Android.Views
+{
+    public partial class LayoutInflater
+    {
+        /// <summary>The value of a layout's android:id: the app's id of its name, or the framework's (@android:id/list is
+        /// Android.Resource.Id.List).</summary>
+        private static int IdValue(string id, Type ids)
+        {
+            var name = id.Substring(id.IndexOf('/') + 1);
+            if (id.StartsWith("@android:", StringComparison.Ordinal))
+                return (int)typeof(Android.Resource.Id).GetField(char.ToUpperInvariant(name[0]) + name.Substring(1)).GetValue(null);
+            return (int)ids.GetField(name).GetValue(null);
+        }
+    }
+}
+
+namespace Android.App
+{
+    public partial class Activity
+    {
+        /// <summary>A tap on the item of the open context menu, as a user makes it: the activity's fragments handle it,
+        /// then the menu closes.</summary>
+        public void SelectContextMenuItem(int id)
+        {
+            var menu = OpenedContextMenu ?? throw new InvalidOperationException("No context menu is open.");
+            var item = menu.FindItem(id) ?? throw new InvalidOperationException($"The context menu shows no item {id}.");
+            OpenedContextMenu = null;
+            FragmentManager.Fragments.ToList().Any(f => f.OnContextItemSelected(item));
+            OnContextMenuClosed(menu);
+        }
+    }
+}

@@ -1,0 +1,136 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading;
+using Android.App;
+using Android.Widget;
+using InTouchServer;
+using Pelbevio.InTouch.Contracts.DataAccess;
+using Pelbevio.InTouch.InTouchService.Contracts;
+using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
+using Pelbevio.InTouch.Presentation.M4A.Activities;
+using Xunit;
+using Resource = Pelbevio.InTouch.Presentation.Resource;
+
+namespace M4A.Tests.App
+{
+    using static RunningM4AApp;
+
+    public class ToursTests
+    {
+        /// <summary>The server replacement on the seed, whose company configuration has the given settings (by name).</summary>
+        internal static InTouchServerHost StartServer(object configuration)
+        {
+            var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+            foreach (var setting in configuration.GetType().GetProperties())
+                seed["Companies"][0]["Configuration"][setting.Name] = JsonValue.Create(setting.GetValue(configuration));
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, seed.ToJsonString());
+            try
+            {
+                return InTouchServerHost.Start("http://127.0.0.1:0", path);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        internal static ITour ServerTour(InTouchServerHost server, int id)
+        {
+            lock (server.State)
+                return server.State.Companies[0].Vehicles.SelectMany(v => v.Tours).Single(t => t.Id == id);
+        }
+
+        /// <summary>(Grid menu → Tours →) the tour at the position of the list.</summary>
+        internal static StationsActivity OpenTour(int position)
+        {
+            if (!(AndroidHost.ResumedActivity is TourActivity))
+                Tap(Resource.Id.GridMenu_Tours);
+            var list = View<ListView>(Android.Resource.Id.List);
+            WaitUntil(() => list.Adapter?.Count > position, "the tour list was not filled");
+            AndroidHost.Invoke(() => list.PerformItemClick(position));
+            return WaitFor<StationsActivity>();
+        }
+
+        /// <summary>
+        /// Waits until the server's state shows what the app sent; meanwhile the app's synchronization is triggered
+        /// (as a push does), so the status goes out without waiting for the next period.
+        /// </summary>
+        internal static void WaitForServer(InTouchServerHost server, Func<ServerState, bool> done, string what)
+        {
+            var communication = M4AStart.M4AStart.GetAppService<IInternetCommunication>();
+            var end = DateTime.UtcNow.AddSeconds(60);
+            for (int i = 0; ; i++)
+            {
+                lock (server.State)
+                {
+                    if (done(server.State))
+                        return;
+                }
+
+                if (DateTime.UtcNow > end || AndroidHost.Crash != null)
+                    throw new TimeoutException(what, AndroidHost.Crash);
+                if (i % 20 == 0)
+                    communication.TriggerDataSynchronization();
+                Thread.Sleep(50);
+            }
+        }
+
+        [Fact]
+        public void The_tour_list_shows_the_vehicles_tours_and_a_tapped_tour_its_stations()
+        {
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
+            LogOnTests.LogOn();
+            Tap(Resource.Id.GridMenu_Tours);
+
+            var list = View<ListView>(Android.Resource.Id.List);
+            WaitUntil(() => list.Adapter?.Count == 1, "the tour list was not filled");
+            var tour = ServerTour(server, 501);
+            Assert.Equal(tour.CarloTourNr.ToString(), AndroidHost.Invoke(() => list.GetChildAt(0).FindViewById<TextView>(Resource.Id.TourListitem_TourNo).Text));
+
+            AndroidHost.Invoke(() => list.PerformItemClick(0));
+            WaitFor<StationsActivity>();
+            var stationList = View<ListView>(Resource.Id.StationList_ListView);
+            WaitUntil(() => stationList.Count == tour.Stations.Count() + 2, "the tour's stations were not listed");
+            Assert.Equal(tour.Stations.First().Caption, AndroidHost.Invoke(() => stationList.GetChildAt(1).FindViewById<TextView>(Resource.Id.StationItem_HeaderLabel).Text));
+        }
+
+        [Fact]
+        public void A_tour_to_accept_is_accepted_or_after_its_question_rejected()
+        {
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
+            LogOnTests.LogOn("T2", "2222", "D200"); // T2's configuration forces the acceptance of tours
+
+            OpenTour(0);
+            Tap(Resource.Id.StationList_AcceptButton);
+            WaitForServer(server, s => ServerTour(server, 601).Status == TourStatus.Accepted, "the acceptance did not reach the server");
+            AndroidHost.PressBack();
+
+            OpenTour(1);
+            Tap(Resource.Id.StationList_RejectButton);
+            Dialog(AndroidHost.Invoke(() => Application.Context.GetString(Resource.String.Dialog_DeclineTourMessage_Text))).Click(Android.Content.DialogButtonType.Positive);
+            WaitFor<TourActivity>();
+            WaitForServer(server, s => ServerTour(server, 602).Status == TourStatus.Declined, "the rejection did not reach the server");
+        }
+
+        [Fact]
+        public void A_tour_is_started_and_after_its_question_ended()
+        {
+            using var server = StartServer(new { TourStartChecklistNumber = 0 }); // no checklist before the start
+            using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
+            LogOnTests.LogOn();
+
+            OpenTour(0);
+            Tap(Resource.Id.StationList_StartTourButton);
+            WaitForServer(server, s => ServerTour(server, 501).Status == TourStatus.Started, "the start did not reach the server");
+            Tap(Resource.Id.StationList_EndTourButton);
+            Dialog(AndroidHost.Invoke(() => Application.Context.GetString(Resource.String.Dialog_FinishTourMessage_Text))).Click(Android.Content.DialogButtonType.Positive);
+            WaitFor<TourActivity>();
+            WaitForServer(server, s => ServerTour(server, 501).Status == TourStatus.Finished, "the end did not reach the server");
+        }
+    }
+}
