@@ -40,8 +40,9 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		Entladung = Unloading,
 		Start = 30,
 		Destination,
-		Station,
-		TransferPoint,
+		// The stops whose status the driver sets: stations (unloading) and transfer points (loading).
+		Station = Unloading,
+		TransferPoint = Loading,
 		Via = ViaPoint,
 	}
 }

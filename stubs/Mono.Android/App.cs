@@ -168,7 +168,11 @@ namespace Android.App
         internal void PerformStop() => Dispatch(State.Stopped, OnStop);
         internal void PerformDestroy() => Dispatch(State.Destroyed, OnDestroy);
         internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
-        internal void PerformResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
+        internal void PerformResult(int requestCode, Result resultCode, Intent data)
+        {
+            if (!DeliverToFragment(requestCode, resultCode, data))
+                OnActivityResult(requestCode, resultCode, data);
+        }
     }
 
     public enum StartCommandResult
@@ -493,9 +497,9 @@ namespace Android.App
         public bool IsShowing => AndroidHost.ShownDialogs.Contains(this);
         public IEnumerable<string> ButtonTexts => buttons.Values.Select(b => b.Text);
 
-        public void Show() => AndroidHost.Invoke(() => AndroidHost.ShownDialogs.Add(this));
+        public override void Show() => AndroidHost.Invoke(() => AndroidHost.ShownDialogs.Add(this));
 
-        public void Dismiss() => AndroidHost.Invoke(() => AndroidHost.ShownDialogs.Remove(this));
+        public override void Dismiss() => AndroidHost.Invoke(() => AndroidHost.ShownDialogs.Remove(this));
 
         /// <summary>Clicks a button as a user would: its handler runs on the main thread and the dialog closes.</summary>
         public void Click(DialogButtonType which) => AndroidHost.Invoke(() =>

@@ -177,7 +177,7 @@ namespace Android.App
 
         public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
         public void StartActivity(Intent intent) => Activity.StartActivity(intent);
-        public void StartActivityForResult(Intent intent, int requestCode) => Activity.StartActivityForResult(intent, requestCode);
+        public void StartActivityForResult(Intent intent, int requestCode) => Activity.StartActivityFromFragment(this, intent, requestCode);
     }
 }
 

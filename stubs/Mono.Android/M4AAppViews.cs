@@ -525,6 +525,7 @@ namespace Android.App
         public int Show(FragmentTransaction transaction, string tag)
         {
             transaction.Add(this, tag).Commit();
+            transaction.Manager.ExecutePendingTransactions();
             Dialog = OnCreateDialog(null);
             Dialog?.Show();
             return 0;
@@ -556,7 +557,7 @@ namespace Android.App
             public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler) => List(items, handler);
 
             public Builder SetAdapter(IListAdapter adapter, EventHandler<DialogClickEventArgs> handler) =>
-                List(Enumerable.Range(0, adapter.Count).Select(i => adapter.GetItem(i)?.ToString()).ToArray(), handler);
+                List(Enumerable.Range(0, adapter.Count).Select(i => adapter.GetItem(i)?.ToString() ?? adapter.GetView(i, null, null).ShownText()).ToArray(), handler);
 
             private Builder List(string[] list, EventHandler<DialogClickEventArgs> handler)
             {

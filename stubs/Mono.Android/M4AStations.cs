@@ -205,6 +205,25 @@ namespace Android.App
 {
     public partial class Activity
     {
+        /// <summary>The fragments waiting for the result of an activity they started, by request code.</summary>
+        private readonly Dictionary<int, Fragment> fragmentRequests = new Dictionary<int, Fragment>();
+
+        /// <summary>Starts the activity for the fragment: its result goes to the fragment, not to this activity.</summary>
+        public void StartActivityFromFragment(Fragment fragment, Intent intent, int requestCode)
+        {
+            if (requestCode >= 0)
+                fragmentRequests[requestCode] = fragment;
+            StartActivityForResult(intent, requestCode);
+        }
+
+        private bool DeliverToFragment(int requestCode, Result resultCode, Intent data)
+        {
+            if (!fragmentRequests.Remove(requestCode, out var fragment))
+                return false;
+            fragment.OnActivityResult(requestCode, resultCode, data);
+            return true;
+        }
+
         /// <summary>A tap on the item of the open context menu, as a user makes it: the activity's fragments handle it,
         /// then the menu closes.</summary>
         public void SelectContextMenuItem(int id)
@@ -215,5 +234,23 @@ namespace Android.App
             FragmentManager.Fragments.ToList().Any(f => f.OnContextItemSelected(item));
             OnContextMenuClosed(menu);
         }
+    }
+}
+
+namespace Android.Views
+{
+    public partial class View
+    {
+        /// <summary>The text the view shows: its own, or the first of its descendants' (as a list item's view shows it).</summary>
+        internal string ShownText() => this is Android.Widget.TextView text && !string.IsNullOrEmpty(text.Text) ? text.Text : children.Select(c => c.ShownText()).FirstOrDefault(t => t != null);
+    }
+}
+
+namespace Android.App
+{
+    public sealed partial class FragmentTransaction
+    {
+        /// <summary>The fragment manager the transaction runs in (a dialog fragment is added before its dialog is made).</summary>
+        internal FragmentManager Manager => manager;
     }
 }

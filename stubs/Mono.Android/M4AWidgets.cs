@@ -373,6 +373,7 @@ namespace Android.App
         public void Show(FragmentManager manager, string tag)
         {
             manager.BeginTransaction().Add(0, this, tag).Commit();
+            manager.ExecutePendingTransactions();
             Dialog = OnCreateDialog(null);
             Dialog?.Show();
         }

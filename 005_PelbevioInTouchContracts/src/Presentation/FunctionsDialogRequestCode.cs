@@ -47,7 +47,7 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         // The names of the station details' functions (012).
         PictureTakeRequest = Gallery,
         CameraTakeRequest = Camera,
-        Problems = Problem,
+        Problems = ShowMessages,
         Return = Reset,
         WorkStart = RequestFunctionsMenu,
     }

@@ -244,7 +244,8 @@ namespace Pelbevio.InTouch.Presentation.M4A.Fragments
 
         private void AdapterCheckButtonClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            listView.SetItemChecked(e.Position, ((StationItemView)e.View).Checked);
+            // The check button toggles the row's check in the list, which shows it on the row.
+            listView.SetItemChecked(e.Position, !listView.CheckedItemPositions.Get(e.Position));
             bool any = SelectedStations.Any();
             ShowStatusSelectionDialog?.Invoke(this, new StationStatusDialogEventArgs(any, any));
         }
