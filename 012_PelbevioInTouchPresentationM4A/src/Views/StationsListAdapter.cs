@@ -144,7 +144,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Views
          {
             for (int i = endPosition; i > startPosition; i--)
             {
-               if (this[i].AssociatedStationsIds.Contains(this[startPosition].CarloStationId))
+               if (this[i].AssociatedStationsIds?.Contains(this[startPosition].CarloStationId) == true)
                {
                   return false;
                }
@@ -155,7 +155,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Views
          {
             for (int i = endPosition; i < startPosition; i++)
             {
-               if (this[i].AssociatedStationsIds.Contains(this[startPosition].CarloStationId))
+               if (this[i].AssociatedStationsIds?.Contains(this[startPosition].CarloStationId) == true)
                {
                   return false;
                }

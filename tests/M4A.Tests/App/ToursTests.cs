@@ -4,12 +4,14 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading;
 using Android.App;
+using Android.Views;
 using Android.Widget;
 using InTouchServer;
 using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.InTouch.Presentation.M4A.Activities;
+using Pelbevio.InTouch.Presentation.M4A.Views;
 using Xunit;
 using Resource = Pelbevio.InTouch.Presentation.Resource;
 
@@ -131,6 +133,41 @@ namespace M4A.Tests.App
             Dialog(AndroidHost.Invoke(() => Application.Context.GetString(Resource.String.Dialog_FinishTourMessage_Text))).Click(Android.Content.DialogButtonType.Positive);
             WaitFor<TourActivity>();
             WaitForServer(server, s => ServerTour(server, 501).Status == TourStatus.Finished, "the end did not reach the server");
+        }
+
+        [Fact]
+        public void Stations_reordered_in_the_edit_mode_are_worked_in_their_new_order()
+        {
+            using var server = StartServer(new { TourStartChecklistNumber = 0, StationsCanReorder = true });
+            using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
+            LogOnTests.LogOn();
+            OpenTour(0);
+            Tap(Resource.Id.StationList_StartTourButton);
+
+            WaitUntil(() => AndroidHost.OptionsMenu?.FindItem(Resource.Id.Menu_Edit)?.IsVisible == true, "the order could not be edited");
+            AndroidHost.SelectOptionsItem(Resource.Id.Menu_Edit);
+            var list = View<DraggableListView>(Resource.Id.StationList_ListView);
+            AndroidHost.Invoke(() =>
+            {
+                // The third station (Leipzig, unloading) is dragged at its handle onto the first row.
+                var row = list.GetChildAt(list.HeaderViewsCount + 2);
+                var handle = row.FindViewById(Resource.Id.StationItem_DraggingButton);
+                Assert.Equal(ViewStates.Visible, handle.Visibility);
+                var (x, y) = (row.Left + handle.Left, row.Top + handle.Top);
+                var target = list.GetChildAt(list.HeaderViewsCount).Top;
+                list.OnTouchEvent(new MotionEvent(MotionEventActions.Down, x, y));
+                list.OnTouchEvent(new MotionEvent(MotionEventActions.Move, x, target));
+                list.OnTouchEvent(new MotionEvent(MotionEventActions.Up, x, target));
+            });
+            WaitUntil(() => AndroidHost.OptionsMenu?.FindItem(Resource.Id.MenuEdit_Accept)?.IsVisible == true, "the edit could not be accepted");
+            AndroidHost.SelectOptionsItem(Resource.Id.MenuEdit_Accept);
+            var leipzig = ServerTour(server, 501).Stations.Single(s => s.Id == 5013);
+            WaitUntil(() => list.GetChildAt(list.HeaderViewsCount).FindViewById<TextView>(Resource.Id.StationItem_HeaderLabel).Text == leipzig.Caption, "the new order was not shown");
+
+            // Leipzig is the first stop now, so its arrival is taken before the warehouse's.
+            StationsTests.CheckStation(0);
+            Tap(Resource.Id.StationDetail_Arrival);
+            WaitForServer(server, s => StationsTests.Received(s, 5013).Any(r => r.Status == StationStatus.Arrived), "the arrival at the moved station did not reach the server");
         }
     }
 }
