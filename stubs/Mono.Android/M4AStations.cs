@@ -1,8 +1,9 @@
 // Stand-in for the parts of Android the M4A app's tour and station screens call: a list's rows (the list binds its
 // adapter's row for a position when the row is looked at, and lays its rows out one row height apart from the top,
 // header rows first and footer rows last), the checked positions of its choice mode, the drag of a row (touch
-// positions, the window manager's floating views, drawing caches), and views that finish their inflation. Nothing is
-// drawn.
+// positions, the window manager's floating views, drawing caches), views that finish their inflation and framework
+// ids in layouts, the result of an activity a fragment started (it goes to the fragment), a dialog fragment added
+// before its dialog is made, the text of a list dialog's rows, and a tap on a context menu's item. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
