@@ -22,6 +22,8 @@ namespace Pelbevio.InTouch.Presentation.M4A
             RegisterActivity(typeof(ITourInteraction), typeof(TourActivity));
             RegisterActivity(typeof(IStationInteraction), typeof(StationsActivity));
             RegisterActivity(typeof(IStationDetailInteraction), typeof(StationDetailsActivity));
+            RegisterActivity(typeof(ICameraInteraction), typeof(CameraActivity));
+            RegisterActivity(typeof(IReportInteraction), typeof(ReportActivity));
         }
     }
 }

@@ -2,6 +2,7 @@
 // session (Company.ConnectionString). The app opens it with new CloudBlobClient(new Uri(...)), so
 // it is the account's blob endpoint URL carrying an account SAS; the default points at Azurite.
 using System;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
@@ -27,10 +28,10 @@ namespace InTouchServer
         public string Connection { get; }
 
         /// <summary>
-        /// Creates the app's containers "customer" and "logs" once the storage answers; an
-        /// unreachable storage is tried again on the next call.
+        /// Creates the app's containers "customer" and "logs" once the storage answers, and puts the server's own
+        /// files (blob name and content) into "customer"; an unreachable storage is tried again on the next call.
         /// </summary>
-        public async Task EnsureContainersAsync()
+        public async Task EnsureContainersAsync(IReadOnlyDictionary<string, byte[]> files)
         {
             if (containersReady)
             {
@@ -49,6 +50,17 @@ namespace InTouchServer
                     request.Headers.Add("x-ms-version", Version);
                     using var response = await client.SendAsync(request);
                     ready &= response.IsSuccessStatusCode || response.StatusCode == System.Net.HttpStatusCode.Conflict;
+                }
+
+                foreach (var file in files)
+                {
+                    var uri = new UriBuilder(Connection);
+                    uri.Path = uri.Path.TrimEnd('/') + "/customer/" + file.Key;
+                    using var request = new HttpRequestMessage(HttpMethod.Put, uri.Uri) { Content = new ByteArrayContent(file.Value) };
+                    request.Headers.Add("x-ms-version", Version);
+                    request.Headers.Add("x-ms-blob-type", "BlockBlob");
+                    using var response = await client.SendAsync(request);
+                    ready &= response.IsSuccessStatusCode;
                 }
 
                 containersReady = ready;

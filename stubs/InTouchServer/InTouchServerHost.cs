@@ -119,7 +119,7 @@ namespace InTouchServer
         }
 
         /// <summary>The app's blob containers, before a session that hands out their address.</summary>
-        internal void EnsureBlobContainers() => blobStorage.EnsureContainersAsync().GetAwaiter().GetResult();
+        internal void EnsureBlobContainers() => blobStorage.EnsureContainersAsync(State.FileContents).GetAwaiter().GetResult();
 
         private static IResult Json(object value)
         {
@@ -169,7 +169,7 @@ namespace InTouchServer
             await r.Body.CopyToAsync(body);
             if (action == Routes.GetSession)
             {
-                await blobStorage.EnsureContainersAsync();
+                await blobStorage.EnsureContainersAsync(State.FileContents);
             }
 
             T Dto<T>() => JsonConvert.DeserializeObject<T>(System.Text.Encoding.UTF8.GetString(body.ToArray()));

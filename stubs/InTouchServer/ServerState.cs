@@ -91,6 +91,17 @@ namespace InTouchServer
                     own.Replace(merged);
                 }
 
+                // A company file of the seed without a checksum is a file beside the server (the report form); its
+                // content goes to blob storage under the company's id.
+                foreach (var file in (company["Files"] ?? new JArray()).OfType<JObject>().Where(f => f["Checksum"] == null))
+                {
+                    var content = System.IO.File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, (string)file["FileName"]));
+                    file["Checksum"] = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(content));
+                    file["Length"] = content.Length;
+                    file["ExternalUrl"] = $"{company["CompanyId"]}/{file["FileName"]}";
+                    FileContents[(string)file["ExternalUrl"]] = content;
+                }
+
                 company["ConnectionString"] = blobConnection;
                 var state = new CompanyState
                 {
@@ -121,6 +132,9 @@ namespace InTouchServer
         }
 
         public string BlobConnection { get; }
+
+        /// <summary>The content of the seed's company files, by their blob name in the "customer" container.</summary>
+        public Dictionary<string, byte[]> FileContents { get; } = new Dictionary<string, byte[]>();
 
         public List<CompanyState> Companies { get; } = new List<CompanyState>();
 

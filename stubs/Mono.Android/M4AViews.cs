@@ -237,7 +237,7 @@ namespace Android.Widget
     }
 
     /// <summary>A toast: shown until cancelled (nothing is drawn).</summary>
-    public class Toast : Java.Lang.Object
+    public partial class Toast : Java.Lang.Object
     {
         public Toast(Context context) { }
         protected Toast(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }

@@ -485,7 +485,7 @@ namespace Android.Webkit
         public virtual void OnPageFinished(WebView view, string url) { }
     }
 
-    /// <summary>A web view that keeps what it is told to load and the objects bridged to scripts; of pages only the app's PDF viewer runs (PdfViewerPage).</summary>
+    /// <summary>A web view that keeps what it is told to load and the objects bridged to scripts; of pages only the app's PDF viewer (PdfViewerPage) and form pages from files (FormPage, M4AWebView.cs) run.</summary>
     public partial class WebView : Android.Views.View
     {
         public WebView(Context context) : base(context) { }
@@ -503,12 +503,13 @@ namespace Android.Webkit
         {
             Url = url;
             Page = url.EndsWith("/pdfjs/web/viewer.html", StringComparison.Ordinal) ? new PdfViewerPage(this) : null;
+            OpenForm(url);
             Android.App.AndroidHost.Post(() => WebViewClient?.OnPageFinished(this, url));
         }
 
         public void EvaluateJavascript(string script, IValueCallback resultCallback)
         {
-            var result = Page?.Evaluate(script);
+            var result = Page?.Evaluate(script) ?? Form?.Evaluate(script);
             resultCallback?.OnReceiveValue(result);
         }
     }

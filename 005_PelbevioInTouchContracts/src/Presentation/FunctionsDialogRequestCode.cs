@@ -50,5 +50,7 @@ namespace Pelbevio.InTouch.Contracts.Presentation
         Problems = ShowMessages,
         Return = Reset,
         WorkStart = RequestFunctionsMenu,
+        // The report page's send (012 ReportActivity).
+        SendReportRequest = 1013,
     }
 }

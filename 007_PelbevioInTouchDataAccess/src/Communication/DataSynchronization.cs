@@ -530,6 +530,7 @@ namespace Pelbevio.InTouch.DataAccess.Communication
                         case FileType.Manual:
                         case FileType.TourPlan:
                         case FileType.TransportOrder:
+                        case FileType.ReportHtml:
                             log.DebugFormat("SynchroniseFiles  file to download found {0}", serverFile);
                             localFile = localFiles.Create();
                             // Blocks until the clone has finished, so the file is fully populated
