@@ -251,6 +251,7 @@ namespace Android.App
             Context.LocationService => Android.Locations.LocationManager.Instance,
             Context.ConnectivityService => Android.Net.ConnectivityManager.Instance,
             Context.TelephonyService => Android.Telephony.TelephonyManager.Instance,
+            Context.UiModeService => UiModeManager.Instance,
             _ => null,
         };
     }

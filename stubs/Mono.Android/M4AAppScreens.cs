@@ -229,10 +229,24 @@ namespace Android.Graphics
     {
         public List<(float X, float Y)> Points { get; } = new List<(float, float)>();
 
-        public void MoveTo(float x, float y) => Points.Add((x, y));
+        /// <summary>Where each sub-path (its MoveTo) starts in Points.</summary>
+        public List<int> Starts { get; } = new List<int>();
+
+        public void MoveTo(float x, float y)
+        {
+            Starts.Add(Points.Count);
+            Points.Add((x, y));
+        }
+
         public void LineTo(float x, float y) => Points.Add((x, y));
         public void QuadTo(float x1, float y1, float x2, float y2) => Points.Add((x2, y2));
-        public void Reset() => Points.Clear();
+
+        public void Reset()
+        {
+            Points.Clear();
+            Starts.Clear();
+        }
+
         public bool IsEmpty => Points.Count == 0;
     }
 }

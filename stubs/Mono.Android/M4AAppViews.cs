@@ -719,7 +719,7 @@ namespace Android.Graphics
     public sealed partial class Bitmap
     {
         public Config GetConfig() => Config.Argb8888;
-        public Bitmap Copy(Config config, bool isMutable) => new Bitmap(Width, Height);
+        public Bitmap Copy(Config config, bool isMutable) => new Bitmap(Width, Height) { pixels = (int[])pixels?.Clone() };
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap(dstWidth, dstHeight);
     }
 
@@ -751,7 +751,7 @@ namespace Android.Graphics
     public sealed partial class Canvas
     {
         public void DrawText(string text, float x, float y, Paint paint) { }
-        public void DrawPath(Path path, Paint paint) { }
+        public void DrawPath(Path path, Paint paint) => Bitmap?.DrawPath(path, paint.Color, paint.StrokeWidth);
         public void DrawBitmap(Bitmap bitmap, Rect src, Rect dst, Paint paint) { }
     }
 

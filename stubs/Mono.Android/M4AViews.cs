@@ -167,7 +167,7 @@ namespace Android.Views
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
 
         public View Inflate(int resource, ViewGroup root) =>
-            Android.App.AndroidHost.Layouts.TryGetValue(resource, out var layout) ? Create(layout.Root, layout.Ids) : new ViewGroup(context);
+            Android.App.AndroidHost.Layouts.TryGetValue(resource, out var layout) ? Create(layout.Root, layout.Ids) : FrameworkLayout(resource) ?? new ViewGroup(context);
 
         /// <summary>The app's class of a layout's element name.</summary>
         internal static Type AppType(string name) => AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => new[] { a.GetType(name) }
@@ -179,7 +179,7 @@ namespace Android.Views
         {
             var name = element.Name.LocalName;
             var id = (string)element.Attribute(System.Xml.Linq.XName.Get("id", AndroidNs));
-            var idValue = id == null ? 0 : (int)ids.GetField(id.Substring(id.IndexOf('/') + 1)).GetValue(null);
+            var idValue = id == null ? 0 : IdValue(id, ids);
             if (name == "fragment")
             {
                 var fragment = (Android.App.Fragment)Activator.CreateInstance(AppType((string)element.Attribute(System.Xml.Linq.XName.Get("name", AndroidNs)) ?? (string)element.Attribute("class")));
@@ -196,8 +196,10 @@ namespace Android.Views
             var visibility = (string)element.Attribute(System.Xml.Linq.XName.Get("visibility", AndroidNs));
             if (visibility != null)
                 view.Visibility = visibility == "gone" ? ViewStates.Gone : visibility == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
+            ApplySize(view, element);
             foreach (var child in element.Elements())
                 ((ViewGroup)view).AddView(Create(child, ids));
+            view.FinishInflate();
             return view;
         }
     }

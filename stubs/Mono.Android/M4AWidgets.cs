@@ -322,7 +322,9 @@ namespace Android.Widget
     /// <summary>A popup menu over a view; its items are what the app adds.</summary>
     public class PopupMenu : Java.Lang.Object
     {
-        public PopupMenu(Context context, View anchor) { }
+        private readonly Context context;
+
+        public PopupMenu(Context context, View anchor) => this.context = context;
 
         public IMenu Menu { get; } = new Android.Views.Menu();
         public MenuInflater MenuInflater { get; } = new MenuInflater();
@@ -330,8 +332,8 @@ namespace Android.Widget
 
         public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
 
-        public void Show() => IsShowing = true;
-        public void Dismiss() => IsShowing = false;
+        public void Show() => IsShowing = Android.App.Activity.ShowPopup(context, this, true);
+        public void Dismiss() => IsShowing = Android.App.Activity.ShowPopup(context, this, false);
 
         /// <summary>A tap on a shown item, as a user makes it.</summary>
         public void Click(int itemId) => MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(Menu.FindItem(itemId)));
@@ -358,8 +360,8 @@ namespace Android.App
         public Context Context { get; }
         public bool IsShowing { get; private set; }
 
-        public virtual void Show() => IsShowing = true;
-        public virtual void Dismiss() => IsShowing = false;
+        public virtual void Show() => IsShowing = Activity.ShowPopup(Context, this, true);
+        public virtual void Dismiss() => IsShowing = Activity.ShowPopup(Context, this, false);
         public void SetCanceledOnTouchOutside(bool cancel) { }
     }
 
@@ -452,6 +454,8 @@ namespace Android.App
 
     public class UiModeManager : Java.Lang.Object
     {
+        internal static UiModeManager Instance { get; } = new UiModeManager();
+
         public Android.Content.Res.UiMode CurrentModeType { get; private set; } = Android.Content.Res.UiMode.Normal;
 
         public void EnableCarMode(EnableCarModeFlags flags) => CurrentModeType = Android.Content.Res.UiMode.Car;

@@ -590,8 +590,9 @@ namespace Android.Graphics
 
         public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height);
 
-        /// <summary>There is no image encoder here: nothing is written and false is returned, as Android does on failure.</summary>
-        public bool Compress(CompressFormat format, int quality, Stream stream) => false;
+        /// <summary>PNG is written (M4AForms.cs); there is no other image encoder here: nothing is written and false is
+        /// returned, as Android does on failure.</summary>
+        public bool Compress(CompressFormat format, int quality, Stream stream) => format == CompressFormat.Png && EncodePng(stream);
 
         public sealed class Config : Java.Lang.Object
         {

@@ -23,10 +23,13 @@ namespace Pelbevio.InTouch.Business.M4A.Processes
 
         private readonly IApplicationInfoProvider applicationInfoProvider;
 
-        public M4ALogOnProcess(IInternetCommunication communication, IApplicationInfoProvider applicationInfoProvider)
+        private readonly IDatabase database;
+
+        public M4ALogOnProcess(IInternetCommunication communication, IApplicationInfoProvider applicationInfoProvider, IDatabase database = null)
         {
             this.communication = communication;
             this.applicationInfoProvider = applicationInfoProvider;
+            this.database = database;
             this.ClearCompany();
             this.communication.VerifyCompanyFinished += this.CommunicationVerifyCompanyFinished;
             this.communication.LogOnFinished += this.CommunicationLogOnFinished;
@@ -113,6 +116,8 @@ namespace Pelbevio.InTouch.Business.M4A.Processes
                 this.communication.LogOut();
             }
 
+            this.KeepLoginData(false);
+
             this.VehicleIdentification = string.Empty;
             this.DriverIdentification = string.Empty;
             this.VehiclePin = -1;
@@ -154,7 +159,40 @@ namespace Pelbevio.InTouch.Business.M4A.Processes
         private void CommunicationLogOnFinished(object sender, LogOnFinishedEventArgs e)
         {
             this.LoginResult = e.Result;
+            this.KeepLoginData(e.Result == LogOnResult.Ok);
             this.SetState(e.Result == LogOnResult.Ok ? LoginState.LogedIn : e.Result == LogOnResult.Failed ? LoginState.LoginConnectionError : LoginState.InvalidData);
+        }
+
+        /// <summary>
+        /// The logged-in vehicle's login data is kept in the database's configuration, and removed at its logout;
+        /// the driving status stores the driver's periods only while it is there.
+        /// </summary>
+        private void KeepLoginData(bool loggedIn)
+        {
+            var configurations = this.database?.ConfigurationSet;
+            if (configurations == null)
+            {
+                return;
+            }
+
+            while (configurations.TryTake(out _))
+            {
+            }
+
+            if (!loggedIn)
+            {
+                configurations.SaveAll();
+                return;
+            }
+
+            var configuration = configurations.Create();
+            configuration.CompanyLogOn = this.CompanyIdentification;
+            configuration.CompanyPin = this.CompanyPin;
+            configuration.VehicleLogOn = this.VehicleIdentification;
+            configuration.UserLogOn = this.DriverIdentification;
+            configuration.VehiclePin = this.VehiclePin;
+            configuration.LoginState = LoginState.LogedIn;
+            configurations.Add(configuration);
         }
 
         private void CommunicationSessionExpired(object sender, EventArgs e)
