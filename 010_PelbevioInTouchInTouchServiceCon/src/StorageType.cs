@@ -21,8 +21,9 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		Tours = Tour,
 		ChecklistItem = Position,
 		Station = 7,
-		ChecklistGeneral,
-		ChecklistHistory,
+		// A general checklist becomes a message: its files name the message (ChecklistPresenter).
+		ChecklistGeneral = Message,
+		ChecklistHistory = 9,
 		WorkProgress,
 	}
 }

@@ -47,9 +47,11 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		DeletedAtBackend = Delete,
 		ToBeChecked = 12,
 		ToRemove,
-		ReadyToTransmit,
-		Waiting,
-		Failed,
+		// A file made on the device is registered (AddFile) once it is new: written whole (Waiting) or
+		// attached to the message its checklist became (New).
+		ReadyToTransmit = New,
+		Waiting = New,
+		Failed = 16,
 		Cancelled,
 		NotAvailable,
 		Mandatory,

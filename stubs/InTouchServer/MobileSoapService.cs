@@ -141,7 +141,23 @@ namespace InTouchServer
             {
                 // The company's other address the app moves to is this service's.
                 s.Vehicle.Company.AlternativeClientUrl = Url;
-                return State.GetSession(s, null);
+                // The older app parses its blob storage as a connection string (CloudStorageAccount.Parse): the
+                // blob endpoint with its SAS, in the form that names both.
+                var storage = s.Vehicle.Company.ConnectionString;
+                var connectionString = s.Vehicle.Company.GetType().GetProperty(nameof(s.Vehicle.Company.ConnectionString));
+                if (Uri.TryCreate(storage, UriKind.Absolute, out var endpoint))
+                {
+                    connectionString.SetValue(s.Vehicle.Company, $"BlobEndpoint={endpoint.GetLeftPart(UriPartial.Path)};SharedAccessSignature={endpoint.Query.TrimStart('?')}");
+                }
+
+                try
+                {
+                    return State.GetSession(s, null);
+                }
+                finally
+                {
+                    connectionString.SetValue(s.Vehicle.Company, storage);
+                }
             });
         }
 

@@ -397,7 +397,7 @@ namespace Android.Views
     {
         private readonly List<View> added = new List<View>();
 
-        public int ChildCount => added.Count;
+        public int ChildCount => Children.Count;
 
         /// <summary>Adds a child whose parent this group is (AddView keeps the child without a parent).</summary>
         public void AddChild(View child)
@@ -409,7 +409,7 @@ namespace Android.Views
 
         public void RemoveAllViews()
         {
-            foreach (var child in added.ToList())
+            foreach (var child in Children.ToList())
                 RemoveView(child);
             added.Clear();
         }

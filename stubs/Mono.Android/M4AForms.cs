@@ -18,6 +18,14 @@ namespace Android.Views
     {
         /// <summary>The inflater calls it once the view's children are added, as Android does.</summary>
         internal void FinishInflate() => OnFinishInflate();
+
+        /// <summary>The views added to this one, in their order.</summary>
+        internal List<View> Children => children;
+    }
+
+    public partial class ViewGroup
+    {
+        public View GetChildAt(int index) => index >= 0 && index < Children.Count ? Children[index] : null;
     }
 
     public partial class LayoutInflater

@@ -32,7 +32,7 @@ namespace Android.Net
 
         public string Scheme => Part(u => u.Scheme, text.Contains(':') ? text.Substring(0, text.IndexOf(':')) : null);
         public string Host => Part(u => u.Host, null);
-        public string Path => Part(u => u.AbsolutePath, null);
+        public string Path => Part(u => System.Uri.UnescapeDataString(u.AbsolutePath), null);
 
         public static Uri Parse(string uriString) => new Uri(uriString);
 
