@@ -1,8 +1,7 @@
 // Stand-in for the parts of Android the M4A app's tour and station screens call: a list's rows (the list binds its
 // adapter's row for a position when the row is looked at, and lays its rows out one row height apart from the top,
 // header rows first and footer rows last), the checked positions of its choice mode, the drag of a row (touch
-// positions, the window manager's floating views, drawing caches), views that finish their inflation and framework
-// ids in layouts, the result of an activity a fragment started (it goes to the fragment), a dialog fragment added
+// positions, the window manager's floating views, drawing caches), the result of an activity a fragment started (it goes to the fragment), a dialog fragment added
 // before its dialog is made, the text of a list dialog's rows, and a tap on a context menu's item. Nothing is drawn.
 using System;
 using System.Collections.Generic;
@@ -125,9 +124,6 @@ namespace Android.Views
             DrawingCacheEnabled ? Android.Graphics.Bitmap.CreateBitmap(Math.Max(Width, 1), Math.Max(Height, 1), Android.Graphics.Bitmap.Config.Argb8888) : null;
 
         public void DestroyDrawingCache() { }
-
-        /// <summary>The inflater calls OnFinishInflate once the view's children are added.</summary>
-        internal void FinishInflate() => OnFinishInflate();
     }
 
     public sealed partial class MotionEvent
@@ -183,22 +179,6 @@ namespace Android.Graphics
     public sealed partial class Bitmap
     {
         public static Bitmap CreateBitmap(Bitmap source) => new Bitmap(source.Width, source.Height);
-    }
-}
-
-namespace Android.Views
-{
-    public partial class LayoutInflater
-    {
-        /// <summary>The value of a layout's android:id: the app's id of its name, or the framework's (@android:id/list is
-        /// Android.Resource.Id.List).</summary>
-        private static int IdValue(string id, Type ids)
-        {
-            var name = id.Substring(id.IndexOf('/') + 1);
-            if (id.StartsWith("@android:", StringComparison.Ordinal))
-                return (int)typeof(Android.Resource.Id).GetField(char.ToUpperInvariant(name[0]) + name.Substring(1)).GetValue(null);
-            return (int)ids.GetField(name).GetValue(null);
-        }
     }
 }
 
