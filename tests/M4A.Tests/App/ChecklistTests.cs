@@ -6,6 +6,9 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using InTouchServer;
+using Newtonsoft.Json;
+using Pelbevio.InTouch.InTouchService.Contracts;
+using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
 using Pelbevio.InTouch.Presentation.M4A.Activities;
@@ -119,6 +122,28 @@ namespace M4A.Tests.App
             var signature = MessagesTests.Received<FileDto>(server, Routes.AddFile, f => f.MessageGuid == message.Guid && f.Filename.Contains("Signature of the driver") && f.Length > 0);
             MessagesTests.Refresh();
             MessagesTests.Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == signature.Guid);
+        }
+        [Fact]
+        public void The_tours_checklist_is_filled_when_the_tour_starts_and_goes_to_the_server_with_the_start()
+        {
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
+            LogOnTests.LogOn();
+            ToursTests.OpenTour(0);
+            Tap(Resource.Id.StationList_StartTourButton);
+            WaitFor<ChecklistActivity>();
+            var tyres = Item<CheckListBooleanView>("Tyres and lights checked*");
+            AndroidHost.Invoke(() => tyres.FindViewById<CheckBox>(Resource.Id.CheckListBooleanView_Value).Toggle());
+            var mileage = Item<CheckListStringView>("Mileage (km)*");
+            AndroidHost.Invoke(() => mileage.FindViewById<EditText>(Resource.Id.CheckListStringView_Value).Text = "120000");
+            Tap(Resource.Id.Checklist_OK);
+            WaitFor<StationsActivity>();
+
+            ToursTests.WaitForServer(server, s => ToursTests.ServerTour(server, 501).Status == TourStatus.Started, "the start did not reach the server");
+            var start = MessagesTests.Received<TourStatusDto>(server, Routes.SendTourStatus, t => t.TourId == 501 && t.Status == TourStatus.Started);
+            var result = JsonConvert.DeserializeObject<ChecklistResult>(start.CustomData);
+            Assert.Equal(10, result.Number);
+            Assert.Contains(result.Items, i => i.Number == 102 && i.Value == "120000");
         }
     }
 }
