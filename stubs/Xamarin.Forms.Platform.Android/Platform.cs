@@ -3,7 +3,8 @@
 // so that they lay out and show their alerts, and the activity's lifecycle starts, sleeps and resumes the app.
 // While the activity is resumed, the pages that come into view get Appearing and those that leave it Disappearing,
 // as the page renderers send them: the main page, the top modal page, a navigation page's and a tabbed page's
-// current page. Web views (web content runs on the Android host's web view) get their registered renderer.
+// current page. A navigation page's push or pop, as the modal stack's, is done on a later turn of the main loop.
+// Web views (web content runs on the Android host's web view) get their registered renderer.
 // A VIEW intent with a data uri (the one that starts it, or a new one) goes to the app as an app link.
 using System;
 using System.Collections.Generic;
@@ -152,9 +153,22 @@ namespace Xamarin.Forms.Platform.Android
                 element.PropertyChanged += OnContainerPropertyChanged;
             }
 
+            if (element is INavigationPageController navigation)
+            {
+                navigation.PushRequested -= OnNavigationRequested;
+                navigation.PushRequested += OnNavigationRequested;
+                navigation.PopRequested -= OnNavigationRequested;
+                navigation.PopRequested += OnNavigationRequested;
+                navigation.PopToRootRequested -= OnNavigationRequested;
+                navigation.PopToRootRequested += OnNavigationRequested;
+            }
+
             foreach (var child in ((IElementController)element).LogicalChildren)
                 Enable(child);
         }
+
+        /// <summary>As the navigation page's renderer does (its fragment transition's timer), a push or pop is done on a later turn of the main loop.</summary>
+        private static void OnNavigationRequested(object sender, Internals.NavigationRequestedEventArgs e) => e.Task = Device.InvokeOnMainThreadAsync(() => true);
 
         private void OnContainerPropertyChanged(object sender, PropertyChangedEventArgs e)
         {

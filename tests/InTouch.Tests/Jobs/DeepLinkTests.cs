@@ -20,7 +20,7 @@ namespace InTouch.Tests.Jobs
     {
         // Links (a VIEW intent, as a notification or another app sends it) open the settings, messages, documents and
         // tour list tabs, a tour and a stop; a stop's link with a status sets it (the next one, in the seed's strict
-        // order): the server gets it.
+        // order), its page open or not (the link followed on the settings tab): the server gets it.
         [Fact]
         public void AppLinksOpenTheirPages()
         {
@@ -43,6 +43,9 @@ namespace InTouch.Tests.Jobs
             Open<StopsPage>("stop?tour=501&stop=5011", page => ((IStopCarouselViewModel)page.BindingContext)?.ActiveStopViewModel?.Station?.Id == 5011);
             Open<Page>("stop?tour=501&stop=5011&status=Arrived");
             Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.StationId == 5011 && s.Status == StationStatus.Arrived);
+            Open<SettingsPage>("settings");
+            Open<StopsPage>("stop?tour=501&stop=5013&status=Arrived", page => ((IStopCarouselViewModel)page.BindingContext)?.ActiveStopViewModel?.Station?.Id == 5013);
+            Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.StationId == 5013 && s.Status == StationStatus.Arrived);
         }
     }
 }
