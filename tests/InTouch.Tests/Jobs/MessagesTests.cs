@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Android.App;
 using InTouchServer;
+using MessageStatus = Pelbevio.InTouch.InTouchService.Contracts.MessageStatus;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
@@ -22,7 +23,8 @@ namespace InTouch.Tests.Jobs
     {
         // On the messages tab the driver sees the dispatcher's message, writes a text, sends a photo from the camera and
         // holds the microphone for a voice message; a message the dispatcher writes meanwhile arrives as a notification
-        // and, tapped, is acknowledged. The server receives the three messages, their files and the acknowledgement.
+        // and, tapped, is acknowledged. The server receives the three messages, their files and the acknowledgement; the
+        // message read on the tab stays read through the downloads since (it is not marked arrived again).
         [Fact]
         public void DriverSendsTextPhotoAndVoiceAndAcknowledgesTheDispatchersMessage()
         {
@@ -64,6 +66,12 @@ namespace InTouch.Tests.Jobs
             WaitFor<MessagesPage>(p => Shown(p).Any(m => m.Text == "Unload at ramp 2" && !m.Message.NeedsConfirmation));
 
             Assert.True(Received<MessageStatusDto>(server, Routes.SendMessageStatus, s => s.Guid == dispatched.Guid && s.Confirmed) != null);
+            lock (server.State)
+            {
+                var read = server.State.Companies[0].Vehicles[0].Messages.Single(m => m.Text.StartsWith("Please call dispatch"));
+                Assert.Equal(MessageStatus.Read, read.Status);
+                Assert.DoesNotContain(MessageStatus.Arrived, server.State.Received.Select(r => r.Body).OfType<MessageStatusDto>().Where(s => s.Guid == read.Guid).Select(s => s.Status).SkipWhile(s => s != MessageStatus.Read));
+            }
         }
 
         private static IMessageViewModel[] Shown(Page page) => (page.BindingContext as IMessageListViewModel)?.Messages.ToArray() ?? Array.Empty<IMessageViewModel>();

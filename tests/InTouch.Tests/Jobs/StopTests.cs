@@ -1,8 +1,10 @@
 using System.Linq;
 using Android.App;
+using Autofac;
 using InTouch.Tests.Start;
 using InTouchServer;
 using Newtonsoft.Json;
+using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
@@ -10,6 +12,7 @@ using Pelbevio.InTouch.XForms.AppResources.Properties;
 using Pelbevio.InTouch.XForms.Contracts.Interfaces;
 using Pelbevio.InTouch.XForms.Views;
 using Pelbevio.InTouch.InTouchService.Contracts.Status;
+using Pelbevio.Mobile.Common;
 using SkiaSharp;
 using Xamarin.Forms;
 using Xunit;
@@ -23,7 +26,8 @@ namespace InTouch.Tests.Jobs
         // The started tour's first stop shows the seed's details: its lines, the associated unloading stop, positions
         // and SSCC codes; swiping the carousel shows the next stops with their address and contact. A photo taken there
         // shows among its attachments. The status button steps through arrival, start and end of loading and departure
-        // (a problem reported on the way), each reaching the server; the departed stop leaves the carousel.
+        // (a problem reported on the way), each reaching the server (downloaded back, the started stop stays started);
+        // the departed stop leaves the carousel.
         [Fact]
         public void StopShowsItsDetailsAndItsStatusesReachTheServer()
         {
@@ -46,6 +50,10 @@ namespace InTouch.Tests.Jobs
 
             Tap(stop, Strings.StationStatusView_ActionMarkAsArrived);
             Tap(stop, Strings.StationStatusView_ActionStartLoading);
+            Received<StationStatusDto>(server, Routes.SendStationStatus, s => s.StationId == 5011 && s.Status == StationStatus.WorkStarted);
+            var data = AndroidHost.Invoke(() => SoloDependencyProvider.MainScope.Resolve<IDataRepository>());
+            RunningApp.WaitUntil(() => { lock (server.State) return data.VehicleSession.Vehicle.ModificationCounter == server.State.Companies[0].Vehicles[0].ModificationCounter; }, "the server's statuses were not downloaded");
+            Assert.Equal(StationStatus.WorkStarted, data.VehicleSession.Vehicle.Tours.SelectMany(t => t.Stations).Single(s => s.Id == 5011).Status);
             ToolbarItem(stop, Strings.Functions_Problem);
             Choose(Strings.Functions_Problem, "Goods damaged");
             Tap(stop, Strings.StationStatusView_ActionEndLoading);
