@@ -10,6 +10,7 @@ using Pelbevio.InTouch.XForms.Utils.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using static Pelbevio.InTouch.Contracts.InTouchMessages;
 
@@ -133,10 +134,24 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
             base.Dispose(disposing);
         }
 
+        /// <summary>
+        /// One fill at a time: refreshes run in the background and can come together (a sent checklist's refresh and
+        /// the data refresh of its message); two fills at once interleave on the shared groups and list them twice.
+        /// </summary>
+        private readonly SemaphoreSlim fillLock = new SemaphoreSlim(1, 1);
+
         /// <inheritdoc/>
         protected override async Task RefreshViewModelAsync()
         {
-            await FillDocumentsAsync();
+            await fillLock.WaitAsync();
+            try
+            {
+                await FillDocumentsAsync();
+            }
+            finally
+            {
+                fillLock.Release();
+            }
         }
 
         private void ExecuteRefreshCommand()
