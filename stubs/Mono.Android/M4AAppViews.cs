@@ -398,7 +398,7 @@ namespace Android.Views
     {
         private readonly List<View> added = new List<View>();
 
-        public int ChildCount => added.Count;
+        public int ChildCount => Children.Count;
 
         /// <summary>Adds a child whose parent this group is (AddView keeps the child without a parent).</summary>
         public void AddChild(View child)
@@ -410,7 +410,7 @@ namespace Android.Views
 
         public void RemoveAllViews()
         {
-            foreach (var child in added.ToList())
+            foreach (var child in Children.ToList())
                 RemoveView(child);
             added.Clear();
         }
@@ -721,7 +721,7 @@ namespace Android.Graphics
     public sealed partial class Bitmap
     {
         public Config GetConfig() => Config.Argb8888;
-        public Bitmap Copy(Config config, bool isMutable) => new Bitmap(Width, Height);
+        public Bitmap Copy(Config config, bool isMutable) => new Bitmap(Width, Height) { pixels = (int[])pixels?.Clone() };
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap(dstWidth, dstHeight);
     }
 
@@ -753,7 +753,7 @@ namespace Android.Graphics
     public sealed partial class Canvas
     {
         public void DrawText(string text, float x, float y, Paint paint) { }
-        public void DrawPath(Path path, Paint paint) { }
+        public void DrawPath(Path path, Paint paint) => Bitmap?.DrawPath(path, paint.Color, paint.StrokeWidth);
         public void DrawBitmap(Bitmap bitmap, Rect src, Rect dst, Paint paint) { }
     }
 
