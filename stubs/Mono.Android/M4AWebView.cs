@@ -2,7 +2,7 @@
 // settings and chrome client, its saved state, and the report page it shows. There is no HTML or script engine:
 // a form page loaded from a file (the report the company's files bring) is played by FormPage, which reads the
 // page's fields and buttons from the file and calls the page's bridge objects as the page's handlers do. Also the
-// bitmap's EraseColor of the report's signature control (bitmaps keep no pixels here). Nothing is shown.
+// bitmap's EraseColor of the report's signature control. Nothing is shown.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -162,9 +162,7 @@ namespace Android.Graphics
 {
     public sealed partial class Bitmap
     {
-        /// <summary>Fills the bitmap with the colour: a bitmap here keeps no pixels.</summary>
-        public void EraseColor(Color color)
-        {
-        }
+        /// <summary>Fills the bitmap with the colour.</summary>
+        public void EraseColor(Color color) => Array.Fill(Pixels, color.Argb);
     }
 }

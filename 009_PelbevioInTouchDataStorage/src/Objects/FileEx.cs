@@ -29,6 +29,8 @@ namespace Pelbevio.InTouch.DataStorage.Objects
         {
             if (string.IsNullOrEmpty(this.FileName) || !Path.IsPathRooted(this.FileName))
             {
+                // A report's folder is named by its content's checksum (FileStorageHelper).
+                this.Checksum ??= Convert.ToHexString(System.Security.Cryptography.MD5.HashData(data.AsSpan(0, count)));
                 this.FileName = FileStorageHelper.GenerateFullPath(this);
             }
 
