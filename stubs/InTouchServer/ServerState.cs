@@ -267,6 +267,7 @@ namespace InTouchServer
             if (tour != null)
             {
                 tour.Status = dto.Status;
+                tour.NeedsConfirmation &= !dto.Confirmed;
             }
 
             Change(session, Routes.SendTourStatus, dto);

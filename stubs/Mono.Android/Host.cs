@@ -158,6 +158,7 @@ namespace Android.App
             NotificationManager.Store.Clear();
             AlarmManager.Instance.Clear();
             Android.Locations.LocationManager.Reset();
+            Android.Support.V4.Content.LocalBroadcastManager.Reset();
             AndroidEnvironment.Reset();
             Android.Net.ConnectivityManager.Instance.Connected = true;
             Application.Context = null;

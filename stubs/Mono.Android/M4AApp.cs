@@ -301,6 +301,13 @@ namespace Android.Support.V4.Content
         private static readonly LocalBroadcastManager Instance = new LocalBroadcastManager();
         private readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> receivers = new List<(BroadcastReceiver, IntentFilter)>();
 
+        /// <summary>The receivers go with the app's process.</summary>
+        internal static void Reset()
+        {
+            lock (Instance.receivers)
+                Instance.receivers.Clear();
+        }
+
         public static LocalBroadcastManager GetInstance(Context context) => Instance;
 
         public void RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)

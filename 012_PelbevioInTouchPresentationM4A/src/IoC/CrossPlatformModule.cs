@@ -6,6 +6,7 @@ using Pelbevio.InTouch.DataStorage;
 using Pelbevio.Mobile.Forms.M4A;
 using Pelbevio.Mobile.Forms.Service;
 using Pelbevio.Mobile.Gps;
+using Pelbevio.InTouch.Presentation.M4A.Notifications;
 
 namespace Pelbevio.InTouch.Presentation.IoC
 {
@@ -31,6 +32,7 @@ namespace Pelbevio.InTouch.Presentation.IoC
             builder.RegisterType<M4AApplicationSettingsStore>().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<M4ABundleProxy>().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<MediaScanner>().AsImplementedInterfaces().SingleInstance();
+            builder.RegisterType<InTouchNotifyInteraction>().AsImplementedInterfaces().SingleInstance();
         }
     }
 }
