@@ -66,6 +66,14 @@ namespace M4A.Tests.App
             return dialog;
         }
 
+        /// <summary>The device restarts: the app's process ends, and a new one (not launched) gets the boot broadcast.</summary>
+        public void Reboot()
+        {
+            AndroidHost.Stop();
+            AndroidHost.Start(M4AStart.M4AStart.App);
+            AndroidHost.Invoke(() => Application.Context.SendBroadcast(new Android.Content.Intent(Android.Content.Intent.ActionBootCompleted)));
+        }
+
         public void Dispose()
         {
             AndroidHost.Stop();
