@@ -1,6 +1,7 @@
 // Stand-in for Firebase Cloud Messaging on the device (the push service is not rebuilt). The app's
 // FirebaseMessagingService is reached as Play services reaches it: by a MESSAGING_EVENT intent, started
-// through the host. A test or the start delivers a push with FirebaseMessaging.DeliverMessage.
+// through the host. A test or the start delivers a push with FirebaseMessaging.DeliverMessage and renews the token
+// with FirebaseMessaging.RenewToken.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -156,6 +157,15 @@ namespace Firebase.Messaging
             if (created)
                 Application.Context.StartService(new Intent(FirebaseMessagingService.MessagingEvent).PutExtra(FirebaseMessagingService.NewTokenExtra, token));
             return new GmsTask(System.Threading.Tasks.Task.FromResult<Java.Lang.Object>(token));
+        }
+
+        /// <summary>Firebase renews the registration token: the new one is handed to the app's messaging service.</summary>
+        public static void RenewToken()
+        {
+            string token;
+            lock (Messaging)
+                token = Messaging.token = "fcm-" + Guid.NewGuid().ToString("N");
+            Application.Context.StartService(new Intent(FirebaseMessagingService.MessagingEvent).PutExtra(FirebaseMessagingService.NewTokenExtra, token));
         }
 
         public GmsTask DeleteToken()

@@ -33,6 +33,7 @@ namespace Pelbevio.InTouch.Presentation.IoC
             builder.RegisterType<M4ABundleProxy>().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<MediaScanner>().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<InTouchNotifyInteraction>().AsImplementedInterfaces().SingleInstance();
+            builder.RegisterType<PushNotificationManager>().AsImplementedInterfaces().SingleInstance();
         }
     }
 }
