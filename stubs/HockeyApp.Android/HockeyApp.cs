@@ -1,7 +1,11 @@
 // Stands in for HockeyApp's Android SDK (not served): its resource ids, which the app's designer sets, and the
-// registrations of the crash, update and metrics managers (kept; nothing is sent).
+// registrations of the crash, update and metrics managers (kept; nothing is sent). The crash manager keeps the reports
+// of the unhandled exceptions it would upload, with what the app's listener tells of the user.
+using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content;
+using Android.Runtime;
 
 namespace HockeyApp
 {
@@ -61,11 +65,51 @@ namespace HockeyApp.Android
         public virtual string Description => null;
     }
 
+    /// <summary>A crash as the SDK uploads it: the exception and what the listener tells of the user.</summary>
+    public sealed class CrashReport
+    {
+        internal CrashReport(System.Exception exception, CrashManagerListener listener)
+        {
+            Exception = exception;
+            UserID = listener?.UserID;
+            Contact = listener?.Contact;
+            Description = listener?.Description;
+        }
+
+        public System.Exception Exception { get; }
+        public string UserID { get; }
+        public string Contact { get; }
+        public string Description { get; }
+    }
+
+    /// <summary>Registered, it takes the app's unhandled exceptions: the reports it would upload are kept in Reports.</summary>
     public static class CrashManager
     {
         public static CrashManagerListener Listener { get; private set; }
 
-        public static void Register(Context context, string appIdentifier, CrashManagerListener listener) => Listener = listener;
+        public static IReadOnlyList<CrashReport> Reports
+        {
+            get
+            {
+                lock (Kept)
+                    return Kept.ToList();
+            }
+        }
+
+        private static readonly List<CrashReport> Kept = new List<CrashReport>();
+
+        public static void Register(Context context, string appIdentifier, CrashManagerListener listener)
+        {
+            Listener = listener;
+            AndroidEnvironment.UnhandledExceptionRaiser -= Keep;
+            AndroidEnvironment.UnhandledExceptionRaiser += Keep;
+        }
+
+        private static void Keep(object sender, RaiseThrowableEventArgs e)
+        {
+            lock (Kept)
+                Kept.Add(new CrashReport(e.Exception, Listener));
+        }
     }
 
     public static class UpdateManager
