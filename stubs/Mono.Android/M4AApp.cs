@@ -296,17 +296,10 @@ namespace Android.Content.PM
 namespace Android.Support.V4.Content
 {
     /// <summary>Broadcasts within the app: receivers registered here get only what is sent here, on the main thread.</summary>
-    public sealed class LocalBroadcastManager : Java.Lang.Object
+    public sealed partial class LocalBroadcastManager : Java.Lang.Object
     {
         private static readonly LocalBroadcastManager Instance = new LocalBroadcastManager();
         private readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> receivers = new List<(BroadcastReceiver, IntentFilter)>();
-
-        /// <summary>The receivers go with the app's process.</summary>
-        internal static void Reset()
-        {
-            lock (Instance.receivers)
-                Instance.receivers.Clear();
-        }
 
         public static LocalBroadcastManager GetInstance(Context context) => Instance;
 
