@@ -281,6 +281,7 @@ namespace InTouchServer
             if (tour != null)
             {
                 tour.Status = dto.Status;
+                tour.NeedsConfirmation &= !dto.Confirmed;
             }
 
             Change(session, Routes.SendTourStatus, dto);

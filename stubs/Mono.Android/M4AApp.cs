@@ -296,7 +296,7 @@ namespace Android.Content.PM
 namespace Android.Support.V4.Content
 {
     /// <summary>Broadcasts within the app: receivers registered here get only what is sent here, on the main thread.</summary>
-    public sealed class LocalBroadcastManager : Java.Lang.Object
+    public sealed partial class LocalBroadcastManager : Java.Lang.Object
     {
         private static readonly LocalBroadcastManager Instance = new LocalBroadcastManager();
         private readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> receivers = new List<(BroadcastReceiver, IntentFilter)>();
