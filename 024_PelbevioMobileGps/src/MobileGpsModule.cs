@@ -8,7 +8,10 @@ namespace Pelbevio.Mobile.Gps
         {
             // Each service is a single shared instance, so all consumers see the same GPS listener
             // and its state.
-            builder.RegisterType<Gps>().As<Contracts.IGps>().SingleInstance();
+            // Its events are posted in their order to the service's worker thread, where the engine runs (without a
+            // context each would run on its own pool thread, and a later state could arrive before an earlier one).
+            builder.RegisterType<Gps>().As<Contracts.IGps>().SingleInstance()
+                .OnActivated(e => e.Instance.SynchronizationContext = e.Context.ResolveOptional<Contracts.ISynchronizationContextProvider>()?.WorkerSynchronizationContext);
             builder.RegisterType<GeofenceProvider>().As<Contracts.IGeofenceProvider>().SingleInstance();
             builder.RegisterType<ExternalApps>().As<Contracts.IExternalApps>().SingleInstance();
         }

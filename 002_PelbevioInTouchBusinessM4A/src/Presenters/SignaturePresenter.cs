@@ -133,10 +133,9 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters {
                 this.signatureInteraction.Save(stream);
                 // An empty capture is not saved.
                 if (stream.Length != 0) {
-                    var msArray = stream.ToArray();
-                    // Copies the bytes before the stream is disposed, because the save runs on
-                    // another thread.
-                    Task.Factory.StartNew(() => this.SaveFile(msArray));
+                    // Saved before the screen closes (the activity finishes right after this request and its
+                    // file storage goes with it); the file is written in the background.
+                    this.SaveFile(stream.ToArray());
                 }
             }
         }

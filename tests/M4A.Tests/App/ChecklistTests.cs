@@ -7,6 +7,7 @@ using Android.Views;
 using Android.Widget;
 using InTouchServer;
 using Newtonsoft.Json;
+using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest;
@@ -102,6 +103,9 @@ namespace M4A.Tests.App
             Assert.True(pad.HasChanges);
             Tap(Resource.Id.Signature_Save);
             WaitFor<ChecklistActivity>();
+            // The app writes the signature in the background; a driver takes longer than that to go on to OK.
+            var files = M4AStart.M4AStart.GetAppService<IDatabase>().FileSet;
+            WaitUntil(() => files.Values.Any(f => f.FileName.Contains("Signature of the driver") && f.Length > 0), "the signature was not stored");
 
             // The mandatory mileage is empty: OK is refused once, the item marked.
             Tap(Resource.Id.Checklist_OK);
@@ -113,15 +117,15 @@ namespace M4A.Tests.App
             WaitFor<GeneralChecklistActivity>();
 
             MessagesTests.Refresh();
-            var message = MessagesTests.Received<MessageDto>(server, Routes.SendMessage, m => m.Text.Contains("Mileage (km):123456"));
+            var message = Received<MessageDto>(server, Routes.SendMessage, m => m.Text.Contains("Mileage (km):123456"));
             Assert.Contains("Lights working:Yes", message.Text);
             Assert.Contains("Remarks:Mirror loose", message.Text);
             Assert.Contains("Tyres:Worn", message.Text);
             Assert.Matches(@"Departure:\S*2026 06:45", message.Text);
-            MessagesTests.Received<FileDto>(server, Routes.AddFile, f => f.MessageGuid == message.Guid && f.Filename.Contains("Photo of the vehicle") && f.Length > 0);
-            var signature = MessagesTests.Received<FileDto>(server, Routes.AddFile, f => f.MessageGuid == message.Guid && f.Filename.Contains("Signature of the driver") && f.Length > 0);
+            Received<FileDto>(server, Routes.AddFile, f => f.MessageGuid == message.Guid && f.Filename.Contains("Photo of the vehicle") && f.Length > 0);
+            var signature = Received<FileDto>(server, Routes.AddFile, f => f.MessageGuid == message.Guid && f.Filename.Contains("Signature of the driver") && f.Length > 0);
             MessagesTests.Refresh();
-            MessagesTests.Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == signature.Guid);
+            Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == signature.Guid);
         }
         [Fact]
         public void The_tours_checklist_is_filled_when_the_tour_starts_and_goes_to_the_server_with_the_start()
@@ -140,7 +144,7 @@ namespace M4A.Tests.App
             WaitFor<StationsActivity>();
 
             ToursTests.WaitForServer(server, s => ToursTests.ServerTour(server, 501).Status == TourStatus.Started, "the start did not reach the server");
-            var start = MessagesTests.Received<TourStatusDto>(server, Routes.SendTourStatus, t => t.TourId == 501 && t.Status == TourStatus.Started);
+            var start = Received<TourStatusDto>(server, Routes.SendTourStatus, t => t.TourId == 501 && t.Status == TourStatus.Started);
             var result = JsonConvert.DeserializeObject<ChecklistResult>(start.CustomData);
             Assert.Equal(10, result.Number);
             Assert.Contains(result.Items, i => i.Number == 102 && i.Value == "120000");

@@ -23,7 +23,7 @@ namespace M4A.Tests.App
         [Fact]
         public void After_the_shutdown_and_a_boot_the_service_comes_back_when_its_configuration_says_so()
         {
-            using var server = InTouchServerHost.Start("http://127.0.0.1:0", Seed.With(seed => Seed.Configuration(seed)["ApplicationAutostart"] = true));
+            using var server = StartServer(new { ApplicationAutostart = true });
             using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
             LogOnTests.LogOn();
             Notification(MessageNotification, n => true, "the first pass did not come");

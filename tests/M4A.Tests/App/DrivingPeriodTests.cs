@@ -24,7 +24,7 @@ namespace M4A.Tests.App
             WaitUntil(() => (drivingPeriod = AndroidHost.OptionsMenu?.FindItem(Resource.Id.Menu_DrivingPeriod)?.ActionProvider as DrivingPeriodActionProvider) != null, "the action bar shows no driving period");
             AndroidHost.Invoke(() => drivingPeriod.SelectDrivingState(DrivingState.Break));
             MessagesTests.Refresh();
-            MessagesTests.Received<DrivingPeriodDto>(server, Routes.SendDrivingPeriod, p => p.Status == DrivingState.Break);
+            Received<DrivingPeriodDto>(server, Routes.SendDrivingPeriod, p => p.Status == DrivingState.Break);
         }
     }
 }

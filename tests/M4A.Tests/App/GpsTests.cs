@@ -30,7 +30,7 @@ namespace M4A.Tests.App
             var locations = AndroidHost.Invoke(() => (LocationManager)Application.Context.GetSystemService(Context.LocationService));
 
             locations.SetTestProviderLocation(LocationManager.GpsProvider, new Location(LocationManager.GpsProvider) { Latitude = 51.3397, Longitude = 12.3731, Accuracy = 8 });
-            WaitUntil(() => Received<List<GpsPoint>>(server, Routes.SendGpsData).SelectMany(p => p).Any(p => p.Latitude == 51.3397m && p.Longitude == 12.3731m), "the position was not reported", 30);
+            WaitUntil(() => AllReceived<List<GpsPoint>>(server, Routes.SendGpsData).SelectMany(p => p).Any(p => p.Latitude == 51.3397m && p.Longitude == 12.3731m), "the position was not reported", 30);
 
             locations.SetTestProviderEnabled(LocationManager.GpsProvider, false);
             var off = AndroidHost.Invoke(() => Application.Context.GetString(Resource.String.GpsInfo_Off));

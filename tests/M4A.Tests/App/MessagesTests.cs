@@ -15,25 +15,6 @@ namespace M4A.Tests.App
 
     public class MessagesTests
     {
-        /// <summary>Waits (off the main loop) until the server replacement has received a call of the route whose body fits.</summary>
-        internal static T Received<T>(InTouchServerHost server, string route, Func<T, bool> fits = null, int seconds = 60)
-        {
-            var end = DateTime.UtcNow.AddSeconds(seconds);
-            while (true)
-            {
-                lock (server.State)
-                {
-                    var found = server.State.Received.Where(r => r.Route == route).Select(r => r.Body).OfType<T>().FirstOrDefault(b => fits == null || fits(b));
-                    if (found != null)
-                        return found;
-                }
-
-                if (DateTime.UtcNow > end || AndroidHost.Crash != null)
-                    throw new TimeoutException($"the server received no fitting {route}", AndroidHost.Crash);
-                System.Threading.Thread.Sleep(100);
-            }
-        }
-
         /// <summary>The user taps Refresh in the action bar: the app synchronises now.</summary>
         internal static void Refresh()
         {

@@ -18,17 +18,17 @@ namespace M4A.Tests.App
         [Fact]
         public void The_push_token_is_sent_when_it_changes_and_a_push_brings_the_servers_change_at_once()
         {
-            using var server = InTouchServerHost.Start("http://127.0.0.1:0", Seed.With(seed => Seed.Configuration(seed)["DataTransportTimeSpan"] = "00:01:00"));
+            using var server = StartServer(new { DataTransportTimeSpan = "00:01:00" });
             using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
             LogOnTests.LogOn();
             Notification(MessageNotification, n => true, "the first pass did not come");
-            WaitUntil(() => Received<PushNotificationTokenDto>(server, Routes.SendPushNotificationToken).Any(t => t.Token != null), "the token was not sent", 30);
-            var first = Received<PushNotificationTokenDto>(server, Routes.SendPushNotificationToken).Last().Token;
+            WaitUntil(() => AllReceived<PushNotificationTokenDto>(server, Routes.SendPushNotificationToken).Any(t => t.Token != null), "the token was not sent", 30);
+            var first = AllReceived<PushNotificationTokenDto>(server, Routes.SendPushNotificationToken).Last().Token;
 
             FirebaseMessaging.RenewToken();
-            WaitUntil(() => Received<PushNotificationTokenDto>(server, Routes.SendPushNotificationToken).Last().Token != first, "the new token was not sent");
+            WaitUntil(() => AllReceived<PushNotificationTokenDto>(server, Routes.SendPushNotificationToken).Last().Token != first, "the new token was not sent");
             lock (server.State)
-                Assert.Equal(Received<PushNotificationTokenDto>(server, Routes.SendPushNotificationToken).Last().Token, server.State.Sessions.Values.Single(s => s.Active).Token);
+                Assert.Equal(AllReceived<PushNotificationTokenDto>(server, Routes.SendPushNotificationToken).Last().Token, server.State.Sessions.Values.Single(s => s.Active).Token);
 
             DispatchWrites(server, "Load two more pallets in Leipzig.");
             FirebaseMessaging.DeliverMessage(new Dictionary<string, string> { ["Type"] = "Update" });

@@ -41,7 +41,7 @@ namespace M4A.Tests.App
         private static byte[] Uploaded(InTouchServerHost server, FileDto file)
         {
             ToursTests.WaitForServer(server, s => s.Received.Any(r => r.Body is UploadFileFinishedDto u && u.Guid == file.Guid), "the upload of " + file.Filename + " did not finish");
-            var finished = MessagesTests.Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid);
+            var finished = Received<UploadFileFinishedDto>(server, Routes.UploadFileFinished, u => u.Guid == file.Guid);
             var uri = new UriBuilder(server.State.BlobConnection);
             uri.Path += "/customer/" + finished.Url;
             using var client = new System.Net.Http.HttpClient();
@@ -51,13 +51,13 @@ namespace M4A.Tests.App
         private static FileDto Registered(InTouchServerHost server, Func<FileDto, bool> fits, string what)
         {
             ToursTests.WaitForServer(server, s => s.Received.Any(r => r.Body is FileDto f && fits(f)), what + " was not registered");
-            return MessagesTests.Received(server, Routes.AddFile, fits);
+            return Received(server, Routes.AddFile, fits);
         }
 
         [Fact]
         public void A_picture_taken_at_a_station_is_stored_and_uploaded()
         {
-            using var server = ToursTests.StartServer(new { TourStartChecklistNumber = 0 });
+            using var server = StartServer(new { TourStartChecklistNumber = 0 });
             using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
             StationsTests.OpenStation(server, 0);
 
@@ -76,7 +76,7 @@ namespace M4A.Tests.App
         [Fact]
         public void A_report_with_a_value_a_picture_a_signature_and_a_scanned_barcode_is_sent()
         {
-            using var server = ToursTests.StartServer(new { TourStartChecklistNumber = 0, HtmlReportSetManual = true });
+            using var server = StartServer(new { TourStartChecklistNumber = 0, HtmlReportSetManual = true });
             using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
             var capture = new IntentFilter(Android.Provider.MediaStore.ActionImageCapture);
             capture.AddCategory(Intent.CategoryDefault);

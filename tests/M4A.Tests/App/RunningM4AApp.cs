@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading;
 using Android.App;
 using Android.Views;
 using Android.Widget;
+using InTouchServer;
 
 namespace M4A.Tests.App
 {
@@ -72,6 +74,43 @@ namespace M4A.Tests.App
             AndroidHost.Stop();
             AndroidHost.Start(M4AStart.M4AStart.App);
             AndroidHost.Invoke(() => Application.Context.SendBroadcast(new Android.Content.Intent(Android.Content.Intent.ActionBootCompleted)));
+        }
+
+        /// <summary>The server replacement on the seed, whose company configuration has the given settings (by name).</summary>
+        public static InTouchServerHost StartServer(object configuration)
+        {
+            var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+            foreach (var setting in configuration.GetType().GetProperties())
+                seed["Companies"][0]["Configuration"][setting.Name] = JsonValue.Create(setting.GetValue(configuration));
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, seed.ToJsonString());
+            try
+            {
+                return InTouchServerHost.Start("http://127.0.0.1:0", path);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        /// <summary>Waits (off the main loop) until the server replacement has received a call of the route whose body fits.</summary>
+        public static T Received<T>(InTouchServerHost server, string route, Func<T, bool> fits = null, int seconds = 60)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (true)
+            {
+                lock (server.State)
+                {
+                    var found = server.State.Received.Where(r => r.Route == route).Select(r => r.Body).OfType<T>().FirstOrDefault(b => fits == null || fits(b));
+                    if (found != null)
+                        return found;
+                }
+
+                if (DateTime.UtcNow > end || AndroidHost.Crash != null)
+                    throw new TimeoutException($"the server received no fitting {route}", AndroidHost.Crash);
+                System.Threading.Thread.Sleep(100);
+            }
         }
 
         public void Dispose()

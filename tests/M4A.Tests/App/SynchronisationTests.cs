@@ -19,7 +19,7 @@ namespace M4A.Tests.App
         internal const int MessageNotification = 14;
 
         /// <summary>What the app sent on the route, as the server replacement received it.</summary>
-        internal static List<T> Received<T>(InTouchServerHost server, string route)
+        internal static List<T> AllReceived<T>(InTouchServerHost server, string route)
         {
             lock (server.State)
                 return server.State.Received.Where(r => r.Route == route).Select(r => (T)r.Body).ToList();
@@ -53,7 +53,7 @@ namespace M4A.Tests.App
             var notification = Notification(MessageNotification, n => n.ContentText == "Unloading in Dresden moved to 16:00.", "the new message was not notified");
             AndroidHost.Invoke(() => notification.ContentIntent.Send());
 
-            WaitUntil(() => Received<MessageStatusDto>(server, Routes.SendMessageStatus).Any(m => m.Guid == guid && m.Confirmed && m.Status == MessageStatus.Read), "the confirmation was not sent", 30);
+            WaitUntil(() => AllReceived<MessageStatusDto>(server, Routes.SendMessageStatus).Any(m => m.Guid == guid && m.Confirmed && m.Status == MessageStatus.Read), "the confirmation was not sent", 30);
             WaitUntil(() => !AndroidHost.Notifications.ContainsKey(MessageNotification), "the notification stays", 30);
         }
 
@@ -70,7 +70,7 @@ namespace M4A.Tests.App
             var notification = Notification(TourNotification, n => n.ContentText == "Berlin - Leipzig - Dresden", "the tour was not notified");
             AndroidHost.Invoke(() => notification.ContentIntent.Send());
 
-            WaitUntil(() => Received<TourStatusDto>(server, Routes.SendTourStatus).Any(t => t.TourId == 501 && t.Confirmed), "the confirmation was not sent", 30);
+            WaitUntil(() => AllReceived<TourStatusDto>(server, Routes.SendTourStatus).Any(t => t.TourId == 501 && t.Confirmed), "the confirmation was not sent", 30);
             WaitUntil(() => !AndroidHost.Notifications.ContainsKey(TourNotification), "the notification stays", 30);
         }
 
@@ -92,7 +92,7 @@ namespace M4A.Tests.App
 
             server.Resume();
             Assert.True(AndroidHost.SelectOptionsItem(Resource.Id.Menu_Refresh));
-            WaitUntil(() => Received<MessageStatusDto>(server, Routes.SendMessageStatus).Any(m => m.Confirmed), "the confirmation was not sent", 30);
+            WaitUntil(() => AllReceived<MessageStatusDto>(server, Routes.SendMessageStatus).Any(m => m.Confirmed), "the confirmation was not sent", 30);
             WaitUntil(() => !AndroidHost.Notifications.ContainsKey(ConnectionNotification), "the connection problem stays");
         }
 

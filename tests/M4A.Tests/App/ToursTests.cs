@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using System.Threading;
 using Android.App;
 using Android.Views;
@@ -21,24 +19,6 @@ namespace M4A.Tests.App
 
     public class ToursTests
     {
-        /// <summary>The server replacement on the seed, whose company configuration has the given settings (by name).</summary>
-        internal static InTouchServerHost StartServer(object configuration)
-        {
-            var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
-            foreach (var setting in configuration.GetType().GetProperties())
-                seed["Companies"][0]["Configuration"][setting.Name] = JsonValue.Create(setting.GetValue(configuration));
-            var path = Path.GetTempFileName();
-            File.WriteAllText(path, seed.ToJsonString());
-            try
-            {
-                return InTouchServerHost.Start("http://127.0.0.1:0", path);
-            }
-            finally
-            {
-                File.Delete(path);
-            }
-        }
-
         internal static ITour ServerTour(InTouchServerHost server, int id)
         {
             lock (server.State)
