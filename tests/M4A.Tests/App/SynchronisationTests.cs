@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
+using Android.Widget;
 using InTouchServer;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
+using Pelbevio.InTouch.Presentation.M4A.Activities;
 using Xunit;
 using Resource = Pelbevio.InTouch.Presentation.Resource;
 
@@ -74,8 +76,9 @@ namespace M4A.Tests.App
             WaitUntil(() => !AndroidHost.Notifications.ContainsKey(TourNotification), "the notification stays", 30);
         }
 
-        // With the server out of reach the pass on the alarm fails (the service and the action bar tell it) and what
-        // the driver confirms is kept; when the server is back, the driver's refresh sends it.
+        // With the server out of reach the pass on the alarm fails (the service, the action bar and a checklist's GPS and
+        // connection menu tell it) and what the driver confirms is kept; when the server is back, the driver's refresh
+        // sends it.
         [Fact]
         public void What_is_confirmed_while_the_server_is_out_of_reach_is_sent_when_it_is_back()
         {
@@ -88,6 +91,17 @@ namespace M4A.Tests.App
             var problem = AndroidHost.Invoke(() => Application.Context.GetString(Resource.String.ConnectionProblem_Title));
             Notification(ConnectionNotification, n => n.ContentTitle == problem, "the failed pass was not told", 40);
             WaitUntil(() => AndroidHost.OptionsMenu?.FindItem(Resource.Id.Menu_ConnectionGpsProblem)?.IsVisible == true, "the action bar does not show the connection problem");
+
+            // A checklist's action bar (the GPS and connection menu) tells it too, and its item opens the settings.
+            Tap(Resource.Id.GridMenu_Checklist);
+            var checklists = View<ListView>(Android.Resource.Id.List);
+            WaitUntil(() => checklists.Count > 0, "the general checklists were not listed");
+            AndroidHost.Invoke(() => checklists.PerformItemClick(0));
+            WaitFor<ChecklistActivity>();
+            WaitUntil(() => AndroidHost.OptionsMenu?.FindItem(Resource.Id.Menu_ConnectionGpsProblem)?.IsVisible == true, "the checklist's action bar does not show the connection problem");
+            AndroidHost.SelectOptionsItem(Resource.Id.Menu_ConnectionGpsProblem);
+            WaitFor<OptionsActivity>();
+
             AndroidHost.Invoke(() => notification.ContentIntent.Send());
 
             server.Resume();
