@@ -61,7 +61,7 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		NotarrivedYet = Unknown,
 		Open = Unknown,
 		New = Unknown,
-		// IsVisible names the four progress steps Accepted, InProgress, Closed, Canceled.
+		// IsVisible names the progress steps Accepted, InProgress, Closed, Departed, and Canceled.
 		Accepted = Arrived,
 		Arriving = Arrived,
 		Approached = Arrived,
@@ -69,7 +69,6 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		Working = WorkStarted,
 		Closed = WorkEnded,
 		WorkFinished = WorkEnded,
-		Canceled = Departed,
 		Departing = Departed,
 		Finished = Departed,
 		Completed = Departed,
@@ -94,11 +93,14 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
 		LoadingUnits = LoadingUnitsExchange,
 		NotDone = 14,
 		Partial,
-		NotServed,
-		ServiceBreak,
+		// A station not served is the M4A app's problem report (the Functions' problem item asks for its reason).
+		NotServed = Error,
+		ServiceBreak = 17,
 		Weight,
 		WAY,
 		UpdateChangedValues,
+		// The M4A app's cancel of a station: a status of its own, shown as not started.
+		Canceled,
 		// The M4A station views' names.
 		None = Unknown,
 		NotProcessed = Unknown,

@@ -13,6 +13,7 @@ namespace Pelbevio.InTouch.InTouchService.Contracts
                 || (status == StationStatus.Accepted)
                 || (status == StationStatus.InProgress)
                 || (status == StationStatus.Closed)
+                || (status == StationStatus.Departed)
                 || (status == StationStatus.Canceled);
         }
     }

@@ -163,7 +163,8 @@ namespace InTouchServer
         }
 
         /// <summary>
-        /// The new session id, or on refusal the name of the LogOnResult the app parses.
+        /// The new session id, or on refusal the name of the LogOnResult both apps parse (the older app's enum lacks
+        /// the current one's aliases such as WrongVehiclePin).
         /// </summary>
         public string Login(InTouchLoginDto login)
         {
@@ -177,17 +178,17 @@ namespace InTouchServer
 
             if (vehicle == null)
             {
-                return nameof(LogOnResult.WrongVehicle);
+                return nameof(LogOnResult.UnknownVehicle);
             }
 
             if (vehicle.Pin != login.VehiclePin)
             {
-                return nameof(LogOnResult.WrongVehiclePin);
+                return nameof(LogOnResult.IncorrectVehicleLogin);
             }
 
             if (driver == null)
             {
-                return nameof(LogOnResult.WrongDriver);
+                return nameof(LogOnResult.UnknownDriver);
             }
 
             var duplicate = CheckDuplicatedLogin(login.CompanyId, login.VehicleLogin, login.DriverLogin, login.SimId);
@@ -290,9 +291,14 @@ namespace InTouchServer
         public void SendStationStatus(Session session, StationStatusDto dto)
         {
             var station = session.Vehicle.Tours.Where(t => t.Id == dto.Tour).SelectMany(t => t.Stations).FirstOrDefault(s => s.Id == dto.StationId);
-            if (station != null)
+            // Only the steps the apps apply to a station are its status; a weight status's value is its weight.
+            if (station != null && dto.Status.IsVisible())
             {
                 station.Status = dto.Status;
+            }
+            else if (station != null && dto.Status == StationStatus.Weight && int.TryParse(dto.DetailXml, out var weight))
+            {
+                station.Weight = weight;
             }
 
             Change(session, Routes.SendStationStatus, dto);

@@ -1,5 +1,5 @@
 // Stand-in for the parts of Android the M4A app's tour and station screens call: a list's rows (the list binds its
-// adapter's row for a position when the row is looked at, and lays its rows out one row height apart from the top,
+// adapter's row for a position when the row is looked at, anew after the adapter's data changed, and lays its rows out one row height apart from the top,
 // header rows first and footer rows last), the checked positions of its choice mode, the drag of a row (touch
 // positions, the window manager's floating views, drawing caches), the result of an activity a fragment started (it goes to the fragment), a dialog fragment added
 // before its dialog is made, the text of a list dialog's rows, and a tap on a context menu's item. Nothing is drawn.
@@ -53,6 +53,9 @@ namespace Android.Widget
         }
 
         public void ClearChoices() => CheckedItemPositions.Clear();
+
+        /// <summary>As Android lays the list out again, the rows show the changed data when next looked at.</summary>
+        protected override void OnDataSetChanged(object sender, EventArgs e) => InvalidateViews();
 
         /// <summary>The rows show their items anew when next looked at.</summary>
         public void InvalidateViews()

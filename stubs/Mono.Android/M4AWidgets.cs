@@ -147,6 +147,7 @@ namespace Android.Widget
         int Count { get; }
         Java.Lang.Object GetItem(int position);
         View GetView(int position, View convertView, ViewGroup parent);
+        event EventHandler DataSetChanged;
     }
 
     /// <summary>A list adapter the app derives from.</summary>
@@ -170,7 +171,23 @@ namespace Android.Widget
     {
         public AdapterView(Context context) : base(context) { }
 
-        public IListAdapter Adapter { get; set; }
+        private IListAdapter adapter;
+
+        public IListAdapter Adapter
+        {
+            get => adapter;
+            set
+            {
+                if (adapter != null)
+                    adapter.DataSetChanged -= OnDataSetChanged;
+                adapter = value;
+                if (adapter != null)
+                    adapter.DataSetChanged += OnDataSetChanged;
+            }
+        }
+
+        /// <summary>The adapter told of changed data (NotifyDataSetChanged): its views show it anew.</summary>
+        protected virtual void OnDataSetChanged(object sender, EventArgs e) { }
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
 

@@ -20,6 +20,13 @@ namespace M4A.Tests.App
         /// <summary>Company 4711, then vehicle T1 (PIN 1111) with driver D100, as the seed has them, up to the grid menu.</summary>
         internal static GridMenuActivity LogOn(string vehicle = "T1", string vehiclePin = "1111", string driver = "D100")
         {
+            EnterLogOn(vehicle, vehiclePin, driver);
+            return WaitFor<GridMenuActivity>();
+        }
+
+        /// <summary>Company 4711 and PIN 1234, then the vehicle, its PIN and the driver sent from the driver step.</summary>
+        private static void EnterLogOn(string vehicle, string vehiclePin, string driver)
+        {
             WaitFor<LogOnFragmentActivity>(a => a.FragmentManager.FindFragmentById(Resource.Id.LogOnFragmentFrame) is CompanyLogOnFragment);
             Type(Resource.Id.CompanyLogOn_companyID, "4711");
             Type(Resource.Id.CompanyLogOn_companyPin, "1234");
@@ -29,7 +36,6 @@ namespace M4A.Tests.App
             Type(Resource.Id.LogOn_DriverLogin, driver);
             Type(Resource.Id.LogOn_VehiclePin, vehiclePin);
             Tap(Resource.Id.LogOn_logon);
-            return WaitFor<GridMenuActivity>();
         }
 
         [Fact]
@@ -58,6 +64,19 @@ namespace M4A.Tests.App
             View<Android.Views.View>(Resource.Id.CompanyLogOn_ErrorPanel);
             Assert.Equal(AndroidHost.Invoke(() => Application.Context.GetString(Resource.String.CompanyLogOn_LoginErrorMessage)), View<Android.Widget.TextView>(Resource.Id.CompanyLogOn_ErrorText).Text);
             Assert.IsType<CompanyLogOnFragment>(AndroidHost.Invoke(() => AndroidHost.ResumedActivity.FragmentManager.FindFragmentById(Resource.Id.LogOnFragmentFrame)));
+            lock (server.State)
+                Assert.Empty(server.State.Sessions);
+        }
+
+        [Fact]
+        public void A_wrong_vehicle_pin_shows_its_error_and_keeps_the_driver_step()
+        {
+            using var server = InTouchServerHost.Start("http://127.0.0.1:0");
+            using var app = new RunningM4AApp(SoapUrl(server));
+            EnterLogOn("T1", "1112", "D100");
+            View<Android.Views.View>(Resource.Id.LogOn_ErrorPanel);
+            Assert.Equal(AndroidHost.Invoke(() => Application.Context.GetString(Resource.String.LogOn_LoginErrorIncorrectVehicleLogin)), View<Android.Widget.TextView>(Resource.Id.LogOn_ErrorText).Text);
+            Assert.IsType<DriverLogOnFragment>(AndroidHost.Invoke(() => AndroidHost.ResumedActivity.FragmentManager.FindFragmentById(Resource.Id.LogOnFragmentFrame)));
             lock (server.State)
                 Assert.Empty(server.State.Sessions);
         }

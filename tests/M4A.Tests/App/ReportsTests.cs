@@ -76,7 +76,7 @@ namespace M4A.Tests.App
         [Fact]
         public void A_report_with_a_value_a_picture_a_signature_and_a_scanned_barcode_is_sent()
         {
-            using var server = StartServer(new { TourStartChecklistNumber = 0, HtmlReportSetManual = true });
+            using var server = StartServer(new { TourStartChecklistNumber = 0 });
             using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
             var capture = new IntentFilter(Android.Provider.MediaStore.ActionImageCapture);
             capture.AddCategory(Intent.CategoryDefault);

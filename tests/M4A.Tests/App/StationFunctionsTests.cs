@@ -37,6 +37,34 @@ namespace M4A.Tests.App
             Type(Resource.Id.WeightReturn_editValue, "1250");
             Tap(Resource.Id.WeightReturn_OK);
             WaitForServer(server, s => Received(s, 5011).Any(r => r.Status == StationStatus.Weight && r.DetailXml == "1250"), "the weight did not reach the server");
+            var station = ServerTour(server, 501).Stations.First();
+            Assert.Equal((StationStatus.Unknown, 1250), (station.Status, station.Weight)); // the weight is no step of the station
+        }
+
+        [Fact]
+        public void A_problem_reported_from_the_functions_is_picked_and_a_later_stop_takes_one_after_the_departure()
+        {
+            // Problems need the free status order (StrictStatusOrder is the app's "not strict").
+            using var server = StartServer(new { TourStartChecklistNumber = 0, StrictStatusOrder = true, AllowToSelectMessagesForProblems = true });
+            using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
+            OpenStation(server, 0);
+
+            Function(Resource.String.Functions_Problem);
+            WaitUntil(() => AndroidHost.ResumedActivity.OpenedContextMenu != null, "the problems were not offered");
+            AndroidHost.Invoke(() => AndroidHost.ResumedActivity.SelectContextMenuItem(2));
+            WaitForServer(server, s => Received(s, 5011).Any(r => r.Status == StationStatus.NotServed && r.DetailXml == "Recipient absent"), "the problem did not reach the server");
+
+            // Departed, the warehouse leaves the list; Leipzig, after the rest area, takes a problem too.
+            Touch(Resource.Id.StationDetail_Departure);
+            WaitForServer(server, s => Received(s, 5011).Any(r => r.Status == StationStatus.Departed), "the departure did not reach the server");
+            AndroidHost.PressBack();
+            var list = View<ListView>(Resource.Id.StationList_ListView);
+            WaitUntil(() => list.GetChildAt(list.HeaderViewsCount + 1)?.FindViewById<TextView>(Resource.Id.StationItem_HeaderLabel).Text == "Saxon Retail Leipzig", "the departed station stayed in the list");
+            CheckStation(1);
+            Tap(Resource.Id.StationDetail_Problem);
+            WaitUntil(() => AndroidHost.ResumedActivity.OpenedContextMenu != null, "the problems were not offered at Leipzig");
+            AndroidHost.Invoke(() => AndroidHost.ResumedActivity.SelectContextMenuItem(1));
+            WaitForServer(server, s => Received(s, 5013).Any(r => r.Status == StationStatus.NotServed && r.DetailXml == "Goods damaged"), "the problem at Leipzig did not reach the server");
         }
 
         [Fact]

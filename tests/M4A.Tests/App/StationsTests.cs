@@ -49,7 +49,7 @@ namespace M4A.Tests.App
         [Fact]
         public void An_opened_station_takes_arrival_work_start_and_end_and_departure()
         {
-            using var server = StartServer(new { TourStartChecklistNumber = 0 });
+            using var server = StartServer(new { TourStartChecklistNumber = 0, ShowFinishedStation = true });
             using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
             OpenStation(server, 0);
 
@@ -60,11 +60,16 @@ namespace M4A.Tests.App
             Touch(Resource.Id.StationDetail_WorkEnded);
             WaitForServer(server, s => Received(s, 5011).Any(r => r.Status == StationStatus.WorkEnded), "the work end did not reach the server");
             Touch(Resource.Id.StationDetail_Departure);
-            Dialog(AndroidHost.Invoke(() => Application.Context.GetString(Resource.String.Dialog_Question_SavePosition_Message))).Click(Android.Content.DialogButtonType.Positive);
             WaitForServer(server, s => Received(s, 5011).Any(r => r.Status == StationStatus.Departed), "the departure did not reach the server");
 
             lock (server.State)
                 Assert.Equal(new[] { StationStatus.Arrived, StationStatus.WorkStarted, StationStatus.WorkEnded, StationStatus.Departed }, Received(server.State, 5011).Select(r => r.Status));
+            Assert.Empty(AndroidHost.Dialogs);
+            AndroidHost.PressBack();
+            WaitFor<StationsActivity>();
+            var list = View<ListView>(Resource.Id.StationList_ListView);
+            var departed = AndroidHost.Invoke(() => Application.Context.GetString(Resource.String.StationStatusView_Departed));
+            WaitUntil(() => list.GetChildAt(list.HeaderViewsCount).FindViewById<TextView>(Resource.Id.StationItem_StatusLabel).Text == departed, "the departed station's row does not show it");
         }
 
         /// <summary>Checks the station at the position in the tour's list, which shows the status choice.</summary>
@@ -97,8 +102,7 @@ namespace M4A.Tests.App
             WaitUntil(() => AndroidHost.ResumedActivity.OpenedContextMenu != null, "the problems were not offered");
             AndroidHost.Invoke(() => AndroidHost.ResumedActivity.SelectContextMenuItem(1));
             WaitForServer(server, s => Received(s, 5011).Any(r => r.Status == StationStatus.NotServed && r.DetailXml == "Goods damaged"), "the problem did not reach the server");
-            lock (server.State)
-                Assert.Equal(StationStatus.NotServed, ServerTour(server, 501).Stations.First().Status);
+            Assert.Equal(StationStatus.Unknown, ServerTour(server, 501).Stations.First().Status); // a problem is no step of the station
         }
     }
 }

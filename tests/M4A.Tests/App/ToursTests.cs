@@ -105,6 +105,10 @@ namespace M4A.Tests.App
             using var server = StartServer(new { TourStartChecklistNumber = 0 }); // no checklist before the start
             using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
             LogOnTests.LogOn();
+            Tap(Resource.Id.GridMenu_Tours);
+            var list = View<ListView>(Android.Resource.Id.List);
+            Func<string> status = () => AndroidHost.Invoke(() => list.Adapter.Count == 0 ? null : list.GetChildAt(0).FindViewById<TextView>(Resource.Id.TourListitem_TourStatus).Text);
+            WaitUntil(() => status() == AndroidHost.Invoke(() => Application.Context.GetString(Resource.String.TourListItem_Unread)), "the new tour was not shown unread");
 
             OpenTour(0);
             Tap(Resource.Id.StationList_StartTourButton);
@@ -113,6 +117,7 @@ namespace M4A.Tests.App
             Dialog(AndroidHost.Invoke(() => Application.Context.GetString(Resource.String.Dialog_FinishTourMessage_Text))).Click(Android.Content.DialogButtonType.Positive);
             WaitFor<TourActivity>();
             WaitForServer(server, s => ServerTour(server, 501).Status == TourStatus.Finished, "the end did not reach the server");
+            WaitUntil(() => status() == string.Empty, "the ended tour's row kept its first status");
         }
 
         [Fact]
