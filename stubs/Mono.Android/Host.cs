@@ -112,8 +112,9 @@ namespace Android.App
         }
 
         /// <summary>
-        /// Compiles the app's resource values as aapt would: each string and color of the values XML files in the
-        /// directory gets the id that the app's Resource class (its nested String and Color classes) declares.
+        /// Compiles the app's resource values as aapt would: each string, color and string array of the values XML
+        /// files in the directory gets the id that the app's Resource class (its nested String, Color and Array
+        /// classes) declares.
         /// </summary>
         public static void LoadResources(Type resourceClass, string valuesDirectory)
         {
@@ -122,12 +123,14 @@ namespace Android.App
                 foreach (var element in XDocument.Load(file).Root.Elements())
                 {
                     bool color = element.Name.LocalName == "color";
-                    var kind = color ? "Color" : element.Name.LocalName == "string" ? "String" : null;
+                    bool array = element.Name.LocalName == "string-array";
+                    var kind = color ? "Color" : element.Name.LocalName == "string" ? "String" : array ? "Array" : null;
                     var field = kind == null ? null : resourceClass.GetNestedType(kind)?.GetField((string)element.Attribute("name"));
                     if (field == null)
                         continue;
                     var hex = element.Value.Trim().TrimStart('#');
-                    ResourceValues[(int)field.GetValue(null)] = color ? (object)int.Parse(hex.Length == 6 ? "FF" + hex : hex, NumberStyles.HexNumber) : element.Value;
+                    ResourceValues[(int)field.GetValue(null)] = color ? (object)int.Parse(hex.Length == 6 ? "FF" + hex : hex, NumberStyles.HexNumber)
+                        : array ? element.Elements("item").Select(i => i.Value).ToArray() : element.Value;
                 }
             }
         }

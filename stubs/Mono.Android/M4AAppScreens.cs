@@ -94,7 +94,8 @@ namespace Android.App
         /// <summary>The options menu is built anew on a later turn of the main loop (as after each resume).</summary>
         public void InvalidateOptionsMenu() => new Handler(Looper.MainLooper).Post(BuildOptionsMenu);
 
-        /// <summary>The menu of the fragments that have one (OnCreateOptionsMenu, then OnPrepareOptionsMenu), while resumed.</summary>
+        /// <summary>The menu of the fragments that have one (OnCreateOptionsMenu, then OnPrepareOptionsMenu), while resumed;
+        /// the action bar shows the action views of its visible items that have an action provider.</summary>
         internal void BuildOptionsMenu()
         {
             if (Lifecycle != State.Resumed)
@@ -103,6 +104,7 @@ namespace Android.App
             var fragments = FragmentManager.Fragments.Where(f => f.HasOptionsMenu).ToList();
             fragments.ForEach(f => f.OnCreateOptionsMenu(menu, new MenuInflater()));
             fragments.ForEach(f => f.OnPrepareOptionsMenu(menu));
+            menu.Items.Where(i => i.IsVisible && i.ActionProvider != null).ToList().ForEach(i => _ = i.ActionView);
             OptionsMenu = menu;
         }
         public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);

@@ -1,6 +1,6 @@
 // Stand-in for the Android widgets, menus and dialogs the M4A app's screens use: layouts hold their child
-// views, lists show their adapter's items, menus hold the items the app adds, pickers and dialogs are shown
-// as the host's dialogs. Nothing is drawn.
+// views, lists show their adapter's items, menus hold the items the app adds (an action provider makes its
+// item's action view), pickers and dialogs are shown as the host's dialogs. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -16,6 +16,7 @@ namespace Android.Views
         string Title { get; }
         bool IsVisible { get; }
         ActionProvider ActionProvider { get; }
+        View ActionView { get; }
         IMenuItem SetVisible(bool visible);
         IMenuItem SetEnabled(bool enabled);
         IMenuItem SetTitle(string title);
@@ -77,6 +78,11 @@ namespace Android.Views
             public bool IsVisible { get; private set; } = true;
             public bool IsEnabled { get; private set; } = true;
             public ActionProvider ActionProvider { get; set; }
+
+            /// <summary>The item's view in the action bar: its action provider makes it when it is first asked for, as Android does.</summary>
+            public View ActionView => actionView ??= ActionProvider?.OnCreateActionView();
+            private View actionView;
+
             public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
             public IMenuItem SetEnabled(bool enabled) { IsEnabled = enabled; return this; }
             public IMenuItem SetTitle(string title) { Title = title; return this; }

@@ -1,9 +1,10 @@
+using System.Linq;
 using Android.App;
+using Android.Widget;
 using InTouchServer;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
-using Pelbevio.InTouch.Presentation.M4A.ActionProviders;
 using Xunit;
 using Resource = Pelbevio.InTouch.Presentation.Resource;
 
@@ -20,9 +21,15 @@ namespace M4A.Tests.App
             using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
             LogOnTests.LogOn();
 
-            DrivingPeriodActionProvider drivingPeriod = null;
-            WaitUntil(() => (drivingPeriod = AndroidHost.OptionsMenu?.FindItem(Resource.Id.Menu_DrivingPeriod)?.ActionProvider as DrivingPeriodActionProvider) != null, "the action bar shows no driving period");
-            AndroidHost.Invoke(() => drivingPeriod.SelectDrivingState(DrivingState.Break));
+            // The driver taps the action bar's driving period and picks Break from the list it shows.
+            Android.Views.View drivingPeriod = null;
+            WaitUntil(() => (drivingPeriod = AndroidHost.OptionsMenu?.FindItem(Resource.Id.Menu_DrivingPeriod)?.ActionView) != null, "the action bar shows no driving period");
+            AndroidHost.Invoke(() => drivingPeriod.PerformClick());
+            AlertDialog states = null;
+            WaitUntil(() => (states = AndroidHost.Dialogs.FirstOrDefault(d => d.Items?.Contains("Break") == true)) != null, "no list of driving states");
+            states.ClickItem(states.Items.ToList().IndexOf("Break"));
+
+            WaitUntil(() => AndroidHost.OptionsMenu.FindItem(Resource.Id.Menu_DrivingPeriod).ActionView.FindViewById<TextView>(Resource.Id.DrivingPeriodItem_Label).Text == "Break", "the action bar does not show Break");
             MessagesTests.Refresh();
             Received<DrivingPeriodDto>(server, Routes.SendDrivingPeriod, p => p.Status == DrivingState.Break);
         }
