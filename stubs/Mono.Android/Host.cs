@@ -159,6 +159,7 @@ namespace Android.App
             AlarmManager.Instance.Clear();
             Android.Locations.LocationManager.Reset();
             Android.Support.V4.Content.LocalBroadcastManager.Reset();
+            Android.Hardware.Camera.Reset();
             AndroidEnvironment.Reset();
             Android.Net.ConnectivityManager.Instance.Connected = true;
             Application.Context = null;
@@ -415,9 +416,19 @@ namespace Android.App
                 top = null;
             }
 
-            var existing = attribute?.LaunchMode >= Android.Content.PM.LaunchMode.SingleTask ? Stack.LastOrDefault(a => a.GetType() == type)
-                : (attribute?.LaunchMode == Android.Content.PM.LaunchMode.SingleTop || intent.Flags.HasFlag(ActivityFlags.SingleTop)) && top?.GetType() == type ? top : null;
-            if (existing != null && !existing.IsFinishing)
+            var singleTop = attribute?.LaunchMode == Android.Content.PM.LaunchMode.SingleTop || intent.Flags.HasFlag(ActivityFlags.SingleTop);
+            var singleTask = attribute?.LaunchMode >= Android.Content.PM.LaunchMode.SingleTask;
+            var existing = singleTask ? Stack.LastOrDefault(a => a.GetType() == type)
+                : intent.Flags.HasFlag(ActivityFlags.ClearTop) ? Stack.LastOrDefault(a => a.GetType() == type && !a.IsFinishing)
+                : singleTop && top?.GetType() == type ? top : null;
+            if (existing != null && !existing.IsFinishing && !singleTask && !singleTop)
+            {
+                // ClearTop of an activity that takes no new intent: it ends with those above it, and a new one starts in its place.
+                foreach (var ended in Stack.SkipWhile(a => a != existing).Reverse().ToList())
+                    Destroy(ended);
+                top = null;
+            }
+            else if (existing != null && !existing.IsFinishing)
             {
                 foreach (var above in Stack.SkipWhile(a => a != existing).Skip(1).Reverse().ToList())
                     Destroy(above);
@@ -444,6 +455,24 @@ namespace Android.App
                     Step(top, State.Stopped);
             }
         }
+
+        internal static void Recreate(Activity activity) => Post(() =>
+        {
+            var index = Stack.IndexOf(activity);
+            if (index < 0 || activity.IsFinishing)
+                return;
+            var state = activity.Lifecycle;
+            var created = (Activity)Create(activity.GetType());
+            created.Intent = activity.Intent;
+            created.Caller = activity.Caller;
+            created.RequestCode = activity.RequestCode;
+            Stack.Where(a => a.Caller == activity).ToList().ForEach(a => a.Caller = created);
+            Destroy(activity);
+            Stack.Insert(index, created);
+            Step(created, State.Created);
+            Step(created, State.Started);
+            Step(created, state == State.Stopped ? State.Stopped : State.Resumed);
+        });
 
         internal static void Finish(Activity activity)
         {

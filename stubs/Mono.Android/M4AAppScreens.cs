@@ -32,11 +32,12 @@ namespace Android.App
             }
         }
 
-        /// <summary>A tap on the options menu's item of the id, as a user makes it: the activity, then its fragments handle it.</summary>
+        /// <summary>A tap on the options menu's item of the id, or on the action bar's Up (android.R.id.home) where it is shown,
+        /// as a user makes it: the activity, then its fragments handle it.</summary>
         public static bool SelectOptionsItem(int id) => Invoke(() =>
         {
             var activity = ResumedActivity;
-            var item = activity?.OptionsMenu?.FindItem(id);
+            var item = id == Android.Resource.Id.Home && activity?.ActionBar.DisplayHomeAsUp == true ? new Menu().Add(0, id, 0, null) : activity?.OptionsMenu?.FindItem(id);
             if (item == null || !item.IsVisible)
                 throw new InvalidOperationException($"The options menu shows no item {id}.");
             return activity.OnOptionsItemSelected(item) || activity.FragmentManager.Fragments.Any(f => f.HasOptionsMenu && f.OnOptionsItemSelected(item));
@@ -107,8 +108,9 @@ namespace Android.App
         }
         public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
 
-        /// <summary>The rebuild of the activity: here it runs its creation again in place.</summary>
-        public virtual void Recreate() => OnCreate(null);
+        /// <summary>The rebuild of the activity, on the main loop's next turn: it ends (pause, stop, destroy) and a new
+        /// instance with its intent takes its place, brought to the state it had.</summary>
+        public virtual void Recreate() => ActivityManager.Recreate(this);
 
         /// <summary>No content provider has rows here.</summary>
         public ICursor ManagedQuery(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;

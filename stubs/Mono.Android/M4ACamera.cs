@@ -4,7 +4,9 @@
 // back SurfaceCreated and SurfaceChanged, the display's size), the orientation sensor (a device held upright), the
 // activity's window manager and toasts. There is no image sensor: what the camera sees is a picture file that a
 // test or the start puts before it (Camera.Pictures, as stubs/Plugin.Media's CrossMedia.CameraImages); taking a
-// picture delivers the next one's bytes as its JPEG, and with none there no picture comes. Nothing is shown.
+// picture delivers the next one's bytes as its JPEG, and with none queued a blank (grey) JPEG of the camera's
+// picture size, as a camera always delivers a picture. The camera is free again once the process that held it
+// ends (the host's Stop). Nothing is shown.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -64,6 +66,9 @@ namespace Android.Hardware
             return opened = new Camera();
         }
 
+        /// <summary>The camera service gives back the camera of a process that ended.</summary>
+        internal static void Reset() => opened = null;
+
         public static void GetCameraInfo(int cameraId, CameraInfo cameraInfo)
         {
             // A back camera whose sensor is mounted for landscape, as on most phones.
@@ -99,15 +104,42 @@ namespace Android.Hardware
         {
             if (!previewing)
                 throw new Java.Lang.RuntimeException("takePicture failed");
-            if (!Pictures.TryDequeue(out var path))
-                return;
             previewing = false;
-            var data = File.ReadAllBytes(path);
+            var data = Pictures.TryDequeue(out var path) ? File.ReadAllBytes(path) : BlankJpeg(parameters.PictureSize);
             new Handler(Looper.MainLooper).Post(() =>
             {
                 shutter?.OnShutter();
                 jpeg?.OnPictureTaken(data, this);
             });
+        }
+
+        /// <summary>A baseline JPEG of one grey (level 128) channel: every 8x8 block has only a zero DC difference and an
+        /// end of block, each a one-bit Huffman code.</summary>
+        private static byte[] BlankJpeg(Size size)
+        {
+            var jpeg = new MemoryStream();
+            void Segment(int marker, params byte[] content)
+            {
+                jpeg.Write(new byte[] { 0xFF, (byte)marker, (byte)((content.Length + 2) >> 8), (byte)(content.Length + 2) });
+                jpeg.Write(content);
+            }
+
+            byte[] Table(byte classAndId) => new byte[] { classAndId, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 };
+            jpeg.Write(new byte[] { 0xFF, 0xD8 });
+            var quantization = new byte[65];
+            Array.Fill(quantization, (byte)1, 1, 64);
+            Segment(0xDB, quantization);
+            Segment(0xC0, 8, (byte)(size.Height >> 8), (byte)size.Height, (byte)(size.Width >> 8), (byte)size.Width, 1, 1, 0x11, 0);
+            Segment(0xC4, Table(0x00));
+            Segment(0xC4, Table(0x10));
+            Segment(0xDA, 1, 1, 0x00, 0, 63, 0);
+            var bits = (size.Width + 7) / 8 * ((size.Height + 7) / 8) * 2;
+            var scan = new byte[(bits + 7) / 8];
+            if (bits % 8 != 0)
+                scan[^1] = (byte)(0xFF >> (bits % 8));
+            jpeg.Write(scan);
+            jpeg.Write(new byte[] { 0xFF, 0xD9 });
+            return jpeg.ToArray();
         }
 
         public sealed class CameraInfo : Java.Lang.Object
@@ -129,6 +161,9 @@ namespace Android.Hardware
             public IList<Size> SupportedPreviewSizes { get; } = new List<Size> { new Size(1920, 1080), new Size(1280, 720), new Size(640, 480) };
 
             public Size PreviewSize { get; private set; } = new Size(640, 480);
+
+            /// <summary>The size pictures are taken in.</summary>
+            public Size PictureSize { get; } = new Size(1920, 1080);
 
             /// <summary>The turn the JPEG is taken with.</summary>
             public int Rotation { get; private set; }

@@ -74,6 +74,21 @@ namespace M4A.Tests.App
         }
 
         [Fact]
+        public void The_shutter_with_no_picture_queued_stores_the_cameras_blank_picture()
+        {
+            using var server = StartServer(new { TourStartChecklistNumber = 0 });
+            using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
+            StationsTests.OpenStation(server, 0);
+
+            Function(AndroidHost.Invoke(() => Application.Context.GetString(Resource.String.Functions_Camera)));
+            WaitUntil(() => AndroidHost.ResumedActivity?.GetType().Name == "CameraActivity", "the camera was not shown");
+            Tap(Resource.Id.ButtonTakePicture);
+
+            var file = Registered(server, f => f.Type == FileType.Image && f.StationId == 80011 && f.Tonr == 900501, "the picture");
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, Uploaded(server, file).Take(2));
+        }
+
+        [Fact]
         public void A_report_with_a_value_a_picture_a_signature_and_a_scanned_barcode_is_sent()
         {
             using var server = StartServer(new { TourStartChecklistNumber = 0, HtmlReportSetManual = true });

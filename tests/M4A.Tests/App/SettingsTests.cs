@@ -1,3 +1,4 @@
+using System.Linq;
 using Android.App;
 using Android.Widget;
 using InTouchServer;
@@ -48,6 +49,13 @@ namespace M4A.Tests.App
             AndroidHost.Invoke(() => carMode.Toggle());
             AndroidHost.Invoke(() => cameraMode.Toggle());
             AndroidHost.Invoke(() => theme.Check(Resource.Id.Options_Day));
+
+            // Each theme change made the screens anew: the grid menu's options menu holds its items once.
+            AndroidHost.PressBack();
+            WaitFor<GridMenuActivity>();
+            WaitUntil(() => AndroidHost.OptionsMenu?.FindItem(Resource.Id.Menu_Refresh) != null, "the grid menu has no options menu");
+            var items = AndroidHost.OptionsMenu.Items.Select(i => i.ItemId).ToList();
+            Assert.Equal(items.Distinct(), items);
         }
     }
 }

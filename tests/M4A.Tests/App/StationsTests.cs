@@ -67,6 +67,19 @@ namespace M4A.Tests.App
                 Assert.Equal(new[] { StationStatus.Arrived, StationStatus.WorkStarted, StationStatus.WorkEnded, StationStatus.Departed }, Received(server.State, 5011).Select(r => r.Status));
         }
 
+        [Fact]
+        public void Up_from_a_stations_details_returns_to_the_one_station_list()
+        {
+            using var server = StartServer(new { TourStartChecklistNumber = 0 });
+            using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
+            OpenStation(server, 0);
+
+            AndroidHost.SelectOptionsItem(Android.Resource.Id.Home);
+            WaitFor<StationsActivity>();
+            AndroidHost.PressBack();
+            WaitFor<TourActivity>();
+        }
+
         /// <summary>Checks the station at the position in the tour's list, which shows the status choice.</summary>
         internal static void CheckStation(int position)
         {
