@@ -72,6 +72,19 @@ namespace M4A.Tests.App
             WaitUntil(() => list.GetChildAt(list.HeaderViewsCount).FindViewById<TextView>(Resource.Id.StationItem_StatusLabel).Text == departed, "the departed station's row does not show it");
         }
 
+        [Fact]
+        public void Up_from_a_stations_details_returns_to_the_one_station_list()
+        {
+            using var server = StartServer(new { TourStartChecklistNumber = 0 });
+            using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
+            OpenStation(server, 0);
+
+            AndroidHost.SelectOptionsItem(Android.Resource.Id.Home);
+            WaitFor<StationsActivity>();
+            AndroidHost.PressBack();
+            WaitFor<TourActivity>();
+        }
+
         /// <summary>Checks the station at the position in the tour's list, which shows the status choice.</summary>
         internal static void CheckStation(int position)
         {
