@@ -180,13 +180,13 @@ namespace Pelbevio.InTouch.Presentation.M4A
         }
 
         /// <summary>
-        /// Stores the signature as PNG in the report's pictures and shows it on the page.
+        /// Stores the signature as JPEG (the storage names the report's pictures .jpeg) and shows it on the page.
         /// </summary>
         public async void SaveSignture(string id, Bitmap bitmap)
         {
             using (bitmap)
             {
-                var path = await this.storage.SaveImageAsync(id, stream => bitmap.Compress(Bitmap.CompressFormat.Png, 100, stream));
+                var path = await this.storage.SaveImageAsync(id, stream => bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream));
                 this.CallPage("setImage", id, path);
             }
         }

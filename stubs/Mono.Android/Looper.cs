@@ -2,6 +2,7 @@
 // loop's SynchronizationContext, so awaits on the main thread come back to it as on Android.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.Threading;
 using Android.App;
@@ -50,14 +51,22 @@ namespace Android.OS
                 Prepared.Add(current);
         }
 
-        /// <summary>The process ends: each of its loops stops, as its threads die with it.</summary>
+        /// <summary>
+        /// The process ends: each of its loops stops, as its threads die with it; a loop's thread still at work gets a
+        /// few seconds to end before the process's files go.
+        /// </summary>
         internal static void QuitAll()
         {
+            List<Looper> loops;
             lock (Prepared)
             {
-                Prepared.ForEach(l => l.Quit());
+                loops = Prepared.ToList();
                 Prepared.Clear();
             }
+
+            loops.ForEach(l => l.Quit());
+            foreach (var loop in loops.Where(l => l.Thread != Thread.CurrentThread))
+                loop.Thread.Join(TimeSpan.FromSeconds(5));
         }
 
         internal static void PrepareMainLooper()

@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.IO;
 using Android.Content;
 using Android.Content.PM;
+using Android.Graphics;
 using Android.OS;
 using Android.Views;
 
@@ -113,33 +114,16 @@ namespace Android.Hardware
             });
         }
 
-        /// <summary>A baseline JPEG of one grey (level 128) channel: every 8x8 block has only a zero DC difference and an
-        /// end of block, each a one-bit Huffman code.</summary>
+        /// <summary>A grey picture of the size, as the camera's JPEG.</summary>
         private static byte[] BlankJpeg(Size size)
         {
-            var jpeg = new MemoryStream();
-            void Segment(int marker, params byte[] content)
+            var blank = Bitmap.CreateBitmap(size.Width, size.Height, Bitmap.Config.Argb8888);
+            blank.EraseColor(new Color(unchecked((int)0xFF808080)));
+            using (var jpeg = new MemoryStream())
             {
-                jpeg.Write(new byte[] { 0xFF, (byte)marker, (byte)((content.Length + 2) >> 8), (byte)(content.Length + 2) });
-                jpeg.Write(content);
+                blank.Compress(Bitmap.CompressFormat.Jpeg, 90, jpeg);
+                return jpeg.ToArray();
             }
-
-            byte[] Table(byte classAndId) => new byte[] { classAndId, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 };
-            jpeg.Write(new byte[] { 0xFF, 0xD8 });
-            var quantization = new byte[65];
-            Array.Fill(quantization, (byte)1, 1, 64);
-            Segment(0xDB, quantization);
-            Segment(0xC0, 8, (byte)(size.Height >> 8), (byte)size.Height, (byte)(size.Width >> 8), (byte)size.Width, 1, 1, 0x11, 0);
-            Segment(0xC4, Table(0x00));
-            Segment(0xC4, Table(0x10));
-            Segment(0xDA, 1, 1, 0x00, 0, 63, 0);
-            var bits = (size.Width + 7) / 8 * ((size.Height + 7) / 8) * 2;
-            var scan = new byte[(bits + 7) / 8];
-            if (bits % 8 != 0)
-                scan[^1] = (byte)(0xFF >> (bits % 8));
-            jpeg.Write(scan);
-            jpeg.Write(new byte[] { 0xFF, 0xD9 });
-            return jpeg.ToArray();
         }
 
         public sealed class CameraInfo : Java.Lang.Object

@@ -2,15 +2,16 @@
 // from the layout inflater and graphics: each inflated view gets OnFinishInflate once its children are added, a
 // match_parent side takes the display's size (there is no layout pass), framework ids (@android:id/…) and the
 // framework's one-line list item; bitmaps hold ARGB pixels, a canvas draws a path's strokes into them and a
-// bitmap compresses to PNG. Nothing is shown.
+// bitmap compresses to PNG or JPEG (encoded by SkiaSharp, served). Nothing is shown.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
+using SkiaSharp;
 
 namespace Android.Views
 {
@@ -59,7 +60,6 @@ namespace Android.Graphics
 {
     public sealed partial class Bitmap
     {
-        private static readonly uint[] CrcTable = MakeCrcTable();
         private int[] pixels;
 
         /// <summary>The ARGB pixels, row by row; transparent until drawn on.</summary>
@@ -91,68 +91,15 @@ namespace Android.Graphics
             }
         }
 
-        /// <summary>The pixels as a PNG (8-bit RGBA, unfiltered rows).</summary>
-        private bool EncodePng(Stream stream)
+        /// <summary>The pixels as an image of the format (PNG, JPEG, WebP), encoded by SkiaSharp.</summary>
+        private bool Encode(CompressFormat format, int quality, Stream stream)
         {
-            stream.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
-            var header = new byte[13];
-            WriteBigEndian(header, 0, (uint)Width);
-            WriteBigEndian(header, 4, (uint)Height);
-            header[8] = 8;
-            header[9] = 6;
-            WriteChunk(stream, "IHDR", header);
-            using (var data = new MemoryStream())
+            using (var bitmap = new SKBitmap(new SKImageInfo(Width, Height, SKColorType.Bgra8888, SKAlphaType.Unpremul)))
             {
-                using (var zlib = new ZLibStream(data, CompressionLevel.Fastest, true))
-                {
-                    var row = new byte[1 + Width * 4];
-                    for (int y = 0; y < Height; y++)
-                    {
-                        for (int x = 0; x < Width; x++)
-                        {
-                            var argb = Pixels[y * Width + x];
-                            (row[1 + x * 4], row[2 + x * 4], row[3 + x * 4], row[4 + x * 4]) = ((byte)(argb >> 16), (byte)(argb >> 8), (byte)argb, (byte)(argb >> 24));
-                        }
-
-                        zlib.Write(row);
-                    }
-                }
-
-                WriteChunk(stream, "IDAT", data.ToArray());
+                Marshal.Copy(Pixels, 0, bitmap.GetPixels(), Pixels.Length);
+                var skiaFormat = format == CompressFormat.Jpeg ? SKEncodedImageFormat.Jpeg : format == CompressFormat.Png ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Webp;
+                return bitmap.Encode(stream, skiaFormat, quality);
             }
-
-            WriteChunk(stream, "IEND", Array.Empty<byte>());
-            return true;
-        }
-
-        private static void WriteChunk(Stream stream, string type, byte[] data)
-        {
-            var bytes = new byte[12 + data.Length];
-            WriteBigEndian(bytes, 0, (uint)data.Length);
-            System.Text.Encoding.ASCII.GetBytes(type, 0, 4, bytes, 4);
-            data.CopyTo(bytes, 8);
-            uint crc = 0xFFFFFFFF;
-            for (int i = 4; i < 8 + data.Length; i++)
-                crc = CrcTable[(crc ^ bytes[i]) & 0xFF] ^ (crc >> 8);
-            WriteBigEndian(bytes, 8 + data.Length, crc ^ 0xFFFFFFFF);
-            stream.Write(bytes);
-        }
-
-        private static void WriteBigEndian(byte[] buffer, int offset, uint value) =>
-            (buffer[offset], buffer[offset + 1], buffer[offset + 2], buffer[offset + 3]) = ((byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value);
-
-        private static uint[] MakeCrcTable()
-        {
-            var table = new uint[256];
-            for (uint n = 0; n < 256; n++)
-            {
-                var c = n;
-                for (int k = 0; k < 8; k++)
-                    c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
-                table[n] = c;
-            }
-
-            return table;
         }
     }
 }

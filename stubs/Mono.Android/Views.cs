@@ -595,9 +595,8 @@ namespace Android.Graphics
 
         public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height);
 
-        /// <summary>PNG is written (M4AForms.cs); there is no other image encoder here: nothing is written and false is
-        /// returned, as Android does on failure.</summary>
-        public bool Compress(CompressFormat format, int quality, Stream stream) => format == CompressFormat.Png && EncodePng(stream);
+        /// <summary>The pixels written as an image of the format (M4AForms.cs).</summary>
+        public bool Compress(CompressFormat format, int quality, Stream stream) => Encode(format, quality, stream);
 
         public sealed class Config : Java.Lang.Object
         {

@@ -157,7 +157,7 @@ namespace M4A.Tests.App
             var photo = Registered(server, f => f.Type == FileType.ImageLowQuality && f.Checksum == Value("Photo"), "the report's picture");
             Assert.Equal(picture, Uploaded(server, photo));
             var signature = Registered(server, f => f.Type == FileType.ImageLowQuality && f.Checksum == Value("Signature"), "the report's signature");
-            Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, Uploaded(server, signature).Take(4));
+            Assert.Equal(new byte[] { 0xFF, 0xD8, 0xFF }, Uploaded(server, signature).Take(3)); // a JPEG, as its .jpeg name says
         }
 
         /// <summary>A camera frame of the code's Code 128 label, or (null) of a blank sheet.</summary>
