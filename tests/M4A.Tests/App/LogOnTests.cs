@@ -61,9 +61,15 @@ namespace M4A.Tests.App
             Type(Resource.Id.CompanyLogOn_companyID, "4711");
             Type(Resource.Id.CompanyLogOn_companyPin, "9999");
             Tap(Resource.Id.CompanyLogOn_Logon);
-            View<Android.Views.View>(Resource.Id.CompanyLogOn_ErrorPanel);
-            Assert.Equal(AndroidHost.Invoke(() => Application.Context.GetString(Resource.String.CompanyLogOn_LoginErrorMessage)), View<Android.Widget.TextView>(Resource.Id.CompanyLogOn_ErrorText).Text);
-            Assert.IsType<CompanyLogOnFragment>(AndroidHost.Invoke(() => AndroidHost.ResumedActivity.FragmentManager.FindFragmentById(Resource.Id.LogOnFragmentFrame)));
+            AssertRefused<CompanyLogOnFragment>(server, Resource.Id.CompanyLogOn_ErrorPanel, Resource.Id.CompanyLogOn_ErrorText, Resource.String.CompanyLogOn_LoginErrorMessage);
+        }
+
+        /// <summary>The step's error panel shows the message, the step stays, and the server holds no session.</summary>
+        private static void AssertRefused<TStep>(InTouchServerHost server, int panel, int text, int message)
+        {
+            View<Android.Views.View>(panel);
+            Assert.Equal(AndroidHost.Invoke(() => Application.Context.GetString(message)), View<Android.Widget.TextView>(text).Text);
+            Assert.IsType<TStep>(AndroidHost.Invoke(() => AndroidHost.ResumedActivity.FragmentManager.FindFragmentById(Resource.Id.LogOnFragmentFrame)));
             lock (server.State)
                 Assert.Empty(server.State.Sessions);
         }
@@ -74,11 +80,7 @@ namespace M4A.Tests.App
             using var server = InTouchServerHost.Start("http://127.0.0.1:0");
             using var app = new RunningM4AApp(SoapUrl(server));
             EnterLogOn("T1", "1112", "D100");
-            View<Android.Views.View>(Resource.Id.LogOn_ErrorPanel);
-            Assert.Equal(AndroidHost.Invoke(() => Application.Context.GetString(Resource.String.LogOn_LoginErrorIncorrectVehicleLogin)), View<Android.Widget.TextView>(Resource.Id.LogOn_ErrorText).Text);
-            Assert.IsType<DriverLogOnFragment>(AndroidHost.Invoke(() => AndroidHost.ResumedActivity.FragmentManager.FindFragmentById(Resource.Id.LogOnFragmentFrame)));
-            lock (server.State)
-                Assert.Empty(server.State.Sessions);
+            AssertRefused<DriverLogOnFragment>(server, Resource.Id.LogOn_ErrorPanel, Resource.Id.LogOn_ErrorText, Resource.String.LogOn_LoginErrorIncorrectVehicleLogin);
         }
 
         [Fact]
