@@ -285,13 +285,13 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                     IChecklistStorage loginChecklistStorage = await ViewModelContext.NavigationService.ShowChecklistAsync(loginChecklist);
 
                     // Only a valid and confirmed checklist is sent and marks the start-up check as
-                    // done.
+                    // done, before it is sent: a refresh while it is sent does not show it again.
                     if (loginChecklistStorage.Valid && loginChecklistStorage.Confirmed)
                     {
-                        await ViewModelContext.CheckListHelper.SendChecklistAsync(loginChecklistStorage, null, true, true);
                         // The stored UTC time is not read here; only the key's presence matters to
                         // CheckTriggerConditionForLoginChecklist.
                         AppPreferences.Save(LoginChecklistCheckAtAppStartStorageKey, DateTime.UtcNow);
+                        await ViewModelContext.CheckListHelper.SendChecklistAsync(loginChecklistStorage, null, true, true);
                     }
                 }
             }

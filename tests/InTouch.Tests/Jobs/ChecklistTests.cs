@@ -2,8 +2,10 @@ using System;
 using System.Linq;
 using Com.Honeywell.Aidc;
 using Android.App;
+using Autofac;
 using InTouch.Tests.Start;
 using InTouchServer;
+using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
@@ -14,6 +16,7 @@ using Pelbevio.InTouch.XForms.Views;
 using Pelbevio.InTouch.XForms.Views.Checklist;
 using Pelbevio.InTouch.XForms.Views.Customs;
 using Pelbevio.InTouch.XForms.Views.Stop;
+using Pelbevio.Mobile.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SkiaSharp;
@@ -92,6 +95,12 @@ namespace InTouch.Tests.Jobs
             Tap(checklist, "Stamps");
             Tap(checklist, "Dent");
             Draw(pads[1], new Point(100, 100));
+
+            // A download with new data while the checklist is open refreshes the main menu once it shows again: the
+            // checklist done is not asked again.
+            lock (server.State)
+                server.State.SendToVehicle(4711, "T1", "Ramp 2 is free", false);
+            RunningApp.WaitUntil(() => SoloDependencyProvider.MainScope.Resolve<IDataRepository>().VehicleSession?.Vehicle.Messages.Any(m => m.Text == "Ramp 2 is free") == true, "the dispatcher's message was not downloaded");
             Tap(checklist, Strings.Checklist_Done);
             Answer(Strings.Dialog_Checklist_Done_Caption, true);
 
