@@ -292,13 +292,16 @@ namespace InTouchServer
         {
             var station = session.Vehicle.Tours.Where(t => t.Id == dto.Tour).SelectMany(t => t.Stations).FirstOrDefault(s => s.Id == dto.StationId);
             // Only the steps the apps apply to a station are its status; a weight status's value is its weight.
-            if (station != null && dto.Status.IsVisible())
+            if (station != null)
             {
-                station.Status = dto.Status;
-            }
-            else if (station != null && dto.Status == StationStatus.Weight && int.TryParse(dto.DetailXml, out var weight))
-            {
-                station.Weight = weight;
+                if (dto.Status.IsVisible())
+                {
+                    station.Status = dto.Status;
+                }
+                else if (dto.Status == StationStatus.Weight && int.TryParse(dto.DetailXml, out var weight))
+                {
+                    station.Weight = weight;
+                }
             }
 
             Change(session, Routes.SendStationStatus, dto);

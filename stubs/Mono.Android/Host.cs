@@ -424,21 +424,22 @@ namespace Android.App
             var existing = singleTask ? Stack.LastOrDefault(a => a.GetType() == type)
                 : intent.Flags.HasFlag(ActivityFlags.ClearTop) ? Stack.LastOrDefault(a => a.GetType() == type && !a.IsFinishing)
                 : singleTop && top?.GetType() == type ? top : null;
-            if (existing != null && !existing.IsFinishing && !singleTask && !singleTop)
+            if (existing != null && !existing.IsFinishing)
             {
-                // ClearTop of an activity that takes no new intent: it ends with those above it, and a new one starts in its place.
-                foreach (var ended in Stack.SkipWhile(a => a != existing).Reverse().ToList())
+                // The activities above it end; with ClearTop alone it takes no new intent: it ends with them, and a new
+                // one starts in its place.
+                var takesIntent = singleTask || singleTop;
+                foreach (var ended in Stack.SkipWhile(a => a != existing).Skip(takesIntent ? 1 : 0).Reverse().ToList())
                     Destroy(ended);
+                if (takesIntent)
+                {
+                    Step(existing, State.Paused);
+                    existing.PerformNewIntent(intent);
+                    Bring(existing);
+                    return;
+                }
+
                 top = null;
-            }
-            else if (existing != null && !existing.IsFinishing)
-            {
-                foreach (var above in Stack.SkipWhile(a => a != existing).Skip(1).Reverse().ToList())
-                    Destroy(above);
-                Step(existing, State.Paused);
-                existing.PerformNewIntent(intent);
-                Bring(existing);
-                return;
             }
 
             Step(top, State.Paused);

@@ -2,8 +2,8 @@
 // loop's SynchronizationContext, so awaits on the main thread come back to it as on Android.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using Android.App;
 
