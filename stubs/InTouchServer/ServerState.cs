@@ -292,8 +292,18 @@ namespace InTouchServer
         {
             var station = session.Vehicle.Tours.Where(t => t.Id == dto.Tour).SelectMany(t => t.Stations).FirstOrDefault(s => s.Id == dto.StationId);
             // Only the steps the apps apply to a station are its status; a weight status's value is its weight.
+            // A problem sets the station's problem flag, and an arrival or a reset clears it, as the apps do.
             if (station != null)
             {
+                if (dto.Status == StationStatus.Error)
+                {
+                    station.ProblemReported = true;
+                }
+                else if (dto.Status == StationStatus.Arrived || dto.Status == StationStatus.Unknown)
+                {
+                    station.ProblemReported = false;
+                }
+
                 if (dto.Status.IsVisible())
                 {
                     station.Status = dto.Status;

@@ -4,6 +4,7 @@ using Android.App;
 using Android.Views;
 using Android.Widget;
 using InTouchServer;
+using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
@@ -116,6 +117,34 @@ namespace M4A.Tests.App
             AndroidHost.Invoke(() => AndroidHost.ResumedActivity.SelectContextMenuItem(1));
             WaitForServer(server, s => Received(s, 5011).Any(r => r.Status == StationStatus.NotServed && r.DetailXml == "Goods damaged"), "the problem did not reach the server");
             Assert.Equal(StationStatus.Unknown, ServerTour(server, 501).Stations.First().Status); // a problem is no step of the station
+        }
+
+        [Fact]
+        public void A_problem_stays_with_its_stop_after_a_download_and_the_next_stop_goes_on()
+        {
+            // The tour order is fixed (the seed's TourOrderCanChange): a stop goes on only after a finished one or a problem.
+            using var server = StartServer(new { TourStartChecklistNumber = 0, StrictStatusOrder = true, AllowToSelectMessagesForProblems = true });
+            using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
+            LogOnTests.LogOn();
+            OpenTour(0);
+            Tap(Resource.Id.StationList_StartTourButton);
+            CheckStation(0);
+            Tap(Resource.Id.StationDetail_Problem);
+            WaitUntil(() => AndroidHost.ResumedActivity.OpenedContextMenu != null, "the problems were not offered");
+            AndroidHost.Invoke(() => AndroidHost.ResumedActivity.SelectContextMenuItem(2));
+            WaitForServer(server, s => Received(s, 5011).Any(r => r.Status == StationStatus.NotServed), "the problem did not reach the server");
+
+            // A dispatcher's message brings a download after the problem; the order then rests on the server's flag.
+            Guid message;
+            lock (server.State)
+                message = server.State.SendToVehicle(4711, "T1", "Call the office", false).Guid;
+            var communication = M4AStart.M4AStart.GetAppService<IInternetCommunication>();
+            WaitUntil(() => communication.GetVehicleSession()?.Vehicle.Messages.Any(m => m.Guid == message) == true, "the message was not downloaded");
+            CheckStation(2);
+            Tap(Resource.Id.StationDetail_Arrival);
+            WaitForServer(server, s => Received(s, 5013).Any(r => r.Status == StationStatus.Arrived), "Leipzig's arrival did not reach the server");
+            var list = View<ListView>(Resource.Id.StationList_ListView);
+            WaitUntil(() => list.GetChildAt(list.HeaderViewsCount).FindViewById(Resource.Id.StationItem_WasProblem).Visibility == ViewStates.Visible, "the problem's mark has gone");
         }
     }
 }
