@@ -501,10 +501,13 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
 		{
 			if (StationStorage != null)
 			{
-				// The array index becomes the stop's order, so the first stop gets 0.
-				for (var i = 0; i < e.OrderedStations.Length; i++)
+				// The array index becomes the stop's order, so the first stop gets 0. The finished
+				// stops the list hides keep their places ahead of the edited ones, so that each stop
+				// of the tour has an order.
+				var stations = Tour.AllStations.Where(s => e.OrderedStations.All(o => o.Id != s.Id)).Concat(e.OrderedStations).ToArray();
+				for (var i = 0; i < stations.Length; i++)
 				{
-					StationStorage.SetStationOrder(e.OrderedStations[i], i);
+					StationStorage.SetStationOrder(stations[i], i);
 				}
 
 				((IInTouchStorage)StationStorage).Save();

@@ -4,7 +4,6 @@ using Android.App;
 using Android.Views;
 using Android.Widget;
 using InTouchServer;
-using Pelbevio.InTouch.Contracts.DataAccess;
 using Pelbevio.InTouch.InTouchService.Contracts;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest;
 using Pelbevio.InTouch.InTouchService.Contracts.Rest.Models;
@@ -134,12 +133,7 @@ namespace M4A.Tests.App
             AndroidHost.Invoke(() => AndroidHost.ResumedActivity.SelectContextMenuItem(2));
             WaitForServer(server, s => Received(s, 5011).Any(r => r.Status == StationStatus.NotServed), "the problem did not reach the server");
 
-            // A dispatcher's message brings a download after the problem; the order then rests on the server's flag.
-            Guid message;
-            lock (server.State)
-                message = server.State.SendToVehicle(4711, "T1", "Call the office", false).Guid;
-            var communication = M4AStart.M4AStart.GetAppService<IInternetCommunication>();
-            WaitUntil(() => communication.GetVehicleSession()?.Vehicle.Messages.Any(m => m.Guid == message) == true, "the message was not downloaded");
+            NextDownload(server); // the order then rests on the server's flag
             CheckStation(2);
             Tap(Resource.Id.StationDetail_Arrival);
             WaitForServer(server, s => Received(s, 5013).Any(r => r.Status == StationStatus.Arrived), "Leipzig's arrival did not reach the server");

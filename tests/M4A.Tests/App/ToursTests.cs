@@ -60,6 +60,16 @@ namespace M4A.Tests.App
             }
         }
 
+        /// <summary>A dispatcher's message to T1, waited for until the app has downloaded it: a download after what came before.</summary>
+        internal static void NextDownload(InTouchServerHost server)
+        {
+            Guid message;
+            lock (server.State)
+                message = server.State.SendToVehicle(4711, "T1", "Call the office", false).Guid;
+            var communication = M4AStart.M4AStart.GetAppService<IInternetCommunication>();
+            WaitUntil(() => communication.GetVehicleSession()?.Vehicle.Messages.Any(m => m.Guid == message) == true, "the message was not downloaded");
+        }
+
         [Fact]
         public void The_tour_list_shows_the_vehicles_tours_and_a_tapped_tour_its_stations()
         {
@@ -120,22 +130,15 @@ namespace M4A.Tests.App
             WaitUntil(() => status() == string.Empty, "the ended tour's row kept its first status");
         }
 
-        [Fact]
-        public void Stations_reordered_in_the_edit_mode_are_worked_in_their_new_order()
+        /// <summary>Edit in the station list's menu, the station at the position dragged at its handle onto the first row, and Accept.</summary>
+        internal static DraggableListView MoveToTop(int position)
         {
-            using var server = StartServer(new { TourStartChecklistNumber = 0, StationsCanReorder = true });
-            using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
-            LogOnTests.LogOn();
-            OpenTour(0);
-            Tap(Resource.Id.StationList_StartTourButton);
-
             WaitUntil(() => AndroidHost.OptionsMenu?.FindItem(Resource.Id.Menu_Edit)?.IsVisible == true, "the order could not be edited");
             AndroidHost.SelectOptionsItem(Resource.Id.Menu_Edit);
             var list = View<DraggableListView>(Resource.Id.StationList_ListView);
             AndroidHost.Invoke(() =>
             {
-                // The third station (Leipzig, unloading) is dragged at its handle onto the first row.
-                var row = list.GetChildAt(list.HeaderViewsCount + 2);
+                var row = list.GetChildAt(list.HeaderViewsCount + position);
                 var handle = row.FindViewById(Resource.Id.StationItem_DraggingButton);
                 Assert.Equal(ViewStates.Visible, handle.Visibility);
                 var (x, y) = (row.Left + handle.Left, row.Top + handle.Top);
@@ -146,13 +149,47 @@ namespace M4A.Tests.App
             });
             WaitUntil(() => AndroidHost.OptionsMenu?.FindItem(Resource.Id.MenuEdit_Accept)?.IsVisible == true, "the edit could not be accepted");
             AndroidHost.SelectOptionsItem(Resource.Id.MenuEdit_Accept);
-            var leipzig = ServerTour(server, 501).Stations.Single(s => s.Id == 5013);
-            WaitUntil(() => list.GetChildAt(list.HeaderViewsCount).FindViewById<TextView>(Resource.Id.StationItem_HeaderLabel).Text == leipzig.Caption, "the new order was not shown");
+            return list;
+        }
+
+        /// <summary>The caption of the station list's row at the position.</summary>
+        private static string Row(ListView list, int position) =>
+            AndroidHost.Invoke(() => list.GetChildAt(list.HeaderViewsCount + position)?.FindViewById<TextView>(Resource.Id.StationItem_HeaderLabel).Text);
+
+        [Fact]
+        public void Stations_reordered_in_the_edit_mode_are_worked_in_their_new_order()
+        {
+            using var server = StartServer(new { TourStartChecklistNumber = 0, StationsCanReorder = true });
+            using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
+            LogOnTests.LogOn();
+            OpenTour(0);
+            Tap(Resource.Id.StationList_StartTourButton);
+
+            var list = MoveToTop(2); // the third station (Leipzig, unloading)
+            WaitUntil(() => Row(list, 0) == "Saxon Retail Leipzig", "the new order was not shown");
 
             // Leipzig is the first stop now, so its arrival is taken before the warehouse's.
             StationsTests.CheckStation(0);
             Tap(Resource.Id.StationDetail_Arrival);
             WaitForServer(server, s => StationsTests.Received(s, 5013).Any(r => r.Status == StationStatus.Arrived), "the arrival at the moved station did not reach the server");
+        }
+
+        [Fact]
+        public void A_new_order_is_kept_once_a_departed_stop_has_left_the_list()
+        {
+            using var server = StartServer(new { TourStartChecklistNumber = 0, StrictStatusOrder = true, StationsCanReorder = true });
+            using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
+            StationsTests.OpenStation(server, 0);
+            StationsTests.Touch(Resource.Id.StationDetail_Departure);
+            WaitForServer(server, s => StationsTests.Received(s, 5011).Any(r => r.Status == StationStatus.Departed), "the departure did not reach the server");
+            AndroidHost.PressBack();
+            var list = View<ListView>(Resource.Id.StationList_ListView);
+            WaitUntil(() => Row(list, 0) == "Rest area Michendorf", "the departed station stayed in the list");
+
+            MoveToTop(2); // Dresden
+            WaitUntil(() => Row(list, 0) == "Saxon Retail Dresden", "the new order was not shown");
+            NextDownload(server);
+            Assert.Equal(new[] { "Saxon Retail Dresden", "Rest area Michendorf", "Saxon Retail Leipzig" }, Enumerable.Range(0, 3).Select(i => Row(list, i)));
         }
     }
 }
