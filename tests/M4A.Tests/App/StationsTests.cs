@@ -95,9 +95,10 @@ namespace M4A.Tests.App
         }
 
         [Fact]
-        public void A_station_checked_in_the_list_is_set_arrived_reset_and_reported_with_a_problem()
+        public void A_station_checked_in_the_list_is_set_arrived_reset_and_reported_with_a_problem_that_outlasts_a_download()
         {
-            // Reset and problems need the free status order (StrictStatusOrder is the app's "not strict").
+            // Reset and problems need the free status order (StrictStatusOrder is the app's "not strict"). The tour
+            // order is fixed (TourOrderCanChange): a stop goes on only after a finished one or one with a problem.
             using var server = StartServer(new { TourStartChecklistNumber = 0, StrictStatusOrder = true, AllowToSelectMessagesForProblems = true });
             using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
             LogOnTests.LogOn();
@@ -116,24 +117,9 @@ namespace M4A.Tests.App
             AndroidHost.Invoke(() => AndroidHost.ResumedActivity.SelectContextMenuItem(1));
             WaitForServer(server, s => Received(s, 5011).Any(r => r.Status == StationStatus.NotServed && r.DetailXml == "Goods damaged"), "the problem did not reach the server");
             Assert.Equal(StationStatus.Unknown, ServerTour(server, 501).Stations.First().Status); // a problem is no step of the station
-        }
 
-        [Fact]
-        public void A_problem_stays_with_its_stop_after_a_download_and_the_next_stop_goes_on()
-        {
-            // The tour order is fixed (the seed's TourOrderCanChange): a stop goes on only after a finished one or a problem.
-            using var server = StartServer(new { TourStartChecklistNumber = 0, StrictStatusOrder = true, AllowToSelectMessagesForProblems = true });
-            using var app = new RunningM4AApp(LogOnTests.SoapUrl(server));
-            LogOnTests.LogOn();
-            OpenTour(0);
-            Tap(Resource.Id.StationList_StartTourButton);
-            CheckStation(0);
-            Tap(Resource.Id.StationDetail_Problem);
-            WaitUntil(() => AndroidHost.ResumedActivity.OpenedContextMenu != null, "the problems were not offered");
-            AndroidHost.Invoke(() => AndroidHost.ResumedActivity.SelectContextMenuItem(2));
-            WaitForServer(server, s => Received(s, 5011).Any(r => r.Status == StationStatus.NotServed), "the problem did not reach the server");
-
-            NextDownload(server); // the order then rests on the server's flag
+            // After a download the order rests on the server's flag.
+            NextDownload(server);
             CheckStation(2);
             Tap(Resource.Id.StationDetail_Arrival);
             WaitForServer(server, s => Received(s, 5013).Any(r => r.Status == StationStatus.Arrived), "Leipzig's arrival did not reach the server");
