@@ -59,7 +59,7 @@ namespace M4A.Tests.App
             WaitForServer(server, s => Received(s, 5011).Any(r => r.Status == StationStatus.Departed), "the departure did not reach the server");
             AndroidHost.PressBack();
             var list = View<ListView>(Resource.Id.StationList_ListView);
-            WaitUntil(() => list.GetChildAt(list.HeaderViewsCount + 1)?.FindViewById<TextView>(Resource.Id.StationItem_HeaderLabel).Text == "Saxon Retail Leipzig", "the departed station stayed in the list");
+            WaitUntil(() => Row(list, 1) == "Saxon Retail Leipzig", "the departed station stayed in the list");
             CheckStation(1);
             Tap(Resource.Id.StationDetail_Problem);
             WaitUntil(() => AndroidHost.ResumedActivity.OpenedContextMenu != null, "the problems were not offered at Leipzig");

@@ -63,9 +63,7 @@ namespace M4A.Tests.App
         /// <summary>A dispatcher's message to T1, waited for until the app has downloaded it: a download after what came before.</summary>
         internal static void NextDownload(InTouchServerHost server)
         {
-            Guid message;
-            lock (server.State)
-                message = server.State.SendToVehicle(4711, "T1", "Call the office", false).Guid;
+            var message = SynchronisationTests.DispatchWrites(server, "Call the office");
             var communication = M4AStart.M4AStart.GetAppService<IInternetCommunication>();
             WaitUntil(() => communication.GetVehicleSession()?.Vehicle.Messages.Any(m => m.Guid == message) == true, "the message was not downloaded");
         }
@@ -153,7 +151,7 @@ namespace M4A.Tests.App
         }
 
         /// <summary>The caption of the station list's row at the position.</summary>
-        private static string Row(ListView list, int position) =>
+        internal static string Row(ListView list, int position) =>
             AndroidHost.Invoke(() => list.GetChildAt(list.HeaderViewsCount + position)?.FindViewById<TextView>(Resource.Id.StationItem_HeaderLabel).Text);
 
         [Fact]
