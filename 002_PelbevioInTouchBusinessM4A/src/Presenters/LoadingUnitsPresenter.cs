@@ -81,7 +81,7 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
     {
       base.OnServiceConnect(serviceType, service);
 
-      if (typeof(IInternetCommunication) == serviceType && this.Communication != null)
+      if (typeof(IInternetCommunication) == serviceType && this.Communication != null && this.Station != null)
       {
         // The list is copied so the stored given and taken values are set on these items before
         // they go to the view.
