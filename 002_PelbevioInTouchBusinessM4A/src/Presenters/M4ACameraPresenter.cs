@@ -73,10 +73,18 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
                 // image list are returned through the activity result instead.
                 if (String.IsNullOrEmpty(BundleProxy.GetString(data, "imageListId")))
                 {
-                    // The picture is named after the station type; task.Result throws here if
-                    // storing the file failed.
+                    // The picture is named after the station type; if storing the file failed
+                    // the error is logged and the view is not passed a file.
                     FileStorage.AddNewFileAsync(station.PresentationTour.CarloTourNr, station.TaNr, string.Format("{0}", station.Type == StationType.Loading ? StringType.Loading : StringType.Unloading), station.CarloStationId, FileType.Image, false, pictureData)
-                     .ContinueWith(task => cameraInteraction.ScanFile(task.Result));
+                     .ContinueWith(task =>
+                     {
+                         if (task.IsFaulted || task.IsCanceled)
+                         {
+                             Log.DebugFormat("CameraInteractionOnSavePictureRequest storing file failed: {0}", task.Exception);
+                             return;
+                         }
+                         cameraInteraction.ScanFile(task.Result);
+                     });
 
                 }
 				
