@@ -131,7 +131,7 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
 				if (menuInteraction != null && drivingStatus.Timestamp.Year > 2000)
 				{
 					// Set the last driving state
-					menuInteraction.SetDrivingState(drivingStatus.CurrentDrivingState, drivingStatus.Timestamp);
+					menuInteraction.SetDrivingState(drivingStatus.CurrentDrivingState, drivingStatus.Timestamp.ToLocalTime());
 				}
 			}
 			else if (typeof(IM4ALogOnProcess) == serviceType)
@@ -235,7 +235,8 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
 		private void MenuInteractionRefreshRequest(object sender, EventArgs e)
 		{
 			// Syncronize with server
-			communication.TriggerDataSynchronization();
+			if (communication != null)
+				communication.TriggerDataSynchronization();
 		}
 
 		private void MenuInteractionOptionsRequest(object sender, EventArgs e)
@@ -277,9 +278,12 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
 		/// </summary>
 		private void DrivingStatusDrivingStateChanged(object sender, DrivingStateEventArgs e)
 		{
-			// This callback does not check menuInteraction for null, unlike the other UI-thread
-			// callbacks.
-			RunOnUiThread(() => menuInteraction.SetDrivingState(e.DrivingState, e.Timestamp.ToLocalTime()));
+			// Like the other UI-thread callbacks, this one checks menuInteraction for null.
+			RunOnUiThread(() =>
+			{
+				if (menuInteraction != null)
+					menuInteraction.SetDrivingState(e.DrivingState, e.Timestamp.ToLocalTime());
+			});
 		}
 
 		private void MenuInteractionApplicationQuitRequest(object sender, EventArgs e)
