@@ -104,7 +104,14 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
         {
             // The message is created before attachments are stored because each stored file is
             // tied to the message by its Guid.
-            IMessage message = this.internetCommunication.CreateNewMessage(e.Message);
+            var internetCommunication = this.internetCommunication;
+            var fileStorage = this.fileStorage;
+            if (internetCommunication == null || (fileStorage == null && e.AttachmentsList.Any()))
+            {
+                return;
+            }
+
+            IMessage message = internetCommunication.CreateNewMessage(e.Message);
 
             foreach (var file in e.AttachmentsList)
             {
@@ -112,14 +119,14 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
                 // still sent with the remaining attachments.
                 if (!string.IsNullOrEmpty(file.Key) && file.Value != null)
                 {
-                    var fileFromM4A = await this.fileStorage.AddNewFileAsync(-1L, -1L, file.Key, -1L, FileType.DispatcherMessage, false, file.Value, message.Guid);
+                    var fileFromM4A = await fileStorage.AddNewFileAsync(-1L, -1L, file.Key, -1L, FileType.DispatcherMessage, false, file.Value, message.Guid);
                     message.AttachedFiles.Add(fileFromM4A);
                 }
             }
 
             // The second argument is true here and false after synchronization, so the view can
             // tell a local send from a server refresh.
-            this.messageInteraction.Update(this.internetCommunication.AccessMessageData(), true);
+            this.messageInteraction.Update(internetCommunication.AccessMessageData(), true);
         }
 
         /// <summary>
@@ -146,9 +153,10 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
 
             // The configuration is read again inside the UI callback, so the templates shown are
             // those current when the callback runs, not when it was queued.
-            if (this.internetCommunication?.AccessConfiguration() != null)
+            var internetCommunication = this.internetCommunication;
+            if (internetCommunication?.AccessConfiguration() != null)
             {
-                this.RunOnUiThread(() => this.textSelectedInteraction.Update(this.internetCommunication.AccessConfiguration().MessageTemplates));
+                this.RunOnUiThread(() => this.textSelectedInteraction.Update(internetCommunication.AccessConfiguration().MessageTemplates));
             }
         }
 
