@@ -124,9 +124,9 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
                     var driverName = string.Format("{0} {1}", driver.FirstName, driver.LastName);
                     var vehicleNumber = vehicle.LicenseNumber;
 
-                    // LastSynchronization is read when the UI callback runs, so it may be newer
-                    // than the session data read above.
-                    this.RunOnUiThread(() => this.optionsInteraction.ShowInformation(driverName, vehicleNumber, string.Empty, this.internetCommunication.LastSynchronization));
+                    // LastSynchronization is read here, together with the session data read above.
+                    var lastSynchronization = this.internetCommunication.LastSynchronization;
+                    this.RunOnUiThread(() => this.optionsInteraction.ShowInformation(driverName, vehicleNumber, string.Empty, lastSynchronization));
                 }
             }
         }
