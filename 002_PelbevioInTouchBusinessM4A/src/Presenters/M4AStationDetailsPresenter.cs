@@ -482,7 +482,7 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
 			var itemList = new List<FunctionsDialogRequestCode>();
 
 			var config = ClientConfiguration;
-			if( config == null )
+			if( config == null || currentStation == null )
 			{
 				return itemList;
 			}
@@ -498,7 +498,7 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
 				itemList.Add( FunctionsDialogRequestCode.TakePicture );
 			}
 
-			if( stationConfig.SignatureSetManual )
+			if( stationConfig != null && stationConfig.SignatureSetManual )
 			{
 				itemList.Add( FunctionsDialogRequestCode.Signature );
 			}
@@ -514,7 +514,7 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
 				itemList.Add( FunctionsDialogRequestCode.Report );
 			}
 
-			if( stationConfig.StationChecklistManual )
+			if( stationConfig != null && stationConfig.StationChecklistManual )
 			{
 				// Offer the checklist only if one is configured for this station's type.
 				if( stationConfig.LoadingChecklistNumber > 0 && Station.Type == StationType.Loading ||
@@ -777,9 +777,9 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
 				return;
 			}
 
-			// The keys below are written into the presenter's own station bundle, which other
-			// interactions also receive.
-			object parameters = GetParameterBundle();
+			// The keys below are written into a separate station bundle, so other interactions do
+			// not receive them.
+			object parameters = CreateStationBundle( currentStation );
 
 			BundleProxy.PutLong( parameters, "Pelbevio.InTouch.Presentation.M4A.ChecklistitemNumber", itemNumber );
 			BundleProxy.PutString( parameters, "Pelbevio.InTouch.Presentation.M4A.StorageIdTag", itemNumber.ToString() );
