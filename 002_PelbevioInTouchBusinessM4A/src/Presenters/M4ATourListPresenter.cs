@@ -44,11 +44,12 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
     {
       // Null while the communication service is not yet bound; in that case the view is not
       // updated at all.
-      var tours = this.Communication?.AccessTourData().Select(t => new PresentationTour(t, this.Communication?.GetStationStorage(t.Id)));
+      var communication = this.Communication;
+      var tours = communication?.AccessTourData().Select(t => new PresentationTour(t, communication.GetStationStorage(t.Id))).ToList();
       if (tours != null)
       {
-        // The query is deferred, so tours and their station storages are actually read when the UI
-        // thread enumerates them.
+        // Tours and their station storages are read here, before the list is handed to the UI
+        // thread.
         this.RunOnUiThread(() => this.tourInteraction.Update(tours));
       }
     }
