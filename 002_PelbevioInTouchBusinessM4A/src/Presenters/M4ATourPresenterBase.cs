@@ -310,14 +310,14 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters {
             if (this.BundleProxy == null) {
                 this.Log.DebugFormat("OnActivityResult no bundle {0} {1} {2}", resultCode, requestCode, resultBundle);
                 // Without the bundle proxy the result cannot be read yet, so it is re-posted to
-                // the UI thread with resultCode forced to true. It repeats until the proxy is
+                // the UI thread with the same resultCode. It repeats until the proxy is
                 // connected or the presenter is disposed.
-                this.RunOnUiThread(() => this.OnActivityResult(true, requestCode, resultBundle));
+                this.RunOnUiThread(() => this.OnActivityResult(resultCode, requestCode, resultBundle));
             } else {
                 base.OnActivityResult(resultCode, requestCode, resultBundle);
                 var stationStatus = (StationStatus)this.BundleProxy.GetInt(resultBundle, "Pelbevio.InTouch.Presentation.M4A.StationStaus");
                 var checklistNumber = this.BundleProxy.GetLong(resultBundle, "Pelbevio.InTouch.Presentation.M4A.ChecklistNumber");
-                var checklist = this.ClientConfiguration.GetChecklistByNumber(checklistNumber);
+                var checklist = this.ClientConfiguration?.GetChecklistByNumber(checklistNumber);
                 if (checklist == null) {
                     // something wrong with result bundle.
                     this.Log.WarnFormat("OnActivityResult unknown checklist {0}", checklistNumber);
