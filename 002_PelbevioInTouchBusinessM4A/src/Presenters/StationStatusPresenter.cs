@@ -69,7 +69,7 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
         private IDialogInteraction dialogInteraction;
         private IProblemSelectionInteraction problemSelectionInteraction;
         private IWeightReturnInteraction weightReturnInteraction;
-        private IChecklistStorage checklistStorage;
+        private readonly Dictionary<IPresentationStation, IChecklistStorage> checklistStorages = new Dictionary<IPresentationStation, IChecklistStorage>();
 
         /// <summary>
         /// Sent as the status text when no explicit text is given; CheckReport fills it for the
@@ -535,7 +535,7 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
                             storage.Finished.Value)
                         {
                             Log.Warn(string.Format("CheckChecklist is finished {0} {1} finshed = {2}", xStation, checklist, storage.Finished));
-                            checklistStorage = storage;
+                            checklistStorages[xStation] = storage;
                             continue;
                         }
                     }
@@ -584,7 +584,7 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
                         storage.Finished.Value)
                     {
                         Log.Debug(string.Format("CheckChecklist is finished {0} {1} finshed = {2}", xStation, checklist, storage.Finished));
-                        checklistStorage = storage;
+                        checklistStorages[xStation] = storage;
                     }
                 }
             }
@@ -782,6 +782,7 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
             // Sends now when weights are off for this station or a text is already given; a null
             // text with weights on means ask later.
             if (!enableWeight ||
+                weight > 0 ||
                 !string.IsNullOrWhiteSpace(xml))
             {
                 if (weight > 0 &&
@@ -790,13 +791,15 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
                     xml = weight.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 }
 
+                IChecklistStorage stationChecklistStorage;
+                checklistStorages.TryGetValue(station, out stationChecklistStorage);
                 Communication.SetStationStatus(
                     station,
                     stationStatus,
                     xml ?? this.infoText,
                     this.wab1 ?? string.Empty,
                     this.wab2 ?? string.Empty,
-                    checklistStorage);
+                    stationChecklistStorage);
             }
             else
             {
