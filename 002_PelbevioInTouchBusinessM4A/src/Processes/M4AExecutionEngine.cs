@@ -140,6 +140,10 @@ namespace Pelbevio.InTouch.Business.M4A.Processes
             // Logging out on halt; a LoggedOut state change would re-enter
             // LogonProcessOnLoginStateChanged and request a new login if the handler is still
             // attached.
+            if (logonProcess != null)
+            {
+                logonProcess.LoginStateChanged -= LogonProcessOnLoginStateChanged;
+            }
             logonProcess?.LogOut(LogOutType.DsNotAvailable);
         }
         
