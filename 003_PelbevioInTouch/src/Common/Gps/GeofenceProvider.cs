@@ -212,6 +212,8 @@ namespace Pelbevio.InTouch.Common.Gps
                 {
                     // With no fences left, the slowest interval of 3600 seconds is used.
                     UpdateInterval = (int)maxInterval.TotalSeconds;
+                    if (removedList.Any())
+                        StopGpsAcquiring();
                 }
             }
         } 
