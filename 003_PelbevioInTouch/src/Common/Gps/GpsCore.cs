@@ -16,8 +16,8 @@ namespace Pelbevio.InTouch.Common.Gps
         private readonly IGeolocator geolocator;
 
         /// <summary>
-        /// Subscribes to the shared CrossGeolocator.Current instance; Dispose stops listening but
-        /// does not unsubscribe these handlers.
+        /// Subscribes to the shared CrossGeolocator.Current instance; Dispose stops listening and
+        /// unsubscribes these handlers.
         /// </summary>
         protected GpsCore(ILoggerProvider loggerProvider)
         {
@@ -44,6 +44,8 @@ namespace Pelbevio.InTouch.Common.Gps
             try
             {
                 this.log.Debug("Dispose");
+                this.geolocator.PositionChanged -= this.GeolocatorPositionChanged;
+                this.geolocator.PositionError -= this.GeolocatorPositionError;
                 this.StopGpsAcquiring();
             }
             catch (Exception e)
