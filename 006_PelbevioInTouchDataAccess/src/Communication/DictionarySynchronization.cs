@@ -29,23 +29,23 @@ namespace Pelbevio.InTouch.DataAccess.Communication
         public async Task<int> SynchronizeAsync(CancellationToken token)
         {
             int recordSent = 0;
+            int passSent;
             try
             {
                 // Repeats whole passes until a pass sends nothing or cancellation is requested, so
                 // items that become pending during a pass are also picked up.
                 do
                 {
-                    recordSent = await SynchronizeAsync(sourceCollection.Values, token);
-                } while (recordSent > 0 && !token.IsCancellationRequested);
+                    passSent = await SynchronizeAsync(sourceCollection.Values, token);
+                    recordSent += passSent;
+                } while (passSent > 0 && !token.IsCancellationRequested);
             }
             catch (Exception e)
             {
                 log.Error(e);
             }
 
-            // Only the last pass's count is kept, and it is zero whenever the loop ended normally,
-            // so the save only runs after an exception or cancellation interrupted a pass that had
-            // sent items.
+            // The counts of all passes are summed, so the save runs whenever any pass sent items.
             if (recordSent > 0)
                 await sourceCollection.SaveAsync();
 
