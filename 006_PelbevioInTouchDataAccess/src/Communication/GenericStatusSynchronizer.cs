@@ -120,7 +120,7 @@ namespace Pelbevio.InTouch.DataAccess.Communication
                     ret = await communication.SendStatusAsync(status.GetType().Name, sourceCollection.GetJson<GenericStatusBase>(status), status.Latitude, status.Longitude, token);
                     if (ret)
                     {
-                        status.TransferStatus = StatusState.TransferError;
+                        status.SentTime = DateTimeOffset.Now;
                     }
                 }
                 else if (status.TransferStatus == StatusState.SentToAcknowledge)
