@@ -68,16 +68,16 @@ namespace Pelbevio.InTouch.DataAccess.Communication
                         }
 
                         log.Debug($"Records to transfer: {elems.Count}");
-                        // A false result still counts as done, so those records are not put back.
+                        // A false result puts those records back and ends the loop.
                         bool result = await communication(elems, token);
 
                         log.Debug(result ? "Transfer of database content ended." : "Transfer of database finished with error.");
 
-                        add = false;
+                        add = !result;
                     }
-                    catch (TimeoutException exc)
+                    catch (Exception exc) when (exc is TimeoutException || exc is OperationCanceledException)
                     {
-                        // Only a timeout keeps add set, so the batch goes back into the
+                        // A timeout or cancellation keeps add set, so the batch goes back into the
                         // collection.
                         exception = exc;    // we will rethrow this exception later
                     }
@@ -93,6 +93,11 @@ namespace Pelbevio.InTouch.DataAccess.Communication
                         foreach (IGpsDataEx gpsData in elems)
                         {
                             sourceCollection.TryAdd(gpsData);
+                        }
+
+                        if (exception == null)
+                        {
+                            break;
                         }
                     }
 

@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Android.App;
+using Android.Content;
+using Android.Locations;
 using Autofac;
 using Firebase.Messaging;
 using InTouch.Tests.Start;
@@ -55,7 +57,7 @@ namespace InTouch.Tests.Jobs
         }
 
         // With the server out of reach, what the driver does is queued (a stop status, a photo of the stop, a message,
-        // a driving period) and a pass on the timer fails; once the server is back, the next pass sends all of it.
+        // a driving period, a position) and a pass on the timer fails; once the server is back, the next pass sends all of it.
         [Fact]
         public void WhatIsQueuedWhileTheServerIsOutOfReachIsSentWhenItIsBack()
         {
@@ -74,10 +76,12 @@ namespace InTouch.Tests.Jobs
             files.SendFile(photo);
             AndroidHost.Invoke(() => scope.Resolve<IMessageDataRepository>().CreateNewMessageAsync("Arrived at the warehouse.")).Wait();
             AndroidHost.Invoke(() => scope.Resolve<IDrivingStatus>().SetCurrentDrivingStateAsync(DrivingState.Work, DateTimeOffset.Now)).Wait();
+            ((LocationManager)Application.Context.GetSystemService(Context.LocationService)).SetTestProviderLocation(LocationManager.GpsProvider,
+                new Location(LocationManager.GpsProvider) { Latitude = 52.5304, Longitude = 13.3847, Accuracy = 8 });
             Thread.Sleep(TimeSpan.FromSeconds(20));
             server.Resume();
 
-            var sent = new[] { Routes.SendStationStatus, Routes.UploadFileFinished, Routes.SendMessage, Routes.SendDrivingPeriod };
+            var sent = new[] { Routes.SendStationStatus, Routes.UploadFileFinished, Routes.SendMessage, Routes.SendDrivingPeriod, Routes.SendGpsData };
             RunningApp.WaitUntil(() => sent.All(route => Received<object>(server, route).Any()), "not all was sent", 40);
         }
 
