@@ -279,9 +279,9 @@ namespace Pelbevio.InTouch.DataAccess.Communication
 
             // The GPS fix is read once and reused for the new status if one has to be created.
             var gps = this.gpsProvider.Position.ToTuple();
-            // An existing AddSsccStatus is reused when one matches the item and the position
-            // already holds the code. Otherwise a new status is made for the current session.
-            AddSsccStatus status = this.database.GenericStatuses.Values.OfType<AddSsccStatus>().FirstOrDefault(s => s.ItemGuid == position.ItemGuid && position.SsccCodes.Any(ss => ss.Code == sscc)) ?? new AddSsccStatus(this.dataRepository.VehicleSession.SessionId, gps);
+            // An existing AddSsccStatus is reused when one matches the item and the code and the
+            // position already holds the code. Otherwise a new status is made for the current session.
+            AddSsccStatus status = this.database.GenericStatuses.Values.OfType<AddSsccStatus>().FirstOrDefault(s => s.ItemGuid == position.ItemGuid && s.Code == sscc && position.SsccCodes.Any(ss => ss.Code == sscc)) ?? new AddSsccStatus(this.dataRepository.VehicleSession.SessionId, gps);
 
             status.StationId = position.StationId;
             // ItemGuid.Value throws if the position has no item guid.
@@ -697,12 +697,12 @@ namespace Pelbevio.InTouch.DataAccess.Communication
             {
                 await this.CheckSsccsAsync(position, clear);
 
-                // A position without checklist storage ends the whole loop; the positions after it
-                // are not checked.
+                // A position without checklist storage is skipped; the positions after it are
+                // still checked.
                 var storage = this.checkListHelper.GetNewChecklistStorage(position);
                 if (storage == null)
                 {
-                    return;
+                    continue;
                 }
 
                 if (clear)
