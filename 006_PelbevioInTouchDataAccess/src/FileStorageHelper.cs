@@ -106,7 +106,7 @@ namespace Pelbevio.InTouch.DataAccess
                     case FileType.ChatPhoto:
                     case FileType.ChatAudio:
                     case FileType.VehicleReportPhoto:
-                        filenameWithPath = Path.Combine(dir, i++ == 0 ? file.FileName : $"{filenameWithoutExtension}_{i}{extension}");
+                        filenameWithPath = Path.Combine(dir, i++ == 0 ? Path.GetFileName(file.FileName) : $"{filenameWithoutExtension}_{i}{extension}");
                         break;
                     case FileType.Settings:
                         filenameWithPath = Path.Combine(dir, $"{filenameWithoutExtension}_{file.ToNr}_{file.TaNr}_{++i}{extension}");
