@@ -326,7 +326,7 @@ namespace Pelbevio.InTouch.DataAccess.Processes
             // station. Only the first such station is used.
             var station = tours
                 .Select(tour => tour.Stations.FirstOrDefault(s => !stationStatusHelper.IsCompleted(s) && (s.Type == StationType.Loading || s.Type == StationType.Unloading)))
-                .FirstOrDefault();
+                .FirstOrDefault(s => s != null);
             
             if (station == null)
             {
@@ -464,8 +464,8 @@ namespace Pelbevio.InTouch.DataAccess.Processes
             }
             else
             {
-                // Any status other than NoScanner throws inside the scanner's event callback.
-                throw new ArgumentOutOfRangeException(nameof(args), "No valid scanner status");
+                // Any status other than NoScanner needs no action here.
+                log.Debug($"ScannerOnScannerStatusChanged no action for status {args.Value}");
             }
         }
 
