@@ -86,8 +86,15 @@ namespace Pelbevio.InTouch.DataAccess.Processes
 
         private async void GpsLocationChanged(object? sender, PositionChangedEventArgs e)
         {
-            // Async void handler: an exception from the save is not caught here.
-            await SaveLocationAsync(e?.Position!);
+            // Async void handler: an exception from the save is caught and logged here.
+            try
+            {
+                await SaveLocationAsync(e?.Position!);
+            }
+            catch (Exception ex)
+            {
+                log.Debug($"{nameof(GpsLocationChanged)}: saving GPS position failed {ex}");
+            }
         }
 
         private async Task SaveLocationAsync(IGpsPosition position)
