@@ -227,9 +227,9 @@ namespace Pelbevio.InTouch.DataAccess.Communication
         {
             foreach (var message in session.Vehicle.Messages)
             {
-                // Messages that have been shown, received or acknowledged are reported as read and
-                // marked read locally.
-                if (message.Status == MessageStatus.MessageShown || message.Status == MessageStatus.MessageReceived || message.Status == MessageStatus.MessageAcknowledged)
+                // Messages that have been shown or received are reported as read and marked read
+                // locally. Acknowledged messages keep their state.
+                if (message.Status == MessageStatus.MessageShown || message.Status == MessageStatus.MessageReceived)
                 {
                     log.DebugFormat("Message mark as arrived tourid = {0} Current {1}", message.Guid, message.Status);
                     var messageStatus = this.database.MessageStatusSet.Create();
