@@ -151,7 +151,7 @@ namespace Pelbevio.InTouch.DataAccess.Objects
             Vehicle = vehicle;
             // Stations are sorted before linking so callers see them in Cycle order; equal Cycle
             // values keep their previous order, as OrderBy is stable.
-            stations = stations.OrderBy(s => s.Cycle).ToList();
+            stations = Stations.OrderBy(s => s.Cycle).ToList();
             // Every station must be a Station, or the cast throws.
             foreach (var station in Stations)
             {
