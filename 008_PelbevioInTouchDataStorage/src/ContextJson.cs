@@ -80,29 +80,34 @@ namespace Pelbevio.InTouch.DataStorage
 
         public IMessage CreateMessage(Guid guid, string message, DateTime timestamp, IVehicle vehicle = null)
         {
+            return CreateMessage(guid, message, timestamp, vehicle, this.VehicleSession);
+        }
+
+        private IMessage CreateMessage(Guid guid, string message, DateTime timestamp, IVehicle vehicle, IVehicleSession session)
+        {
             var newmessage = new Message
             {
                 Guid = guid,
                 NeedsConfirmation = false,
-                Sender = this.Vehicle,
+                Sender = session?.Vehicle,
                 FromVehicle = true,
                 Status = MessageStatus.NotYetReceived,
                 Text = message,
                 Timestamp = timestamp,
-                Vehicle = this.Vehicle
+                Vehicle = session?.Vehicle
             };
 
             // Sender names are filled only when the session has a driver. Otherwise they stay at
             // their defaults.
-            if (this.VehicleSession?.Driver != null)
+            if (session?.Driver != null)
             {
-                newmessage.SenderFirstName = this.VehicleSession.Driver.FirstName;
-                newmessage.SenderLastName = this.VehicleSession.Driver.LastName;
+                newmessage.SenderFirstName = session.Driver.FirstName;
+                newmessage.SenderLastName = session.Driver.LastName;
             }
 
-            // Falls back to the current session's vehicle. With no session, the message is built
+            // Falls back to the given session's vehicle. With no session, the message is built
             // but never stored, and null is returned.
-            vehicle = vehicle ?? this.Vehicle;
+            vehicle = vehicle ?? session?.Vehicle;
             if (vehicle == null)
             {
                 return null;
@@ -240,7 +245,7 @@ namespace Pelbevio.InTouch.DataStorage
                 yield return new()
                 {
                     Timestamp = vehicleMessage.Timestamp,
-                    Apply = () => CreateMessage(vehicleMessage.Guid, vehicleMessage.Text, vehicleMessage.Timestamp.DateTime, session.Vehicle)
+                    Apply = () => CreateMessage(vehicleMessage.Guid, vehicleMessage.Text, vehicleMessage.Timestamp.DateTime, session.Vehicle, session)
                 };
             }
         }
