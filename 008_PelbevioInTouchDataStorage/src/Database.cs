@@ -43,8 +43,8 @@ namespace Pelbevio.InTouch.DataStorage
     private readonly ILocalStringProvider localStringProvider;
 
     /// <summary>
-    /// These caches are plain dictionaries without locking, and the save task changes the checklist
-    /// cache on a worker thread.
+    /// These caches are plain dictionaries; the checklist cache is locked on itself, because the save
+    /// task changes it on a worker thread.
     /// </summary>
     private readonly IDictionary<string, ChecklistStorage> checklistStorageDict = new Dictionary<string, ChecklistStorage>(5);
     private readonly IDictionary<string, ITourStorage> stationStorageDict = new Dictionary<string, ITourStorage>(5);
@@ -184,14 +184,18 @@ namespace Pelbevio.InTouch.DataStorage
 
       // Storages are cached by full path, so repeated calls for the same type, id and checklist
       // return the same instance and share its state.
-      if (!this.checklistStorageDict.TryGetValue(storeDir, out var storage))
+      ChecklistStorage storage;
+      lock (this.checklistStorageDict)
       {
-        storage = new ChecklistStorage(storeDir, this.personalPath, this.FileSet, checklist, this.localStringProvider)
-          {
-            Id = id,
-            Type = type,
-          };
-        this.checklistStorageDict[storeDir] = storage;
+        if (!this.checklistStorageDict.TryGetValue(storeDir, out storage))
+        {
+          storage = new ChecklistStorage(storeDir, this.personalPath, this.FileSet, checklist, this.localStringProvider)
+            {
+              Id = id,
+              Type = type,
+            };
+          this.checklistStorageDict[storeDir] = storage;
+        }
       }
 
       return storage;
@@ -202,7 +206,13 @@ namespace Pelbevio.InTouch.DataStorage
     {
       // A storage built here is not put into the cache and has no checklist, so each call with an
       // unknown path returns a new instance.
-      if (!this.checklistStorageDict.TryGetValue(path, out var storage))
+      ChecklistStorage storage;
+      lock (this.checklistStorageDict)
+      {
+        this.checklistStorageDict.TryGetValue(path, out storage);
+      }
+
+      if (storage == null)
       {
         storage = new ChecklistStorage(path, this.personalPath, this.FileSet, null, this.localStringProvider);
       }
@@ -255,14 +265,18 @@ namespace Pelbevio.InTouch.DataStorage
         if (!string.IsNullOrWhiteSpace(pathWithoutExtension) && !string.IsNullOrWhiteSpace(dir) && Guid.TryParse(dir, out var idGuid))
         {
           var storeDir = Path.Combine(pathWithoutExtension, jsonFileName);
-          if (!this.checklistStorageDict.TryGetValue(storeDir, out var storage))
+          ChecklistStorage storage;
+          lock (this.checklistStorageDict)
           {
-            storage = new ChecklistStorage(storeDir, this.personalPath, this.FileSet, checklist, this.localStringProvider)
-              {
-                Id = new DataAccess.Communication.CheckListId(checklist, idGuid),
-                Type = type,
-              };
-            this.checklistStorageDict[storeDir] = storage;
+            if (!this.checklistStorageDict.TryGetValue(storeDir, out storage))
+            {
+              storage = new ChecklistStorage(storeDir, this.personalPath, this.FileSet, checklist, this.localStringProvider)
+                {
+                  Id = new DataAccess.Communication.CheckListId(checklist, idGuid),
+                  Type = type,
+                };
+              this.checklistStorageDict[storeDir] = storage;
+            }
           }
 
           yield return storage;
@@ -450,26 +464,29 @@ namespace Pelbevio.InTouch.DataStorage
             // whose checklist is gone is dropped, and a match gets the new definition. With no
             // definitions at all the whole cache is cleared.
             var checklists = session.Vehicle.Configuration.ChecklistDefinitions;
-            if (checklists != null && checklists.Any())
+            lock (this.checklistStorageDict)
             {
-              // ToList takes a copy, because entries are removed from the dictionary inside the
-              // loop.
-              foreach (var storage in this.checklistStorageDict.ToList())
+              if (checklists != null && checklists.Any())
               {
-                var checklist = checklists.FirstOrDefault(c => c.Number == storage.Value.Checklist.Number);
-                if (checklist == null)
+                // ToList takes a copy, because entries are removed from the dictionary inside the
+                // loop.
+                foreach (var storage in this.checklistStorageDict.ToList())
                 {
-                  this.checklistStorageDict.Remove(storage);
-                }
-                else
-                {
-                  storage.Value.Checklist = checklist;
+                  var checklist = checklists.FirstOrDefault(c => c.Number == storage.Value.Checklist.Number);
+                  if (checklist == null)
+                  {
+                    this.checklistStorageDict.Remove(storage);
+                  }
+                  else
+                  {
+                    storage.Value.Checklist = checklist;
+                  }
                 }
               }
-            }
-            else
-            {
-              this.checklistStorageDict.Clear();
+              else
+              {
+                this.checklistStorageDict.Clear();
+              }
             }
 
             // CreateText overwrites the whole offline file on every save; a failure is logged and
