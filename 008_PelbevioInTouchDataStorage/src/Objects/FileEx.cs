@@ -268,7 +268,10 @@ namespace Pelbevio.InTouch.DataStorage.Objects
                     // that offset into the existing file, so chunks can arrive in order.
                     if (start == 0)
                     {
-                        System.IO.File.WriteAllBytes(this.FileName, data);
+                        using (Stream stream = new FileStream(this.FileName, FileMode.Create, FileAccess.Write))
+                        {
+                            stream.Write(data, 0, count);
+                        }
                     }
                     else
                     {
@@ -312,9 +315,8 @@ namespace Pelbevio.InTouch.DataStorage.Objects
                 if (!string.IsNullOrWhiteSpace(dirName))
                 {
                     Directory.CreateDirectory(dirName);
-                    // OpenWrite does not truncate, so writing a shorter stream over a longer file
-                    // keeps the old tail, and Length covers it.
-                    using (Stream fileStream = System.IO.File.OpenWrite(this.FileName))
+                    // Create truncates an existing file, so Length covers only the new content.
+                    using (Stream fileStream = System.IO.File.Create(this.FileName))
                     {
                         stream.CopyTo(fileStream);
                     }
