@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using System.Xml.Serialization;
 using Pelbevio.InTouch.Contracts.ObjectModel;
 using Pelbevio.InTouch.InTouchService.Contracts.DataModel;
@@ -44,7 +45,18 @@ namespace Pelbevio.InTouch.DataStorage.Objects
 
         public int? ModificationCounter { get; set; }
 
+        [XmlIgnore]
         public DateTimeOffset Timestamp { get; set; }
+
+        /// <summary>
+        /// Text form of <see cref="Timestamp"/> written to the XML list; an empty value leaves the default.
+        /// </summary>
+        [XmlElement("Timestamp")]
+        public string TimestampXml
+        {
+            get => XmlConvert.ToString(this.Timestamp);
+            set => this.Timestamp = string.IsNullOrEmpty(value) ? default(DateTimeOffset) : XmlConvert.ToDateTimeOffset(value);
+        }
 
         public bool Transmitted { get; set; }
 
