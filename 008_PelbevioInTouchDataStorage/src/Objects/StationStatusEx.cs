@@ -42,7 +42,7 @@ namespace Pelbevio.InTouch.DataStorage.Objects
         /// <summary>
         /// UniqueID for station statuses (prevents inserting of multiples)
         /// </summary>
-        public string UniqueName => $"{nameof(IStationStatus)}_{StationId}_{Timestamp}";
+        public string UniqueName => $"{nameof(IStationStatus)}_{StationId}_{Timestamp:O}";
 
         /// <summary>
         /// id of user session to be possibly used for timestamp calculation upon client connection
