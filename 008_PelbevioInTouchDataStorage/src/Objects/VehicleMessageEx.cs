@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Serialization;
 using Pelbevio.InTouch.Contracts.ObjectModel;
 using Pelbevio.InTouch.InTouchService.Contracts;
@@ -27,7 +28,7 @@ namespace Pelbevio.InTouch.DataStorage.Objects
         public VehicleMessageEx(string sessionId, int? modificationCounter)
         {
             // This class does not derive from XmlTimestamp, so its Timestamp is its own property.
-            // It has no string twin for XML, unlike the three status classes.
+            // Its string twin TimestampXml carries it through XML, like the three status classes.
             SessionId = sessionId;
             ModificationCounter = modificationCounter;
             // DateTime.UtcNow converts to a DateTimeOffset with a zero offset. This timestamp is
@@ -140,7 +141,20 @@ namespace Pelbevio.InTouch.DataStorage.Objects
         /// <summary>
         /// Used to determine timestamp for message
         /// </summary>
+        [XmlIgnore]
         public DateTimeOffset Timestamp { get; set; }
+
+        /// <summary>
+        /// String form of Timestamp for XML de/serialization
+        /// </summary>
+        [XmlElement(nameof(Timestamp))]
+        public string TimestampXml
+        {
+            get => Timestamp.ToString("o", CultureInfo.InvariantCulture);
+            set => Timestamp = string.IsNullOrEmpty(value)
+                ? default(DateTimeOffset)
+                : DateTimeOffset.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+        }
 
         /// <summary>
         /// Only used on the client.
