@@ -24,6 +24,7 @@ namespace Pelbevio.InTouch.DataStorage
         /// </summary>
         private readonly XmlSerializer serializer = new XmlSerializer(typeof(TElement[]));
         private readonly object locker = new object();
+        private readonly object saveLocker = new object();
 
         /// <summary>
         /// Holds only the newest array waiting to be written; a newer call replaces one not yet
@@ -83,7 +84,13 @@ namespace Pelbevio.InTouch.DataStorage
 
             // Each call queues a Save; a Save that finds the slot already emptied by an earlier
             // one returns at once, so overlapping calls write the newest array once.
-            return Task.Run((System.Action)this.Save);
+            return Task.Run(() =>
+            {
+                lock (this.saveLocker)
+                {
+                    this.Save();
+                }
+            });
         }
 
         private void Save()
@@ -121,9 +128,9 @@ namespace Pelbevio.InTouch.DataStorage
         {
             try
             {
-                // OpenOrCreate does not truncate, so a shorter payload leaves the tail of the
-                // older, longer file after the compressed data.
-                using (FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read))
+                // Create truncates an existing file, so no tail of an older, longer file remains
+                // after the compressed data.
+                using (FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Read))
                 {
                     // The gzip stream is disposed before the file stream so the compressed trailer
                     // is flushed into the file.
