@@ -326,6 +326,8 @@ namespace Pelbevio.InTouch.DataStorage
                 file.TaNr = tanr;
                 file.StationId = stationId;
                 file.Type = fileType;
+                file.MessageGuid = referenceGuid;
+                file.Transmitted = pending ? TransmissionStatus.Pending : TransmissionStatus.Waiting;
 
                 log.DebugFormat(
                     "++AddNewFileAsync {0} {1} {2} {3} {4}", tonr, tanr, stationId, fileType, path);
