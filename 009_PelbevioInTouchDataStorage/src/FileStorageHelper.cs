@@ -38,10 +38,10 @@ namespace Pelbevio.InTouch.DataStorage
                 // where a null number formats as empty text.
                 directory = Path.Combine(new[] { GetChecklistStoragePath(file.MessageGuid?.ToString() ?? string.Format("{0}_{1}", file.ToNr, file.TaNr)) });
             }
-            else if (file.Type == FileType.Html || file.Type == FileType.Talk)
+            else if ((file.Type == FileType.Html || file.Type == FileType.Talk) && file.ToNr.HasValue)
             {
-                // ToNr.Value throws InvalidOperationException when ToNr is null, since this branch
-                // does not check HasValue.
+                // Html and Talk files need ToNr; otherwise they fall through to the plain "files"
+                // folder.
                 directory = Path.Combine(CacheDir, "files", "www", "storage", file.ToNr.Value.ToString(CultureInfo.InvariantCulture), string.Format("{0}_{1}", file.TaNr, file.StationId));
             }
             else if (file.Type == FileType.Archived)
