@@ -181,7 +181,7 @@ namespace Pelbevio.InTouch.DataStorage
 
             // Stored in UTC with a literal Z, e.g. 14:30 local at UTC+2 becomes
             // "20240101T123000Z".
-            this.SetValue(keyValue, value.Value.ToUniversalTime().ToString(DataFormat));
+            this.SetValue(keyValue, value.Value.ToUniversalTime().ToString(DataFormat, CultureInfo.InvariantCulture));
         }
 
         /// <inheritdoc cref="IInTouchStorage"/>
@@ -201,14 +201,13 @@ namespace Pelbevio.InTouch.DataStorage
         /// <inheritdoc cref="IInTouchStorage"/>
         public IEnumerable<IFileEx> GetFilesCollection(string key)
         {
-            // The prefix is applied before filtering, so key is never null in the lambda and the
-            // null check has no effect.
-            key = FileMarker + key;
+            // A null key lists the files of every collection.
+            string prefix = FileMarker + key;
 
-            // Prefix match: every entry whose key starts with marker+key belongs to the
-            // collection. The list is snapshotted so the dictionary may change while the caller
-            // enumerates.
-            foreach (KeyValue keyValue in this.Values.Where(kv => key == null || kv.Key.StartsWith(key)).ToList())
+            // Every entry whose key is marker+key, alone (a single file put there) or followed by
+            // one file Guid, belongs to the collection. The list is snapshotted so the dictionary
+            // may change while the caller enumerates.
+            foreach (KeyValue keyValue in this.Values.Where(kv => kv.Key.StartsWith(prefix) && (key == null || kv.Key.Length == prefix.Length || Guid.TryParseExact(kv.Key.Substring(prefix.Length), "D", out Guid _))).ToList())
             {
                 // Guid.Parse throws on a malformed stored value, ending the enumeration.
                 var guidKey = Guid.Parse(keyValue.Value);
