@@ -145,8 +145,8 @@ namespace Pelbevio.InTouch.DataStorage
             finally
             {
                 // Re-arms the next single shot even after failures or an early return; after
-                // Dispose the field is null and this throws.
-                this.logSendTimer.Change(LogSenderPeriod, TimeSpan.Zero);
+                // Dispose the field is null and nothing is re-armed.
+                this.logSendTimer?.Change(LogSenderPeriod, TimeSpan.Zero);
 
                 // Only the run that set the flag clears it, so a skipped run cannot reset another
                 // run's flag.
