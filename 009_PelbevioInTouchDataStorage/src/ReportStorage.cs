@@ -308,8 +308,8 @@ namespace Pelbevio.InTouch.DataStorage
 
                         byte[] data = new byte[buffer.Count];
                         Array.Copy(buffer.Array, buffer.Offset, data, 0, buffer.Count);
-                        // Returns the inner upload task from the outer task, so a caller awaiting
-                        // the outer task waits only until the upload has started.
+                        // Returns the inner upload task from the outer task, which is unwrapped so a
+                        // caller awaiting it waits until the upload has finished.
                         return addReportMainFileAsync(station, this.ReportName, data);
                     }
                 }
@@ -318,7 +318,7 @@ namespace Pelbevio.InTouch.DataStorage
                     log.Error(ex);
                     throw;
                 }
-            });
+            }).Unwrap();
         }
 
         public string GetImageOutput(string id)
