@@ -7,7 +7,7 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Objects
   /// <summary>
   /// A contact entry, with information about a specific address.
   /// </summary>
-  [JsonObject(MemberSerialization.OptIn)]
+  [JsonObject(MemberSerialization.OptOut)]
   public sealed class Contact : IContact
   {
     /// <summary>
