@@ -1,4 +1,5 @@
 using System.Linq;
+using Newtonsoft.Json;
 using Pelbevio.InTouch.InTouchService.Contracts.Configuration;
 
 namespace Pelbevio.InTouch.InTouchService.Contracts.Objects
@@ -9,18 +10,25 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Objects
     /// </summary>
     public sealed class InTouchConfigurationChecklist : IChecklist
     {
+        [JsonProperty]
         public long Number { get; private set; }
 
+        [JsonProperty]
         public string Matchcode { get; private set; }
 
+        [JsonProperty]
         public string Designation { get; private set; }
 
+        [JsonProperty]
         public bool IsMandatory { get; private set; }
 
+        [JsonProperty]
         public bool XmlFile { get; private set; }
 
+        [JsonProperty]
         public IChecklistItem[] Items { get; private set; }
 
+        [JsonProperty]
         public IntouchChecklistFormatType IntouchChecklistFormat { get; private set; }
 
         public override string ToString()
