@@ -71,7 +71,7 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Objects
 
         internal void AddSscc(Sscc sscc)
         {
-            this.ssccCodes.Add(sscc);
+            (this.ssccCodes ?? (this.ssccCodes = new List<ISscc>())).Add(sscc);
         }
     }
 }
