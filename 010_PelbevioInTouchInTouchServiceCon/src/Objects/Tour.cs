@@ -95,9 +95,9 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Objects
       // Stations are sorted by Cycle before children are linked, so Stations enumerates in cycle
       // order afterwards. OrderBy is stable, so equal cycles keep their received order.
       Vehicle = vehicle;
-      // This reads the field directly and throws if stations was never assigned, for example when
-      // the server sends no stations.
-      stations = stations.OrderBy(s => s.Cycle).ToList();
+      // This reads through Stations, so an empty list is used if stations was never assigned, for
+      // example when the server sends no stations.
+      stations = Stations.OrderBy(s => s.Cycle).ToList();
       // Each station must be the concrete Station type, or the cast throws. The station then
       // relinks its own positions and loading units to itself.
       foreach (var station in Stations)
