@@ -138,14 +138,14 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Objects
       VehicleSessions = new[] { vehicleSession };
 
       // Sorting messages
-      messages = messages.OrderBy(x => x.Timestamp).ToArray();
+      messages = Messages.OrderBy(x => x.Timestamp).ToArray();
 
       // Filter tours - check if tours has canShow status
-      tours = tours.Where(CanShow).ToArray();
+      tours = Tours.Where(CanShow).ToArray();
 
       // Tours are filtered before linking, so finished, declined and archived tours are never
-      // given parents and disappear from Tours. Both the messages and tours fields must be
-      // non-null here, or the sorting and filtering above throw.
+      // given parents and disappear from Tours. Null messages or tours fields are treated as
+      // empty by the getters used above.
       foreach (var tour in Tours)
       {
         ((Tour) tour).UpdateParent(this);
@@ -167,7 +167,7 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Objects
     {
       // Deduplication is by Guid. A message whose Guid is already present is not added, and the
       // existing instance is returned instead. Two null messages or Guids also compare equal.
-      if (messages.Any(m => m?.Guid == msg?.Guid))
+      if (Messages.Any(m => m?.Guid == msg?.Guid))
       {
         return messages.FirstOrDefault(m => m?.Guid == msg?.Guid);
       }
