@@ -42,10 +42,10 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Status
 
             foreach (var position in positions)
             {
-                // Leaves the whole method, not just this position, when the code is already
-                // present, so later positions in the list are not updated.
+                // Skips only this position when the code is already present, so later positions
+                // in the list are still updated.
                 if (position.SsccCodes.Any(s => s.Code == Code))
-                    return;
+                    continue;
 
                 Sscc sscc = new Sscc
                 {
