@@ -18,12 +18,18 @@ namespace Pelbevio.InTouch.InTouchService.Contracts.Status
         }
 
         /// <summary>
-        /// Copies only base fields; Result, the numbers, the ids and the storage path are not
-        /// copied.
+        /// Copies base fields together with Result, the numbers, the ids and the storage path.
         /// </summary>
         protected XmlChecklistStatus(XmlChecklistStatus status)
             : base(status)
         {
+            Result = status.Result;
+            TourNumber = status.TourNumber;
+            TransportOrderNumber = status.TransportOrderNumber;
+            VehicleId = status.VehicleId;
+            DriverId = status.DriverId;
+            PositionNumber = status.PositionNumber;
+            ChecklistStoragePath = status.ChecklistStoragePath;
         }
 
         public ChecklistResult Result { get; set; }
