@@ -21,10 +21,11 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
     public class LoadingUnitsActivity : GpsConnectionActionBarActivity, ILoadingUnitsInteraction
     {
         /// <summary>
-        /// Filled only as the adapter inflates new rows, keyed by loading unit id; GetLoadingUnits
+        /// Filled as the adapter binds rows, keyed by loading unit id; GetLoadingUnits
         /// reads its pickers, so a unit whose row was never created is not reported.
         /// </summary>
         private readonly IDictionary<int, View> loadingUnitItemViews = new Dictionary<int, View>();
+        private readonly IDictionary<int, Tuple<int, int>> detachedValues = new Dictionary<int, Tuple<int, int>>();
         private SoloAdapter<ILoadingUnit> loadingUnitItemsAdapter;
 
         public event EventHandler OkRequest;
@@ -40,7 +41,11 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
                 // Cleared before the adapter gets the new items so rows from an earlier list do
                 // not linger or collide on the same id.
                 loadingUnitItemViews.Clear();
+                detachedValues.Clear();
                 loadingUnitItemsAdapter.SetItems(loadingUnits);
+                this.FindViewById<TextView>(Resource.Id.LoadingUnits_EmptyList).Visibility = ViewStates.Gone;
+                this.FindViewById<Button>(Resource.Id.LoadingUnits_OK).Visibility = ViewStates.Visible;
+                this.FindViewById<ListView>(Resource.Id.LoadingUnits_ItemsList).Visibility = ViewStates.Visible;
             }
             else
             {
@@ -67,6 +72,26 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
                     Taken = taken
                 };
             }
+            foreach (var detached in detachedValues)
+            {
+                yield return new LoadingUnit
+                {
+                    Id = detached.Key,
+                    Given = detached.Value.Item1,
+                    Taken = detached.Value.Item2
+                };
+            }
+        }
+
+        private void DetachRow(View row)
+        {
+            var entry = loadingUnitItemViews.FirstOrDefault(p => p.Value == row);
+            if (entry.Value == null)
+                return;
+            detachedValues[entry.Key] = Tuple.Create(
+                row.FindViewById<NumberPicker>(Resource.Id.LoadingUnitItem_Given).Value,
+                row.FindViewById<NumberPicker>(Resource.Id.LoadingUnitItem_Taken).Value);
+            loadingUnitItemViews.Remove(entry.Key);
         }
 
 
@@ -100,13 +125,20 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
         }
 
         /// <summary>
-        /// Pickers are set up only for newly created rows; a recycled row keeps its old unit and
-        /// values and is not re-registered, because Add would throw on a duplicate id.
+        /// Pickers are set up for every bound row; a recycled row first keeps its old unit's
+        /// values aside, then is re-registered under the new unit's id.
         /// </summary>
         void LoadingUnitConvert(ILoadingUnit loadingUnit, View convertview, bool newview)
         {
-            if (newview)
+            if (!newview)
             {
+                DetachRow(convertview);
+            }
+            {
+                Tuple<int, int> kept;
+                bool restored = detachedValues.TryGetValue(loadingUnit.Id, out kept);
+                if (restored)
+                    detachedValues.Remove(loadingUnit.Id);
                 convertview.FindViewById<TextView>(Resource.Id.LoadingUnitItem_Description).Text = loadingUnit.Description;
                 convertview.FindViewById<TextView>(Resource.Id.LoadingUnitItem_Quantity).Text = loadingUnit.Number.ToString();
                 NumberPicker numPickerGiven = convertview.FindViewById<NumberPicker>(Resource.Id.LoadingUnitItem_Given);
@@ -116,14 +148,14 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
                 numPickerGiven.WrapSelectorWheel = false;
                 // With no value recorded yet, both pickers start at the full count, e.g. 12 given
                 // and 12 taken.
-                numPickerGiven.Value = loadingUnit.Given ?? loadingUnit.Number;
+                numPickerGiven.Value = restored ? kept.Item1 : loadingUnit.Given ?? loadingUnit.Number;
                 NumberPicker numPickerTaken = convertview.FindViewById<NumberPicker>(Resource.Id.LoadingUnitItem_Taken);
                 numPickerTaken.MinValue = 0;
                 // Taken is not tied to the count; anything from 0 to 10000 can be picked.
                 numPickerTaken.MaxValue = 10000;                                
                 numPickerTaken.WrapSelectorWheel = false;
-                numPickerTaken.Value = loadingUnit.Taken ?? loadingUnit.Number;
-                loadingUnitItemViews.Add(loadingUnit.Id, convertview);
+                numPickerTaken.Value = restored ? kept.Item2 : loadingUnit.Taken ?? loadingUnit.Number;
+                loadingUnitItemViews[loadingUnit.Id] = convertview;
             }
         }
     }
