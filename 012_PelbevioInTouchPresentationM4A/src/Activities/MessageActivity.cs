@@ -265,9 +265,10 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
                 // UI.
                 if (this.attachments.Count > 0)
                 {
+                    var toSend = this.attachments.ToList();
                     await System.Threading.Tasks.Task.Run(() =>
                     {
-                        foreach (var attachment in this.attachments)
+                        foreach (var attachment in toSend)
                         {
                             using (var stream = new MemoryStream())
                             {
@@ -278,10 +279,11 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
                             }
                         }
 
-                        // The list is cleared inside the task, so RefreshAttachmentsView
-                        // afterwards shows an empty attachment strip.
-                        this.attachments.Clear();
                     });
+
+                    // The sent attachments are removed after the task, so RefreshAttachmentsView
+                    // afterwards shows only attachments added meanwhile.
+                    this.attachments.RemoveAll(a => toSend.Contains(a));
                 }
 
                 // Only raised after every attachment has been read into the event data.
