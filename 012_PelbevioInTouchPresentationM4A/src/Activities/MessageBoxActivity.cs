@@ -205,16 +205,26 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
 
 			private void DismissButtonClick (object sender, DialogClickEventArgs e) {
 				log.DebugFormat ("DismissButtonClick title = {0} act = {1} dialog = {2} curr = {3}", title, active, dialog, currentActivity);
-				Android.App.Application.Context.SendBroadcast (dismissAction);
+				if (dismissAction != null) {
+					Android.App.Application.Context.SendBroadcast (dismissAction);
+				}
 				Dismiss ();
 			}
 
 			private void Dismiss () {
 				active = false;
 				Hide ();
-				// Closes the transparent host once its box has been dismissed, so an empty screen
+				// Closes the transparent host once no active box remains, so an empty screen
 				// is not left behind.
-				if (CurrentActivity is TransparentMsgBoxActivity) {
+				bool anyActive = false;
+				lock (pendingMsgBox) {
+					foreach (PendingMsgBox other in pendingMsgBox.Values) {
+						if (other.active) {
+							anyActive = true;
+						}
+					}
+				}
+				if (!anyActive && CurrentActivity is TransparentMsgBoxActivity) {
 					CurrentActivity.Finish ();
 					CurrentActivity = null;
 				}
