@@ -162,6 +162,7 @@ namespace Android.Views
 
         public Context Context { get; }
         public int Id { get; set; }
+        public Java.Lang.Object Tag { get; set; }
         public int Width { get; set; }
         public int MeasuredHeight { get; private set; }
         public StatusBarVisibility SystemUiVisibility { get; set; }

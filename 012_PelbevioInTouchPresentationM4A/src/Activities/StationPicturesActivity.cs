@@ -76,6 +76,21 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
 
     private void StationPictureConverter(string fileName, View convertView, bool newView)
     {
+      // The click handler is attached once per created view and reads the current file name from the tag.
+      var itemImage = convertView.FindViewById<ImageView>(Resource.Id.StationPictureItem_Image);
+      itemImage.Tag = pictureThumbnails.ContainsKey(fileName) ? new Java.Lang.String(fileName) : null;
+      if (newView)
+      {
+        itemImage.Click += (s, e) =>
+        {
+          Java.Lang.Object tag = ((View)s).Tag;
+          if (tag != null)
+          {
+            PictureThumbnailClick(tag.ToString());
+          }
+        };
+      }
+
       // Entries missing from the map failed to load and are left blank.
       if (pictureThumbnails.ContainsKey(fileName))
       {
@@ -88,8 +103,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
 
         imageView.SetImageBitmap(pictureThumbnails[fileName]);
 
-        // The handler is added on every bind; a reused view keeps the handlers it already had.
-        imageView.Click += (s, e) => PictureThumbnailClick(fileName);
+        // The handler attached when the view was created opens the file named in the tag.
       }
     }
 
