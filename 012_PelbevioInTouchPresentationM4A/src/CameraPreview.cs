@@ -137,6 +137,7 @@ namespace Pelbevio.InTouch.Presentation.M4A
             this.LayoutOrientation = degrees;
             // The camera must be assigned before the surface changes, or this call throws.
             this.camera.SetDisplayOrientation(result);
+            this.camera.StopPreview();
             try
             {
                 // SetBestPreviewSize returns null when the camera lists no preview sizes; that and
@@ -253,8 +254,8 @@ namespace Pelbevio.InTouch.Presentation.M4A
 
             if (optimalSize != null)
             {
-                // Flip'd height and width to match portrait mode.
-                cameraParameters.SetPreviewSize(optimalSize.Height, optimalSize.Width);
+                // Use the supported size as listed by the camera.
+                cameraParameters.SetPreviewSize(optimalSize.Width, optimalSize.Height);
             }
 
             return cameraParameters;
