@@ -113,9 +113,6 @@ namespace Android.App
         /// <summary>The rebuild of the activity, on the main loop's next turn: it ends (pause, stop, destroy) and a new
         /// instance with its intent takes its place, brought to the state it had.</summary>
         public virtual void Recreate() => ActivityManager.Recreate(this);
-
-        /// <summary>No content provider has rows here.</summary>
-        public ICursor ManagedQuery(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
     }
 
     public partial class Notification

@@ -10,6 +10,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.Content.Res;
+using Android.Database;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
@@ -131,6 +132,9 @@ namespace Android.Content
 
         public Stream OpenInputStream(Android.Net.Uri uri) =>
             File.OpenRead(uri.Scheme == null || uri.Scheme == "file" ? uri.Path ?? uri.ToString() : throw new Java.IO.FileNotFoundException(uri.ToString()));
+
+        /// <summary>No content provider has rows here.</summary>
+        public ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
     }
 
     public partial class Context

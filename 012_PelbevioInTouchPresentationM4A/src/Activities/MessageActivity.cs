@@ -464,7 +464,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
             string[] proj = { "_display_name" };
             // Reads the display name column; if the query returns no cursor the name is empty, and
             // RefreshAttachmentsView then skips that attachment.
-            using (var cursor = this.ManagedQuery(contentUri, proj, null, null, null))
+            using (var cursor = this.ContentResolver.Query(contentUri, proj, null, null, null))
             {
                 if (cursor != null)
                 {

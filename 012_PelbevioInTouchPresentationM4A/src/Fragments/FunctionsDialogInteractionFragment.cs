@@ -206,9 +206,8 @@ namespace Pelbevio.InTouch.Presentation.M4A.Fragments
                     await Task.Run(() =>
                         {
                             string fileName = this.GetFileNameFromUri(data.Data);
-                            // The stream is disposed when the lambda returns, so the handler
-                            // receives an already-disposed MemoryStream.
-                            using (MemoryStream pictureStream = new MemoryStream())
+                            // The stream is left open so that the handler can read it.
+                            MemoryStream pictureStream = new MemoryStream();
                             {
                                 this.Activity.ContentResolver.OpenInputStream(data.Data).CopyTo(pictureStream);
                                 FunctionsDialogEventArgs result = new FunctionsDialogEventArgs
@@ -223,8 +222,14 @@ namespace Pelbevio.InTouch.Presentation.M4A.Fragments
                         }).ContinueWith(
                              (task) =>
                              {
-                                 // If the read threw, task.Result rethrows inside the
-                                 // continuation, and FunctionsItemResult is never raised.
+                                 // If the read threw, the error is logged and
+                                 // FunctionsItemResult is not raised.
+                                 if (task.IsFaulted)
+                                 {
+                                     log.Error(task.Exception);
+                                     return;
+                                 }
+
                                  this.Activity.RunOnUiThread(() => this.FunctionsItemResult?.Invoke(this, task.Result));
                              });
                     break;
@@ -248,7 +253,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Fragments
         private string GetFileNameFromUri(Uri contentUri)
         {
             string[] projection = { MediaStore.Images.Media.InterfaceConsts.DisplayName };
-            using (ICursor cursor = this.Activity.ManagedQuery(contentUri, projection, null, null, null))
+            using (ICursor cursor = this.Activity.ContentResolver.Query(contentUri, projection, null, null, null))
             {
                 if (cursor != null)
                 {
