@@ -66,9 +66,10 @@ namespace Pelbevio.InTouch.Presentation.M4A.Fragments
             this.companylogOutView = view.FindViewById(AResource.Id.GridMenu_CompanyLogout);
             this.quitView = view.FindViewById(AResource.Id.GridMenu_Quit);
 
-            // A new dialog is created on each view creation, so its handlers always point at this
-            // fragment instance.
-            this.logOutDialogFragment = new LogOutDialogFragment();
+            // A dialog restored by the system is reused, otherwise a new one is created; in both
+            // cases its handlers are attached here so they point at this fragment instance.
+            this.logOutDialogFragment = this.FragmentManager.FindFragmentByTag(LogOutDialogFragment.LogOutDialogFragmentTag) as LogOutDialogFragment
+                ?? new LogOutDialogFragment();
             this.logOutDialogFragment.LogOutRequest += (s, e) => this.OnLogOffRequest();
             this.logOutDialogFragment.CompanyLogOutRequest += (s, e) => this.OnCompanyLogOffRequest();
 
