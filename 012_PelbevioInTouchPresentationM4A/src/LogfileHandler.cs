@@ -151,7 +151,7 @@ namespace Pelbevio.InTouch.Presentation.M4A
             {
                 // Re-arms the one-shot timer after every run, including early returns, so polling
                 // never stops. The flag is cleared only by the run that set it.
-                this.logSendTimer.Change(LogSenderPeriod, TimeSpan.Zero);
+                this.logSendTimer?.Change(LogSenderPeriod, TimeSpan.Zero);
 
                 if (proceeded)
                 {
