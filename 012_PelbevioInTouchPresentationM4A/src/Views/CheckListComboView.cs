@@ -101,7 +101,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Views
         {
             // An item that is empty or only whitespace counts as missing input and turns the label
             // red.
-            if (!string.IsNullOrWhiteSpace(valueView.SelectedItem.ToString()))
+            if (!string.IsNullOrWhiteSpace(Convert.ToString(valueView.SelectedItem)))
             {
                 designationView.SetTextColor(Color.Black);
                 return true;
@@ -113,7 +113,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Views
 
         public override void WriteData(IChecklistStorage storage)
         {
-            storage.PutString(this.Number.ToString(), valueView.SelectedItem.ToString());
+            storage.PutString(this.Number.ToString(), Convert.ToString(valueView.SelectedItem));
         }
 
         protected override void OnFinishInflate()
