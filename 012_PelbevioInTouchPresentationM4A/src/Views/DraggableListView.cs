@@ -28,6 +28,11 @@ namespace Pelbevio.InTouch.Presentation.M4A.Views
 
         private ImageView dragView;
 
+        /// <summary>
+        /// The row hidden while its image is dragged, so it can be shown again on drop.
+        /// </summary>
+        private View draggedView;
+
         private IDraggableListAdapter draggableAdapter;
 
         /// <summary>
@@ -219,8 +224,8 @@ namespace Pelbevio.InTouch.Presentation.M4A.Views
                             }
 
                             // The child index is computed again here. If the list scrolled during
-                            // the drag, it may point to a different visible row than the one
-                            // hidden at the start.
+                            // the drag, it may point to a different visible row, so StopDragging
+                            // uses the row hidden at the start.
                             StopDragging(startPosition - FirstVisiblePosition, endPosition);
                         }
                     }
@@ -291,6 +296,7 @@ namespace Pelbevio.InTouch.Presentation.M4A.Views
             // The same layout params object is read back in Dragging and changed there.
             windowManager.AddView(imageView, lp);
             dragView = imageView;
+            draggedView = v;
 
             // The original row is hidden, not removed, so the list layout stays as it is while the
             // image stands in for it.
@@ -325,7 +331,8 @@ namespace Pelbevio.InTouch.Presentation.M4A.Views
             }
 
             // Get a reference to the selected item
-            var v = GetChildAt(childIndex);
+            var v = draggedView ?? GetChildAt(childIndex);
+            draggedView = null;
 
             if (endPosition != -1)
             {
