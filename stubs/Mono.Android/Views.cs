@@ -560,6 +560,7 @@ namespace Android.Graphics
     {
         public enum Mode
         {
+            Clear = 0,
             SrcOver = 3,
             SrcIn = 5,
             SrcAtop = 9,
@@ -629,6 +630,8 @@ namespace Android.Graphics
         public Bitmap Bitmap { get; }
 
         public void DrawColor(Color color) { }
+
+        public void DrawColor(Color color, PorterDuff.Mode mode) { }
 
         public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) { }
     }

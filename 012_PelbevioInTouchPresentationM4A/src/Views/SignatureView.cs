@@ -91,9 +91,11 @@ namespace Pelbevio.InTouch.Presentation.M4A.Views
         /// </summary>
         public void Clear()
         {
-            // Only the path of the current stroke is cleared. Strokes already drawn onto
-            // signBitmap stay.
+            // The path of the current stroke and the strokes already drawn onto signBitmap are
+            // cleared.
             this.path.Reset();
+            this.signCanvas?.DrawColor(Color.Transparent, PorterDuff.Mode.Clear);
+            this.HasChanges = false;
             this.Invalidate();
         }
 
@@ -147,8 +149,9 @@ namespace Pelbevio.InTouch.Presentation.M4A.Views
             }
             else
             {
-                // For a null bitmap the offsets are left as they were. They are zero unless an
-                // earlier bitmap set them.
+                // For a null bitmap the blank bitmap fills the view, so the offsets are zero.
+                this.offsetX = 0;
+                this.offsetY = 0;
                 this.signBitmap = Bitmap.CreateBitmap(this.Width, this.Height, Bitmap.Config.Argb8888);
             }
 
