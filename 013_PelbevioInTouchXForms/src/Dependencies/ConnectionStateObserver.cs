@@ -169,7 +169,7 @@ namespace Pelbevio.InTouch.XForms.Dependencies
                // The notification carries the time the outage began, not the time the warning
                // fires.
                StartWarningTask(ref connectionCancellationTokenHelper, connectivityWarningTimeSpan,
-                                async () => await notificationManager.NotifyDataConnectionLossAsync(true, dataConnectionLossDateTime));
+                                () => notificationManager.NotifyDataConnectionLossAsync(true, dataConnectionLossDateTime).GetAwaiter().GetResult());
             }
             else
             {
