@@ -198,7 +198,7 @@ namespace Pelbevio.InTouch.XForms.Models
                     stream = ScaleImage(stream, profile);
                 }
 
-                var newFile = GetPath(fileName);
+                var newFile = GetPath($"{Guid.NewGuid():N}_{fileName}");
 
                 using (stream) {
                     using (var newStream = File.Create(newFile)) {
