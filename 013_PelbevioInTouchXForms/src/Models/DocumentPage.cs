@@ -51,7 +51,7 @@ namespace Pelbevio.InTouch.XForms.Models
 
         public static void DrawCrop(SKCanvas canvas, SKRect rect, SKPath crop, SKPaint paint)
         {
-            using var region = new SKRegion(new SKRectI((int)rect.Left, (int)rect.Top, (int)rect.Width, (int)rect.Height));
+            using var region = new SKRegion(new SKRectI((int)rect.Left, (int)rect.Top, (int)rect.Right, (int)rect.Bottom));
             // Difference leaves the area outside the crop path, so the paint covers whatever the
             // perspective warp drew beyond the fitted page.
             region.Op(crop, SKRegionOperation.Difference);
