@@ -592,7 +592,7 @@ namespace Pelbevio.InTouch.XForms.Navigation {
 
 			try {
 				// Tablets instantly display tours + stops
-				var positionsViewModels = (await StopAsync(station)).PositionsViewModels;
+				var positionsViewModels = (await StopAsync(station))?.PositionsViewModels;
 				if (positionsViewModels != null) {
 					foreach (var positionViewModel in positionsViewModels) {
 						foreach (var ssccViewModel in positionViewModel.Codes) {
