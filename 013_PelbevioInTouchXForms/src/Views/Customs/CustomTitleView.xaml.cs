@@ -403,6 +403,7 @@ namespace Pelbevio.InTouch.XForms.Views.Customs
             {
                 toolbarItem.PropertyChanging += this.OnToolbarItemPropertyChanging;
                 toolbarItem.PropertyChanged += this.OnToolbarItemPropertyChanged;
+                this.SubscribeToolbarItemCommandCanExecuteChanged(toolbarItem.Command);
             }
         }
 
@@ -412,6 +413,7 @@ namespace Pelbevio.InTouch.XForms.Views.Customs
             {
                 toolbarItem.PropertyChanging -= this.OnToolbarItemPropertyChanging;
                 toolbarItem.PropertyChanged -= this.OnToolbarItemPropertyChanged;
+                this.UnSubscribeToolbarItemCommandCanExecuteChanged(toolbarItem.Command);
             }
         }
 
