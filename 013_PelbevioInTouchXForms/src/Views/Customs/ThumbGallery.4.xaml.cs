@@ -246,7 +246,7 @@ namespace Pelbevio.InTouch.XForms.Views.Customs
           {
             // Refreshes of updated cached pictures are ignored while the gallery is hidden. The
             // returned task is discarded, so nothing waits for it.
-            if(this.IsVisible)
+            if(this.IsVisible && ImageList?.Item is not null)
             {
               _ = _image_card.StartRefreshImageAsync((DownloadableImage)ImageList.Item);
             }
@@ -345,8 +345,11 @@ namespace Pelbevio.InTouch.XForms.Views.Customs
             ImageList.Collection, NotifyCollectionChangedResultOperation.RaiseSelectedItemChanged);
         }
       }
-      // The indicator is moved even when the selection was empty or unchanged.
-      Indicator?.SetCurrentItem((Views.Customs.ImageCard)e.CurrentSelection.First());
+      // The indicator is moved only when the selected item is an image card.
+      if(firstItem is Views.Customs.ImageCard selectedCard)
+      {
+        Indicator?.SetCurrentItem(selectedCard);
+      }
     }
 
     private void ZoomableView_ZoomUpdatedEvent(object? sender, System.EventArgs e)
