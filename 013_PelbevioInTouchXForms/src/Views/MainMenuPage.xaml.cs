@@ -35,6 +35,7 @@ namespace Pelbevio.InTouch.XForms.Views
             }
 
             InitTabs();
+            UpdateOnBindingContextChanged(BindingContext);
         }
 
         #region Propterties
