@@ -144,7 +144,7 @@ namespace Pelbevio.InTouch.XForms.Views
 					// runs either way to reset the recognizer.
 					if (recordingAudioTouchRecognizer.IsRecordingAudioWhileTouch())
 					{
-						button.LongPressEndCommand?.Execute(button.LongPressEndCommand);
+						button.LongPressEndCommand?.Execute(button.LongPressEndCommandParameter);
 					}
 
 					recordingAudioTouchRecognizer.Stop();
