@@ -90,11 +90,11 @@ namespace Pelbevio.InTouch.XForms.Droid.Dependencies.BarcodeScanner
 
       try
       {
-        base.Close();
-
-        // Disable runs after base.Close has cleared IsOpened, so its IsOpened guard makes it
-        // return early.
+        // Disable runs before base.Close clears IsOpened, so its IsOpened guard lets it release
+        // the reader.
         this.Disable();
+
+        base.Close();
 
         // BarcodeReader is null when OnCreated found no scanner or has not run yet.
         this.BarcodeReader?.RemoveBarcodeListener(this);
@@ -236,6 +236,12 @@ namespace Pelbevio.InTouch.XForms.Droid.Dependencies.BarcodeScanner
         };
 
         this.BarcodeReader.SetProperties(properties);
+
+        // Enable may have run before the reader existed, so claim it now.
+        if (this.IsEnabled)
+        {
+          this.BarcodeReader.Claim();
+        }
 
         // Ready is only reported once the reader is fully configured.
         this.OnScannerStatusChanged(ScannerStatus.Ready);
