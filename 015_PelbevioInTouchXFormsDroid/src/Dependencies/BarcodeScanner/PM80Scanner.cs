@@ -123,8 +123,9 @@ namespace Pelbevio.InTouch.XForms.Droid.Dependencies.BarcodeScanner
       }
       catch (Java.Lang.Exception e)
       {
-        // Only Java exceptions are caught, and IsOpened stays true after a failure.
+        // Only Java exceptions are caught, and the scanner is marked closed again after a failure.
         this.Log.Error("Initialization wasn't successful", e);
+        base.Close();
       }
     }
 
@@ -142,7 +143,7 @@ namespace Pelbevio.InTouch.XForms.Droid.Dependencies.BarcodeScanner
       this.Disable();
 
       Application.Context.UnregisterReceiver(this.scanBroadcastReceiver);
-      // Throws if Open failed before creating the manager, because the manager is still null.
+      // The manager is set whenever the scanner is opened, since a failed Open leaves it closed.
       scanManager!.ADecodeAPIDeinit();
       scanManager = null;
       decodeResult = null;
