@@ -78,13 +78,13 @@ namespace Pelbevio.InTouch.XForms.Droid.Dependencies.BarcodeScanner
         return;
       }
 
-      base.Close();
-
-      // Runs after IsOpened has been cleared, so Disable returns early here.
+      // Runs while IsOpened is still set, so a pending read is cancelled.
       this.Disable();
 
-      // Throws if OnOpened never ran, because the manager is still null.
-      this.emdkManager!.Release();
+      base.Close();
+
+      // The manager is still null if OnOpened never ran.
+      this.emdkManager?.Release();
     }
 
     /// <inheritdoc/>
