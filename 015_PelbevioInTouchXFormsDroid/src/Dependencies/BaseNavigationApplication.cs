@@ -171,9 +171,9 @@ namespace Pelbevio.InTouch.XForms.Droid.Dependencies
         protected virtual string GetApplicationLabel()
         {
             PackageManager packageManager = Android.App.Application.Context?.PackageManager;
-            // GetApplicationInfo throws when the package is not installed, so callers should check
-            // IsAvailable first.
-            var applicationInfo = packageManager?.GetApplicationInfo(this.packageName, PackageInfoFlags.Activities);
+            // A package that is not installed yields no application info, so the package name is
+            // used as the label.
+            var applicationInfo = this.TryGetApplicationInfo(packageManager);
 
             string displayName = applicationInfo?.LoadLabel(packageManager)?.Trim();
 
@@ -189,10 +189,25 @@ namespace Pelbevio.InTouch.XForms.Droid.Dependencies
         protected virtual bool IsNavigationApplicationAvailable()
         {
             PackageManager packageManager = Android.App.Application.Context?.PackageManager;
-            var applicationInfo = packageManager?.GetApplicationInfo(this.packageName, PackageInfoFlags.Activities);
+            var applicationInfo = this.TryGetApplicationInfo(packageManager);
 
             // An installed but disabled app counts as unavailable.
             return applicationInfo != null && applicationInfo.Enabled;
+        }
+
+        /// <summary>
+        /// Gets the application info of the navigation application, or null if it is not installed.
+        /// </summary>
+        private ApplicationInfo TryGetApplicationInfo(PackageManager packageManager)
+        {
+            try
+            {
+                return packageManager?.GetApplicationInfo(this.packageName, PackageInfoFlags.Activities);
+            }
+            catch (PackageManager.NameNotFoundException)
+            {
+                return null;
+            }
         }
 
         /// <summary>
