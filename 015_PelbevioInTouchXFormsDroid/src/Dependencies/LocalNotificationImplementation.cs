@@ -237,7 +237,7 @@ namespace Pelbevio.InTouch.XForms.Droid.Dependencies
 			// rule, and UpdateCurrent refreshes the extras of an existing intent with the same
 			// request code.
 			var flags = Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Tiramisu
-				? PendingIntentFlags.Immutable
+				? PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent
 				: Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.S ? PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent : PendingIntentFlags.UpdateCurrent;
 			return PendingIntent.GetBroadcast(context, requestCode, intent, flags);
 #pragma warning restore CA1416 // Validate platform compatibility
@@ -486,7 +486,7 @@ namespace Pelbevio.InTouch.XForms.Droid.Dependencies
 						case ActionLocalNotificationClick: // User clicked on the notification
 							// The item is acknowledged before navigating, so it is marked seen
 							// even if no link is present.
-							await this.parent.AcknowledgeFromNotificationAsync(notificationBundle);
+							await this.AcknowledgeAsync(notificationBundle);
 
 							// Only a parcelled Android Uri opens the app. Anything else is only
 							// logged.
@@ -503,7 +503,7 @@ namespace Pelbevio.InTouch.XForms.Droid.Dependencies
 
 						case ActionLocalNotificationDismissal: // User dismissed the notification
 							{
-								await this.parent.AcknowledgeFromNotificationAsync(notificationBundle);
+								await this.AcknowledgeAsync(notificationBundle);
 							}
 
 							break;
@@ -512,6 +512,18 @@ namespace Pelbevio.InTouch.XForms.Droid.Dependencies
 							log.Info("LocalNotificationImplementation.OnReceive(): The unhandled intent action '" + intent.Action + "' has been received.");
 							break;
 					}
+				}
+			}
+
+			private async Task AcknowledgeAsync(Android.OS.Bundle? notificationBundle)
+			{
+				try
+				{
+					await this.parent.AcknowledgeFromNotificationAsync(notificationBundle);
+				}
+				catch (Exception ex)
+				{
+					log.Warn("LocalNotificationImplementation.OnReceive(): Acknowledging the notification failed: " + ex);
 				}
 			}
 
