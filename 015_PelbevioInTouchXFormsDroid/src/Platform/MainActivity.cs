@@ -57,6 +57,9 @@ namespace Pelbevio.InTouch.XForms.Droid.Platform
     private ILifetimeScope? currentScope;
     // Holds only one pending callback. A second StartActivity before a result replaces the first.
     private Action<int, Result, Intent>? resultCallback;
+    // Set in OnStart so OnResume can wait for the same dependency start.
+    private Task? dependencyStart;
+    private bool remoteLoginRunning;
     private static readonly ILog log = LogManager.GetLogger(typeof(MainActivity));
 
     // Xamarin.Essentials permission requests only complete once the results are forwarded here.
@@ -110,7 +113,8 @@ namespace Pelbevio.InTouch.XForms.Droid.Platform
       SupportActionBar?.Hide();
 
       // Dependencies are started before a pending remote login resolves ILogOnProcess.
-      await SoloDependencyProvider.Start();
+      dependencyStart = SoloDependencyProvider.Start();
+      await dependencyStart;
 
       if (RemoteLoginData.RemoteLogin)
       {
@@ -123,6 +127,9 @@ namespace Pelbevio.InTouch.XForms.Droid.Platform
       base.OnResume();
 
       SupportActionBar?.Hide();
+
+      if (dependencyStart != null)
+        await dependencyStart;
 
       if (RemoteLoginData.RemoteLogin)
       {
@@ -318,12 +325,22 @@ namespace Pelbevio.InTouch.XForms.Droid.Platform
 
     private async Task RemoteLoginAsync()
     {
-      var process = currentScope.Resolve<ILogOnProcess>();
+      if (remoteLoginRunning)
+        return;
+      remoteLoginRunning = true;
+      try
+      {
+        var process = currentScope.Resolve<ILogOnProcess>();
 
-      // Only the ids are logged, never the pins.
-      log.Debug($"RemoteLogin {RemoteLoginData.CompanyId}, {RemoteLoginData.VehicleId}, {RemoteLoginData.DriverId}");
+        // Only the ids are logged, never the pins.
+        log.Debug($"RemoteLogin {RemoteLoginData.CompanyId}, {RemoteLoginData.VehicleId}, {RemoteLoginData.DriverId}");
 
-      await process.RemoteLoginAsync(RemoteLoginData.CompanyId, RemoteLoginData.CompanyPin, RemoteLoginData.VehicleId, RemoteLoginData.DriverId, RemoteLoginData.VehiclePin);
+        await process.RemoteLoginAsync(RemoteLoginData.CompanyId, RemoteLoginData.CompanyPin, RemoteLoginData.VehicleId, RemoteLoginData.DriverId, RemoteLoginData.VehiclePin);
+      }
+      finally
+      {
+        remoteLoginRunning = false;
+      }
 
       // Cleared only after a completed login, so a throwing login is retried on the next OnStart
       // or OnResume.
