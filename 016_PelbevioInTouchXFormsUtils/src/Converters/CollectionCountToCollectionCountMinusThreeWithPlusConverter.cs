@@ -14,7 +14,7 @@ namespace Pelbevio.InTouch.XForms.Utils.Converters
         /// </summary>
         protected override object GetConvertKey(ICollection value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value.Count;
+            return value?.Count ?? 0;
         }
 
         protected override string Convert(ICollection value, Type targetType, object parameter, CultureInfo culture)
@@ -22,7 +22,7 @@ namespace Pelbevio.InTouch.XForms.Utils.Converters
             string result = string.Empty;
 
             // For example, 5 items give "+2", while 3 or fewer give an empty string.
-            if (value.Count > 3)
+            if (value != null && value.Count > 3)
             {
                 result = Plus + (value.Count - 3).ToString();
             }
