@@ -10,7 +10,7 @@ namespace Pelbevio.InTouch.XForms.Utils.Converters
         {
             // The parameter is the index. For example, parameter 2 with 3 items gives true. Not
             // cached, because the result depends on the parameter.
-            return System.Convert.ToInt32(parameter) < value.Count;
+            return value != null && System.Convert.ToInt32(parameter) < value.Count;
         }
 
         protected override ICollection ConvertBack(bool value, Type targetType, object parameter, CultureInfo culture)
