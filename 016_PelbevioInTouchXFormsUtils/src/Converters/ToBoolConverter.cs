@@ -10,13 +10,13 @@ namespace Pelbevio.InTouch.XForms.Utils.Converters
     {
         protected override bool Convert(T value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value.Equals(null) && parameter == null)
+            if (value == null && parameter == null)
             {
                 return true;
             }
 
             // A parameter of another runtime type never matches, even when equal in value.
-            return parameter != null && typeof(T) == parameter.GetType() && value.Equals(parameter);
+            return parameter != null && typeof(T) == parameter.GetType() && object.Equals(value, parameter);
         }
 
         protected override T ConvertBack(bool value, Type targetType, object parameter, CultureInfo culture)
