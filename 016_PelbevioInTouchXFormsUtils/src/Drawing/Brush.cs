@@ -33,18 +33,28 @@ namespace Pelbevio.InTouch.XForms.Utils.Drawing
 		public string Id { get; set; }
 
 		private DrawMode mode;
+		private byte? paintAlpha;
 		[JsonProperty]
 		public DrawMode Mode
 		{
 			get => mode;
 			set
 			{
+				if (value == DrawMode.Erase && mode != DrawMode.Erase)
+				{
+					paintAlpha = Alpha;
+				}
 				mode = value;
-				// Erase overwrites the paint colour; switching back to Paint leaves it transparent
-				// until Color is set again.
+				// Erase overwrites the paint colour; switching back to Paint restores the previous
+				// alpha, and the colour stays transparent until Color is set again.
 				if (value == DrawMode.Erase)
 				{
 					Color = Color.Transparent;
+				}
+				else if (paintAlpha.HasValue)
+				{
+					Alpha = paintAlpha.Value;
+					paintAlpha = null;
 				}
 			}
 		}
