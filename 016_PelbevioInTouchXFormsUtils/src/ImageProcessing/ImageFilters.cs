@@ -93,6 +93,10 @@ namespace Pelbevio.InTouch.XForms.Utils.ImageProcessing
       // Takes the largest coefficient, so the strongest channel keeps factor 1. Red 1.5, green 1,
       // blue 0.5 give 1, 0.667, 0.333.
       var sum = Math.Max(Math.Max(Math.Abs(redCoefficient), Math.Abs(greenCoefficient)), Math.Abs(blueCoefficient));
+      if (sum == 0)
+      {
+        sum = 1;
+      }
 
       return SKColorFilter.CreateColorMatrix(new float[] {
         redCoefficient/sum, 0, 0, 0, 0,
