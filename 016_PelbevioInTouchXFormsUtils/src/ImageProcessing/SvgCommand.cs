@@ -14,9 +14,10 @@ namespace Pelbevio.InTouch.XForms.Utils.ImageProcessing
         /// </summary>
         private static readonly Regex svgPathSeparatorsRegex = new Regex(@"(?=[MZLHVCSQTAmzlhvcsqta])", RegexOptions.Compiled);
         /// <summary>
-        /// Also splits before a minus sign, so "10-5" yields 10 and -5.
+        /// Also splits before a minus sign that is not an exponent sign, so "10-5" yields 10 and -5,
+        /// and before a decimal point that cannot belong to the current number, so "0.5.5" yields 0.5 and .5.
         /// </summary>
-        private static readonly Regex svgArgSeparatorsRegex = new Regex(@"[\s,]|(?=-)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+        private static readonly Regex svgArgSeparatorsRegex = new Regex(@"[\s,]|(?<![eE])(?=-)|(?<=(?:\.|[eE][+-]?)\d*)(?=\.)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
         private SvgCommand(char command, params float[] arguments)
         {
