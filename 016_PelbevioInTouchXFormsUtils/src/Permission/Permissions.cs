@@ -175,9 +175,9 @@ namespace Pelbevio.InTouch.XForms.Utils.Permission
 
                     IList<BasePlatformPermission> toRequest;
 
-                    // With request true this already prompts for each missing permission. The
-                    // second pass below then prompts again only for those still missing.
-                    toRequest = await CheckPermissionsAsync(request, permissions);
+                    // This first pass only checks the status. The second pass below then prompts
+                    // only for those still missing.
+                    toRequest = await CheckPermissionsAsync(false, permissions);
 
                     granted = !toRequest.Any();
 
