@@ -103,6 +103,9 @@ namespace Pelbevio.InTouch.XForms.Utils.Views
             using (SKData skData = SKData.Create(skStream))
             using (SKCodec codec = SKCodec.Create(skData))
             {
+                if (codec == null)
+                    return null;
+
                 SKImageInfo encodedInfo = codec.Info;
 
                 int encodedWidth = encodedInfo.Width;
