@@ -357,6 +357,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
             // current contact. LoadAsync reads the same key back.
             var listOfContacts = JsonConvert.SerializeObject(this.Leads.Contacts, Formatting.None);
             this.ChecklistViewModel?.ChecklistStorage?.PutString(this.Number.ToString(), listOfContacts);
+            this.NewAttachments.Clear();
 
             return Task.CompletedTask;
         }
@@ -366,7 +367,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         {
             return DeviceEx.InvokeInBackgroundAsync(() =>
             {
-                // Pictures added since loading are removed only when the step has unsaved changes.
+                // Pictures added since the last save are removed only when the step has unsaved changes.
                 // This discards pictures from an edit session that was not saved.
                 if (this.IsDirty)
                 {
@@ -664,9 +665,9 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                 {
                     this.ViewModelContext.AttachmentsFactory.RemoveAttachmentAsync(file);
                 }
-
-                this.Attachments.Clear();
             });
+
+            await DeviceEx.InvokeOnMainThreadAsync(() => this.Attachments.Clear());
         }
     }
 }
