@@ -341,9 +341,17 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 		private async Task ExecutePickPictureCommandAsync()
 		{
 			IEnumerable<ICrossMediaFile> pictures = await ViewModelContext.AttachmentsFactory.PickGalleryPicturesAsync(ViewModelContext.AttachmentsFactory.MediumQualityProfile);
+			int attachedCount = Attachments.Count;
 			foreach (ICrossMediaFile picture in pictures)
 			{
+				if (ChecklistItem?.MaxAmount > 0 && attachedCount >= ChecklistItem.MaxAmount)
+				{
+					picture?.Dispose();
+					continue;
+				}
+
 				await AttachFileAsync(picture);
+				attachedCount++;
 			}
 
 			HandleRestrictions();
@@ -352,9 +360,17 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 		private async Task ExecutePickDocumentCommandAsync()
 		{
 			IEnumerable<ICrossMediaFile> files = await ViewModelContext.AttachmentsFactory.PickDocumentsAsync();
+			int attachedCount = Attachments.Count;
 			foreach (ICrossMediaFile file in files)
 			{
+				if (ChecklistItem?.MaxAmount > 0 && attachedCount >= ChecklistItem.MaxAmount)
+				{
+					file?.Dispose();
+					continue;
+				}
+
 				await AttachFileAsync(file);
+				attachedCount++;
 			}
 
 			HandleRestrictions();
