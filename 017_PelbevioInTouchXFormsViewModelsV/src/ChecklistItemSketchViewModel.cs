@@ -563,7 +563,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                 Color = Color.FromHex(s.ChecklistItem.StampColor)
             };
 
-            lastUsedBrush = Brush;
+            lastUsedBrush = Brush ?? lastUsedBrush;
 
             ReplaceBrush(null);
             SetPickersVisibility(false, false, false, false);
