@@ -311,9 +311,9 @@ public abstract class ChecklistItemViewModel : ViewModelBase, IChecklistItemView
     protected (bool success, T value) TryRead<T>(T defaultValue = default)
     {
         (bool isSuccess, T value) = this.GetValue<T>();
-        // A stored value equal to the type's default, such as 0, is treated as missing and
-        // replaced by defaultValue.
-        if (value == null || value.Equals(default(T)))
+        // A missing value, or a failed read returning the type's default, such as 0, is replaced
+        // by defaultValue.
+        if (value == null || (!isSuccess && value.Equals(default(T))))
         {
             value = defaultValue;
         }
