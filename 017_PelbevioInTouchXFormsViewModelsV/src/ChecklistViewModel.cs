@@ -462,9 +462,9 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                 }
                 else
                 {
-                    // Without a usable focused item, the first string item whose Value is not
-                    // blank gets the scan and its existing text is replaced.
-                    item = this.GetLastFocusedOrFirstItem<IChecklistItemStringViewModel>(c => !string.IsNullOrWhiteSpace(c.Value));
+                    // Without a usable focused item, the first string item whose Value is blank
+                    // gets the scan.
+                    item = this.GetLastFocusedOrFirstItem<IChecklistItemStringViewModel>(c => string.IsNullOrWhiteSpace(c.Value));
                     if (item is IChecklistItemStringViewModel sivm)
                     {
                         sivm.Value = args.Value;
