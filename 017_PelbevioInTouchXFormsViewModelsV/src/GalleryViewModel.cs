@@ -290,6 +290,9 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                         }
                     }
 
+                    this.OnPropertyChanged(nameof(this.Position));
+                    this.OnPropertyChanged(nameof(this.IsSynced));
+
                     // The gallery closes itself once its last attachment is gone, but only while
                     // it is shown.
                     if (attachments.Count == 0 && this.IsVisible)
