@@ -35,6 +35,11 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         /// </summary>
         private Dictionary<string, ISsccViewModel> Removes { get; set; } = new Dictionary<string, ISsccViewModel>();
 
+        /// <summary>
+        /// Master each newly scanned code had before it was tagged, keyed by code.
+        /// </summary>
+        private Dictionary<string, string> PreviousMasters { get; } = new Dictionary<string, string>();
+
         private List<ActionSheetItem<IMasterLabelViewModel>> ActionSheetItems { get; } = new List<ActionSheetItem<IMasterLabelViewModel>>();
 
         public MasterLabelViewModel(IViewModelContext viewModelContext)
@@ -118,7 +123,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
             ActionSheetItems.Add(new ActionSheetItem<IMasterLabelViewModel>(
                                          Strings.Master_Reject,
                                          s => true,
-                                         m => BackAsync()));
+                                         m => RejectAsync()));
             ActionSheetItems.Add(new ActionSheetItem<IMasterLabelViewModel>(
                                          Strings.Master_Label_Save,
                                          s => true,
@@ -143,6 +148,16 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
             // Null when the dialog is dismissed; the screen then stays open with its pending
             // changes.
             result?.Action(this);
+        }
+
+        private Task RejectAsync()
+        {
+            foreach (ISsccViewModel newOne in NewOnes.Values)
+            {
+                newOne.Sscc.Master = PreviousMasters[newOne.Code];
+            }
+
+            return BackAsync();
         }
 
         private async Task ScanAsync()
@@ -200,6 +215,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
             // Dictionary.Add.
             if (NewOnes.ContainsKey(ssccViewModel.Code))
             {
+                NewOnes[ssccViewModel.Code].Sscc.Master = PreviousMasters[ssccViewModel.Code];
                 NewOnes.Remove(ssccViewModel.Code);
             }
             else
@@ -257,20 +273,23 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                 // Unknown codes and codes already in the list are ignored.
                 if (foundSscc != null && Ssccs.All(s => s.Code != foundSscc.Code))
                 {
+                    string previousMaster = foundSscc.Master;
+
                     // The model is tagged at once, but the change is persisted only by SaveAsync.
                     foundSscc.Master = Master;
 
                     var foundViewModel = await ViewModelContext.ViewModelFactory.CreateViewModelAsync<ISsccViewModel>(foundSscc);
 
-                    if (!NewOnes.ContainsKey(foundSscc.Code))
-                    {
-                        NewOnes.Add(foundSscc.Code, foundViewModel);
-                    }
-
-                    // Scanning again a code removed in this session undoes the removal.
+                    // Scanning again a code removed in this session undoes the removal; it is still
+                    // saved in this master.
                     if (Removes.ContainsKey(foundSscc.Code))
                     {
                         Removes.Remove(foundSscc.Code);
+                    }
+                    else if (!NewOnes.ContainsKey(foundSscc.Code))
+                    {
+                        NewOnes.Add(foundSscc.Code, foundViewModel);
+                        PreviousMasters[foundSscc.Code] = previousMaster;
                     }
 
                     Ssccs.Add(foundViewModel);
