@@ -38,7 +38,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                 this.SetValue(ref message, value);
                 Text = value.Text;
                 // The stored offset time is turned into device local time for display.
-                Timestamp = value.Timestamp.DateTime.ToLocalTime();
+                Timestamp = value.Timestamp.LocalDateTime;
                 SenderName = BuildSenderName(value);
             }
         }
