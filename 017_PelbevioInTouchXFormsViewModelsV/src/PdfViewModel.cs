@@ -451,6 +451,13 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 
             WebViewCoordinates webViewCoordinatesCurrentPage = await WebViewCoordinates.CalculateViewportCoordinatesAsync(this.PdfWebView);
 
+            if (webViewCoordinatesCurrentPage == null)
+            {
+                this.Log.Error("Viewport coordinates are not available.");
+
+                return;
+            }
+
             // Page indices are passed relative to the current page. For example, with visible
             // pages 3 and 4 and current page 3, the offsets are 0 and 1.
             foreach (var visiblePageIndice in webViewCoordinatesCurrentPage.VisiblePageIndices)
@@ -516,10 +523,11 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
         {
             await UpdatePdfAsync(document);
 
-            // The caller disposes the stream. The write position is left at the end after Save.
+            // The caller disposes the stream. The position is moved back to the start after Save.
             MemoryStream stream = new MemoryStream();
 
             document.Save(stream);
+            stream.Position = 0;
 
             return stream;
         }
