@@ -129,10 +129,15 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
                 sameCodeInShortTimeReady = false;
                 recentCode = code;
 
-                // Forwarding happens before the flag is restored, so if the scanner throws, the
-                // flag stays false and every later scan falls into the ignore branch.
-                ViewModelContext.CameraScanner.ScanCode(code);
-                sameCodeInShortTimeReady = true;
+                // The flag is restored after forwarding, even when the scanner throws.
+                try
+                {
+                    ViewModelContext.CameraScanner.ScanCode(code);
+                }
+                finally
+                {
+                    sameCodeInShortTimeReady = true;
+                }
             }
             else
             {
