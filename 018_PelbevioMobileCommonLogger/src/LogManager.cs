@@ -19,9 +19,8 @@ namespace Pelbevio.Mobile.Common.Logger
         private static readonly Random sampler = new Random();
 
         /// <summary>
-        /// Add is not synchronized, and Log walks this list with foreach. Registering a logger
-        /// while another thread is logging can make that enumeration throw, so register all sinks
-        /// at startup.
+        /// Add runs under a lock on this list, and Log walks a copy taken under the same lock,
+        /// so a logger can be registered while another thread is logging.
         /// </summary>
         private static readonly List<ILogger> additionalLoggers = new List<ILogger>();
 
@@ -78,7 +77,10 @@ namespace Pelbevio.Mobile.Common.Logger
 
             // The same instance can be added twice, and it then gets every entry twice. There is
             // no way to unregister a sink.
-            additionalLoggers.Add(logger);
+            lock (additionalLoggers)
+            {
+                additionalLoggers.Add(logger);
+            }
         }
 
         /// <summary>
@@ -172,7 +174,13 @@ namespace Pelbevio.Mobile.Common.Logger
                 // The factory's logger gets the entry first. If it throws, no registered sink
                 // receives it.
                 baseLogger.Log(logEvent);
-                foreach (var logger in LogManager.additionalLoggers)
+                ILogger[] sinks;
+                lock (LogManager.additionalLoggers)
+                {
+                    sinks = LogManager.additionalLoggers.ToArray();
+                }
+
+                foreach (var logger in sinks)
                 {
                     logger.Log(logEvent);
                 }
@@ -423,7 +431,13 @@ namespace Pelbevio.Mobile.Common.Logger
                     Logger.Log(new LoggingEventData(message, Level.Error, exception, Logger.DeclaringType, typeof(LogWriter)));
 
                     // 10% is sent to AppCenter as new error
-                    if (sampler.Next(0, 100) < 10)
+                    int sample;
+                    lock (sampler)
+                    {
+                        sample = sampler.Next(0, 100);
+                    }
+
+                    if (sample < 10)
                     {
                         // additionally log into central crash/error system
                         if (exception != null)
