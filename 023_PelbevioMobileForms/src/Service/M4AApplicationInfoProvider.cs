@@ -88,7 +88,7 @@ namespace Pelbevio.Mobile.Forms.Service
             {
                 var wifiInfo = this.connManager.GetNetworkInfo(ConnectivityType.Wifi);
                 // GetNetworkInfo returns null on devices without Wi-Fi.
-                return wifiInfo.IsConnected;
+                return wifiInfo != null && wifiInfo.IsConnected;
             }
         }
 
@@ -285,9 +285,9 @@ namespace Pelbevio.Mobile.Forms.Service
 
                     if (!File.Exists(deviceIdPath))
                     {
-                        // If the write fails, the partial file is removed and the method tries
-                        // again. A repeated failure can recurse without limit.
-                        return this.GetDeviceId();
+                        // If the write fails, the partial file is removed and the new id is
+                        // returned for this call only.
+                        return deviceIdStr;
                     }
                 }
                 catch (Exception e1)
