@@ -138,6 +138,15 @@ namespace Pelbevio.Mobile.Forms.Service
                     }
                     startTimer = intent;
                 }
+                else if (looper == null && workerSynchronizationContext != null)
+                {
+                    // The engine has been halted and its looper quit; only the wake lock held for
+                    // this wake-up is released.
+                    if (WakeLock != null && WakeLock.IsHeld)
+                    {
+                        WakeLock.Release();
+                    }
+                }
                 else
                 {
                     if (looper == null)
