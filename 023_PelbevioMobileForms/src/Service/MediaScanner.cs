@@ -65,8 +65,8 @@ namespace Pelbevio.Mobile.Forms.Service
         /// <param name="uri">The uri from the scanned file.</param>
         public void OnScanCompleted(string path, Android.Net.Uri uri)
         {
-            // The uri can be null when a scan fails, and ToString would then throw.
-            this.OnScanCompleted(new ScanCompletedEventArgs(path, uri.ToString()));
+            // The uri can be null when a scan fails, and a null uri string is then passed on.
+            this.OnScanCompleted(new ScanCompletedEventArgs(path, uri?.ToString()));
         }
 
         /// <summary>
