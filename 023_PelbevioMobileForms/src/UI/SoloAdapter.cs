@@ -55,9 +55,9 @@ namespace Pelbevio.Mobile.Forms.UI
             // Clear and AddAll each notify the view, and NotifyDataSetChanged makes sure a final
             // refresh happens.
             Clear();
-            // ArrayAdapter needs the non-generic ICollection, so the cast fails at runtime for a
-            // collection that does not also implement it.
-            AddAll((System.Collections.ICollection)items);
+            // ArrayAdapter needs the non-generic ICollection, so the items are copied into a list
+            // that implements it.
+            AddAll(new List<T>(items));
             NotifyDataSetChanged();
         }
 
