@@ -66,11 +66,12 @@ namespace Pelbevio.Mobile.Gps
                 {
                     if (sygicWrapper == null)
                     {
-                        sygicWrapper = new SygicWrapper();
+                        var newWrapper = new SygicWrapper();
 
                         log.DebugFormat("++SygicWrapper.Init");
-                        sygicWrapper.Init(Application.Context);
+                        newWrapper.Init(Application.Context);
                         log.DebugFormat("--SygicWrapper.Init");
+                        sygicWrapper = newWrapper;
                     }
 
                     bool isStarted;
