@@ -136,8 +136,11 @@ namespace Pelbevio.Mobile.Gps
             }
 
             lastGpsEvent = e;
-            // Reports NoFix after every status event, including after a FirstFix.
-            OnUpdateGpsState(GpsState.NoFix);
+            // Reports NoFix only when the engine starts or stops; fix state comes from location updates.
+            if (e == GpsEvent.Started || e == GpsEvent.Stopped)
+            {
+                OnUpdateGpsState(GpsState.NoFix);
+            }
 
 
             if (wakeLock.IsHeld)
