@@ -168,7 +168,7 @@ namespace Pelbevio.InTouch.DataStorage
 
 			// Stored in UTC and read back in local time, so a change of time zone keeps the same
 			// instant.
-			SetValue(keyValue, value.Value.ToUniversalTime().ToString(DataFormat));
+			SetValue(keyValue, value.Value.ToUniversalTime().ToString(DataFormat, CultureInfo.InvariantCulture));
 		}
 
 		public DateTime? GetDate(string key, DateTime? defValue = null)
@@ -187,9 +187,10 @@ namespace Pelbevio.InTouch.DataStorage
 		public IEnumerable<IFileEx> GetFilesCollection(string key = null, bool ignoreParents = false)
 		{
 			string fileMarkerKey = FileMarker + key;
-			// This is a prefix match, so key "A" also returns files stored under "AB"; ToList
-			// copies the matches before the loop yields.
-			foreach (var kv in Values.Where(kv => kv.Key.StartsWith(fileMarkerKey)).ToList())
+			// Every entry whose key is marker+key, alone (a single file put there) or followed by
+			// one file Guid, matches, so key "A" does not return files stored under "AB"; a null key
+			// matches all files. ToList copies the matches before the loop yields.
+			foreach (var kv in Values.Where(kv => kv.Key.StartsWith(fileMarkerKey) && (key == null || kv.Key.Length == fileMarkerKey.Length || Guid.TryParseExact(kv.Key.Substring(fileMarkerKey.Length), "D", out Guid _))).ToList())
 			{
 				// Guid.Parse throws on a value that is not a Guid, which ends the enumeration.
 				Guid fileGuid = Guid.Parse(kv.Value);
