@@ -32,8 +32,7 @@ namespace Pelbevio.InTouch.DataStorage.Objects
             SessionId = sessionId;
             ModificationCounter = modificationCounter;
             // DateTime.UtcNow converts to a DateTimeOffset with a zero offset. UniqueName embeds
-            // this value through the default ToString, which drops fractions of a second. Two
-            // statuses for the same tour created within one second therefore share a UniqueName.
+            // this value in the round-trip format, which keeps fractions of a second.
             Timestamp = DateTime.UtcNow;
             // A null gpsData leaves both Latitude and Longitude null, so the two coordinates are
             // always both set or both missing.
@@ -44,7 +43,7 @@ namespace Pelbevio.InTouch.DataStorage.Objects
         /// <summary>
         /// UniqueID for tour statuses (prevents inserting of multiples)
         /// </summary>
-        public string UniqueName => $"{nameof(ITourStatus)}_{TourId}_{Timestamp}";
+        public string UniqueName => $"{nameof(ITourStatus)}_{TourId}_{Timestamp:O}";
 
         /// <summary>
         /// id of user session to be possibly used for timestamp calculation upon client connection
