@@ -134,29 +134,28 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
             {
                 DetachRow(convertview);
             }
-            {
-                Tuple<int, int> kept;
-                bool restored = detachedValues.TryGetValue(loadingUnit.Id, out kept);
-                if (restored)
-                    detachedValues.Remove(loadingUnit.Id);
-                convertview.FindViewById<TextView>(Resource.Id.LoadingUnitItem_Description).Text = loadingUnit.Description;
-                convertview.FindViewById<TextView>(Resource.Id.LoadingUnitItem_Quantity).Text = loadingUnit.Number.ToString();
-                NumberPicker numPickerGiven = convertview.FindViewById<NumberPicker>(Resource.Id.LoadingUnitItem_Given);
-                numPickerGiven.MinValue = 0;                   
-                // Given is capped at the unit count, so for Number 12 the driver can pick 0 to 12.
-                numPickerGiven.MaxValue = loadingUnit.Number;
-                numPickerGiven.WrapSelectorWheel = false;
-                // With no value recorded yet, both pickers start at the full count, e.g. 12 given
-                // and 12 taken.
-                numPickerGiven.Value = restored ? kept.Item1 : loadingUnit.Given ?? loadingUnit.Number;
-                NumberPicker numPickerTaken = convertview.FindViewById<NumberPicker>(Resource.Id.LoadingUnitItem_Taken);
-                numPickerTaken.MinValue = 0;
-                // Taken is not tied to the count; anything from 0 to 10000 can be picked.
-                numPickerTaken.MaxValue = 10000;                                
-                numPickerTaken.WrapSelectorWheel = false;
-                numPickerTaken.Value = restored ? kept.Item2 : loadingUnit.Taken ?? loadingUnit.Number;
-                loadingUnitItemViews[loadingUnit.Id] = convertview;
-            }
+
+            Tuple<int, int> kept;
+            bool restored = detachedValues.TryGetValue(loadingUnit.Id, out kept);
+            if (restored)
+                detachedValues.Remove(loadingUnit.Id);
+            convertview.FindViewById<TextView>(Resource.Id.LoadingUnitItem_Description).Text = loadingUnit.Description;
+            convertview.FindViewById<TextView>(Resource.Id.LoadingUnitItem_Quantity).Text = loadingUnit.Number.ToString();
+            NumberPicker numPickerGiven = convertview.FindViewById<NumberPicker>(Resource.Id.LoadingUnitItem_Given);
+            numPickerGiven.MinValue = 0;                   
+            // Given is capped at the unit count, so for Number 12 the driver can pick 0 to 12.
+            numPickerGiven.MaxValue = loadingUnit.Number;
+            numPickerGiven.WrapSelectorWheel = false;
+            // With no value recorded yet, both pickers start at the full count, e.g. 12 given
+            // and 12 taken.
+            numPickerGiven.Value = restored ? kept.Item1 : loadingUnit.Given ?? loadingUnit.Number;
+            NumberPicker numPickerTaken = convertview.FindViewById<NumberPicker>(Resource.Id.LoadingUnitItem_Taken);
+            numPickerTaken.MinValue = 0;
+            // Taken is not tied to the count; anything from 0 to 10000 can be picked.
+            numPickerTaken.MaxValue = 10000;                                
+            numPickerTaken.WrapSelectorWheel = false;
+            numPickerTaken.Value = restored ? kept.Item2 : loadingUnit.Taken ?? loadingUnit.Number;
+            loadingUnitItemViews[loadingUnit.Id] = convertview;
         }
     }
 }

@@ -77,11 +77,11 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
     private void StationPictureConverter(string fileName, View convertView, bool newView)
     {
       // The click handler is attached once per created view and reads the current file name from the tag.
-      var itemImage = convertView.FindViewById<ImageView>(Resource.Id.StationPictureItem_Image);
-      itemImage.Tag = pictureThumbnails.ContainsKey(fileName) ? new Java.Lang.String(fileName) : null;
+      var imageView = convertView.FindViewById<ImageView>(Resource.Id.StationPictureItem_Image);
+      imageView.Tag = pictureThumbnails.ContainsKey(fileName) ? new Java.Lang.String(fileName) : null;
       if (newView)
       {
-        itemImage.Click += (s, e) =>
+        imageView.Click += (s, e) =>
         {
           Java.Lang.Object tag = ((View)s).Tag;
           if (tag != null)
@@ -94,7 +94,6 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
       // Entries missing from the map failed to load and are left blank.
       if (pictureThumbnails.ContainsKey(fileName))
       {
-        var imageView = convertView.FindViewById<ImageView>(Resource.Id.StationPictureItem_Image);
         imageView.LayoutParameters = new AbsListView.LayoutParams(thumbnailSize, thumbnailSize);
         imageView.SetScaleType(ImageView.ScaleType.Center);
         imageView.SetAdjustViewBounds(true);
@@ -102,8 +101,6 @@ namespace Pelbevio.InTouch.Presentation.M4A.Activities
         imageView.SetMaxHeight(thumbnailSize);
 
         imageView.SetImageBitmap(pictureThumbnails[fileName]);
-
-        // The handler attached when the view was created opens the file named in the tag.
       }
     }
 
