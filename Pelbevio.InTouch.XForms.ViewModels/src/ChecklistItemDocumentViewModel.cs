@@ -341,18 +341,7 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 		private async Task ExecutePickPictureCommandAsync()
 		{
 			IEnumerable<ICrossMediaFile> pictures = await ViewModelContext.AttachmentsFactory.PickGalleryPicturesAsync(ViewModelContext.AttachmentsFactory.MediumQualityProfile);
-			int attachedCount = Attachments.Count;
-			foreach (ICrossMediaFile picture in pictures)
-			{
-				if (ChecklistItem?.MaxAmount > 0 && attachedCount >= ChecklistItem.MaxAmount)
-				{
-					picture?.Dispose();
-					continue;
-				}
-
-				await AttachFileAsync(picture);
-				attachedCount++;
-			}
+			await AttachUpToMaximumAsync(pictures);
 
 			HandleRestrictions();
 		}
@@ -360,20 +349,29 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 		private async Task ExecutePickDocumentCommandAsync()
 		{
 			IEnumerable<ICrossMediaFile> files = await ViewModelContext.AttachmentsFactory.PickDocumentsAsync();
+			await AttachUpToMaximumAsync(files);
+
+			HandleRestrictions();
+		}
+
+		/// <summary>
+		/// Attaches the picked files while a nonzero MaxAmount allows; the rest are disposed. The count
+		/// is kept here because Attachments grows on the main thread after each attach returns.
+		/// </summary>
+		private async Task AttachUpToMaximumAsync(IEnumerable<ICrossMediaFile> mediaFiles)
+		{
 			int attachedCount = Attachments.Count;
-			foreach (ICrossMediaFile file in files)
+			foreach (ICrossMediaFile mediaFile in mediaFiles)
 			{
 				if (ChecklistItem?.MaxAmount > 0 && attachedCount >= ChecklistItem.MaxAmount)
 				{
-					file?.Dispose();
+					mediaFile?.Dispose();
 					continue;
 				}
 
-				await AttachFileAsync(file);
+				await AttachFileAsync(mediaFile);
 				attachedCount++;
 			}
-
-			HandleRestrictions();
 		}
 
 		private async Task ExecuteScanDocumentCommandAsync()

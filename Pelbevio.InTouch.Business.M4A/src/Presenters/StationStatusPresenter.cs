@@ -791,15 +791,13 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
                     xml = weight.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 }
 
-                IChecklistStorage stationChecklistStorage;
-                checklistStorages.TryGetValue(station, out stationChecklistStorage);
                 Communication.SetStationStatus(
                     station,
                     stationStatus,
                     xml ?? this.infoText,
                     this.wab1 ?? string.Empty,
                     this.wab2 ?? string.Empty,
-                    stationChecklistStorage);
+                    checklistStorages.GetValueOrDefault(station));
             }
             else
             {
