@@ -103,12 +103,7 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
 			stationInteraction.ResetTour -= StationInteractionResetTour;
 			stationInteraction.EndTour -= StationInteractionEndTour;
 
-			// ShowDetails stays subscribed in master-details mode. Every other handler is always
-			// removed.
-			if (stationInteraction.IsMasterDetailsMode == false)
-			{
-				stationInteraction.ShowDetails -= StationInteractionShowDetails;
-			}
+			stationInteraction.ShowDetails -= StationInteractionShowDetails;
 
 			stationInteraction.DirectStationStatus -= StationInteractionDirectStationStatus;
 			stationInteraction.RequestPossibleTourActions -= StationInteractionRequestPossibleTourActions;
@@ -158,12 +153,11 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
 				return;
 			}
 
-			// The bundle proxy is not available yet, so this call is retried on the UI thread. The
-			// retry passes resultCode as true, which means a cancelled non-mandatory checklist
-			// ends up treated as completed.
+			// The bundle proxy is not available yet, so this call is retried on the UI thread with
+			// the same result.
 			if (BundleProxy == null)
 			{
-				RunOnUiThread(() => OnActivityResult(true, requestCode, resultBundle));
+				RunOnUiThread(() => OnActivityResult(resultCode, requestCode, resultBundle));
 				return;
 			}
 
