@@ -59,11 +59,9 @@ namespace Pelbevio.InTouch.Presentation.M4A.Fragments
 
             switch (type)
             {
-                // The Save and Cancel types use each other's strings: Save shows the Cancel texts,
-                // and Cancel shows the SavePosition texts.
                 case DialogQuestionType.Save:
-                    titleResource = Resource.String.Dialog_Question_Cancel_Title;
-                    messageResource = Resource.String.Dialog_Question_Cancel_Message;
+                    titleResource = Resource.String.Dialog_Question_SavePosition_Title;
+                    messageResource = Resource.String.Dialog_Question_SavePosition_Message;
                     break;
                 case DialogQuestionType.Activate:
                     titleResource = Resource.String.Dialog_Question_Activate_Title;
@@ -74,8 +72,8 @@ namespace Pelbevio.InTouch.Presentation.M4A.Fragments
                     messageResource = Resource.String.Dialog_Question_Accept_Message;
                     break;
                 case DialogQuestionType.Cancel:
-                    titleResource = Resource.String.Dialog_Question_SavePosition_Title;
-                    messageResource = Resource.String.Dialog_Question_SavePosition_Message;
+                    titleResource = Resource.String.Dialog_Question_Cancel_Title;
+                    messageResource = Resource.String.Dialog_Question_Cancel_Message;
                     break;
                 case DialogQuestionType.Discard:
                     titleResource = Resource.String.Dialog_Question_Discard_Title;
