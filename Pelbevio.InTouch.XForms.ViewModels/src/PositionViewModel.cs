@@ -600,14 +600,14 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
             // only SSCCs whose status is -1, and codes holds every other SSCC.
             var overStatus = currentConfiguration.FirstOrDefault(c => c.ScanType == SsccConfigurationType.Overs)?.SsccStatusNumber ?? -1;
             var codes = displayedSsccs.Where(
-                                s => s == null || s.Status != overStatus)
+                                s => s != null && s.Status != overStatus)
                                 .Where(s => (currentType == StationType.Loading
                                 && s.ExtraInfo?.SsccLinesLoading?.Any() == true)
                                 || (currentType == StationType.Unloading
                                 && s.ExtraInfo?.SsccLinesUnloading?.Any() == true))
                                 .ToList();
-            // Unlike codes, overs never contain null entries. Both lists keep only SSCCs that have
-            // lines for the current station type.
+            // Neither list contains null entries. Both lists keep only SSCCs that have lines for
+            // the current station type.
             var overs = displayedSsccs.Where(
                 s => s != null && s.Status == overStatus)
                 .Where(s => (currentType == StationType.Loading
@@ -756,7 +756,8 @@ namespace Pelbevio.InTouch.XForms.ViewModels.ViewModels
 
         private void OnScanningStateChanged(object sender, ValueEventArgs<ScanningStates> args)
         {
-            this.OnPropertyChanged("ScanningState");
+            this.OnPropertyChanged(nameof(this.IsAddingOvers));
+            this.OnPropertyChanged(nameof(this.IsEditAllowed));
         }
 
         private async Task ExecuteShowEditCommandAsync()

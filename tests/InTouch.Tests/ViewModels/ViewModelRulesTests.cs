@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -79,6 +80,23 @@ namespace InTouch.Tests.ViewModels
             await ViewModelApp.WaitForAsync(() => viewModel.ToursList.Count > 0);
 
             Assert.Equal(new[] { 503, 501, 502 }, viewModel.ToursList.Select(t => t.Tour.Id));
+        }
+
+        // Scanning overs at a position blocks its editing, and the view learns of both when the scanning starts.
+        [Fact]
+        public async Task ScanningOversAtAPositionBlocksItsEditing()
+        {
+            using var app = await ViewModelApp.StartAsync(company => { });
+            var position = app.Resolve<ITourDataRepository>().AccessTourData().Single(t => t.Id == 501).Stations.Single(s => s.Id == 5011).Positions.First();
+            var viewModel = (PositionViewModel)await app.Factory.CreateViewModelAsync<IPositionViewModel>(position);
+            var changed = new List<string>();
+            viewModel.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            await ViewModelApp.TapAsync(viewModel.ToggleAddingOversCommand);
+
+            Assert.Equal((true, false), (viewModel.IsAddingOvers, viewModel.IsEditAllowed));
+            Assert.Contains(nameof(PositionViewModel.IsAddingOvers), changed);
+            Assert.Contains(nameof(PositionViewModel.IsEditAllowed), changed);
         }
 
         private static JArray Tours(JObject company) => (JArray)company["Vehicles"][0]["Tours"];
