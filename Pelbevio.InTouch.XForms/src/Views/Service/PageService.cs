@@ -395,6 +395,14 @@ namespace Pelbevio.InTouch.XForms.Views.Service
             // Flag is cleared even when the page is already collected, so a later attach is not
             // skipped.
             AttachedToPageEvents = false;
+            IDeviceOrientation deviceOrientationService = DeviceOrientationService;
+            if (deviceOrientationService != null)
+            {
+                // The orientation service outlives the page, so its handler goes even when the
+                // page is collected.
+                deviceOrientationService.OrientationChanged -= this.OnDeviceOrientationChanged;
+            }
+
             Page page = this.Page;
             if (page != null)
             {
@@ -403,12 +411,6 @@ namespace Pelbevio.InTouch.XForms.Views.Service
                 page.PropertyChanging -= this.OnPagePropertyChanging;
                 page.PropertyChanged -= this.OnPagePropertyChanged;
                 page.BindingContextChanged -= this.OnBindingContextChanged;
-                IDeviceOrientation deviceOrientationService = DeviceOrientationService;
-                if (deviceOrientationService != null)
-                {
-                    deviceOrientationService.OrientationChanged -= this.OnDeviceOrientationChanged;
-                }
-
                 this.DetachFromParentNavigationPageEvents();
             }
         }
