@@ -348,6 +348,19 @@ namespace Pelbevio.InTouch.XForms.Utils.Drawing
             System.Threading.Monitor.Exit(locker);
         }
 
+        /// <summary>
+        /// A failed serialization never reaches OnSerialized, so the lock taken in OnSerializing is
+        /// released here.
+        /// </summary>
+        [Newtonsoft.Json.Serialization.OnError]
+        internal void OnErrorMethod(System.Runtime.Serialization.StreamingContext context, Newtonsoft.Json.Serialization.ErrorContext errorContext)
+        {
+            if (System.Threading.Monitor.IsEntered(locker))
+            {
+                System.Threading.Monitor.Exit(locker);
+            }
+        }
+
         [System.Runtime.Serialization.OnDeserializing]
         internal void OnDeserializingMethod(System.Runtime.Serialization.StreamingContext context)
         {
