@@ -68,6 +68,8 @@ namespace InTouch.Tests.Jobs
             LogIn();
 
             var checklist = WaitFor<ChecklistPage>(p => Descendants(p).OfType<SketchPad>().Any());
+            // Upright on a phone, the sides of a segment group are stacked.
+            Assert.Equal(FlexDirection.Column, AndroidHost.Invoke(() => Descendants(checklist).OfType<ChecklistItemSegmentGroupView>().First().Children.OfType<FlexLayout>().Single().Direction));
             AndroidHost.Invoke(() =>
             {
                 Descendants(checklist).OfType<DatePicker>().First().Date = new DateTime(2025, 3, 3);

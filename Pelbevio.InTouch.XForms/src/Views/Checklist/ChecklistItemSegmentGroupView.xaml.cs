@@ -90,13 +90,13 @@ namespace Pelbevio.InTouch.XForms.Views.Checklist
             {
                 // For example, an allocated width of 800 gives each side a WidthRequest of 400.
                 segmentWidth /= 2;
-                this.SegmentsWrapper.Direction = FlexDirection.Column;
+                this.SegmentsWrapper.Direction = FlexDirection.Row;
                 this.LeftSide.Padding = new Thickness(0, 0, 2, 0);
                 this.RightSide.Padding = new Thickness(2, 0, 0, 0);
             }
             else
             {
-                this.SegmentsWrapper.Direction = FlexDirection.Row;
+                this.SegmentsWrapper.Direction = FlexDirection.Column;
                 this.LeftSide.Padding = new Thickness(0, 0, 0, 3);
                 this.RightSide.Padding = new Thickness(0, 3, 0, 0);
             }
