@@ -407,8 +407,7 @@ namespace Pelbevio.InTouch.DataStorage.Objects
                         }
                         else
                         {
-                            // Throws if the target exists; the error is logged and FileName stays
-                            // at the source path.
+                            // Throws if the target exists; the error is logged and rethrown.
                             System.IO.File.Copy(path, fileName);
                         }
 
@@ -427,6 +426,7 @@ namespace Pelbevio.InTouch.DataStorage.Objects
                 catch (Exception e)
                 {
                     log.Error(e);
+                    throw;
                 }
             });
         }
