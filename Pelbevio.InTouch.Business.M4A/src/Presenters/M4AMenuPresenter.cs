@@ -298,6 +298,10 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
 		/// </summary>
 		private void MenuInteractionLogOffRequest(object sender, EventArgs e)
 		{
+			// if the log-on service is not available do nothing
+			if (logonProcess == null)
+				return;
+
 			// Log out the user
 			logonProcess.LogOut(LogOutType.CompletelyLogOut);
 
@@ -310,6 +314,10 @@ namespace Pelbevio.InTouch.Business.M4A.Presenters
 		/// </summary>
 		private void MenuInteractionCompanyLogOffRequest(object sender, EventArgs e)
 		{
+			// if the log-on service is not available do nothing
+			if (logonProcess == null)
+				return;
+
 			// Log out the user
 			logonProcess.LogOut(LogOutType.RemoveCompanyData);
 
