@@ -43,7 +43,7 @@ namespace Pelbevio.InTouch.XForms.Views.Stop
             header.Children.Add(lineValues, 0, 0);
             header.Children.Add(editButton, 1, 0);
 
-            var checklistView = new ContentView();
+            var checklistView = new ContentView { Content = new ChecklistView() };
             checklistView.SetBinding(IsVisibleProperty, nameof(IPositionViewModel.ShowChecklistUnderPosition));
             // Rebinding BindingContext to ChecklistViewModel makes this subtree resolve its own
             // bindings against the checklist model, not the position; null leaves it with no
